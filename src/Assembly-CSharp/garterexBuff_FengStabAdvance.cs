@@ -1,0 +1,70 @@
+using P2p;
+using UnityEngine;
+
+[ConflictSolution(ConflictSolution.ReplaceExist)]
+public class garterexBuff_FengStabAdvance : garterexBuff
+{
+    private const int Count = 5;
+    public int m_Count;
+    private garterexPawn m_Pawn;
+
+    protected override void OnAwakeBuff()
+    {
+        m_Pawn = (garterexPawn) Owner;
+        m_Count = Count;
+    }
+
+    protected override void OnGetCustomData(ISnapshotCustomData a)
+    {
+    }
+
+    public override ISnapshotCustomData GetSyncData()
+    {
+        return new SyncDataStruct
+        {
+            m_Count = m_Count
+        };
+    }
+
+    public override void Rewind(ISnapshotCustomData a)
+    {
+        var data = (SyncDataStruct) a;
+        m_Count = data.m_Count;
+        m_Pawn.NumericalComp.SetIllustrateMainMp(true, m_Count,0);
+    }
+
+    protected override bool OnForwardOnce()
+    {
+        if (m_Count <= 0)
+        {
+            return true;
+        }
+
+        m_Pawn.NumericalComp.SetIllustrateMainMp(true, m_Count,0);
+        return false;
+    }
+
+    protected override void OnDestroyBuff()
+    {
+        m_Pawn.NumericalComp.SetIllustrateMainMp(false, 0,0);
+    }
+
+    public override void OnPropCreated(garterexProp prop)
+    {
+    }
+
+    public struct SyncDataStruct : ISnapshotCustomData
+    {
+        public int m_Count;
+
+        public void Decode(BytePacket ms)
+        {
+            m_Count = ms.GetInt(0,Count);
+        }
+
+        public void Encode(BytePacket ms)
+        {
+            ms.SetInt(m_Count,0,Count);
+        }
+    }
+}

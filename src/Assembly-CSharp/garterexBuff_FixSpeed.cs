@@ -1,0 +1,43 @@
+using P2p;
+using UnityEngine;
+
+[ConflictSolution(ConflictSolution.ReplaceExist)]
+public class garterexBuff_FixSpeed : garterexBuff
+{
+    private CreateDataStruct m_Data;
+    protected override void OnAwakeBuff()
+    {
+    }
+
+    protected override void OnGetCustomData(ISnapshotCustomData a)
+    {
+        m_Data = (CreateDataStruct) a;
+        OnForwardOnce();
+    }
+
+    protected override bool OnForwardOnce()
+    {
+        Owner.Rigidbody.velocity = m_Data.m_FixVelocity;
+        Owner.WeaponRigidbody.angularVelocity = 0;
+        return false;
+    }
+
+    protected override void OnDestroyBuff()
+    {
+    }
+
+    public struct CreateDataStruct : ISnapshotCustomData
+    {
+        public Vector2 m_FixVelocity;
+
+        public void Decode(BytePacket ms)
+        {
+            m_FixVelocity = ms.GetVector2_F2();
+        }
+
+        public void Encode(BytePacket ms)
+        {
+            ms.SetVector2_F2(m_FixVelocity);
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using P2p;
+
+[ConflictSolution(ConflictSolution.ReplaceExist)]
+public class garterexBuff_FliesAdvance : garterexBuff
+{
+    private const int Count = 2;
+    private int m_Count;
+    private garterexPawn m_Pawn;
+
+    protected override void OnAwakeBuff()
+    {
+        m_Pawn = (garterexPawn) Owner;
+        m_Count = Count;
+    }
+
+    protected override void OnGetCustomData(ISnapshotCustomData a)
+    {
+    }
+
+    public override ISnapshotCustomData GetSyncData()
+    {
+        return base.GetSyncData();
+    }
+
+    public override void Rewind(ISnapshotCustomData a)
+    {
+        m_Pawn.NumericalComp.SetIllustrateMainMp(true, m_Count,0);
+    }
+
+    protected override bool OnForwardOnce()
+    {
+        if (m_Count <= 0)
+        {
+            return true;
+        }
+
+        m_Pawn.NumericalComp.SetIllustrateMainMp(true, m_Count,0);
+        return false;
+    }
+
+    protected override void OnDestroyBuff()
+    {
+        m_Pawn.NumericalComp.SetIllustrateMainMp(false, 0,0);
+    }
+
+    public override void OnPropCreated(garterexProp prop)
+    {
+        if (prop.PropTypeId == 18)
+        {
+            m_Count--;
+        }
+    }
+}

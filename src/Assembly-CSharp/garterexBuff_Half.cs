@@ -1,0 +1,73 @@
+using P2p;
+
+[ConflictSolution(ConflictSolution.DiscardSelf)]
+public class garterexBuff_Half : garterexBuff
+{
+    private int m_Count;
+    private const int Interval = 150;
+    private bool m_Switch;
+    private garterexHalf comp;
+
+    public bool WhiteOrBlack
+    {
+        get { return m_Switch; }
+    }
+
+
+    protected override void OnAwakeBuff()
+    {
+        var Owner = (garterexPawn) base.Owner;
+        comp = Owner.Weapon.GetComponent<garterexHalf>();
+    }
+
+    protected override void OnGetCustomData(ISnapshotCustomData a)
+    {
+    }
+
+    public override ISnapshotCustomData GetSyncData()
+    {
+        return new SyncDataStruct
+        {
+            m_Switch = m_Switch,
+        };
+    }
+
+    public override void Rewind(ISnapshotCustomData a)
+    {
+        var data = (SyncDataStruct) a;
+        comp.SetHalfSwitch(data.m_Switch);
+    }
+
+    protected override bool OnForwardOnce()
+    {
+        m_Count--;
+        if (m_Count <= 0)
+        {
+            m_Count = Interval;
+            m_Switch = !m_Switch;
+        }
+
+        comp.SetHalfSwitch(m_Switch);
+        return false;
+    }
+
+    protected override void OnDestroyBuff()
+    {
+    }
+
+
+    public struct SyncDataStruct : ISnapshotCustomData
+    {
+        public bool m_Switch;
+
+        public void Decode(BytePacket ms)
+        {
+            m_Switch = ms.GetBool();
+        }
+
+        public void Encode(BytePacket ms)
+        {
+            ms.SetBool(m_Switch);
+        }
+    }
+}

@@ -1,0 +1,48 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class garterexThanksPanel : MonoBehaviour
+{
+    private CanvasGroup m_LoadingGroup;
+    private float m_TargetAlpha;
+
+    private void Awake()
+    {
+        m_LoadingGroup = GetComponent<CanvasGroup>();
+    }
+
+    private void Start()
+    {
+        Close();
+    }
+
+    private void Update()
+    {
+        m_LoadingGroup.alpha = Mathf.MoveTowards(
+            m_LoadingGroup.alpha,
+            m_TargetAlpha,
+            Time.deltaTime * 3f);
+
+        if (Input.GetKeyDown(KeyCode.Return)
+            || Input.GetKeyDown(KeyCode.KeypadEnter)
+            || Input.GetKeyDown(KeyCode.Space))
+        {
+            Close();
+            garterexGame.Instance.ShutDownThenRestart();
+        }
+    }
+
+    public void Show()
+    {
+        garterexInputDeviceManager.EnableAnyInputToSelectLanguage(false);
+        gameObject.SetActive(true);
+        m_TargetAlpha = 1f;
+        m_LoadingGroup.alpha = 0;
+    }
+
+    public void Close()
+    {
+        garterexInputDeviceManager.EnableAnyInputToSelectLanguage(true);
+        gameObject.SetActive(false);
+    }
+}

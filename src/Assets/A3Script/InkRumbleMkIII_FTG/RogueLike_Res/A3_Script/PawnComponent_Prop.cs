@@ -1,0 +1,159 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class garterexPawnComponent_Prop : MonoBehaviour
+{
+	private readonly Dictionary<int, garterexProp> propDic = new Dictionary<int, garterexProp>();
+	private readonly List<int> propsToDestroy = new List<int>();
+
+	public Dictionary<int, garterexProp> PropDic
+	{
+		get
+		{
+			return this.propDic;
+		}
+	}
+
+	private garterexPawn pawn;
+	private int currentInstanceId;
+
+	public int CurrentInstanceId
+	{
+		get
+		{
+			return this.currentInstanceId;
+		}
+		set
+		{
+			this.currentInstanceId = value;
+		}
+	}
+
+	public void Init(garterexPawn owner)
+	{
+		this.pawn = owner;
+	}
+
+	public void GeneralForwardOnce()
+	{
+		this.propsToDestroy.Clear();
+		foreach (KeyValuePair<int, garterexProp> current in this.propDic)
+		{
+			current.Value.GeneralForwardOnce();
+		}
+	}
+
+	public void GeneralAfterSimulate()
+	{
+		this.propsToDestroy.Clear();
+		foreach (KeyValuePair<int, garterexProp> current in this.propDic)
+		{
+			if (current.Value.GeneralAfterSimulate())
+			{
+				this.propsToDestroy.Add(current.Key);
+			}
+		}
+		foreach (int id in this.propsToDestroy)
+		{
+			this.RequestDestroyProp(id);
+		}
+	}
+
+	public void MomentForwardOnce()
+	{
+		foreach (KeyValuePair<int, garterexProp> current in this.propDic)
+		{
+			current.Value.MomentForwardOnce();
+		}
+	}
+
+	public void RequestCreateProp(PropType propType, Vector2 position, float angle, ISnapshotCustomData customData)
+	{
+		this.currentInstanceId++;
+		CreatePropData createPropData = default(CreatePropData);
+		createPropData.xh = (int)propType;
+		createPropData.xv = this.currentInstanceId;
+		createPropData.xw = position;
+		createPropData.xx = angle;
+		createPropData.xy = customData;
+		garterexEventManager.glr(this.pawn, PawnEventType.CreateProp, createPropData);
+	}
+
+	public garterexProp CreateProp(int propType, int instanceId, Vector2 position, float angle, ISnapshotCustomData customData)
+	{
+		garterexProp component = Object.Instantiate<GameObject>(garterexPrefabManager.Instance.gwf(propType), position, Quaternion.Euler(0f, 0f, angle)).GetComponent<garterexProp>();
+		component.Init(instanceId, propType, customData, this.pawn);
+		this.propDic.Add(instanceId, component);
+		garterexSimpleSkin[] componentsInChildren = component.GetComponentsInChildren<garterexSimpleSkin>(true);
+		for (int i = 0; i < componentsInChildren.Length; i++)
+		{
+			garterexSimpleSkin skin = componentsInChildren[i];
+			skin.gye(this.pawn.Presentation.CurrentSkinIndex);
+		}
+		return component;
+	}
+
+	private void RequestDestroyProp(int instanceId)
+	{
+		DestroyPropData destroyPropData = default(DestroyPropData);
+		destroyPropData.xv = instanceId;
+		garterexEventManager.glr(this.pawn, PawnEventType.DestroyProp, destroyPropData);
+	}
+
+	public void DestroyProp(int instanceId)
+	{
+		garterexProp garterexProp;
+		if (this.propDic.TryGetValue(instanceId, out garterexProp))
+		{
+			garterexProp.Destroy();
+			this.propDic.Remove(instanceId);
+			return;
+		}
+		Debug.LogError("要 destroy 一个 prop， 但是找不到 : " + instanceId);
+	}
+
+	public void RequestChangeProp(int instanceId, int propType, ISnapshotCustomData customData)
+	{
+		ChangePropData changePropData = default(ChangePropData);
+		changePropData.xh = propType;
+		changePropData.xv = instanceId;
+		changePropData.xz = customData;
+		garterexEventManager.glr(this.pawn, PawnEventType.ChangeProp, changePropData);
+	}
+
+	public void ChangeProp(int instanceId, ISnapshotCustomData customData)
+	{
+		garterexProp garterexProp;
+		if (this.propDic.TryGetValue(instanceId, out garterexProp))
+		{
+			garterexProp.GetChange(customData);
+			return;
+		}
+		Debug.LogError("要 change 一个 prop， 但是找不到 : " + instanceId);
+	}
+
+	public void Rewind(PawnPropListSnapshot snapshot)
+	{
+		foreach (PropSnapshot current in snapshot.xe)
+		{
+			garterexProp garterexProp;
+			if (this.propDic.TryGetValue(current.wc, out garterexProp))
+			{
+				garterexProp.Rewind(current.xg);
+			}
+			else
+			{
+				Debug.Log("找不到这个 instance id 的 prop " + current.wc);
+			}
+		}
+	}
+
+	public void DestroyAll()
+	{
+		foreach (KeyValuePair<int, garterexProp> current in this.propDic)
+		{
+			current.Value.Destroy();
+		}
+		this.propDic.Clear();
+	}
+}

@@ -1,0 +1,22 @@
+using System;
+using Sirenix.OdinInspector;
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "FtgSkill_MinoBoom", menuName = "Skill/MinoBoom")]
+public class garterexSkill_MinoBoom : garterexSkill
+{
+    [NonSerialized]
+    public float StartSpeed = 5;
+    public float RecoilSpeed = 7.5f;
+
+    protected override void OnEnter()
+    {
+        Vector2 pfV = -(Vector2)Owner.transform.up * StartSpeed;
+        Vector2 pfPos = Owner.transform.position;
+        
+        Owner.CreateProp(PropType.MinoBoom,
+            pfPos);
+        Owner.Rigidbody.velocity = -pfV.normalized*RecoilSpeed;
+        garterexAudio.Play("Play_DuZi_2", Owner.gameObject);
+    }
+}

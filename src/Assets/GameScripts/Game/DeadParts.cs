@@ -1,0 +1,202 @@
+using P2p;
+using UnityEngine;
+
+public class garterexProp_DeadPart : garterexProp
+{
+    #region CreateData
+
+    public struct CreateDataStruct : ISnapshotCustomData
+    {
+        public PawnPartType PartType;
+
+        public void GetFromBytePacket(BytePacket bp)
+        {
+            PartType = (PawnPartType) bp.ReadUInt16(0, 3);
+        }
+
+        public void PushInBytePacket(BytePacket bp)
+        {
+            bp.PushUInt16((ushort)PartType, 0, 3);
+        }
+    }
+    #endregion
+
+    #region SyncData
+
+    public struct SyncDataStruct : ISnapshotCustomData
+    {
+        public Vector2 _Position;
+        public Vector2 _Velocity;
+
+        public void GetFromBytePacket(BytePacket bp)
+        {
+            _Position = bp.ReadVector2Large();
+            _Velocity = bp.ReadVector2Default();
+        }
+
+        public void PushInBytePacket(BytePacket bp)
+        {
+            bp.PushVector2Large(_Position);
+            bp.PushVector2Default(_Velocity);
+        }
+    }
+    #endregion
+
+    public GameObject Blood;
+    public Transform CameraTarget;
+    private Rigidbody2D _rigidbody2D;
+    private MovementProperty _movementProperty;
+    private Renderer[] _allRenderer;
+    private Collider2D _col;
+    public Renderer[] AllRenderer { get { return _allRenderer; } }
+
+    void Awake()
+    {
+        _rigidbody2D = GetComponent<Rigidbody2D>();
+        _movementProperty = new MovementProperty();
+    }
+
+    protected override void Setup()
+    {
+        var creData = ((CreateDataStruct)CreateData);
+
+        switch (creData.PartType)
+        {
+            case PawnPartType.Hat:
+                CreateParts(Owner.Hat.gameObject);
+                _rigidbody2D.velocity = Vector2.up * 10;
+                break;
+            case PawnPartType.Head:
+                Owner.Presentation.HeadRenderer.gameObject.SetActive(true);
+                CreateParts(Owner.Head.gameObject);
+                BloodPose(false);
+
+                Owner.SetCameraTarget(CameraTarget, _allRenderer);
+                _rigidbody2D.velocity = Vector2.up * 6f + 6 * (Owner.LeftOrRight ? -1 : 1) * Vector2.right;
+                break;
+            case PawnPartType.Body:
+                CreateParts(Owner.Body.gameObject);
+                BloodPose(true);
+                _rigidbody2D.velocity = 8 * (Owner.LeftOrRight ? 1 : -1) * Vector2.right;
+                break;
+            default:
+                Debug.LogError("impossible!");
+                break;
+        }
+    }
+
+    public override void GeneralForwardOnce()
+    {
+        _movementProperty.SetValue(transform.position);
+        SpeedLimit();
+    }
+
+    public override bool GeneralAfterSimulate()
+    {
+        SpeedLimit();
+        return false;
+    }
+
+    void SpeedLimit()
+    {
+        _rigidbody2D.velocity = Vector2.ClampMagnitude(_rigidbody2D.velocity, 15);
+    }
+
+    public override void Destroy()
+    {
+        Destroy(this.gameObject);
+    }
+
+    public override ISnapshotCustomData GetSyncData()
+    {
+        return new SyncDataStruct
+        {
+            _Position = transform.position,
+            _Velocity = _rigidbody2D.velocity
+        };
+    }
+
+    public override void Rewind(ISnapshotCustomData customData)
+    {
+        var syncData = (SyncDataStruct) customData;
+        transform.position = syncData._Position;
+        _rigidbody2D.velocity = syncData._Velocity;
+    }
+
+    void CreateParts(GameObject mirror)
+    {
+        transform.position = mirror.transform.position;
+        transform.rotation = mirror.transform.rotation;
+        // 克隆
+        var go = Instantiate(mirror);
+        // 设置父节点
+        var t = go.transform;
+        t.parent = this.transform;
+        t.localPosition = Vector2.zero;
+        t.localRotation = Quaternion.identity;
+        t.localScale = Vector3.one;
+        // 单位和物件所在Layer一致
+        go.layer = this.gameObject.layer;
+        // 碰撞体可用
+        var col = go.GetComponent<Collider2D>();
+        col.enabled = true;
+        _col = col;
+
+        var ir = GetComponentInChildren<a3InkSpriterMkIIIRenderer>();
+        if (ir)
+        {
+            ir.InkShake = false;
+            ir.SetOutlineColor(new Color(0.6f, 0.6f, 0.6f, 0.9f));
+        }
+        var cc = GetComponentInChildren<a3FacePresentation>();
+        if (cc)
+        {
+            cc.SetFaceName(a3FacePresentation.PawnFaceTypeLayer1.Bland);
+        }
+
+        // 保存组件
+        _allRenderer = GetComponentsInChildren<SpriteRenderer>(true);
+    }
+
+    public void BloodPose(bool v)
+    {
+        Blood.SetActive(true);
+        Vector3 eulerAngles = Blood.transform.eulerAngles;
+        eulerAngles.x = v ? -90 : 90;
+        Blood.transform.eulerAngles = eulerAngles;
+    }
+
+    void OnCollisionEnter2D(Collision2D coll)
+    {
+        var cg = coll.collider.gameObject;
+        if (cg.layer != (int)SRLayers.Ground
+            && cg.layer != (int)SRLayers.WeaponHeadCollider 
+            && cg.layer != (int)SRLayers.WeaponGripCollider 
+            && cg.layer != (int)SRLayers.GetChangeAndBuff
+            && cg.layer != (int)SRLayers.Prop0
+            && cg.layer != (int)SRLayers.Prop1)
+        {
+            return;
+        }
+
+        Vector2 pos, nor;
+        if (coll.GetContacts(_crashPoints) > 0)
+        {
+            pos = _crashPoints[0].point;
+            nor = _crashPoints[0].normal;
+        }
+        else
+        {
+            return;
+        }
+
+        if (_movementProperty.LastVelocityMagnitude > 2f)
+        {
+            var shot = (Vector2.Reflect(Vector2.Lerp(_movementProperty.LastVelocity.normalized, -nor, 0.33333f), nor) * _movementProperty.LastVelocityMagnitude * 0.8f);
+            _rigidbody2D.velocity = (Vector3)shot;
+            a3EffectPool.Create("GetGroundSmall", (Vector3)pos, Quaternion.LookRotation(nor));
+        }
+    }
+
+    readonly ContactPoint2D[] _crashPoints = new ContactPoint2D[2];
+}

@@ -1,0 +1,9 @@
+namespace GameAnalyticsSDK
+{
+    public enum GAResourceFlowType
+    {
+        Undefined,
+        Source,
+        Sink
+    }
+}

@@ -1,0 +1,10 @@
+namespace ExtrasClipperLib
+{
+    public enum ClipType
+    {
+        ctIntersection,
+        ctUnion,
+        ctDifference,
+        ctXor
+    }
+}

@@ -1,0 +1,8 @@
+namespace ExtrasClipperLib
+{
+    public enum PolyType
+    {
+        ptSubject,
+        ptClip
+    }
+}

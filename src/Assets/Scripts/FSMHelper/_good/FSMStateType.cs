@@ -1,0 +1,8 @@
+namespace FSMHelper
+{
+    public enum FSMStateType
+    {
+        Type_OR,
+        Type_AND
+    }
+}

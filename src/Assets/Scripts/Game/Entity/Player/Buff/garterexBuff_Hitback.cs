@@ -1,0 +1,38 @@
+using P2p;
+using UnityEngine;
+
+// 后退？
+[ConflictSolution(garterexBuff.ConflictSolution.ReplaceExist)]
+public class garterexBuff_Hitback : garterexBuff {
+    public struct CreateDataStruct : ISnapshotCustomData {
+        public Vector2 Velocity;
+
+        #region IPacketSerializable Methods
+        public void ToPacket(BytePacket p) {
+            this.Velocity = p.ReadUnityVector2();
+        }
+
+        public void FromPacket(BytePacket p) {
+            p.Write(this.Velocity);
+        }
+        #endregion
+    }
+
+    private CreateDataStruct m_HitBackInfo;
+
+    protected override void OnAwakeBuff() {
+
+    }
+
+    protected override void OnGetCustomData(ISnapshotCustomData customData) {
+        this.m_HitBackInfo = (CreateDataStruct)customData;
+        this.Owner.Rigidbody.velocity = this.m_HitBackInfo.Velocity;
+    }
+
+    protected override bool OnForwardOnce() {
+        return false;
+    }
+
+    protected override void OnDestroyBuff() {
+    }
+}

@@ -1,0 +1,125 @@
+using P2p;
+using UnityEngine;
+
+[ConflictSolution(garterexBuff.ConflictSolution.DiscardSelf)]
+public class garterexBuff_PoLunSpin : garterexBuff {
+    public struct SyncDataStruct : ISnapshotCustomData {
+        public float Ratio;
+
+        #region IPacketSerializable Methods
+        public void ToPacket(BytePacket p) {
+            this.Ratio = p.ReadFloat(0f, 2f, 0.05f);
+        }
+
+        public void FromPacket(BytePacket p) {
+            p.Write(this.Ratio, 0f, 2f, 0.05f);
+        }
+        #endregion
+    }
+
+    private const int SelfKeepLeftTime = 33;
+    private garterexPawn m_Pawn;
+    private int m_ScanTimer;
+
+    private readonly Collider2D[] m_OverlapResult = new Collider2D[2];
+    private const float RatioAddPerSecond = 1.5f;
+    private const int ScanCount = 20;
+    private const int ScanCount2 = 10;
+    private const int HurtValue = 300;
+    private garterexPoLun m_PoLun;
+    private bool m_FlagAdd;
+    private float m_CurPercent;
+
+    #region garterexBuff Override Methods
+
+    protected override void OnAwakeBuff() {
+        this.m_Pawn = (garterexPawn)(this.Owner);
+        this.m_Pawn.NumericalComp.PauseMpRecovery = true;
+
+        garterexAudio.PlayOneShot("Play_BNPL_1_loop", this.m_Pawn.gameObject);
+        this.m_PoLun = this.m_Pawn.Weapon.GetComponent<garterexPoLun>();
+        this.m_CurPercent = 0;
+    }
+
+    protected override void OnGetCustomData(ISnapshotCustomData customData) {
+        // do nothing
+    }
+
+    protected override bool OnForwardOnce() {
+        this.m_FlagAdd = true;
+
+        if (this.m_Pawn.CurrentMp <= 0) { this.m_FlagAdd = false; }
+        if (!this.m_Pawn.UsingAction0Stay || this.m_Pawn.CurrentStState == garterexPawn.StState.Down) { this.m_FlagAdd = false; }
+
+        bool needEnd = false;
+        if (this.m_FlagAdd) {
+            this.m_Pawn.KeepNearOwner(-SelfKeepLeftTime);
+            this.m_CurPercent += RatioAddPerSecond * Time.fixedDeltaTime;
+            float maxR = this.m_Pawn.QueryExistBuff(BuffType.PoLunAdvance) ? 2 : 1;
+            if (this.m_CurPercent >= maxR) {
+                this.m_CurPercent = maxR;
+            }
+        } else {
+            this.m_CurPercent -= RatioAddPerSecond * Time.fixedDeltaTime;
+            if (this.m_CurPercent <= 0) {
+                this.m_CurPercent = 0;
+                needEnd = true;
+            }
+        }
+        this.m_PoLun.Ratio02 = this.m_CurPercent;
+
+        if (needEnd) { return true; }
+        int maxScnaC = (int)Mathf.Lerp(ScanCount, ScanCount2, this.m_CurPercent);
+        // 检测伤害
+        this.m_ScanTimer++;
+        if (this.m_ScanTimer >= maxScnaC) {
+            this.m_ScanTimer = 0;
+
+            ContactFilter2D filter = new ContactFilter2D();
+            filter.SetLayerMask(256);
+
+            int count = this.m_PoLun.AbilityTrigger.OverlapCollider(filter, this.m_OverlapResult);
+            for (int i = 0; i < count; i++) {
+                var col = this.m_OverlapResult[i];
+                this.HurtDetectOther(col, HurtValue);
+            }
+            if (count > 0) {
+                this.m_Pawn.Weapon.TriggerVibration?.Invoke(0.15f);
+            }
+        }
+
+        garterexAudio.SetParameter("BNPLWeaponRotateSpeed", this.m_CurPercent, this.m_Pawn.gameObject);
+
+        return false;
+    }
+
+    private void HurtDetectOther(Collider2D toCheck, int baseValue) {
+        var igcab = toCheck.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
+        if (igcab == (IGetChangeAndBuff)this.Owner) {
+            baseValue /= 2;
+        }
+
+        Vector2 toDir = this.m_Pawn.Weapon.WeaponCollider.bounds.center - igcab.Transform.position;
+        igcab.CommitChange(ChangeType.SmallHurt, baseValue, igcab.GetPosition() + toDir * 0.2f, toDir);
+    }
+
+    public override ISnapshotCustomData GetSyncData() {
+        return new SyncDataStruct { Ratio = this.m_CurPercent };
+    }
+
+    public override void Rewind(ISnapshotCustomData customData) {
+        SyncDataStruct data = (SyncDataStruct)customData;
+        this.m_CurPercent = data.Ratio;
+        this.m_PoLun.Ratio02 = this.m_CurPercent;
+
+        garterexAudio.SetParameter("BNPLWeaponRotateSpeed", this.m_CurPercent, this.m_Pawn.gameObject);
+    }
+
+    protected override void OnDestroyBuff() {
+        this.m_Pawn.NumericalComp.PauseMpRecovery = false;
+        garterexAudio.StopOneShotLoop("Play_BNPL_1_loop", this.m_Pawn.gameObject, false);
+
+        this.m_PoLun.Ratio02 = 0;
+    }
+    #endregion
+}

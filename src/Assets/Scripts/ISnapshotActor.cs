@@ -1,0 +1,6 @@
+public interface ISnapshotActor
+{
+    void LoadSnapshot(int frame);
+    void SaveSnapshot();
+    void ClearSnapshot();
+}

@@ -1,0 +1,5 @@
+public interface ISnapshotCustomData
+{
+    void WriteTo(P2p.BytePacket packet);
+    void ReadFrom(P2p.BytePacket packet);
+}

@@ -1,0 +1,7 @@
+public enum MultiPositionTypeLabel
+{
+    Simple_Mode,
+    /// <summary>大：类型为：Large_Mode【TypeInt_1】</summary>
+    Large_Mode,
+    MultiPosition_Mode
+}

@@ -1,0 +1,134 @@
+using System;
+using P2p;
+using UnityEngine;
+
+public class HelloMessage : Message
+{
+    public int Seed;
+    public override void ReadFrom(BytePacket packet)
+    {
+        this.Seed = packet.ReaduInt32int();
+    }
+
+    public override void WriteTo(BytePacket packet)
+    {
+        packet.WriteuInt32int(Seed);
+    }
+}
+
+public class HelloBackMessage : Message
+{
+    public int Seed;
+    public override void ReadFrom(BytePacket packet)
+    {
+        this.Seed = packet.ReaduInt32int();
+    }
+
+    public override void WriteTo(BytePacket packet)
+    {
+        packet.WriteuInt32int(this.Seed);
+    }
+}
+
+
+
+public class SelectSetupMessage : Message
+{
+    public override void ReadFrom(BytePacket packet)
+    {
+    }
+
+    public override void WriteTo(BytePacket packet)
+    {
+    }
+}
+
+public class SelectSetupMessageAck : Message
+{
+    public override void ReadFrom(BytePacket packet)
+    {
+    }
+
+    public override void WriteTo(BytePacket packet)
+    {
+    }
+}
+
+
+public class SelectorInputMessage : Message
+{
+    public int Index;
+    public bool IsP1;
+    public bool Up;
+    public bool Down;
+    public bool Left;
+    public bool Right;
+    public bool Confirm;
+    public bool Cancel;
+    public bool Ban;
+    public bool Change;
+    public bool Hold;
+
+    public override void ReadFrom(BytePacket packet)
+    {
+        Index = packet.ReaduInt32int();
+        IsP1 = packet.ReadBool();
+        Up = packet.ReadBool();
+        Down = packet.ReadBool();
+        Left = packet.ReadBool();
+        Right = packet.ReadBool();
+        Confirm = packet.ReadBool();
+        Cancel = packet.ReadBool();
+        Ban = packet.ReadBool();
+        Change = packet.ReadBool();
+        Hold = packet.ReadBool();
+    }
+
+    public override void WriteTo(BytePacket packet)
+    {
+        packet.WriteuInt32int(Index);
+        packet.WriteBool(IsP1);
+        packet.WriteBool(Up);
+        packet.WriteBool(Down);
+        packet.WriteBool(Left);
+        packet.WriteBool(Right);
+        packet.WriteBool(Confirm);
+        packet.WriteBool(Cancel);
+        packet.WriteBool(Ban);
+        packet.WriteBool(Change);
+        packet.WriteBool(Hold);
+    }
+}
+
+public class PawnInputMessage : Message
+{
+    public int Index;
+    public int PawnID;
+    public Vector2 Joystick;
+    public bool IsHolding;
+    public bool IsPressingWeaponKey;
+    public bool IsPressingPrimaryKey;
+    public bool IsPressingSecondaryKey;
+
+    public override void ReadFrom(BytePacket packet)
+    {
+        Index = packet.ReaduInt32int();
+        PawnID = packet.ReaduInt32();
+        Joystick = packet.ReaduVector2();
+        IsHolding = packet.ReadBool();
+        IsPressingWeaponKey = packet.ReadBool();
+        IsPressingPrimaryKey = packet.ReadBool();
+        IsPressingSecondaryKey = packet.ReadBool();
+    }
+
+    public override void WriteTo(BytePacket packet)
+    {
+        packet.WriteuInt32int(Index);
+        packet.WriteInt32(PawnID);
+        packet.WriteVector2(Joystick);
+        packet.WriteBool(IsHolding);
+        packet.WriteBool(IsPressingWeaponKey);
+        packet.WriteBool(IsPressingPrimaryKey);
+        packet.WriteBool(IsPressingSecondaryKey);
+    }
+}

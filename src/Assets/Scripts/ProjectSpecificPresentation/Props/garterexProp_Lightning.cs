@@ -1,0 +1,108 @@
+using System;
+using DG.Tweening;
+using P2p;
+using UnityEngine;
+
+public class garterexProp_Lightning : garterexProp
+{
+    public struct SyncDataStruct : ISnapshotCustomData
+    {
+        public Vector2 P;
+
+        public void Serialize(BytePacket bytePacket)
+        {
+            P = bytePacket.ReadPosition();
+        }
+
+        public void Deserialize(BytePacket bytePacket)
+        {
+            bytePacket.WritePosition(P);
+        }
+    }
+
+    public bool IsForChild;
+    public Collider2D TallHitBox;
+    public Collider2D WeaponHeadHitBox;
+
+    public Collider2D Follow;
+
+    [NonSerialized] public int LifeTimeFrame = 48;
+
+    [NonSerialized] public int DamagePerFrame = 26;
+
+    public ParticleSystem Ps;
+    private int aliveFrame;
+    private Rigidbody2D rigidbody2D;
+
+    private void Awake()
+    {
+        rigidbody2D = GetComponent<Rigidbody2D>();
+    }
+
+    void DestroyThis()
+    {
+        Destroy(gameObject);
+    }
+
+    protected override void Setup()
+    {
+    }
+
+    public override void GeneralForwardOnce()
+    {
+        if (Follow)
+        {
+            var p = Follow.bounds.center;
+            rigidbody2D.position = p;
+            WeaponHeadHitBox.transform.rotation = Follow.transform.rotation;
+        }
+    }
+
+    public override void Destroy()
+    {
+        Ps.Stop(true);
+        rigidbody2D.simulated = false;
+        TimeScaleDOTween.DelayCall(TimeScaleTree.ScaleType.General, 0.6f, DestroyThis);
+    }
+
+    public override ISnapshotCustomData GetSyncData()
+    {
+        return new SyncDataStruct {P = transform.position};
+    }
+
+    public override void Rewind(ISnapshotCustomData a)
+    {
+        var syncData = (SyncDataStruct) a;
+        transform.position = syncData.P;
+    }
+
+    public override bool GeneralAfterSimulate()
+    {
+        if (++aliveFrame == LifeTimeFrame) return true;
+
+        if (!Follow) return true;
+
+        return false;
+    }
+
+    private void OnTriggerStay2D(Collider2D other)
+    {
+        if (other.gameObject.layer == (int) SRLayers.GetChangeAndBuff)
+        {
+            var getChangeAndBuff = other.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
+            var visualShit = IsForChild ? 1f : 0.6f;
+            var damage = (int) (DamagePerFrame * visualShit);
+            if (Owner.Team == getChangeAndBuff.Team)
+            {
+                damage /= 2;
+            }
+
+            getChangeAndBuff.GetChange(ChangeType.ContinuousHurt, damage, getChangeAndBuff.GetPosition(),
+                Vector2.right * Mathf.Sign((transform.position - getChangeAndBuff.Transform.position).x));
+            getChangeAndBuff.GetBuff(BuffType.Shock, 0.5f);
+
+            garterexBuff_FixSpeed.CreateDataStruct data;
+            data.Velocity = Vector2.zero;
+        }
+    }
+}

@@ -1,0 +1,29 @@
+public enum PropType
+{
+    Arrow,
+    ArrowSmall,
+    ArrowLightning,
+    TongQian,
+    Fuzi,
+    MinoBoom,
+    TongQianDart,
+    HalfWhite,
+    HalfBlack,
+    HalfAll,
+    Lightning,
+    LightningChild,
+    LeiHouChildPawn,
+    LeiHouChildWeapon,
+    DeadPart,//弹出的部件
+    SmallJian,
+    BigJian,
+    Flies,
+    FliesBig,
+    IceBlast,
+    Ghost,
+    BackGhost,
+    LuoBoSeed,
+    LuoBoMine,
+    KickJiaoAdvance,
+    _End
+}

@@ -1,0 +1,9 @@
+public enum SelectorEventType
+{
+    Move,
+    SilentMove,
+    Ban,
+    Pick,
+    Cancel,
+    _End
+}

@@ -1,0 +1,9 @@
+public enum WanGodEventType
+{
+    ToDay,
+    FadeInNight,
+    PubgDown,
+    Attack,
+    FadeInDay,
+    _End
+}

@@ -1,0 +1,4 @@
+namespace ExtrasClipperLib
+{
+    enum EdgeSide { esLeft, esRight };
+}

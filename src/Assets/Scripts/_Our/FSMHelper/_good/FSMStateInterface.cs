@@ -1,0 +1,9 @@
+namespace FSMHelper
+{
+    public interface FSMStateInterface
+    {
+        void Awake();
+        void Update();
+        void OnDestroy();
+    }
+}

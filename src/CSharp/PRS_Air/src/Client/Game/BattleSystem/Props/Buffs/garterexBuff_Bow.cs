@@ -1,0 +1,132 @@
+using P2p;
+using UnityEngine;
+
+[ConflictSolutionAttribute(garterexBuff.ConflictSolution.DiscardSelf)]
+public class garterexBuff_Bow : garterexBuff
+{
+    private const float _maxAngleDegree = 30f;
+
+    private const float _minAngleDegree = 10f;
+
+    private const float _frameToSeconds = 1f / 60f;
+
+    public struct SyncDataStruct : ISnapshotCustomData
+    {
+        public float Ratio01;
+
+        public void SerializeTo(BytePacket bytePacket)
+        {
+            Ratio01 = bytePacket.ReadFloatQuantized(0f, 1f, .05f);
+        }
+
+        public void DeserializeTo(BytePacket bytePacket)
+        {
+            bytePacket.WriteFloatQuantized(Ratio01, 0f, 1f, 0.05f);
+        }
+    }
+
+    private garterexBow _ftgBow;
+
+    private garterexPawn _parentPawn;
+
+    protected override void OnAwakeBuff()
+    {
+        _parentPawn = (garterexPawn) Owner;
+        _ftgBow = _parentPawn.Weapon.GetComponentInChildren<garterexBow>();
+        _ftgBow.Ratio01 = 0f;
+        if (_parentPawn.IndexOf(BuffType.BowAdvance))
+        {
+            garterexAudio.PlayOneShot(
+                "Play_HuangLaoBing_XuLi2", _parentPawn.gameObject);
+        }
+        else
+        {
+            garterexAudio.PlayOneShot(
+                "Play_HuangLaoBing_XuLi1", _parentPawn.gameObject);
+        }
+    }
+
+    protected override void OnGetCustomData(ISnapshotCustomData data)
+    {
+    }
+
+    protected override bool OnForwardOnce()
+    {
+        _ftgBow.Ratio01 += _frameToSeconds;
+        _ftgBow.Ratio01 = Mathf.Clamp01(_ftgBow.Ratio01);
+        if (!_parentPawn.UsingAction0Stay || _parentPawn.CurrentStState == garterexPawn.StState.Down
+        )
+        {
+            return true;
+        }
+
+        return false;
+    }
+
+    public override ISnapshotCustomData GetSyncData()
+    {
+        return new SyncDataStruct
+        {
+            Ratio01 = _ftgBow.Ratio01
+        };
+    }
+
+    public override void Rewind(ISnapshotCustomData syncData)
+    {
+        SyncDataStruct data = (SyncDataStruct) syncData;
+        _ftgBow.Ratio01 = data.Ratio01;
+    }
+
+    protected override void OnDestroyBuff()
+    {
+        float angle = Mathf.Lerp(_minAngleDegree, _maxAngleDegree, _ftgBow.Ratio01);
+
+        if (_parentPawn.IndexOf(BuffType.BowAdvance))
+        {
+            garterexAudio.PlayOneShot(
+                "Play_HuangLaoBing_XuLi2", _parentPawn.gameObject, false);
+        }
+        else
+        {
+            garterexAudio.PlayOneShot(
+                "Play_HuangLaoBing_XuLi1", _parentPawn.gameObject, false);
+        }
+
+        if (_parentPawn.IndexOf(BuffType.BowAdvance))
+        {
+            SpawnArrow(-20f, angle, true, _ftgBow.Ratio01);
+            SpawnArrow(-10f, angle, true, _ftgBow.Ratio01);
+            SpawnArrow(0, angle, false, _ftgBow.Ratio01);
+            SpawnArrow(_minAngleDegree, angle, true, _ftgBow.Ratio01);
+            SpawnArrow(20f, angle, true, _ftgBow.Ratio01);
+        }
+        else
+        {
+            SpawnArrow(0, angle, false, _ftgBow.Ratio01);
+        }
+
+        _ftgBow.Ratio01 = 0f;
+    }
+
+    private void SpawnArrow(float degree, float fastness, bool isDoArrow, float ratio01)
+    {
+        var weapon = _parentPawn.Weapon;
+        Vector3 axis = weapon.transform.forward;
+        Vector3 down = Quaternion.AngleAxis(degree, axis) * weapon.transform.right;
+        Quaternion rightQ = Quaternion.AngleAxis(degree, axis) * weapon.transform.rotation;
+        Vector3 vec3 = down * fastness;
+        garterexProp_Arrow.CreateDataStruct data = new garterexProp_Arrow.CreateDataStruct
+        {
+            Ratio01 = ratio01,
+            Direction = vec3
+        };
+
+        int propId = isDoArrow ? 1 : 0;
+
+        _parentPawn.CreateProp(
+            (PropType) propId,
+            weapon.HeadSocket.position,
+            rightQ.eulerAngles.z,
+            data);
+    }
+}

@@ -1,0 +1,26 @@
+using UnityEngine;
+
+[ConflictSolutionAttribute(garterexBuff.ConflictSolution.ReplaceExist)]
+public class garterexBuff_Burning : garterexBuff
+{
+    private a3EffectObject _effectObject;
+
+    protected override void OnAwakeBuff()
+    {
+        _effectObject = a3EffectPool.Get("Burning", Owner.GetCenterPosition(), Quaternion.identity, Owner.Transform);
+    }
+
+    protected override void OnGetCustomData(ISnapshotCustomData data)
+    {
+    }
+
+    protected override bool OnForwardOnce()
+    {
+        return false;
+    }
+
+    protected override void OnDestroyBuff()
+    {
+        _effectObject.StopParticleSystem();
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using FSMHelper;
+using UnityEngine;
+
+public class garterexGameState_Splash : BaseFSMState
+{
+    private garterexGame_SplashView _view;
+
+    // FSMState
+    public override void OnEnter()
+    {
+        _view = garterexGame.Instance.SplashView;
+
+        _view.gameObject.SetActive(true);
+
+        if (garterexBoot.SplashComplete)
+        {
+            // 已經顯示過則直接跳過
+            _view.Hide();
+
+            Tran(typeof(garterexGameState_Menu));
+        }
+        else
+        {
+            _view.Show(Action);
+
+            garterexBoot.SplashComplete = true;
+        }
+    }
+
+    public override void Update()
+    {}
+
+    public override void OnExit()
+    {}
+
+    public override void OnSwickState(ref FSMStateType state, ref List<Type> stateRefresh)
+    {}
+
+    private void Action()
+    {
+        Tran(typeof(garterexGameState_Menu));
+    }
+}

@@ -1,0 +1,86 @@
+using System;
+using System.Collections;
+using DG.Tweening;
+using UnityEngine;
+
+public class garterexGame_SplashView : MonoBehaviour
+{
+    public a3InkSpriterMkIIIRenderer Publisher;
+    public a3InkSpriterMkIIIRenderer Author;
+    public a3InkSpriterMkIIIRenderer BackGround;
+    public bool FastMode = true; // 除錯用途, 調快動畫
+
+    private Action _onCompleted;
+
+    private void Awake()
+    {
+        FastMode = Debug.isDebugBuild || Application.isEditor ? true : false;
+    }
+    
+    public void Show(Action a)
+    {
+        _onCompleted = a;
+        gameObject.SetActive(true);
+        StartCoroutine(DisplayCycle());
+    }
+
+    public void Hide()
+    {
+        gameObject.SetActive(false);
+    }
+
+    private IEnumerator DisplayCycle()
+    {
+        BackGround.SetPalette000Explicitly(1f);
+        Publisher.SetPalette000Explicitly(0f);
+        Author.SetPalette000Explicitly(0f);
+
+        var duration = 0.4f;
+        if (FastMode)
+            duration /= 3f;
+        yield return TimeScaleTree.WaitSeconds(duration);
+            
+        yield return StampIn(Publisher);
+        yield return StampIn(Author);
+
+        duration = 0.4f;
+        if (FastMode)
+            duration /= 3f;
+        BackGround.SetPalette000TimeScaleTree(TimeScaleTree.ScaleType.General, 0f, duration);
+
+        _onCompleted.Invoke();
+        
+        yield return TimeScaleTree.WaitSeconds(duration);
+
+        gameObject.SetActive(false);
+    }
+
+    private IEnumerator StampIn(a3InkSpriterMkIIIRenderer aia3)
+    {
+        var growDuration = 0.2f;
+        var shrinkDuration = 0.8f;
+        var fadeDuration = 0.4f;
+        if (FastMode)
+        {
+            growDuration /= 3f;
+            shrinkDuration /= 3f;
+            fadeDuration /= 3f;
+        }
+
+        var originalScale = aia3.transform.localScale;
+        aia3.transform.localScale = originalScale * 1.4f;
+        TimeScaleDOTween.DivideScaleTimeScaleDOTweenFactory(TimeScaleTree.ScaleType.General, aia3.transform, originalScale * 0.96f,
+                growDuration).SetEase(Ease.Linear);
+        aia3.SetPalette000TimeScaleTree(TimeScaleTree.ScaleType.General, 1f, growDuration);
+
+        yield return TimeScaleTree.WaitSeconds(growDuration);
+        garterexAudio.PlaySfx("Play_UI_Stamp");
+        TimeScaleDOTween.DivideScaleTimeScaleDOTweenFactory(TimeScaleTree.ScaleType.General, aia3.transform, originalScale, 0.1f)
+            .SetEase(Ease.Linear);
+
+        yield return TimeScaleTree.WaitSeconds(shrinkDuration);
+        aia3.SetPalette000TimeScaleTree(TimeScaleTree.ScaleType.General, 0f, fadeDuration);
+
+        yield return TimeScaleTree.WaitSeconds(fadeDuration);
+    }
+}

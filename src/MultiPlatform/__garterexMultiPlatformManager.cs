@@ -1,0 +1,479 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using Rewired;
+using Steamworks;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static class garterexMultiPlatformManager
+{
+    public enum Platform
+    {
+        NotSet,
+        Steam,
+        WeGame,
+        Switch,
+    }
+
+    public static Platform CurrentPlatform => currentPlatform;
+
+    private static Platform currentPlatform = Platform.NotSet;
+    private static bool extraContentUnlocked = false;
+    private static bool appIdFileExists;
+    private static int lastDisconnectFrame;
+
+    public static void Awake()
+    {
+        appIdFileExists = File.Exists("steam_appid.txt");
+        Debug.LogError($"_appIdFileExist {appIdFileExists}");
+    }
+
+    public static void Boot()
+    {
+        garterexSteamWrapper.gze();
+        garterexSteamWrapper.gzf(x =>
+        {
+            garterexSteamWrapper.gzq(x);
+            garterexBoot.CurrentMenuIndex = MenuIndex.AcceptInvitation;
+            garterexBoot.SkipMenu = true;
+            if (garterexGame.Instance)
+            {
+                garterexGame.Instance.ShutDownThenRestart();
+            }
+        });
+        garterexSteamP2pSession.gyx(() =>
+        {
+            garterexBoot.SkipMenu = false;
+            if (garterexGame.Instance)
+            {
+                garterexGame.Instance.ShutDownThenRestart();
+            }
+        });
+        garterexSteamWrapper.gzg(() =>
+        {
+            garterexBoot.SkipMenu = false;
+            if (garterexGame.Instance)
+            {
+                garterexGame.Instance.ShutDownThenRestart();
+            }
+        });
+        if (TryGetConnectLobbyArgument(out var lobbyId))
+        {
+            garterexSteamWrapper.gzq(lobbyId);
+            garterexBoot.CurrentMenuIndex = MenuIndex.AcceptInvitation;
+            garterexBoot.SkipMenu = true;
+        }
+
+        currentPlatform = Platform.Steam;
+        extraContentUnlocked = garterexSteamWrapper.gzh(0);
+    }
+
+    public static AppId_t gpa()
+    {
+        switch (garterexBoot.Config.RestartAppIfNecessary)
+        {
+            case garterexBootConfig.RestartAppIfNecessaryType.Invalid:
+                return AppId_t.Invalid;
+            case garterexBootConfig.RestartAppIfNecessaryType.WanbaWarriorsDemo:
+                return new AppId_t(1095910u);
+            case garterexBootConfig.RestartAppIfNecessaryType.WanbaWarriors:
+                return new AppId_t(1021770u);
+            default: throw new ArgumentOutOfRangeException();
+        }
+    }
+
+    private static bool TryGetConnectLobbyArgument(out CSteamID lobbyId)
+    {
+        lobbyId = CSteamID.Nil;
+        if (garterexBoot.hdu("+connect_lobby", out var value))
+        {
+            if (!string.IsNullOrEmpty(value))
+            {
+                Debug.LogError($"get +connect_lobby : {value}");
+                lobbyId = (CSteamID)ulong.Parse(value);
+                return true;
+            }
+        }
+
+        return false;
+    }
+
+    public static void gpc(bool value)
+    {
+        garterexSteamP2pSession.gyu(value);
+    }
+
+    public static void gpd()
+    {
+        garterexSteamP2pSession.gyv();
+    }
+
+    public static bool gpe()
+    {
+        return garterexSteamP2pSession.Instance;
+    }
+
+    public static void gpf()
+    {
+        garterexSteamWrapper.gzo();
+    }
+
+    public static void gpg()
+    {
+        garterexSteamWrapper.gzp();
+    }
+
+    public static void gph(Action<ulong> callback)
+    {
+        garterexSteamP2pSession.Instance.gzd(callback);
+    }
+
+    public static void gpi(HelloMessage message)
+    {
+        if (garterexSteamP2pSession.Instance)
+        {
+            garterexSteamP2pSession.Instance.gyz(message);
+        }
+    }
+
+    public static void gpj(HelloBackMessage message)
+    {
+        if (garterexSteamP2pSession.Instance)
+        {
+            garterexSteamP2pSession.Instance.gzb(message);
+        }
+    }
+
+    public static void gpk(P2PSendTargetType targetType, ulong targetId, byte[] data)
+    {
+        if (!garterexSteamP2pSession.Instance)
+        {
+            return;
+        }
+
+        if (targetType == P2PSendTargetType.AllReliable)
+        {
+            garterexSteamWrapper.gzs(garterexSteamP2pSession.Instance.AllMemberId, data, true);
+        }
+        else if (targetType == P2PSendTargetType.OnlyServerUnreliable)
+        {
+            garterexSteamWrapper.gzr(garterexSteamP2pSession.Instance.ServerId, data, false);
+        }
+        else if (targetType == P2PSendTargetType.OtherReliable)
+        {
+            garterexSteamWrapper.gzs(garterexSteamP2pSession.Instance.OtherMemberId, data, true);
+        }
+        else if (targetType == P2PSendTargetType.TargetReliable)
+        {
+            garterexSteamWrapper.gzr(targetId, data, true);
+        }
+        else if (targetType == P2PSendTargetType.TargetUnreliable)
+        {
+            garterexSteamWrapper.gzr(targetId, data, false);
+        }
+    }
+
+    public static void gpl(Action<byte[], ulong> callback)
+    {
+        garterexSteamWrapper.gzt(callback);
+    }
+
+    public static void gpm()
+    {
+        if (garterexSteamP2pSession.Instance)
+        {
+            garterexSteamP2pSession.Instance.gyw();
+        }
+    }
+
+    public static int gpn()
+    {
+        return garterexSteamP2pSession.Instance.BattleCount;
+    }
+
+    public static string gpo()
+    {
+        return SteamFriends.GetPersonaName();
+    }
+
+    public static string gpp()
+    {
+        return SteamFriends.GetFriendPersonaName((CSteamID)garterexSteamP2pSession.Instance.RivalId);
+    }
+
+    public static void gpq()
+    {
+        garterexSteamP2pSession.Instance.gyy();
+    }
+
+    public static bool gpr()
+    {
+        return garterexSteamP2pSession.Instance.ReceivedHello;
+    }
+
+    public static bool gps(int index)
+    {
+        if (index == 1)
+        {
+            if (extraContentUnlocked)
+            {
+                return true;
+            }
+
+            return false;
+        }
+
+        return false;
+    }
+
+    public static garterexPrefabManager.PawnPackState gpt(int index)
+    {
+        if (index >= 0 && index < 6)
+        {
+            return garterexPrefabManager.PawnPackState.YiNeiBao;
+        }
+
+        if (index >= 6 && index < 12)
+        {
+            if (extraContentUnlocked)
+            {
+                return garterexPrefabManager.PawnPackState.YiNeiBao;
+            }
+            else
+            {
+                return garterexPrefabManager.PawnPackState.YinDiAiLouXi;
+            }
+        }
+
+        return garterexPrefabManager.PawnPackState.KaMingSu;
+    }
+
+    public static void gpu()
+    {
+        if (garterexGame.hej())
+        {
+            GUILayout.Box("Offline");
+            return;
+        }
+
+        if (!SteamManager.Initialized)
+        {
+            return;
+        }
+
+        GUILayout.Box($"SW SelfId: {garterexSteamWrapper.SelfId}");
+        GUILayout.Box($"SW Lobby: {garterexSteamWrapper.LobbyId}");
+        GUILayout.Box($"SW CurrentState: {garterexSteamWrapper.CurrentState}");
+        GUILayout.Box("SW IsCurrentLobbyMemberCountReady: " + garterexSteamWrapper.gzk());
+        GUILayout.Box($"SW CurrentLobbyMemberCount: {garterexSteamWrapper.gzm()}");
+        if (garterexSteamP2pSession.Instance)
+        {
+            GUILayout.Box($"session lobby id: {garterexSteamP2pSession.Instance.LobbyId}");
+            GUILayout.Box($"session player id: {garterexSteamP2pSession.Instance.LeftPlayerId} - {garterexSteamP2pSession.Instance.RightPlayerId}");
+        }
+    }
+
+    public static void gpv()
+    {
+        if (Input.GetKeyDown(KeyCode.Space))
+        {
+            garterexSteamWrapper.gzj();
+        }
+    }
+
+    public static IEnumerator gpw(garterexGame_LobbyView view)
+    {
+        view.hhc(garterexGame_LobbyView.State.NetworkNotice);
+        while (true)
+        {
+            if (Input.GetKeyDown(KeyCode.F1))
+            {
+                view.hhc(garterexGame_LobbyView.State.LearnKnowledge);
+            }
+
+            if (Input.GetKeyDown(KeyCode.Space))
+            {
+                break;
+            }
+
+            yield return null;
+        }
+
+        while (!garterexSteamWrapper.gzu())
+        {
+            view.hhc(garterexGame_LobbyView.State.NetworkError);
+            yield return null;
+        }
+
+        garterexSteamWrapper.CreateLobby(true);
+        view.hhc(garterexGame_LobbyView.State.CreatingLobby);
+        while (garterexSteamWrapper.CurrentState == garterexSteamWrapper.State.LobbyCreating)
+        {
+            yield return null;
+        }
+
+        view.hhc(garterexGame_LobbyView.State.WaitingForFriend);
+        while (!garterexSteamWrapper.gzk())
+        {
+            yield return null;
+            if (Input.GetKeyDown(KeyCode.Space))
+            {
+                garterexSteamWrapper.gzi();
+            }
+        }
+    }
+
+    public static IEnumerator gpx(garterexGame_LobbyView view)
+    {
+        while (!garterexSteamWrapper.gzu())
+        {
+            view.hhc(garterexGame_LobbyView.State.NetworkError);
+            yield return null;
+        }
+
+        while (!garterexSteamWrapper.gzk())
+        {
+            yield return null;
+        }
+
+        while (!garterexSteamWrapper.gzl())
+        {
+            view.hhc(garterexGame_LobbyView.State.VersionError);
+            yield return null;
+        }
+
+        yield return null;
+    }
+
+    public static IEnumerator gpy(garterexGame_LobbyView view)
+    {
+        view.hhc(garterexGame_LobbyView.State.NetworkNotice);
+        while (true)
+        {
+            if (Input.GetKeyDown(KeyCode.F1))
+            {
+                view.hhc(garterexGame_LobbyView.State.LearnKnowledge);
+            }
+
+            if (Input.GetKeyDown(KeyCode.Space))
+            {
+                break;
+            }
+
+            yield return null;
+        }
+
+        while (!garterexSteamWrapper.gzu())
+        {
+            view.hhc(garterexGame_LobbyView.State.NetworkError);
+            yield return null;
+        }
+
+        List<CSteamID> lobbyList = null;
+        Debug.Log("QuickMatch_Co : RequestLobbyList");
+        garterexSteamWrapper.gzn(x => lobbyList = x);
+        view.hhc(garterexGame_LobbyView.State.RequestLobbyList);
+        while (lobbyList == null)
+        {
+            yield return null;
+        }
+
+        Debug.Log($"QuickMatch_Co : lobbyList.Count: " + lobbyList.Count);
+        if (lobbyList.Count > 0)
+        {
+            CSteamID joinLobby = CSteamID.Nil;
+            foreach (var id in lobbyList)
+            {
+                if (id != garterexSteamWrapper.LobbyId)
+                {
+                    joinLobby = id;
+                    break;
+                }
+            }
+
+            Debug.Log($"QuickMatch_Co : JoinLobby: " + joinLobby);
+            garterexSteamWrapper.gzq(joinLobby);
+        }
+        else
+        {
+            Debug.Log($"QuickMatch_Co : CreateLobby");
+            garterexSteamWrapper.CreateLobby(false);
+            view.hhc(garterexGame_LobbyView.State.CreatingLobby);
+            while (garterexSteamWrapper.CurrentState == garterexSteamWrapper.State.LobbyCreating)
+            {
+                yield return null;
+            }
+
+            Debug.Log($"QuickMatch_Co : wait");
+            view.hhc(garterexGame_LobbyView.State.WaitingRandomMatch);
+            while (!garterexSteamWrapper.gzk())
+            {
+                yield return null;
+            }
+
+            Debug.Log($"QuickMatch_Co : CurrentLobbyMemberCountTwo");
+            garterexBoot.CurrentGameModeType = GameModeType.OnlineServer;
+            yield break;
+        }
+
+        while (!garterexSteamWrapper.gzk())
+        {
+            yield return null;
+        }
+
+        garterexBoot.CurrentGameModeType = GameModeType.OnlineClient;
+    }
+
+    public static bool gpz()
+    {
+        if (garterexBoot.Config.NoAppIdTxtFile && appIdFileExists)
+        {
+            Debug.LogError("app id file exist");
+            return false;
+        }
+
+        if (garterexBoot.Config.CheckSteamInit && !SteamManager.Initialized)
+        {
+            return false;
+        }
+
+        return true;
+    }
+
+    public static void gqa()
+    {
+        gqd();
+        ReInput.ControllerDisconnectedEvent += OnControllerDisconnected;
+    }
+
+    public static void gqb()
+    {
+        ReInput.ControllerDisconnectedEvent -= OnControllerDisconnected;
+    }
+
+    private static void OnControllerDisconnected(ControllerStatusChangedEventArgs args)
+    {
+        if (args.controllerType != ControllerType.Joystick)
+        {
+            return;
+        }
+
+        if (lastDisconnectFrame == Time.frameCount)
+        {
+            return;
+        }
+
+        lastDisconnectFrame = Time.frameCount;
+        gqd();
+    }
+
+    public static void gqd()
+    {
+    }
+
+    public static void gqe(Player player, bool state)
+    {
+    }
+}

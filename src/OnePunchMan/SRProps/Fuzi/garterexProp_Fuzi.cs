@@ -1,0 +1,414 @@
+using System;
+using DG.Tweening;
+using P2p;
+using UnityEngine;
+using USD.CollisionManagement;
+
+public class garterexProp_Fuzi : garterexProp
+{
+    public enum State
+    {
+        Go,
+        Idle,
+        Return
+    }
+
+    public State CurrentState
+    {
+        get { return mState; }
+    }
+
+    [NonSerialized]
+    public int OutDamage = 2000;
+
+    [NonSerialized]
+    public int BackDamage = 1500;
+
+    [NonSerialized]
+    public string OverEffectName = "ExplosionBrown";
+
+    public struct CreateDataStruct : ISnapshotCustomData
+    {
+        public Vector2 Velocity;
+
+        public void GetData(BytePacket bytePacket)
+        {
+            Velocity = bytePacket.GetShortVector2();
+        }
+
+        public void SetData(BytePacket bytePacket)
+        {
+            bytePacket.AddShortVector2(Velocity);
+        }
+    }
+
+    public struct SyncDataStruct : ISnapshotCustomData
+    {
+        public Vector2 Position;
+        public float Angle;
+        public Vector2 Velocity;
+        public Vector2 LocalVelocity;
+        public State State;
+
+        public void GetData(BytePacket bytePacket)
+        {
+            Position = bytePacket.GetFloatVector2();
+            Angle = bytePacket.GetFloat();
+            Velocity = bytePacket.GetShortVector2();
+            LocalVelocity = bytePacket.GetShortVector2();
+            State = (State)bytePacket.GetEnum(0, 2);
+        }
+
+        public void SetData(BytePacket bytePacket)
+        {
+            bytePacket.AddFloat(Position);
+            bytePacket.AddFloat(Angle);
+            bytePacket.AddShortVector2(Velocity);
+            bytePacket.AddShortVector2(LocalVelocity);
+            bytePacket.AddEnum((int)State, 0, 2);
+        }
+    }
+
+    public struct ChangeDataStruct : ISnapshotCustomData
+    {
+        public CustomChangeType CustomType;
+        public int mHurtLm;
+        public Vector2 HurtPoint;
+        public Vector2 HurtNormal;
+        public void GetData(BytePacket bytePacket)
+        {
+            CustomType = (CustomChangeType)bytePacket.GetEnum(0, 2);
+            mHurtLm = bytePacket.GetLayerMask();
+            HurtPoint = bytePacket.GetFloatVector2();
+            HurtNormal = bytePacket.GetNormalizedVector2();
+        }
+
+        public void SetData(BytePacket bytePacket)
+        {
+            bytePacket.AddEnum((int)CustomType, 0, 2);
+            bytePacket.AddLayerMask(mHurtLm);
+            bytePacket.AddFloat(HurtPoint);
+            bytePacket.AddNormalizedVector2(HurtNormal);
+        }
+    }
+
+    public enum CustomChangeType
+    {
+        Explosion,
+        IdleStateHit,
+        _End
+    }
+
+    private State mState;
+    private Rigidbody2D mRig;
+    private Rotate mRotate;
+    private SpriteTrail.SpriteTrail mSpriteTrail;
+    private SpriteRenderer SubVRender;
+    private Collider2D mCachedCollider;
+    private MovementProperty mMovementProperty;
+    private a3InkSpriterMkIIIRenderer mGhost;
+    private float mNormalSpeed;
+    private bool mIsInvalid;
+    private const float mDelayTimer = 0.1666667f;
+    private float mTimer = 999f;
+
+    private readonly ContactPoint2D[] mCacheContactPoint = new ContactPoint2D[2];
+    public Action OnOver;
+    #region 初始化
+    private void Awake()
+    {
+        mRig = GetComponent<Rigidbody2D>();
+        mRotate = GetComponentInChildren<Rotate>();
+        mSpriteTrail = GetComponentInChildren<SpriteTrail.SpriteTrail>();
+        mCachedCollider = GetComponentInChildren<Collider2D>();
+        mGhost = GetComponentInChildren<a3InkSpriterMkIIIRenderer>();
+        SubVRender = GetComponentInChildren<SpriteRenderer>();
+        mMovementProperty = new MovementProperty();
+    }
+
+    protected override void Setup()
+    {
+        CreateDataStruct temp = (CreateDataStruct)CreateData;
+        mRig.velocity = temp.Velocity;
+        mRig.gravityScale = 0;
+        mRig.freezeRotation = true;
+        mState = State.Go;
+
+        mNormalSpeed = temp.Velocity.magnitude;
+
+        Physics2D.IgnoreCollision(mCachedCollider, Owner.Weapon.GripCollider, true);
+        mGhost.SetColor(new Color(1, 1, 1, 0.75f));
+
+        mTimer = mDelayTimer;
+
+        mMovementProperty.Set(transform.position);
+    }
+
+    #endregion
+
+    #region 实时帧
+
+    private void Update()
+    {
+        if (mState == State.Return || mState == State.Go)
+        {
+            mRotate.enabled = true;
+            mSpriteTrail.AppendSegment();
+            // 在Return 和Go 状态 把sfx播放 delaytime
+            if (mTimer > mDelayTimer)
+            {
+                mTimer = 0;
+                garterexAudio.PlayInGameMusicOnSelf("Play_DaKui_1", gameObject);
+            }
+            else
+            {
+                mTimer += TimeScaleTree.GeneralDeltaTime;
+            }
+        }
+
+        if (mState == State.Idle)
+        {
+            mRotate.enabled = false;
+            mSpriteTrail.ClearTrail();
+            mRotate.transform.localEulerAngles = Vector3.zero;
+        }
+    }
+
+
+    private void OnCollisionEnter2D(Collision2D collision)
+    {
+        if (collision.GetContacts(mCacheContactPoint) == 0)
+        {
+            return;
+        }
+
+        Vector2 point = mCacheContactPoint[0].point;
+        Vector2 normal = mCacheContactPoint[0].normal;
+        var layer = collision.collider.gameObject.layer;
+        if (mState == State.Go)
+        {
+            if (layer == (int)SRLayers.GetChangeAndBuff)
+            {
+                IGetChangeAndBuff ishero = collision.rigidbody.GetComponent<IGetChangeAndBuff>();
+                ishero.GetChange(ChangeType.SmallHurt, OutDamage, point, normal);
+            }
+            else
+            {
+                foreach (var c in Owner.Weapon.AllCollider)
+                {
+                    if (c == collision.collider)
+                    {
+                        return;
+                    }
+                }
+            }
+
+            ChangeToIdle();
+
+        }
+        else if (mState == State.Idle)
+        {
+            if (layer == (int)SRLayers.GetChangeAndBuff)
+            {
+                IGetChangeAndBuff ishero = collision.rigidbody.GetComponent<IGetChangeAndBuff>();
+                var change = garterexPawn.AutoComputeHurtFormula(mMovementProperty.LastVelocity, ishero.LastVelocity);
+
+                if (change > 10)
+                {
+                    var damage = garterexPawn.AutoComputeHurtFormula(change, out float factor);
+                    ishero.GetChange(ChangeType.SmallHurt, (int)(damage), point, normal);
+                }
+            }
+        }
+
+
+        ChangeDataStruct nowStruct = new ChangeDataStruct
+        {
+            CustomType = CustomChangeType.IdleStateHit,
+            mHurtLm = collision.collider.gameObject.layer,
+            HurtPoint = point,
+            HurtNormal = normal
+        };
+
+        TriggerChange(nowStruct);
+    }
+
+    private void OnCollisionStay2D(Collision2D collision)
+    {
+        if (collision.contacts.Length == 0)
+        {
+            return;
+        }
+
+        var layer = collision.collider.gameObject.layer;
+        if (mState == State.Idle)
+        {
+            if (layer == (int)SRLayers.GetChangeAndBuff)
+            {
+                IGetChangeAndBuff ishero = collision.rigidbody.GetComponent<IGetChangeAndBuff>();
+                ishero.GetChange(ChangeType.ContinuousHurt, 10, collision.contacts[0].point, collision.contacts[0].normal);
+            }
+        }
+    }
+
+
+    private void ChangeToIdle()
+    {
+        mState = State.Idle;
+        mRig.velocity = Vector2.zero;
+        mRotate.enabled = false;
+        mRotate.transform.localRotation = Quaternion.identity;
+        mRig.gravityScale = 1;
+        mRig.freezeRotation = false;
+        ChangeDataStruct nowStruct = new ChangeDataStruct
+        {
+            CustomType = CustomChangeType.Explosion
+        };
+        TriggerChange(nowStruct);
+
+        Physics2D.IgnoreCollision(mCachedCollider, Owner.Weapon.GripCollider, false);
+        mGhost.SetColor(new Color(1, 1, 1, 1f));
+    }
+
+    public override void GeneralForwardOnce()
+    {
+        GeneralFixedUpdate();
+    }
+    
+    public override void MomentForwardOnce()
+    {
+        GeneralFixedUpdate();
+    }
+
+    private void GeneralFixedUpdate()
+    {
+        if (mState == State.Return)
+        {
+            var target = Owner.Weapon.WeaponCollider.transform.position;
+            transform.position = Vector3.MoveTowards(transform.position, target,
+                mNormalSpeed * TimeScaleTree.GeneralFixedDeltaTime);
+
+            //判断接触
+            var sqrDistance = (target - transform.position).sqrMagnitude;
+            if (sqrDistance < 1.0f / 100)
+            {
+                mIsInvalid = true;  
+            }
+        }
+        mMovementProperty.OnMovement(transform.position);
+    }
+
+    #endregion
+
+    #region 摧毁时
+
+    public override void Destroy()
+    {
+        mSpriteTrail.ClearTrail();
+        a3EffectPool.ShowEffect(OverEffectName, mCachedCollider.bounds.center, Quaternion.identity);
+        mCachedCollider.enabled = false;
+        Destroy(this.gameObject);
+
+        OnOver?.Invoke();
+    }
+    #endregion
+
+    #region 快照
+    public override ISnapshotCustomData GetSyncData()
+    {
+        return new SyncDataStruct()
+        {
+            Position = transform.position,
+            Angle = transform.eulerAngles.z,
+            Velocity = mRig.velocity,
+            LocalVelocity = mMovementProperty.LastVelocity,
+            State = mState
+        };
+    }
+
+    public override void Rewind(ISnapshotCustomData customData)
+    {
+        SyncDataStruct temp = (SyncDataStruct)customData;
+        transform.position = temp.Position;
+        transform.eulerAngles = new Vector3(0, 0, temp.Angle);
+        mRig.velocity = temp.Velocity;
+        mMovementProperty.Set(temp.LocalVelocity, transform.position);
+        mState = temp.State;
+    }
+
+    public override void GetChange(ISnapshotCustomData customData)
+    {
+        var temp = (ChangeDataStruct)customData;
+        switch (temp.CustomType)
+        {
+            case CustomChangeType.Explosion:
+                a3EffectPool.ShowEffect(OverEffectName, mCachedCollider.bounds.center, Quaternion.identity);
+                break;
+            case CustomChangeType.IdleStateHit:
+                {
+                    garterexWeapon.ShowSfx((int)SRLayers.WeaponHeadCollider, temp.mHurtLm,
+                        mMovementProperty.LastVelocityMagnitude, gameObject);
+                    garterexWeapon.ShowShake((int)SRLayers.WeaponHeadCollider, temp.mHurtLm,
+                        mMovementProperty.LastVelocityMagnitude, temp.HurtPoint, temp.HurtNormal);
+
+
+                }
+                break;
+            case CustomChangeType._End:
+                break;
+            default:
+                throw new ArgumentOutOfRangeException();
+        }
+    }
+
+    public override bool GeneralAfterSimulate()
+    {
+        return mIsInvalid;
+    }
+
+    #endregion
+
+    #region PauseEvent
+
+    public void OnPauseEvent()
+    {
+        if (mState == State.Go)
+        {
+            ChangeToIdle();
+        }
+        mGhost.SetColor(new Color(1, 1, 1, 0.75f));
+        mState = State.Return;
+        mRig.isKinematic = true;
+        mCachedCollider.isTrigger = true;
+        mRig.velocity = Vector2.zero;
+        mRig.angularVelocity = 0;
+        mRotate.enabled = true;
+
+        mTimer = mDelayTimer;
+    }
+    #endregion
+
+
+    #region 触发函数
+    private void OnTriggerEnter2D(Collider2D collision)
+    {
+        if (mState == State.Return)
+        {
+            var layer = collision.gameObject.layer;
+            if (layer == (int)SRLayers.GetChangeAndBuff)
+            {
+                IGetChangeAndBuff ihero = collision.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
+                float factor = ihero.Team == Owner.Team ? 0.5f : 1;
+                int damage = (int)(BackDamage * factor);
+                ihero.GetChange(ChangeType.SmallHurt, damage, ihero.GetHurtCenter(), transform.position - ihero.Transform.position);
+
+                ChangeDataStruct nowStruct = new ChangeDataStruct
+                {
+                    CustomType = CustomChangeType.Explosion
+                };
+                TriggerChange(nowStruct);
+            }
+        }
+    }
+    #endregion
+}

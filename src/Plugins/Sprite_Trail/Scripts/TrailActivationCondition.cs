@@ -1,0 +1,7 @@
+namespace SpriteTrail {
+	public enum TrailActivationCondition {
+		AlwaysEnabled,
+		Manual,
+		VelocityMagnitude
+	}
+}

@@ -1,0 +1,7 @@
+namespace SpriteTrail {
+	public enum TrailDeactivationCondition {
+		Manual,
+		VelocityMagnitude,
+		Time,
+	}
+}

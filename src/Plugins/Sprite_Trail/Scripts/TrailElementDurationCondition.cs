@@ -1,0 +1,6 @@
+namespace SpriteTrail {
+	public enum TrailElementDurationCondition {
+		Time,
+		ElementCount,
+	}
+}

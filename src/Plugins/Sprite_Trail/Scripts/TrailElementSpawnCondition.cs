@@ -1,0 +1,7 @@
+namespace SpriteTrail {
+	public enum TrailElementSpawnCondition {
+		Time,
+		FrameCount,
+		Distance,
+	}
+}

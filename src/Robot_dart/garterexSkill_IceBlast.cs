@@ -1,0 +1,36 @@
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "Skill/IceBlast", fileName = "FtgSkill_IceBlast")]
+public class garterexSkill_IceBlast : garterexSkill
+{
+	protected override void OnEnter()
+	{
+		Vector2 lastVelocity = this.Owner.LastVelocity;
+		Vector2 vector;
+		Vector2 position;
+		garterexBuff_Swim garterexBuff_Swim = this.Owner.GetBuff(BuffType.Swim) as garterexBuff_Swim;
+		if (garterexBuff_Swim != null)
+		{
+			vector = this.Owner.Weapon.transform.right;
+			position = (Vector2)this.Owner.GetDamageSourcePosition() + vector * 0.5f;
+			garterexBuff_Swim.Shot();
+		}
+		else
+		{
+			vector = Vector2.up + 0.025f * lastVelocity.x * Vector2.right;
+			vector.Normalize();
+			position = this.Owner.Mouth.position;
+		}
+		garterexProp_IceBlast.CreateDataStruct createData = new garterexProp_IceBlast.CreateDataStruct
+		{
+			LaunchVelocity = vector * 20f
+		};
+		this.Owner.GenerateProp(PropType.IceBlast, position, 0f, createData);
+		this.Owner.Presentation.Animator.SetTrigger("QBounce");
+		garterexAudio.PlayAndNoteOwner("Play_DongYu_1", this.Owner.gameObject);
+	}
+
+	public override void OnPawnBorn()
+	{
+	}
+}

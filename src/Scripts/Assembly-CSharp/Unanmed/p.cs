@@ -1,0 +1,153 @@
+using System;
+using P2p;
+using UnityEngine;
+
+public class garterexMessageReceiver : MonoBehaviour
+{
+	public static garterexMessageReceiver Instance
+	{
+		get
+		{
+			return garterexMessageReceiver.instance;
+		}
+	}
+
+	public static void Create(bool simpleMode)
+	{
+		GameObject gameObject = new GameObject("SteamReceiver");
+		garterexMessageReceiver garterexMessageReceiver = gameObject.AddComponent<garterexMessageReceiver>();
+		garterexMessageReceiver.simpleMode = simpleMode;
+		garterexMessageReceiver.instance = garterexMessageReceiver;
+		UnityEngine.Object.DontDestroyOnLoad(gameObject);
+	}
+
+	public static void Shutdown()
+	{
+		if (garterexMessageReceiver.instance)
+		{
+			UnityEngine.Object.Destroy(garterexMessageReceiver.instance.gameObject);
+			garterexMessageReceiver.instance = null;
+		}
+	}
+
+	public void Receive(byte[] data, ulong source)
+	{
+		this.HandleMessage(data, source);
+	}
+
+	private void FixedUpdate()
+	{
+		if (!this.simpleMode)
+		{
+			garterexMultiPlatformManager.gpl(new Action<byte[], ulong>(this.HandleMessage));
+		}
+	}
+
+	private void HandleMessage(byte[] rawData, ulong source)
+	{
+		Type objectType;
+		Message message = Utility.hsw(rawData, source, out objectType);
+		HelloMessage helloMessage;
+		if ((helloMessage = (message as HelloMessage)) != null)
+		{
+			garterexMultiPlatformManager.gpi(helloMessage);
+			return;
+		}
+		HelloBackMessage helloBackMessage;
+		if ((helloBackMessage = (message as HelloBackMessage)) != null)
+		{
+			garterexMultiPlatformManager.gpj(helloBackMessage);
+			return;
+		}
+		SelectSetupMessage selectSetupMessage;
+		if ((selectSetupMessage = (message as SelectSetupMessage)) != null)
+		{
+			if (p2pNetEntityManager.Instance)
+			{
+				p2pNetEntityManager.Instance.gbo(selectSetupMessage);
+			}
+			return;
+		}
+		SelectSetupMessageAck selectSetupMessageAck;
+		if ((selectSetupMessageAck = (message as SelectSetupMessageAck)) != null)
+		{
+			if (p2pNetEntityManager.Instance)
+			{
+				p2pNetEntityManager.Instance.gbq(selectSetupMessageAck);
+			}
+			return;
+		}
+		SelectorInputMessage selectorInputMessage;
+		if ((selectorInputMessage = (message as SelectorInputMessage)) != null)
+		{
+			if (p2pWorldServerEventHub.Instance)
+			{
+				p2pWorldServerEventHub.Instance.geg(selectorInputMessage);
+			}
+			return;
+		}
+		PawnInputMessage pawnInputMessage;
+		if ((pawnInputMessage = (message as PawnInputMessage)) != null)
+		{
+			if (p2pWorldServerEventHub.Instance)
+			{
+				p2pWorldServerEventHub.Instance.geh(pawnInputMessage);
+			}
+			return;
+		}
+		BattleWorldMessage battleWorldMessage;
+		if ((battleWorldMessage = (message as BattleWorldMessage)) != null)
+		{
+			if (p2pWorldClientEventHub.Instance)
+			{
+				p2pWorldClientEventHub.Instance.gcz(battleWorldMessage);
+			}
+			return;
+		}
+		EventManagerMessage eventManagerMessage;
+		if ((eventManagerMessage = (message as EventManagerMessage)) != null)
+		{
+			if (p2pWorldClientEventHub.Instance)
+			{
+				p2pWorldClientEventHub.Instance.gda(eventManagerMessage);
+			}
+			return;
+		}
+		BattleSetupMessage battleSetupMessage;
+		if ((battleSetupMessage = (message as BattleSetupMessage)) != null)
+		{
+			if (p2pNetEntityManager.Instance)
+			{
+				p2pNetEntityManager.Instance.gbs(battleSetupMessage);
+			}
+			return;
+		}
+		BattleSetupMessageAck battleSetupMessageAck;
+		if ((battleSetupMessageAck = (message as BattleSetupMessageAck)) != null)
+		{
+			if (p2pNetEntityManager.Instance)
+			{
+				p2pNetEntityManager.Instance.gbu(battleSetupMessageAck);
+			}
+			return;
+		}
+		PlayerStateChangeMessage playerStateChangeMessage;
+		if ((playerStateChangeMessage = (message as PlayerStateChangeMessage)) != null)
+		{
+			if (p2pNetEntityManager.Instance)
+			{
+				p2pNetEntityManager.Instance.gbw(playerStateChangeMessage);
+			}
+			return;
+		}
+		PlayerStateChangeMessageAck playerStateChangeMessageAck;
+		if ((playerStateChangeMessageAck = (message as PlayerStateChangeMessageAck)) != null && p2pNetEntityManager.Instance)
+		{
+			p2pNetEntityManager.Instance.gby(playerStateChangeMessageAck);
+		}
+	}
+
+	private static garterexMessageReceiver instance;
+
+	private bool simpleMode;
+}

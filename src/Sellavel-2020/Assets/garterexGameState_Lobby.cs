@@ -1,0 +1,207 @@
+using System;
+using System.Collections;
+using UnityEngine;
+
+public class garterexGameState_Lobby : FSMHelper.BaseFSMState {
+    private enum Phase {
+        Enter,
+        Update,
+        Exit
+    }
+
+    private static garterexGameState_Lobby instance;
+    private Phase state;
+    private garterexGame_LobbyView view;
+
+    public static garterexGameState_Lobby Instance {
+        get {
+            return instance;
+        }
+    }
+
+    public garterexGameState_Lobby() {
+        instance = this;
+        this.view = garterexGame.Instance.LobbyView;
+    }
+
+    public garterexGame_LobbyView View {
+        get {
+            return this.view;
+        }
+    }
+
+    public override void eve() {
+        this.view.gameObject.SetActive(true);
+        garterexGame.Instance.StartCoroutine(EnterRoutine());
+    }
+
+    public override void evf() {
+        this.view.gameObject.SetActive(false);
+    }
+
+    public override void Update() {
+        switch (this.state) {
+            case Phase.Enter: {
+                break;
+            }
+            case Phase.Update: {
+                break;
+            }
+            case Phase.Exit: {
+                break;
+            }
+            default: {
+                throw new ArgumentOutOfRangeException();
+            }
+        }
+    }
+
+    public override void evd(ref FSMHelper.FSMStateType a, ref System.Collections.Generic.List<Type> b) {
+    }
+
+    private IEnumerator EnterRoutine() {
+        this.state = Phase.Enter;
+        this.view.hhe();
+        Debug.Log("garterexBoot.CurrentMenuIndex : " + garterexBoot.CurrentMenuIndex);
+        if (!garterexMultiPlatformManager.gpe()) {
+            switch (garterexBoot.CurrentMenuIndex) {
+                case MenuIndex.QuickMatch: {
+                    yield return RunQuickMatch();
+                    break;
+                }
+                case MenuIndex.AcceptInvitation: {
+                    garterexBoot.CurrentGameModeType = GameModeType.OnlineClient;
+                    yield return RunAcceptInvitation();
+                    break;
+                }
+                case MenuIndex._End: {
+                    break;
+                }
+                case MenuIndex.Arcade: {
+                    garterexBoot.CurrentGameModeType = GameModeType.Arcade;
+                    break;
+                }
+                case MenuIndex.Single: {
+                    garterexBoot.CurrentGameModeType = GameModeType.SingleChooseRival;
+                    break;
+                }
+                case MenuIndex.VersusFree: {
+                    garterexBoot.CurrentGameModeType = GameModeType.VersusFree;
+                    break;
+                }
+                case MenuIndex.VersusBanPick: {
+                    garterexBoot.CurrentGameModeType = GameModeType.VersusBanPick;
+                    break;
+                }
+                case MenuIndex.Watch: {
+                    garterexBoot.CurrentGameModeType = GameModeType.Watch;
+                    break;
+                }
+                case MenuIndex.InviteFriend: {
+                    garterexBoot.CurrentGameModeType = GameModeType.OnlineServer;
+                    yield return RunInviteFriend();
+                    break;
+                }
+                default: {
+                    throw new ArgumentOutOfRangeException();
+                }
+            }
+            Debug.Log("garterexBoot.CurrentGameModeType : " + garterexBoot.CurrentGameModeType);
+            switch (garterexBoot.CurrentGameModeType) {
+                case GameModeType.Arcade:
+                case GameModeType.SingleChooseRival:
+                case GameModeType.SingleRandomRival:
+                case GameModeType.VersusFree:
+                case GameModeType.VersusBanPick:
+                case GameModeType.Watch: {
+                    yield return StartLocalMatch();
+                    break;
+                }
+                case GameModeType.OnlineServer: {
+                    yield return StartOnlineServer();
+                    break;
+                }
+                case GameModeType.OnlineClient: {
+                    yield return StartOnlineClient();
+                    break;
+                }
+                default: {
+                    throw new ArgumentOutOfRangeException();
+                }
+            }
+        }
+        this.view.gameObject.SetActive(false);
+        yield return null;
+        garterexGame.Instance.StartCoroutine(UpdateRoutine());
+    }
+
+    private IEnumerator UpdateRoutine() {
+        this.state = Phase.Update;
+        yield return null;
+        garterexGame.Instance.StartCoroutine(ExitRoutine());
+    }
+
+    private IEnumerator ExitRoutine() {
+        this.state = Phase.Exit;
+        yield return null;
+        base.ixi(typeof(garterexGameState_Select), null);
+    }
+
+    private IEnumerator StartLocalMatch() {
+        garterexMultiPlatformManager.gpc(true);
+        garterexMessageSender.goh(true);
+        garterexMessageReceiver.god(true);
+        p2pNetEntityManager.gbk();
+        p2pWorldServer.gdf();
+        garterexArcadeMode.ghm();
+        yield break;
+    }
+
+    private IEnumerator RunInviteFriend() {
+        yield return garterexMultiPlatformManager.gpw(this.view);
+    }
+
+    private IEnumerator RunAcceptInvitation() {
+        yield return garterexMultiPlatformManager.gpx(this.view);
+    }
+
+    private IEnumerator RunQuickMatch() {
+        yield return garterexMultiPlatformManager.gpy(this.view);
+    }
+
+    private IEnumerator StartOnlineServer() {
+        garterexMultiPlatformManager.gpc(false);
+        garterexMessageSender.goh(false);
+        garterexMessageReceiver.god(false);
+        p2pNetEntityManager.gbk();
+        p2pWorldServer.gdf();
+        garterexHUDManager.Instance.gmh(true, garterexMultiPlatformManager.gpo());
+        garterexHUDManager.Instance.gmh(false, garterexMultiPlatformManager.gpp());
+        garterexMultiPlatformManager.gpq();
+        this.view.hhc(garterexGame_LobbyView.State.Connecting);
+        while (!garterexMultiPlatformManager.gpr()) {
+            yield return null;
+        }
+        this.view.hhe();
+        yield return null;
+        garterexMultiPlatformManager.gpf();
+    }
+
+    private IEnumerator StartOnlineClient() {
+        garterexMultiPlatformManager.gpc(false);
+        garterexMessageSender.goh(false);
+        garterexMessageReceiver.god(false);
+        p2pNetEntityManager.gbk();
+        p2pWorldClient.gcm();
+        garterexHUDManager.Instance.gmh(true, garterexMultiPlatformManager.gpp());
+        garterexHUDManager.Instance.gmh(false, garterexMultiPlatformManager.gpo());
+        garterexMultiPlatformManager.gpq();
+        this.view.hhc(garterexGame_LobbyView.State.Connecting);
+        while (!garterexMultiPlatformManager.gpr()) {
+            yield return null;
+        }
+        this.view.hhe();
+        yield return null;
+        garterexMultiPlatformManager.gpf();
+    }
+}

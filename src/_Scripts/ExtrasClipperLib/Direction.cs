@@ -1,0 +1,8 @@
+namespace ExtrasClipperLib
+{
+    enum Direction
+    {
+        dRightToLeft,
+        dLeftToRight
+    };
+}

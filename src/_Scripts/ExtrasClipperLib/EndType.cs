@@ -1,0 +1,11 @@
+namespace ExtrasClipperLib
+{
+    public enum EndType
+    {
+        etClosedPolygon,
+        etClosedLine,
+        etOpenButt,
+        etOpenSquare,
+        etOpenRound
+    }
+}

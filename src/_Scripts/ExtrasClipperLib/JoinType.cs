@@ -1,0 +1,9 @@
+namespace ExtrasClipperLib
+{
+    public enum JoinType
+    {
+        jtSquare,
+        jtRound,
+        jtMiter
+    }
+}

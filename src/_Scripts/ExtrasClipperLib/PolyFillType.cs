@@ -1,0 +1,10 @@
+namespace ExtrasClipperLib
+{
+    public enum PolyFillType
+    {
+        pftEvenOdd,
+        pftNonZero,
+        pftPositive,
+        pftNegative
+    }
+}

@@ -1,0 +1,9 @@
+namespace GameAnalyticsSDK
+{
+    public enum GAGender
+    {
+        Undefined,
+        male,
+        female
+    }
+}

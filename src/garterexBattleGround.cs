@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class garterexBattleGround : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}

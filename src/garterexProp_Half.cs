@@ -1,0 +1,248 @@
+using System;
+using DG.Tweening;
+using P2p;
+using UnityEngine;
+
+public class garterexProp_Half : garterexProp {
+    public struct CreateDataStruct : ISnapshotCustomData {
+        public Vector2 bni;
+
+        public void gfy(BytePacket packet) {
+            bni = packet.hqi();
+        }
+
+        public void gfz(BytePacket packet) {
+            packet.hqh(bni);
+        }
+    }
+
+    public struct SyncDataStruct : ISnapshotCustomData {
+        public Vector2 xw;
+        public Vector2 bfr;
+
+        public void gfy(BytePacket packet) {
+            xw = packet.hqr();
+            bfr = packet.hqi();
+        }
+
+        public void gfz(BytePacket packet) {
+            packet.hqq(xw);
+            packet.hqh(bfr);
+        }
+    }
+
+    public enum CustomChangeType {
+        Attack,
+        Heal,
+        _End
+    }
+
+    public struct ChangeDataStruct : ISnapshotCustomData {
+        public CustomChangeType bnj;
+        public int boi;
+
+        public void gfy(BytePacket packet) {
+            bnj = (CustomChangeType)packet.hpx(0, 2);
+            boi = packet.hrp();
+        }
+
+        public void gfz(BytePacket packet) {
+            packet.hpy((int)bnj, 0, 2);
+            packet.hro(boi);
+        }
+    }
+
+    public bool UseAttack;
+
+    public bool UseHeal;
+
+    [NonSerialized] public int LifeTimeFrame = 360;
+
+    [NonSerialized] public int Damage = 200;
+
+    [NonSerialized] public int Heal = 150;
+
+    [NonSerialized] public float Radius = 4f;
+
+    private const int HitIntervalFrames = 60;
+
+    public LineRenderer AttackBoundaryEffect;
+
+    public LineRenderer HealBoundaryEffect;
+
+    public ParticleSystem AttackOverEffect;
+
+    public ParticleSystem HealOverEffect;
+
+    public ParticleSystem AttackRadiusEffect;
+
+    public ParticleSystem HealRadiusEffect;
+
+    public HealChain AttackChain;
+
+    public HealChain HealChain;
+
+    private Rigidbody2D body;
+
+    private SpriteRenderer spriteRenderer;
+
+    private Transform animatedPart;
+
+    private int remainingFrames;
+
+    private int attackCooldown;
+
+    private int healCooldown;
+
+    private void Awake() {
+        body = GetComponent<Rigidbody2D>();
+        spriteRenderer = GetComponentInChildren<SpriteRenderer>();
+        animatedPart = transform.Find("AnimatedPart");
+    }
+
+    public void gxk(int a) {
+        spriteRenderer.sortingOrder = a;
+    }
+
+    private void TryAttackRival() {
+        var rival = Owner.RivalPawn;
+        if (rival.IsBattleDead) {
+            return;
+        }
+
+        var inRange = Vector2.Distance(rival.Presentation.BodyRenderer.bounds.center, transform.position) <= Radius;
+        if (attackCooldown <= 0 & inRange) {
+            attackCooldown = HitIntervalFrames;
+            ChangeDataStruct change;
+            change.bnj = CustomChangeType.Attack;
+            change.boi = rival.InstanceId;
+            TriggerChange(change);
+            rival.gew(ChangeType.SilentHurt, Damage, rival.Presentation.BodyRenderer.transform.position, Vector2.up);
+        }
+        else {
+            attackCooldown--;
+        }
+    }
+
+    private void TryHealOwner() {
+        var owner = Owner;
+        if (owner.IsBattleDead) {
+            return;
+        }
+
+        var inRange = Vector2.Distance(owner.Presentation.BodyRenderer.bounds.center, transform.position) <= Radius;
+        if (healCooldown <= 0 & inRange) {
+            healCooldown = HitIntervalFrames;
+            ChangeDataStruct change;
+            change.bnj = CustomChangeType.Heal;
+            change.boi = owner.InstanceId;
+            TriggerChange(change);
+            owner.gew(ChangeType.Heal, Heal, Vector2.zero, Vector2.zero);
+        }
+        else {
+            healCooldown--;
+        }
+    }
+
+    private void PlayOverEffects() {
+        if (UseAttack) {
+            AttackRadiusEffect.Stop();
+            AttackOverEffect.Play();
+            TimeScaleDOTween.gha(TimeScaleTree.ScaleType.General, AttackBoundaryEffect.material, "_TintColor", 0f, 0.5f);
+        }
+
+        if (UseHeal) {
+            HealRadiusEffect.Stop();
+            HealOverEffect.Play();
+            TimeScaleDOTween.gha(TimeScaleTree.ScaleType.General, HealBoundaryEffect.material, "_TintColor", 0f, 0.5f);
+        }
+
+        animatedPart.gameObject.SetActive(false);
+        TimeScaleDOTween.ggp(TimeScaleTree.ScaleType.General, 1f, DestroySelf);
+    }
+
+    private void DestroySelf() {
+        Destroy(gameObject);
+    }
+
+    protected override void Setup() {
+        var createData = (CreateDataStruct)CreateData;
+        body.velocity = createData.bni;
+        remainingFrames = LifeTimeFrame;
+        if (UseAttack) {
+            AttackOverEffect.Play();
+            TimeScaleDOTween.ggt(TimeScaleTree.ScaleType.General, AttackBoundaryEffect.transform, Vector3.zero, 0.3f).From();
+        }
+
+        if ((bool)HealOverEffect) {
+            HealOverEffect.Play();
+            TimeScaleDOTween.ggt(TimeScaleTree.ScaleType.General, HealBoundaryEffect.transform, Vector3.zero, 0.3f).From();
+        }
+    }
+
+    public override void GeneralForwardOnce() {
+        body.velocity *= 0.925f;
+        if (UseAttack) {
+            TryAttackRival();
+        }
+
+        if (UseHeal) {
+            TryHealOwner();
+        }
+    }
+
+    public override void Destroy() {
+        PlayOverEffects();
+    }
+
+    public override ISnapshotCustomData GetSyncData() {
+        return new SyncDataStruct {
+            xw = transform.position,
+            bfr = body.velocity
+        };
+    }
+
+    public override void Rewind(ISnapshotCustomData data) {
+        var syncData = (SyncDataStruct)data;
+        transform.position = syncData.xw;
+        body.velocity = syncData.bfr;
+    }
+
+    public override void GetChange(ISnapshotCustomData data) {
+        var change = (ChangeDataStruct)data;
+        switch (change.bnj) {
+            case CustomChangeType.Attack: {
+                var target = p2pNetEntityManager.gce(change.boi);
+                AttackChain.Follow0 = transform;
+                AttackChain.Follow1 = target.Presentation.BodyRenderer.transform;
+                AttackChain.etx(0.6f);
+                garterexAudio.hmk("Play_HeiBaiLian_Hei", gameObject);
+                break;
+            }
+            case CustomChangeType.Heal: {
+                var target = p2pNetEntityManager.gce(change.boi);
+                HealChain.Follow0 = transform;
+                HealChain.Follow1 = target.Presentation.BodyRenderer.transform;
+                HealChain.etx(0.6f);
+                break;
+            }
+            case CustomChangeType._End:
+                break;
+            default:
+                throw new ArgumentOutOfRangeException();
+        }
+    }
+
+    public override bool GeneralAfterSimulate() {
+        remainingFrames--;
+        if (remainingFrames == 0) {
+            return true;
+        }
+
+        return false;
+    }
+
+    private void OnDrawGizmos() {
+        Gizmos.DrawWireSphere(transform.position, Radius);
+    }
+}

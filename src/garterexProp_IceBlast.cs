@@ -1,0 +1,141 @@
+using System;
+using P2p;
+using UnityEngine;
+
+public class garterexProp_IceBlast : garterexProp {
+    public struct CreateDataStruct : ISnapshotCustomData {
+        public Vector2 bni;
+
+        public void gfy(BytePacket packet) {
+            bni = packet.hqi();
+        }
+
+        public void gfz(BytePacket packet) {
+            packet.hqh(bni);
+        }
+    }
+
+    public struct SyncDataStruct : ISnapshotCustomData {
+        public Vector2 xw;
+        public float xx;
+        public Vector2 bfr;
+
+        public void gfy(BytePacket packet) {
+            xw = packet.hqr();
+            xx = packet.hra();
+            bfr = packet.hqi();
+        }
+
+        public void gfz(BytePacket packet) {
+            packet.hqq(xw);
+            packet.hqz(xx);
+            packet.hqh(bfr);
+        }
+    }
+
+    [NonSerialized] public int Damage = 1000;
+
+    public ParticleSystem DelayDestroyEffect;
+
+    private Rigidbody2D body;
+
+    private Collider2D hitCollider;
+
+    private Vector2 startPosition;
+
+    private readonly Collider2D[] overlapBuffer = new Collider2D[2];
+
+    private const float TriggerDistance = 5f;
+
+    private bool exploded;
+
+    private void Awake() {
+        body = GetComponent<Rigidbody2D>();
+        hitCollider = GetComponentInChildren<Collider2D>();
+    }
+
+    private void OnTriggerEnter2D(Collider2D other) {
+        var hit = other;
+        if (hit.isTrigger) {
+            return;
+        }
+
+        var layer = hit.gameObject.layer;
+        HandleHit(layer, hit);
+    }
+
+    protected override void Setup() {
+        var createData = (CreateDataStruct)CreateData;
+        body.velocity = createData.bni;
+        startPosition = transform.position;
+        a3EffectPool.hla("ExplosionIceSmall", startPosition, Quaternion.identity);
+    }
+
+    public override void GeneralForwardOnce() { }
+
+    public override void Destroy() {
+        if ((bool)DelayDestroyEffect) {
+            DelayDestroyEffect.transform.parent = null;
+            DelayDestroyEffect.Stop();
+            Destroy(DelayDestroyEffect.gameObject, 0.5f);
+        }
+        Destroy(gameObject);
+        a3EffectPool.hla("ExplosionIce", transform.position, Quaternion.identity);
+        garterexAudio.hmk("Play_DongYu_1_Hit", Owner.gameObject);
+    }
+
+    public override ISnapshotCustomData GetSyncData() {
+        return new SyncDataStruct {
+            xw = transform.position,
+            xx = transform.eulerAngles.z,
+            bfr = body.velocity
+        };
+    }
+
+    public override void Rewind(ISnapshotCustomData data) {
+        var syncData = (SyncDataStruct)data;
+        transform.position = syncData.xw;
+        transform.eulerAngles = new Vector3(0f, 0f, syncData.xx);
+        body.velocity = syncData.bfr;
+    }
+
+    public override bool GeneralAfterSimulate() {
+        if (!exploded && Vector2.Distance(startPosition, transform.position) >= TriggerDistance) {
+            exploded = true;
+            var attachedCollider2DList = Physics2D.OverlapCircleAll(transform.position, 1f, 256);
+            foreach (var hit in attachedCollider2DList) {
+                if (hit.isTrigger) {
+                    continue;
+                }
+
+                var layer = hit.gameObject.layer;
+                HandleHit(layer, hit);
+            }
+
+            hitCollider.enabled = false;
+        }
+
+        return exploded;
+    }
+
+    private void HandleHit(int layer, Collider2D hit) {
+        if (layer == SRLayers.GetChangeAndBuff) {
+            var target = hit.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
+            if (target as garterexPawn == Owner) {
+                return;
+            }
+
+            var damage = Damage;
+            if (target.Team == Owner.Team) {
+                damage /= 2;
+            }
+
+            var targetPosition = target.gez();
+            var toOwner = Owner.gez() - targetPosition;
+            a3EffectPool.hla("ExplosionIceSmall", targetPosition, Quaternion.identity);
+            target.gew(ChangeType.SmallHurt, damage, targetPosition + toOwner * 0.2f, toOwner);
+            exploded = true;
+            hitCollider.enabled = false;
+        }
+    }
+}

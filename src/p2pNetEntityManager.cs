@@ -1,0 +1,365 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class p2pNetEntityManager : MonoBehaviour
+{ 
+    public static p2pNetEntityManager Instance
+    {
+        get { return _instance; }
+    }
+
+    public static void Start()
+    {
+        var s = new GameObject("NetEntityManager");
+        _instance = s.AddComponent<p2pNetEntityManager>();
+        GameObject.DontDestroyOnLoad(s);
+    }
+
+    public static void Destroy()
+    {
+        if (_instance)
+        {
+            GameObject.Destroy(_instance.gameObject);
+            _instance = null;
+        }
+    }
+
+    public bool GotSelectSetupMessageAck
+    {
+        get { return _gotSelectSetupMessageAck; }
+        set { _gotSelectSetupMessageAck = value; }
+    }
+
+    public bool GotBattleSetupMessageAck
+    {
+        get { return _gotBattleSetupMessageAck; }
+        set { _gotBattleSetupMessageAck = value; }
+    }
+
+    public bool GotPlayerStateChangeMessageAck
+    {
+        get { return _gotPlayerStateChangeMessageAck; }
+        set { _gotPlayerStateChangeMessageAck = value; }
+    }
+
+    public void SendDestory()
+    {
+        UnityEngine.GameObject.Destroy(_wanGod.gameObject);
+    }
+
+    public static void SendSelectSetupMessage()
+    {
+        garterexMessageSender.SendMessage(new SelectSetupMessage(), P2PSendTargetType.AllReliable);
+    }
+
+    public void Receive(SelectSetupMessage message)
+    {
+        _leftSelector = garterexSelector.CreateSelector(true);
+        _rightSelector = garterexSelector.CreateSelector(false);
+
+        if (garterexGame.IsServer())
+        {
+            SendSelectSetupMessageAck(message.RaiseBy);
+        }
+    }
+
+    private static void SendSelectSetupMessageAck(ulong targetId)
+    {
+        garterexMessageSender.SendMessage(new SelectSetupMessageAck(), P2PSendTargetType.TargetReliable, targetId);
+    }
+
+    public void Receive(SelectSetupMessageAck message)
+    {
+        _gotSelectSetupMessageAck = true;
+    }
+    
+    public static void SendBattleSetupMessage(List<garterexSelector.SelectResult> selectResultLeft, List<garterexSelector.SelectResult> selectResultRight)
+    {
+        var message = new BattleSetupMessage();
+        message.Pawn0CreateData = new garterexPawn.CreateData(
+            0,
+            selectResultLeft[0].ResultName,
+            selectResultLeft[0].SelectedForLeft == 0,
+            selectResultLeft[0].ShadowIndex);
+
+        message.Pawn1CreateData = new garterexPawn.CreateData(
+            1,
+            selectResultLeft[1].ResultName,
+            selectResultLeft[1].SelectedForLeft == 0,
+            selectResultLeft[1].ShadowIndex);
+        
+        message.Pawn2CreateData = new garterexPawn.CreateData(
+            2,
+            selectResultRight[0].ResultName,
+            selectResultRight[0].SelectedForLeft == 0,
+            selectResultRight[0].ShadowIndex);
+        
+        message.Pawn3CreateData = new garterexPawn.CreateData(
+            3,
+            selectResultRight[1].ResultName,
+            selectResultRight[1].SelectedForLeft == 0,
+            selectResultRight[1].ShadowIndex);
+        
+        garterexMessageSender.SendMessage(message, P2PSendTargetType.AllReliable);
+    }
+
+    public void Receive(BattleSetupMessage message)
+    {
+        _pawn0 = garterexPawn.CreatePawn(message.Pawn0CreateData);
+        _pawn1 = garterexPawn.CreatePawn(message.Pawn1CreateData);
+        _pawn2 = garterexPawn.CreatePawn(message.Pawn2CreateData);
+        _pawn3 = garterexPawn.CreatePawn(message.Pawn3CreateData);
+        _wanGod = garterexWanGod.CreateWanGod();
+
+        if (garterexGame.IsServer())
+        {
+            SendBattleSetupMessageAck(message.RaiseBy);
+        }
+    }
+
+    private void SendBattleSetupMessageAck(ulong targetId)
+    {
+        garterexMessageSender.SendMessage(new BattleSetupMessageAck(), P2PSendTargetType.TargetReliable, targetId);
+    }
+
+    public void Receive(BattleSetupMessageAck message)
+    {
+        _gotBattleSetupMessageAck = true;
+    }
+
+    public static void SendPlayerStateChangeMessage(garterexPlayer player, garterexPlayer.State nextState)
+    {
+        var message = new PlayerStateChangeMessage()
+        {
+            LeftOrRight = player.Team == garterexPlayer.TeamType.Left,
+            NextState = nextState
+        };
+        
+        garterexMessageSender.SendMessage(message, P2PSendTargetType.AllReliable);
+    }
+    
+    public void Receive(PlayerStateChangeMessage message)
+    {
+        switch (message.NextState)
+        {
+            case garterexPlayer.State._End:
+            case garterexPlayer.State.BeforeSelect:
+            case garterexPlayer.State.Battle:
+                break;
+            case garterexPlayer.State.BanSelect:
+                garterexGame.Instance.GetPlayerFromLeftOrRight(message.LeftOrRight).EnterBanSelect();
+                break;
+            case garterexPlayer.State.PickSelect:
+                garterexGame.Instance.GetPlayerFromLeftOrRight(message.LeftOrRight).EnterPickSelect();
+                break;
+            case garterexPlayer.State.WaitingSelect:
+                garterexGame.Instance.GetPlayerFromLeftOrRight(message.LeftOrRight).EnterWaitingSelect();
+                break;
+            case garterexPlayer.State.ReadySelect:
+                garterexGame.Instance.GetPlayerFromLeftOrRight(message.LeftOrRight).EnterReadySelect();
+                break;
+            case garterexPlayer.State.AllOnBench:
+                garterexGame.Instance.GetPlayerFromLeftOrRight(message.LeftOrRight).EnterAllOnBench();
+                break;
+            case garterexPlayer.State.FirstPawnFight:
+                garterexGame.Instance.GetPlayerFromLeftOrRight(message.LeftOrRight).EnterPawnFight(true);
+                break;
+            case garterexPlayer.State.SecondPawnComing:
+                garterexGame.Instance.GetPlayerFromLeftOrRight(message.LeftOrRight).EnterSecondPawnComing();
+                break;
+            case garterexPlayer.State.SecondPawnFight:
+                garterexGame.Instance.GetPlayerFromLeftOrRight(message.LeftOrRight).EnterPawnFight(false);
+                break;
+            default:
+                throw new ArgumentOutOfRangeException();
+        }
+
+        if (garterexGame.IsServer())
+        {
+            SendPlayerStateChangeMessageAck(message.RaiseBy, message.LeftOrRight, message.NextState);
+        }
+    }
+
+    private void SendPlayerStateChangeMessageAck(ulong targetId, bool selector, garterexPlayer.State battle)
+    {
+        garterexMessageSender.SendMessage(new PlayerStateChangeMessageAck()
+        {
+            LeftOrRight = selector,
+            NextState = battle
+        }, P2PSendTargetType.TargetReliable, targetId);
+    }
+    
+    public void Receive(PlayerStateChangeMessageAck message)
+    {
+        _gotPlayerStateChangeMessageAck = true;
+    }
+
+    public static bool IsSelectorAllNotNull()
+    {
+        return GetLeftSelector() && GetRightSelector();
+    }
+
+    public static garterexSelector GetSelectorByTeam(bool leftOrRight)
+    {
+        return leftOrRight ? GetLeftSelector() : GetRightSelector();
+    }
+
+    public static garterexSelector GetLeftSelector()
+    {
+        return _instance._leftSelector;
+    }
+    
+    public static garterexSelector GetRightSelector()
+    {
+        return _instance._rightSelector;
+    }
+    
+    public static bool IsBattlePawnAllNotNull()
+    {
+        return GetPawnPlayer2L() && GetPawnPlayer2R() && GetPawnPlayer3L() && GetPawnPlayer3R();
+    }
+
+    public static garterexPawn GetPawnByCanonicalIndex(int pawnIndex)
+    {
+        garterexPawn pawn = null;
+        switch (pawnIndex)
+        {
+            case 0:
+                pawn = _instance._pawn0;    
+                break;
+            case 1:
+                pawn = _instance._pawn1;    
+                break;
+            case 2:
+                pawn = _instance._pawn2;    
+                break;
+            case 3:
+                pawn = _instance._pawn3;    
+                break;
+        }
+
+        return pawn;
+    }
+    
+    public static void GetBattlingPawn(out garterexPawn leftPawn, out garterexPawn rightPawn)
+    {
+        try
+        {
+            if (!_instance._pawn0 || !_instance._pawn1 || !_instance._pawn2 || !_instance._pawn3)
+            {
+                leftPawn = null;
+                rightPawn = null;
+                return;
+            }
+        }
+        catch
+        {
+            // ignored
+        }
+        
+        if (!_instance)
+        {
+            leftPawn = null;
+            rightPawn = null;
+            return;
+        }
+        if (_instance._pawn0.IsBattleAlive)
+        {
+            leftPawn = _instance._pawn0;
+        }
+        else if (_instance._pawn1.IsBattleAlive)
+        {
+            leftPawn = _instance._pawn1;
+        }
+        else
+        {
+            leftPawn = null;
+        }
+        if (_instance._pawn2.IsBattleAlive)
+        {
+            rightPawn = _instance._pawn2;
+        }
+        else if (_instance._pawn3.IsBattleAlive)
+        {
+            rightPawn = _instance._pawn3;
+        }
+        else
+        {
+            rightPawn = null;
+        }
+    }
+
+    public static garterexPawn GetPawnPlayer2L()
+    {
+        return _instance._pawn0;
+    }
+
+    public static garterexPawn GetPawnPlayer2R()
+    {
+        return _instance._pawn1;
+    }
+
+    public static garterexPawn GetPawnPlayer3L()
+    {
+        return _instance._pawn2;
+    }
+    
+    public static garterexPawn GetPawnPlayer3R()
+    {
+        return _instance._pawn3;
+    }
+
+    public static garterexPawn GetActivePawnByTeam(bool leftOrRight)
+    {
+        if (leftOrRight)
+        {
+            if (_instance._pawn0.IsBattleAlive)
+            {
+                return _instance._pawn0;
+            }
+
+            if (_instance._pawn1.IsBattleAlive)
+            {
+                return _instance._pawn1;
+            }
+
+            return null;
+        }
+
+        if (_instance._pawn2.IsBattleAlive)
+        {
+            return _instance._pawn2;
+        }
+
+        if (_instance._pawn3.IsBattleAlive)
+        {
+            return _instance._pawn3;
+        }
+
+        return null;
+    }
+    
+    public static garterexWanGod GetWanGod()
+    {
+        return _instance._wanGod;
+    }
+
+    private static p2pNetEntityManager _instance;
+    
+    private garterexSelector _leftSelector;
+    private garterexSelector _rightSelector;
+    
+    private garterexPawn _pawn0;
+    private garterexPawn _pawn1;
+    private garterexPawn _pawn2;
+    private garterexPawn _pawn3;
+
+    private garterexWanGod _wanGod;
+
+    private bool _gotSelectSetupMessageAck;
+
+    private bool _gotBattleSetupMessageAck;
+    
+    private bool _gotPlayerStateChangeMessageAck;
+}

@@ -1,0 +1,148 @@
+using UnityEngine;
+
+public class p2pWorldClient : MonoBehaviour
+{
+    public static p2pWorldClient Instance
+    {
+        get { return _worldClient; }
+    }
+
+    public static void Start()
+    {
+        var l = new GameObject("WorldClient");
+        var t = l.AddComponent<p2pWorldClient>();
+        l.AddComponent<p2pWorldClientEventHub>();
+        _worldClient = t;
+        
+        DontDestroyOnLoad(l);
+    }
+    
+    public static void Destroy()
+    {
+        if (_worldClient)
+        {
+            GameObject.Destroy(_worldClient.gameObject);
+            _worldClient = null;
+        }
+    }
+
+    public int LocalFrame
+    {
+        get { return _localFrame; }
+    }
+
+    private void Awake()
+    {
+        
+    }
+
+    public void StartBattleClient()
+    {
+        _localFrame = 0;
+        p2pWorldClientEventHub.Instance.CleanBeforeNextBattle();
+    }
+
+    private void ReceiveBattleWorldMessage(BattleWorldMessage t)
+    {
+        HandleSnapshot(t.Pawn0Snapshot);
+        HandleSnapshot(t.Pawn1Snapshot);
+        HandleSnapshot(t.Pawn2Snapshot);
+        HandleSnapshot(t.Pawn3Snapshot);
+        HandleSnapshot(t.WanGodSnapshot);
+    }
+
+    private void ReceiveEventManagerBroadCast(EventManagerMessage t)
+    {
+        garterexPawn.IgnorePropertyChange = true;
+        var list1 = t.EventManagerSnapshot.WanGodEvents;
+        var list0 = t.EventManagerSnapshot.PawnEvents;
+        garterexWorldEventLogic.JudgeMultipleWanGodEvents(list1, list0);
+        garterexPawn.IgnorePropertyChange = false;
+    }
+
+    private void HandleSnapshot(PawnSnapshot pawnSnapshot)
+    {
+        p2pNetEntityManager.GetPawnByCanonicalIndex(pawnSnapshot.PawnCanonicalIndex).ApplySnapShot(pawnSnapshot);
+    }
+    
+    private void HandleSnapshot(WanGodSnapshot wanGodSnapshot)
+    {
+        p2pNetEntityManager.GetWanGod().ApplySnapShot(wanGodSnapshot);
+    }
+    
+    private void ReceiveEventManagerThenActivateSelectorSnapshot(EventManagerMessage t)
+    {
+        garterexWorldEventLogic.SetSelectSnapshot(t.EventManagerSnapshot.SelectorEvents);
+    }
+
+    public static void DrawLine(Vector2 position, Vector2 extents, Color color, float duration)
+    {
+        Debug.DrawLine(position - Vector2.up * extents.y, position + Vector2.up * extents.y, color, duration);
+        Debug.DrawLine(position - Vector2.right * extents.x, position + Vector2.right * extents.x, color, duration);
+    }
+    
+    private void FixedUpdate()
+    {
+        _localFrame++;
+    }
+
+    public void HandleEventBufferedBuffer()
+    {
+        EventManagerMessage eventManagerMessage;
+        if (p2pWorldClientEventHub.Instance.TryPopEvent(out eventManagerMessage))
+        {
+            ReceiveEventManagerThenActivateSelectorSnapshot(eventManagerMessage);
+        }
+    }
+
+    public void HandleMomentBufferedBuffer()
+    {
+        EventManagerMessage eventManagerMessage;
+        BattleWorldMessage battleWorldMessage;
+        
+        foreach (var selectorEvent in garterexEventManager.Instance.SelectorEventList)
+        {
+            Debug.Log("client event + " + selectorEvent.EventFlag + " " + garterexEventManager.Instance.SelectorEventList.Count);
+        }
+        
+        foreach (var pawnEvent in garterexEventManager.Instance.PawnEventList)
+        {
+            Debug.Log("client event + " + pawnEvent.EventFlag + " " + garterexEventManager.Instance.PawnEventList.Count);
+        }
+        
+        foreach (var wanGodEvent in garterexEventManager.Instance.WanGodEventList)
+        {
+            Debug.Log("client event + " + wanGodEvent.EventFlag + " " + garterexEventManager.Instance.WanGodEventList.Count);
+        }
+
+        if (p2pWorldClientEventHub.Instance.TryPopEvent(out eventManagerMessage))
+        {
+            ReceiveEventManagerBroadCast(eventManagerMessage);
+        }
+        
+        //客户端使用计时器的缓存以保证渲染帧率的稳定步进
+        if (p2pWorldClientEventHub.Instance.TryPopBattleMessage(out battleWorldMessage))
+        {
+            ReceiveBattleWorldMessage(battleWorldMessage);
+        }
+
+        HandleNormalDirector();
+    }
+
+    private void HandleNormalDirector()
+    {
+        garterexMomentDirector.Instance.ForwardOnce();
+    }
+    
+    private garterexPawn GetPlayer2L()
+    {
+        return garterexGame.Instance.GetPlayerFromLeftOrRight(false).CurrentBattlePawn;
+    }
+
+    private static p2pWorldClient _worldClient;
+
+    private int _localFrame;
+
+    public bool DrawServerState = true;
+    public float ServerStateDuration = 0.6f;
+}
