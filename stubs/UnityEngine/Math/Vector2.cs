@@ -1,0 +1,57 @@
+// Stand-in for UnityEngine's Vector2 (written from the game's callers).
+using System;
+using System.Globalization;
+
+namespace UnityEngine {
+public struct Vector2 : IEquatable<Vector2> {
+    public const float kEpsilon = 1e-5f;
+    public float x, y;
+    public Vector2(float x, float y) { this.x = x; this.y = y; }
+
+    public static Vector2 zero => new Vector2(0f, 0f);
+    public static Vector2 one => new Vector2(1f, 1f);
+    public static Vector2 up => new Vector2(0f, 1f);
+    public static Vector2 down => new Vector2(0f, -1f);
+    public static Vector2 left => new Vector2(-1f, 0f);
+    public static Vector2 right => new Vector2(1f, 0f);
+
+    public float sqrMagnitude => x * x + y * y;
+    public float magnitude => (float)Math.Sqrt(x * x + y * y);
+    public Vector2 normalized { get { var v = this; v.Normalize(); return v; } }
+    public void Normalize() { float m = magnitude; this = m > kEpsilon ? this / m : zero; }
+
+    public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
+    public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
+    public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
+    public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDelta) {
+        Vector2 d = target - current; float sq = d.sqrMagnitude;
+        if (sq == 0f || (maxDelta >= 0f && sq <= maxDelta * maxDelta)) return target;
+        return current + d / (float)Math.Sqrt(sq) * maxDelta;
+    }
+    public static Vector2 ClampMagnitude(Vector2 v, float maxLength) =>
+        v.sqrMagnitude > maxLength * maxLength ? v.normalized * maxLength : v;
+    public static Vector2 Reflect(Vector2 dir, Vector2 normal) => -2f * Dot(normal, dir) * normal + dir;
+    public static float Angle(Vector2 from, Vector2 to) {
+        float den = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
+        if (den < 1e-15f) return 0f;
+        return (float)Math.Acos(Mathf.Clamp(Dot(from, to) / den, -1f, 1f)) * Mathf.Rad2Deg;
+    }
+    public static float SignedAngle(Vector2 from, Vector2 to) => Angle(from, to) * Mathf.Sign(from.x * to.y - from.y * to.x);
+
+    public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
+    public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
+    public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
+    public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
+    public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
+    public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
+    public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < kEpsilon * kEpsilon;
+    public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
+    public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
+    public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
+
+    public bool Equals(Vector2 o) => x == o.x && y == o.y;
+    public override bool Equals(object o) => o is Vector2 v && Equals(v);
+    public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2);
+    public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
+}
+}
