@@ -16,8 +16,8 @@ public static class CustomKeyboardHelper
     public static IEnumerator Begin(bool isFrontIndex, Action staticFlow, Action<KeyCode> newConfirm,
         Action<KeyCode> newCancel)
     {
-        yield return Monitor(isFrontIndex, staticFlow, keyCode => { garterexInputDeviceManager.SetKeyCode(isFrontIndex, "Confirm", keyCode); newConfirm(keyCode); },
-            keyCode => { garterexInputDeviceManager.SetKeyCode(isFrontIndex, "Cancel", keyCode); newCancel(keyCode); });
+        yield return Monitor(isFrontIndex, staticFlow, keyCode => { garterexInputDeviceManager.SetKey(isFrontIndex, "Confirm", keyCode); newConfirm(keyCode); },
+            keyCode => { garterexInputDeviceManager.SetKey(isFrontIndex, "Cancel", keyCode); newCancel(keyCode); });
 
         yield break;
     }
@@ -28,11 +28,11 @@ public static class CustomKeyboardHelper
     /// </summary>
     public static void FillDefaultKeyCode()
     {
-        garterexInputDeviceManager.SetKeyCode(true, "Confirm", KeyCode.F);
-        garterexInputDeviceManager.SetKeyCode(true, "Cancel", KeyCode.G);
+        garterexInputDeviceManager.SetKey(true, "Confirm", KeyCode.F);
+        garterexInputDeviceManager.SetKey(true, "Cancel", KeyCode.G);
 
-        garterexInputDeviceManager.SetKeyCode(false, "Confirm", KeyCode.Home);
-        garterexInputDeviceManager.SetKeyCode(false, "Cancel", KeyCode.End);
+        garterexInputDeviceManager.SetKey(false, "Confirm", KeyCode.Home);
+        garterexInputDeviceManager.SetKey(false, "Cancel", KeyCode.End);
     }
 
     /// <summary>
@@ -46,8 +46,8 @@ public static class CustomKeyboardHelper
     {
         return new[]
         {
-            garterexInputDeviceManager.GetKeyCode(true, "Confirm"), garterexInputDeviceManager.GetKeyCode(true, "Cancel"),
-            garterexInputDeviceManager.GetKeyCode(false, "Confirm"), garterexInputDeviceManager.GetKeyCode(false, "Cancel")
+            garterexInputDeviceManager.GetKey(true, "Confirm"), garterexInputDeviceManager.GetKey(true, "Cancel"),
+            garterexInputDeviceManager.GetKey(false, "Confirm"), garterexInputDeviceManager.GetKey(false, "Cancel")
         };
     }
 
@@ -131,8 +131,8 @@ public static class CustomKeyboardHelper
 
         // 提前屏蔽当前被禁字符
         recognitionAsBlocking.AddRange(AllowedKeyCodes);
-        recognitionAsBlocking.Add(garterexInputDeviceManager.GetKeyCode(!isFrontIndex, "Confirm"));
-        recognitionAsBlocking.Add(garterexInputDeviceManager.GetKeyCode(!isFrontIndex, "Cancel"));
+        recognitionAsBlocking.Add(garterexInputDeviceManager.GetKey(!isFrontIndex, "Confirm"));
+        recognitionAsBlocking.Add(garterexInputDeviceManager.GetKey(!isFrontIndex, "Cancel"));
 
         yield return WalkForKeyDown(staticFlow, recognitionAsBlocking, code => keyCode = code);
         newConfirm(keyCode);

@@ -52,19 +52,19 @@ public struct EventManagerSnapshot
         destinationStream.WriteLength(SelectorEvents.Count);
         for (int i = 0; i < SelectorEvents.Count; i++)
         {
-            SelectorEvents[i].WriteInto(destinationStream);
+            SelectorEvents[i].WriteTo(destinationStream);
         }
 
         destinationStream.WriteLength(PawnEvents.Count);
         for (int i = 0; i < PawnEvents.Count; i++)
         {
-            PawnEvents[i].WriteInto(destinationStream);
+            PawnEvents[i].WriteTo(destinationStream);
         }
 
         destinationStream.WriteLength(WanGodEvents.Count);
         for (int i = 0; i < WanGodEvents.Count; i++)
         {
-            WanGodEvents[i].WriteInto(destinationStream);
+            WanGodEvents[i].WriteTo(destinationStream);
         }
     }
 

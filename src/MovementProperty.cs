@@ -19,7 +19,7 @@ public class MovementProperty
     /// <param name="cachedPos"></param>
     public void RecaptureVelocity(Vector2 cachedPos)
     {
-        if (!TimeScaleTree.IsSuitableToProcessControlInput())
+        if (!TimeScaleTree.IsGeneralRunning())
         {
             return;
         }

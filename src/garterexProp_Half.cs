@@ -7,12 +7,12 @@ public class garterexProp_Half : garterexProp {
     public struct CreateDataStruct : ISnapshotCustomData {
         public Vector2 bni;
 
-        public void gfy(BytePacket packet) {
-            bni = packet.hqi();
+        public void ReadFrom(BytePacket packet) {
+            bni = packet.ReadVector2();
         }
 
-        public void gfz(BytePacket packet) {
-            packet.hqh(bni);
+        public void WriteTo(BytePacket packet) {
+            packet.WriteVector2(bni);
         }
     }
 
@@ -20,14 +20,14 @@ public class garterexProp_Half : garterexProp {
         public Vector2 xw;
         public Vector2 bfr;
 
-        public void gfy(BytePacket packet) {
-            xw = packet.hqr();
-            bfr = packet.hqi();
+        public void ReadFrom(BytePacket packet) {
+            xw = packet.ReadVector2();
+            bfr = packet.ReadVector2();
         }
 
-        public void gfz(BytePacket packet) {
-            packet.hqq(xw);
-            packet.hqh(bfr);
+        public void WriteTo(BytePacket packet) {
+            packet.WriteVector2(xw);
+            packet.WriteVector2(bfr);
         }
     }
 
@@ -41,14 +41,14 @@ public class garterexProp_Half : garterexProp {
         public CustomChangeType bnj;
         public int boi;
 
-        public void gfy(BytePacket packet) {
-            bnj = (CustomChangeType)packet.hpx(0, 2);
-            boi = packet.hrp();
+        public void ReadFrom(BytePacket packet) {
+            bnj = (CustomChangeType)packet.ReadInt(0, 2);
+            boi = packet.ReadInt();
         }
 
-        public void gfz(BytePacket packet) {
-            packet.hpy((int)bnj, 0, 2);
-            packet.hro(boi);
+        public void WriteTo(BytePacket packet) {
+            packet.WriteInt((int)bnj, 0, 2);
+            packet.Write(boi);
         }
     }
 
@@ -117,7 +117,7 @@ public class garterexProp_Half : garterexProp {
             change.bnj = CustomChangeType.Attack;
             change.boi = rival.InstanceId;
             TriggerChange(change);
-            rival.gew(ChangeType.SilentHurt, Damage, rival.Presentation.BodyRenderer.transform.position, Vector2.up);
+            rival.GetChange(ChangeType.SilentHurt, Damage, rival.Presentation.BodyRenderer.transform.position, Vector2.up);
         }
         else {
             attackCooldown--;
@@ -137,7 +137,7 @@ public class garterexProp_Half : garterexProp {
             change.bnj = CustomChangeType.Heal;
             change.boi = owner.InstanceId;
             TriggerChange(change);
-            owner.gew(ChangeType.Heal, Heal, Vector2.zero, Vector2.zero);
+            owner.GetChange(ChangeType.Heal, Heal, Vector2.zero, Vector2.zero);
         }
         else {
             healCooldown--;
@@ -148,17 +148,17 @@ public class garterexProp_Half : garterexProp {
         if (UseAttack) {
             AttackRadiusEffect.Stop();
             AttackOverEffect.Play();
-            TimeScaleDOTween.gha(TimeScaleTree.ScaleType.General, AttackBoundaryEffect.material, "_TintColor", 0f, 0.5f);
+            TimeScaleDOTween.DOFade(TimeScaleTree.ScaleType.General, AttackBoundaryEffect.material, "_TintColor", 0f, 0.5f);
         }
 
         if (UseHeal) {
             HealRadiusEffect.Stop();
             HealOverEffect.Play();
-            TimeScaleDOTween.gha(TimeScaleTree.ScaleType.General, HealBoundaryEffect.material, "_TintColor", 0f, 0.5f);
+            TimeScaleDOTween.DOFade(TimeScaleTree.ScaleType.General, HealBoundaryEffect.material, "_TintColor", 0f, 0.5f);
         }
 
         animatedPart.gameObject.SetActive(false);
-        TimeScaleDOTween.ggp(TimeScaleTree.ScaleType.General, 1f, DestroySelf);
+        TimeScaleDOTween.DelayedCall(TimeScaleTree.ScaleType.General, 1f, DestroySelf);
     }
 
     private void DestroySelf() {
@@ -171,12 +171,12 @@ public class garterexProp_Half : garterexProp {
         remainingFrames = LifeTimeFrame;
         if (UseAttack) {
             AttackOverEffect.Play();
-            TimeScaleDOTween.ggt(TimeScaleTree.ScaleType.General, AttackBoundaryEffect.transform, Vector3.zero, 0.3f).From();
+            TimeScaleDOTween.DOScale(TimeScaleTree.ScaleType.General, AttackBoundaryEffect.transform, Vector3.zero, 0.3f).From();
         }
 
-        if ((bool)HealOverEffect) {
+        if (UseHeal) {
             HealOverEffect.Play();
-            TimeScaleDOTween.ggt(TimeScaleTree.ScaleType.General, HealBoundaryEffect.transform, Vector3.zero, 0.3f).From();
+            TimeScaleDOTween.DOScale(TimeScaleTree.ScaleType.General, HealBoundaryEffect.transform, Vector3.zero, 0.3f).From();
         }
     }
 
@@ -212,18 +212,18 @@ public class garterexProp_Half : garterexProp {
         var change = (ChangeDataStruct)data;
         switch (change.bnj) {
             case CustomChangeType.Attack: {
-                var target = p2pNetEntityManager.gce(change.boi);
+                var target = p2pNetEntityManager.GetPawnByCanonicalIndex(change.boi);
                 AttackChain.Follow0 = transform;
                 AttackChain.Follow1 = target.Presentation.BodyRenderer.transform;
-                AttackChain.etx(0.6f);
-                garterexAudio.hmk("Play_HeiBaiLian_Hei", gameObject);
+                AttackChain.SetSress(0.6f);
+                garterexAudio.Play("Play_HeiBaiLian_Hei", gameObject);
                 break;
             }
             case CustomChangeType.Heal: {
-                var target = p2pNetEntityManager.gce(change.boi);
+                var target = p2pNetEntityManager.GetPawnByCanonicalIndex(change.boi);
                 HealChain.Follow0 = transform;
                 HealChain.Follow1 = target.Presentation.BodyRenderer.transform;
-                HealChain.etx(0.6f);
+                HealChain.SetSress(0.6f);
                 break;
             }
             case CustomChangeType._End:

@@ -6,12 +6,12 @@ public class garterexProp_IceBlast : garterexProp {
     public struct CreateDataStruct : ISnapshotCustomData {
         public Vector2 bni;
 
-        public void gfy(BytePacket packet) {
-            bni = packet.hqi();
+        public void ReadFrom(BytePacket packet) {
+            bni = packet.ReadVector2();
         }
 
-        public void gfz(BytePacket packet) {
-            packet.hqh(bni);
+        public void WriteTo(BytePacket packet) {
+            packet.WriteVector2(bni);
         }
     }
 
@@ -20,16 +20,16 @@ public class garterexProp_IceBlast : garterexProp {
         public float xx;
         public Vector2 bfr;
 
-        public void gfy(BytePacket packet) {
-            xw = packet.hqr();
-            xx = packet.hra();
-            bfr = packet.hqi();
+        public void ReadFrom(BytePacket packet) {
+            xw = packet.ReadVector2();
+            xx = packet.ReadFloat();
+            bfr = packet.ReadVector2();
         }
 
-        public void gfz(BytePacket packet) {
-            packet.hqq(xw);
-            packet.hqz(xx);
-            packet.hqh(bfr);
+        public void WriteTo(BytePacket packet) {
+            packet.WriteVector2(xw);
+            packet.Write(xx);
+            packet.WriteVector2(bfr);
         }
     }
 
@@ -68,7 +68,7 @@ public class garterexProp_IceBlast : garterexProp {
         var createData = (CreateDataStruct)CreateData;
         body.velocity = createData.bni;
         startPosition = transform.position;
-        a3EffectPool.hla("ExplosionIceSmall", startPosition, Quaternion.identity);
+        a3EffectPool.Spawn("ExplosionIceSmall", startPosition, Quaternion.identity);
     }
 
     public override void GeneralForwardOnce() { }
@@ -80,8 +80,8 @@ public class garterexProp_IceBlast : garterexProp {
             Destroy(DelayDestroyEffect.gameObject, 0.5f);
         }
         Destroy(gameObject);
-        a3EffectPool.hla("ExplosionIce", transform.position, Quaternion.identity);
-        garterexAudio.hmk("Play_DongYu_1_Hit", Owner.gameObject);
+        a3EffectPool.Spawn("ExplosionIce", transform.position, Quaternion.identity);
+        garterexAudio.Play("Play_DongYu_1_Hit", Owner.gameObject);
     }
 
     public override ISnapshotCustomData GetSyncData() {
@@ -130,10 +130,10 @@ public class garterexProp_IceBlast : garterexProp {
                 damage /= 2;
             }
 
-            var targetPosition = target.gez();
-            var toOwner = Owner.gez() - targetPosition;
-            a3EffectPool.hla("ExplosionIceSmall", targetPosition, Quaternion.identity);
-            target.gew(ChangeType.SmallHurt, damage, targetPosition + toOwner * 0.2f, toOwner);
+            var targetPosition = target.GetPosition();
+            var toOwner = Owner.GetCenter() - targetPosition;
+            a3EffectPool.Spawn("ExplosionIceSmall", targetPosition, Quaternion.identity);
+            target.ApplyChange(ChangeType.SmallHurt, damage, targetPosition + toOwner * 0.2f, toOwner);
             exploded = true;
             hitCollider.enabled = false;
         }

@@ -6,12 +6,12 @@ public class garterexProp_Jian : garterexProp {
     public struct CreateDataStruct : ISnapshotCustomData {
         public int boo;
 
-        public void gfy(BytePacket packet) {
-            boo = packet.hpx(0, 6);
+        public void ReadFrom(BytePacket packet) {
+            boo = packet.ReadInt(0, 6);
         }
 
-        public void gfz(BytePacket packet) {
-            packet.hpy(boo, 0, 6);
+        public void WriteTo(BytePacket packet) {
+            packet.WriteInt(boo, 0, 6);
         }
     }
 
@@ -20,16 +20,16 @@ public class garterexProp_Jian : garterexProp {
         public float xx;
         public Vector2 bfr;
 
-        public void gfy(BytePacket packet) {
-            xw = packet.hqr();
-            xx = packet.hra();
-            bfr = packet.hqi();
+        public void ReadFrom(BytePacket packet) {
+            xw = packet.ReadVector2();
+            xx = packet.ReadFloat();
+            bfr = packet.ReadVector2();
         }
 
-        public void gfz(BytePacket packet) {
-            packet.hqq(xw);
-            packet.hqz(xx);
-            packet.hqh(bfr);
+        public void WriteTo(BytePacket packet) {
+            packet.WriteVector2(xw);
+            packet.Write(xx);
+            packet.WriteVector2(bfr);
         }
     }
 
@@ -44,16 +44,16 @@ public class garterexProp_Jian : garterexProp {
         public Vector2 xw;
         public Vector2 bnk;
 
-        public void gfy(BytePacket packet) {
-            bnj = (CustomChangeType)packet.hpx(0, 2);
-            xw = packet.hqr();
-            bnk = packet.hqx();
+        public void ReadFrom(BytePacket packet) {
+            bnj = (CustomChangeType)packet.ReadInt(0, 2);
+            xw = packet.ReadVector2();
+            bnk = packet.ReadVector2();
         }
 
-        public void gfz(BytePacket packet) {
-            packet.hpy((int)bnj, 0, 2);
-            packet.hqq(xw);
-            packet.hqw(bnk);
+        public void WriteTo(BytePacket packet) {
+            packet.WriteInt((int)bnj, 0, 2);
+            packet.WriteVector2(xw);
+            packet.WriteVector2(bnk);
         }
     }
 
@@ -107,7 +107,7 @@ public class garterexProp_Jian : garterexProp {
     }
 
     private void FollowSurroundSlot() {
-        var buff = (garterexBuff_Jian)Owner.gqo(BuffType.Jian);
+        var buff = (garterexBuff_Jian)Owner.GetBuff(BuffType.Jian);
         if (buff != null) {
             var slot = buff.SurroundHelperChild[index];
             var self = transform;
@@ -137,11 +137,11 @@ public class garterexProp_Jian : garterexProp {
         Debug.Log($"GetChange {change.bnj}");
         switch (change.bnj) {
             case CustomChangeType.OverExplode:
-                a3EffectPool.hla("ExplosionJian", transform.position, Quaternion.identity);
+                a3EffectPool.Spawn("ExplosionJian", transform.position, Quaternion.identity);
                 break;
             case CustomChangeType.OverBroken:
-                a3EffectPool.hla("BrokenJian", transform.position, Quaternion.identity);
-                garterexWeapon.hbl(SRLayers.WeaponHeadCollider, SRLayers.WeaponHeadCollider, 25f, gameObject);
+                a3EffectPool.Spawn("BrokenJian", transform.position, Quaternion.identity);
+                garterexWeapon.PlayWeaponHitSound(SRLayers.WeaponHeadCollider, SRLayers.WeaponHeadCollider, 25f, gameObject);
                 break;
             case CustomChangeType._End:
                 break;
@@ -173,7 +173,7 @@ public class garterexProp_Jian : garterexProp {
     }
 
     public override bool GeneralAfterSimulate() {
-        if ((garterexBuff_Jian)Owner.gqo(BuffType.Jian) == null) {
+        if ((garterexBuff_Jian)Owner.GetBuff(BuffType.Jian) == null) {
             return true;
         }
 
@@ -195,7 +195,7 @@ public class garterexProp_Jian : garterexProp {
             var target = hit.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
             var damage = BigOrSmall ? DamageBig : DamageSmall;
             if (target as garterexPawn != Owner) {
-                target.gew(ChangeType.SmallHurt, damage, target.gez(), transform.position - target.Transform.position);
+                target.ApplyChange(ChangeType.SmallHurt, damage, target.GetPosition(), transform.position - target.Transform.position);
                 if (BigOrSmall) {
                     TriggerExplode();
                     hitCooldown = HitCooldownFrames;

@@ -25,22 +25,22 @@ public class garterexProp_KickJiaoAdvance : garterexProp {
     }
 
     private void FixedUpdate() {
-        transform.position = Owner.gez();
+        transform.position = Owner.GetCenter();
         animator.Update(TimeScaleTree.GeneralFixedDeltaTime);
     }
 
     protected override void Setup() {
         var left = !Owner.LeftOrRight;
-        var rival = p2pNetEntityManager.gck(!Owner.LeftOrRight);
+        var rival = p2pNetEntityManager.GetActivePawnByTeam(!Owner.LeftOrRight);
         if ((bool)rival) {
-            left = Mathf.Sign((rival.gez() - Owner.gez()).x) < 0f;
+            left = Mathf.Sign((rival.GetCenter() - Owner.GetCenter()).x) < 0f;
         }
         else {
             left = Owner.Weapon.FaceLeftOrRight;
         }
 
         transform.rotation = Quaternion.Euler(0f, left ? 180 : 0, 0f);
-        garterexAudio.hmk("Play_Jiao_1", Owner.gameObject);
+        garterexAudio.Play("Play_Jiao_1", Owner.gameObject);
     }
 
     public override void GeneralForwardOnce() { }
@@ -75,13 +75,13 @@ public class garterexProp_KickJiaoAdvance : garterexProp {
         if (layer == SRLayers.GetChangeAndBuff) {
             var target = hit.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
             if (target.Team != Owner.Team && !hitTargets.Contains(target)) {
-                target.gew(ChangeType.RealBigHurt, Damage, target.gez(),
-                    Tiptoe.transform.position - (Vector3)target.gez());
+                target.ApplyChange(ChangeType.RealBigHurt, Damage, target.GetPosition(),
+                    Tiptoe.transform.position - (Vector3)target.GetPosition());
                 var fixSpeedData = new garterexBuff_FixSpeed.CreateDataStruct {
-                    bch = Tiptoe.transform.right * HitBackSpeed
+                    m_FixVelocity = Tiptoe.transform.right * HitBackSpeed
                 };
-                target.gex(BuffType.FixSpeed, HitBackDuration, fixSpeedData);
-                a3EffectPool.hlb("ExplosionJiao", target.gez(), Quaternion.identity, target.Transform);
+                target.ApplyBuff(BuffType.FixSpeed, HitBackDuration, fixSpeedData);
+                a3EffectPool.Spawn("ExplosionJiao", target.GetPosition(), Quaternion.identity, target.Transform);
                 hitTargets.Add(target);
             }
         }

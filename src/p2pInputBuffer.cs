@@ -67,14 +67,14 @@ public class PawnBufferedInput : BufferedInput<PawnBufferedInput>
         return new PawnBufferedInput()
         {
             RaiseBy = message.RaiseBy,
-            LocalFrame = message.LocalFrame,
+            LocalFrame = message.Index,
             IsFake = false,
-            InstanceId = message.InstanceId,
-            Direction = message.Direction,
-            JumpDown = message.JumpDown,
-            JumpUp = message.JumpUp,
-            Attack1Down = message.Attack1Down,
-            Attack2Down = message.Attack2Down,
+            InstanceId = message.PawnID,
+            Direction = message.Joystick,
+            JumpDown = message.IsHolding,
+            JumpUp = message.IsPressingWeaponKey,
+            Attack1Down = message.IsPressingPrimaryKey,
+            Attack2Down = message.IsPressingSecondaryKey,
         };
     }
 
@@ -116,18 +116,18 @@ public class SelectorBufferedInput : BufferedInput<SelectorBufferedInput>
         return new SelectorBufferedInput()
         {
             RaiseBy = message.RaiseBy,
-            LocalFrame = message.LocalFrame,
+            LocalFrame = message.Index,
             IsFake = false,
-            InstanceId = message.LeftOrRight ? 0 : 1,
+            InstanceId = message.IsP1 ? 0 : 1,
             Up = message.Up,
             Down = message.Down,
             Left = message.Left,
             Right = message.Right,
             Confirm = message.Confirm, 
             Cancel = message.Cancel, 
-            Reset = message.Reset,
-            SwitchPawn = message.SwitchPawn,
-            StartBattle = message.StartBattle
+            Reset = message.Ban,
+            SwitchPawn = message.Change,
+            StartBattle = message.Hold
         };
     }
 
@@ -411,12 +411,12 @@ public static class p2pInputEventSender
         bool confirm, bool cancel, bool reset, bool switchPawn, bool startBattle)
     {
         var message = new SelectorInputMessage();
-        message.LocalFrame = garterexGame.UpdateFrame();
-        message.LeftOrRight = selector.LeftOrRight;
+        message.Index = garterexGame.GetCurrentFrame();
+        message.IsP1 = selector.LeftOrRight;
 
         if (garterexGame.Instance.IsPause)
         {
-            garterexMessageSender.SendMessage(message, P2PSendTargetType.OnlyServerUnreliable);
+            garterexMessageSender.Send<SelectorInputMessage>(message, P2PSendTargetType.OnlyServerUnreliable);
             return;
         }
 
@@ -426,11 +426,11 @@ public static class p2pInputEventSender
         message.Right = right;
         message.Confirm = confirm;
         message.Cancel = cancel;
-        message.Reset = reset;
-        message.SwitchPawn = switchPawn;
-        message.StartBattle = startBattle;
+        message.Ban = reset;
+        message.Change = switchPawn;
+        message.Hold = startBattle;
 
-        garterexMessageSender.SendMessage(message, P2PSendTargetType.OnlyServerUnreliable);
+        garterexMessageSender.Send<SelectorInputMessage>(message, P2PSendTargetType.OnlyServerUnreliable);
     }
 
     public static void SendPawnInput(
@@ -438,21 +438,21 @@ public static class p2pInputEventSender
         UnityEngine.Vector2 Direction, bool JumpDown, bool JumpUp, bool Attack1Down, bool Attack2Down)
     {
         var message = new PawnInputMessage();
-        message.LocalFrame = garterexGame.UpdateFrame();
-        message.InstanceId = pawn.InstanceId;
+        message.Index = garterexGame.GetCurrentFrame();
+        message.PawnID = pawn.InstanceId;
 
         if (garterexGame.Instance.IsPause)
         {
-            garterexMessageSender.SendMessage(message, P2PSendTargetType.OnlyServerUnreliable);
+            garterexMessageSender.Send<PawnInputMessage>(message, P2PSendTargetType.OnlyServerUnreliable);
             return;
         }
 
-        message.Direction = Direction;
-        message.JumpDown = JumpDown;
-        message.JumpUp = JumpUp;
-        message.Attack1Down = Attack1Down;
-        message.Attack2Down = Attack2Down;
+        message.Joystick = Direction;
+        message.IsHolding = JumpDown;
+        message.IsPressingWeaponKey = JumpUp;
+        message.IsPressingPrimaryKey = Attack1Down;
+        message.IsPressingSecondaryKey = Attack2Down;
 
-        garterexMessageSender.SendMessage(message, P2PSendTargetType.OnlyServerUnreliable);
+        garterexMessageSender.Send<PawnInputMessage>(message, P2PSendTargetType.OnlyServerUnreliable);
     }
 }

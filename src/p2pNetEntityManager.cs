@@ -50,15 +50,15 @@ public class p2pNetEntityManager : MonoBehaviour
 
     public static void SendSelectSetupMessage()
     {
-        garterexMessageSender.SendMessage(new SelectSetupMessage(), P2PSendTargetType.AllReliable);
+        garterexMessageSender.Send<SelectSetupMessage>(new SelectSetupMessage(), P2PSendTargetType.AllReliable);
     }
 
     public void Receive(SelectSetupMessage message)
     {
-        _leftSelector = garterexSelector.CreateSelector(true);
-        _rightSelector = garterexSelector.CreateSelector(false);
+        _leftSelector = garterexSelector.Create(true);
+        _rightSelector = garterexSelector.Create(false);
 
-        if (garterexGame.IsServer())
+        if (garterexGame.IsGameMode())
         {
             SendSelectSetupMessageAck(message.RaiseBy);
         }
@@ -66,7 +66,7 @@ public class p2pNetEntityManager : MonoBehaviour
 
     private static void SendSelectSetupMessageAck(ulong targetId)
     {
-        garterexMessageSender.SendMessage(new SelectSetupMessageAck(), P2PSendTargetType.TargetReliable, targetId);
+        garterexMessageSender.Send<SelectSetupMessageAck>(new SelectSetupMessageAck(), P2PSendTargetType.TargetReliable, targetId);
     }
 
     public void Receive(SelectSetupMessageAck message)
@@ -77,42 +77,42 @@ public class p2pNetEntityManager : MonoBehaviour
     public static void SendBattleSetupMessage(List<garterexSelector.SelectResult> selectResultLeft, List<garterexSelector.SelectResult> selectResultRight)
     {
         var message = new BattleSetupMessage();
-        message.Pawn0CreateData = new garterexPawn.CreateData(
+        message.p1PawnCD = new garterexPawn.CreateData(
             0,
-            selectResultLeft[0].ResultName,
-            selectResultLeft[0].SelectedForLeft == 0,
-            selectResultLeft[0].ShadowIndex);
+            selectResultLeft[0].PawnTypeId,
+            selectResultLeft[0].Skin == 0,
+            selectResultLeft[0].Level);
 
-        message.Pawn1CreateData = new garterexPawn.CreateData(
+        message.p1ControlPawnCD = new garterexPawn.CreateData(
             1,
-            selectResultLeft[1].ResultName,
-            selectResultLeft[1].SelectedForLeft == 0,
-            selectResultLeft[1].ShadowIndex);
+            selectResultLeft[1].PawnTypeId,
+            selectResultLeft[1].Skin == 0,
+            selectResultLeft[1].Level);
         
-        message.Pawn2CreateData = new garterexPawn.CreateData(
+        message.p2PawnCD = new garterexPawn.CreateData(
             2,
-            selectResultRight[0].ResultName,
-            selectResultRight[0].SelectedForLeft == 0,
-            selectResultRight[0].ShadowIndex);
+            selectResultRight[0].PawnTypeId,
+            selectResultRight[0].Skin == 0,
+            selectResultRight[0].Level);
         
-        message.Pawn3CreateData = new garterexPawn.CreateData(
+        message.p2ControlPawnCD = new garterexPawn.CreateData(
             3,
-            selectResultRight[1].ResultName,
-            selectResultRight[1].SelectedForLeft == 0,
-            selectResultRight[1].ShadowIndex);
+            selectResultRight[1].PawnTypeId,
+            selectResultRight[1].Skin == 0,
+            selectResultRight[1].Level);
         
-        garterexMessageSender.SendMessage(message, P2PSendTargetType.AllReliable);
+        garterexMessageSender.Send<BattleSetupMessage>(message, P2PSendTargetType.AllReliable);
     }
 
     public void Receive(BattleSetupMessage message)
     {
-        _pawn0 = garterexPawn.CreatePawn(message.Pawn0CreateData);
-        _pawn1 = garterexPawn.CreatePawn(message.Pawn1CreateData);
-        _pawn2 = garterexPawn.CreatePawn(message.Pawn2CreateData);
-        _pawn3 = garterexPawn.CreatePawn(message.Pawn3CreateData);
-        _wanGod = garterexWanGod.CreateWanGod();
+        _pawn0 = garterexPawn.Create(message.p1PawnCD);
+        _pawn1 = garterexPawn.Create(message.p1ControlPawnCD);
+        _pawn2 = garterexPawn.Create(message.p2PawnCD);
+        _pawn3 = garterexPawn.Create(message.p2ControlPawnCD);
+        _wanGod = garterexWanGod.Create();
 
-        if (garterexGame.IsServer())
+        if (garterexGame.IsGameMode())
         {
             SendBattleSetupMessageAck(message.RaiseBy);
         }
@@ -120,7 +120,7 @@ public class p2pNetEntityManager : MonoBehaviour
 
     private void SendBattleSetupMessageAck(ulong targetId)
     {
-        garterexMessageSender.SendMessage(new BattleSetupMessageAck(), P2PSendTargetType.TargetReliable, targetId);
+        garterexMessageSender.Send<BattleSetupMessageAck>(new BattleSetupMessageAck(), P2PSendTargetType.TargetReliable, targetId);
     }
 
     public void Receive(BattleSetupMessageAck message)
@@ -132,61 +132,61 @@ public class p2pNetEntityManager : MonoBehaviour
     {
         var message = new PlayerStateChangeMessage()
         {
-            LeftOrRight = player.Team == garterexPlayer.TeamType.Left,
-            NextState = nextState
+            playerOrOpponent = player.Team == garterexPlayer.TeamType.Left,
+            newState = nextState
         };
         
-        garterexMessageSender.SendMessage(message, P2PSendTargetType.AllReliable);
+        garterexMessageSender.Send<PlayerStateChangeMessage>(message, P2PSendTargetType.AllReliable);
     }
     
     public void Receive(PlayerStateChangeMessage message)
     {
-        switch (message.NextState)
+        switch (message.newState)
         {
             case garterexPlayer.State._End:
             case garterexPlayer.State.BeforeSelect:
             case garterexPlayer.State.Battle:
                 break;
             case garterexPlayer.State.BanSelect:
-                garterexGame.Instance.GetPlayerFromLeftOrRight(message.LeftOrRight).EnterBanSelect();
+                garterexGame.Instance.GetPlayer(message.playerOrOpponent).SendEvent_BanSelect();
                 break;
             case garterexPlayer.State.PickSelect:
-                garterexGame.Instance.GetPlayerFromLeftOrRight(message.LeftOrRight).EnterPickSelect();
+                garterexGame.Instance.GetPlayer(message.playerOrOpponent).SendEvent_PickSelect();
                 break;
             case garterexPlayer.State.WaitingSelect:
-                garterexGame.Instance.GetPlayerFromLeftOrRight(message.LeftOrRight).EnterWaitingSelect();
+                garterexGame.Instance.GetPlayer(message.playerOrOpponent).SendEvent_WaitingSelect();
                 break;
             case garterexPlayer.State.ReadySelect:
-                garterexGame.Instance.GetPlayerFromLeftOrRight(message.LeftOrRight).EnterReadySelect();
+                garterexGame.Instance.GetPlayer(message.playerOrOpponent).SendEvent_ReadySelect();
                 break;
             case garterexPlayer.State.AllOnBench:
-                garterexGame.Instance.GetPlayerFromLeftOrRight(message.LeftOrRight).EnterAllOnBench();
+                garterexGame.Instance.GetPlayer(message.playerOrOpponent).SendEvent_AllOnBench();
                 break;
             case garterexPlayer.State.FirstPawnFight:
-                garterexGame.Instance.GetPlayerFromLeftOrRight(message.LeftOrRight).EnterPawnFight(true);
+                garterexGame.Instance.GetPlayer(message.playerOrOpponent).SendEvent_FirstPawnFight(true);
                 break;
             case garterexPlayer.State.SecondPawnComing:
-                garterexGame.Instance.GetPlayerFromLeftOrRight(message.LeftOrRight).EnterSecondPawnComing();
+                garterexGame.Instance.GetPlayer(message.playerOrOpponent).SendEvent_SecondPawnComing();
                 break;
             case garterexPlayer.State.SecondPawnFight:
-                garterexGame.Instance.GetPlayerFromLeftOrRight(message.LeftOrRight).EnterPawnFight(false);
+                garterexGame.Instance.GetPlayer(message.playerOrOpponent).SendEvent_FirstPawnFight(false);
                 break;
             default:
                 throw new ArgumentOutOfRangeException();
         }
 
-        if (garterexGame.IsServer())
+        if (garterexGame.IsGameMode())
         {
-            SendPlayerStateChangeMessageAck(message.RaiseBy, message.LeftOrRight, message.NextState);
+            SendPlayerStateChangeMessageAck(message.RaiseBy, message.playerOrOpponent, message.newState);
         }
     }
 
     private void SendPlayerStateChangeMessageAck(ulong targetId, bool selector, garterexPlayer.State battle)
     {
-        garterexMessageSender.SendMessage(new PlayerStateChangeMessageAck()
+        garterexMessageSender.Send<PlayerStateChangeMessageAck>(new PlayerStateChangeMessageAck()
         {
-            LeftOrRight = selector,
-            NextState = battle
+            playerOrOpponent = selector,
+            newState = battle
         }, P2PSendTargetType.TargetReliable, targetId);
     }
     

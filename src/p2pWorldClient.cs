@@ -1,4 +1,5 @@
 using UnityEngine;
+using P2p;
 
 public class p2pWorldClient : MonoBehaviour
 {
@@ -44,35 +45,35 @@ public class p2pWorldClient : MonoBehaviour
 
     private void ReceiveBattleWorldMessage(BattleWorldMessage t)
     {
-        HandleSnapshot(t.Pawn0Snapshot);
-        HandleSnapshot(t.Pawn1Snapshot);
-        HandleSnapshot(t.Pawn2Snapshot);
-        HandleSnapshot(t.Pawn3Snapshot);
-        HandleSnapshot(t.WanGodSnapshot);
+        HandleSnapshot(t.pawn1);
+        HandleSnapshot(t.pawn2);
+        HandleSnapshot(t.pawn3);
+        HandleSnapshot(t.pawn4);
+        HandleSnapshot(t.wanGod);
     }
 
     private void ReceiveEventManagerBroadCast(EventManagerMessage t)
     {
         garterexPawn.IgnorePropertyChange = true;
-        var list1 = t.EventManagerSnapshot.WanGodEvents;
-        var list0 = t.EventManagerSnapshot.PawnEvents;
-        garterexWorldEventLogic.JudgeMultipleWanGodEvents(list1, list0);
+        var list1 = t.snapshot.WanGodEvents;
+        var list0 = t.snapshot.PawnEvents;
+        garterexWorldEventLogic.Excute(list1, list0);
         garterexPawn.IgnorePropertyChange = false;
     }
 
     private void HandleSnapshot(PawnSnapshot pawnSnapshot)
     {
-        p2pNetEntityManager.GetPawnByCanonicalIndex(pawnSnapshot.PawnCanonicalIndex).ApplySnapShot(pawnSnapshot);
+        p2pNetEntityManager.GetPawnByCanonicalIndex(pawnSnapshot.InstanceId).ApplySnapshot(pawnSnapshot);
     }
     
     private void HandleSnapshot(WanGodSnapshot wanGodSnapshot)
     {
-        p2pNetEntityManager.GetWanGod().ApplySnapShot(wanGodSnapshot);
+        p2pNetEntityManager.GetWanGod().DReset(wanGodSnapshot);
     }
     
     private void ReceiveEventManagerThenActivateSelectorSnapshot(EventManagerMessage t)
     {
-        garterexWorldEventLogic.SetSelectSnapshot(t.EventManagerSnapshot.SelectorEvents);
+        garterexWorldEventLogic.ExecSelector(t.snapshot.SelectorEvents);
     }
 
     public static void DrawLine(Vector2 position, Vector2 extents, Color color, float duration)
@@ -102,17 +103,17 @@ public class p2pWorldClient : MonoBehaviour
         
         foreach (var selectorEvent in garterexEventManager.Instance.SelectorEventList)
         {
-            Debug.Log("client event + " + selectorEvent.EventFlag + " " + garterexEventManager.Instance.SelectorEventList.Count);
+            Debug.Log("client event + " + selectorEvent.Type + " " + garterexEventManager.Instance.SelectorEventList.Count);
         }
         
         foreach (var pawnEvent in garterexEventManager.Instance.PawnEventList)
         {
-            Debug.Log("client event + " + pawnEvent.EventFlag + " " + garterexEventManager.Instance.PawnEventList.Count);
+            Debug.Log("client event + " + pawnEvent.Type + " " + garterexEventManager.Instance.PawnEventList.Count);
         }
         
         foreach (var wanGodEvent in garterexEventManager.Instance.WanGodEventList)
         {
-            Debug.Log("client event + " + wanGodEvent.EventFlag + " " + garterexEventManager.Instance.WanGodEventList.Count);
+            Debug.Log("client event + " + wanGodEvent.Type + " " + garterexEventManager.Instance.WanGodEventList.Count);
         }
 
         if (p2pWorldClientEventHub.Instance.TryPopEvent(out eventManagerMessage))
@@ -136,7 +137,7 @@ public class p2pWorldClient : MonoBehaviour
     
     private garterexPawn GetPlayer2L()
     {
-        return garterexGame.Instance.GetPlayerFromLeftOrRight(false).CurrentBattlePawn;
+        return garterexGame.Instance.GetPlayer(false).CurrentBattlePawn;
     }
 
     private static p2pWorldClient _worldClient;

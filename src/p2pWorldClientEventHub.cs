@@ -140,20 +140,20 @@ public class p2pWorldClientEventHub : MonoBehaviour
     
     private static void CombineBtoA(EventManagerMessage a, EventManagerMessage b)
     {
-        var c = b.EventManagerSnapshot.PawnEvents;
-        var v = a.EventManagerSnapshot.PawnEvents;
+        var c = b.snapshot.PawnEvents;
+        var v = a.snapshot.PawnEvents;
         v.AddRange(c);
-        b.EventManagerSnapshot.PawnEvents = v;
+        b.snapshot.PawnEvents = v;
         
-        var c1 = b.EventManagerSnapshot.WanGodEvents;
-        var v1 = a.EventManagerSnapshot.WanGodEvents;
+        var c1 = b.snapshot.WanGodEvents;
+        var v1 = a.snapshot.WanGodEvents;
         v1.AddRange(c1);
-        b.EventManagerSnapshot.WanGodEvents = v1;
+        b.snapshot.WanGodEvents = v1;
         
-        var c2 = b.EventManagerSnapshot.SelectorEvents;
-        var v2 = a.EventManagerSnapshot.SelectorEvents;
+        var c2 = b.snapshot.SelectorEvents;
+        var v2 = a.snapshot.SelectorEvents;
         v2.AddRange(c2);
-        b.EventManagerSnapshot.SelectorEvents = v2;
+        b.snapshot.SelectorEvents = v2;
     }
 
     public void CleanBeforeNextBattle()

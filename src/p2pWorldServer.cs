@@ -73,7 +73,7 @@ public class p2pWorldServer : MonoBehaviour
         MimicPlayerSelector();
 
 
-        garterexWorldEventLogic.ToggleEventListOnServer(
+        garterexWorldEventLogic.ExecSelector(
             garterexEventManager.Instance.SelectorEventList);
 
         garterexEventManager.Instance.Lock = true;
@@ -88,7 +88,7 @@ public class p2pWorldServer : MonoBehaviour
 
 
         // 清空事件队列，准备下一帧的事情
-        garterexEventManager.Instance.ClearCachedEventsOnTrackingList();
+        garterexEventManager.Instance.Clear();
     }
 
     /// <summary>
@@ -134,7 +134,7 @@ public class p2pWorldServer : MonoBehaviour
 
 
         // 清空事件队列，准备下一帧的事情
-        garterexEventManager.Instance.ClearCachedEventsOnTrackingList();
+        garterexEventManager.Instance.Clear();
     }
 
 
@@ -171,7 +171,7 @@ public class p2pWorldServer : MonoBehaviour
         ForceRunningDirectorForOneFrame();
 
 
-        garterexWorldEventLogic.ToggleEventListsOnServer(
+        garterexWorldEventLogic.Excute(
             garterexEventManager.Instance.WanGodEventList,
             garterexEventManager.Instance.PawnEventList);
 
@@ -188,7 +188,7 @@ public class p2pWorldServer : MonoBehaviour
 
 
         // 清空事件队列，准备下一帧的事情
-        garterexEventManager.Instance.ClearCachedEventsOnTrackingList();
+        garterexEventManager.Instance.Clear();
     }
 
     /// <summary>
@@ -208,22 +208,22 @@ public class p2pWorldServer : MonoBehaviour
     /// <param name="bufferedInput"></param>
     void MimicBufferedSelectorInput(SelectorBufferedInput bufferedInput)
     {
-        var selector = p2pNetEntityManager.GetSelector(bufferedInput.InstanceId == 0);
+        var selector = p2pNetEntityManager.GetSelectorByTeam(bufferedInput.InstanceId == 0);
 
-        selector.SetStickyInput(
-            bufferedInput.Op,
+        selector.ProcessInputAllKeys1(
+            bufferedInput.Up,
 
             bufferedInput.Down,
 
-            bufferedInput.Select,
-            bufferedInput.Drop,
+            bufferedInput.Left,
+            bufferedInput.Right,
 
             bufferedInput.Confirm,
             bufferedInput.Cancel,
 
-            bufferedInput.MoveLeft,
-            bufferedInput.MoveRight,
-            bufferedInput.CenterCamera);
+            bufferedInput.Reset,
+            bufferedInput.SwitchPawn,
+            bufferedInput.StartBattle);
     }
 
 
@@ -232,8 +232,8 @@ public class p2pWorldServer : MonoBehaviour
     /// </summary>
     void MimicPlayerSelector()
     {
-        p2pNetEntityManager.GetFrontSelector().ForwardOnce();
-        p2pNetEntityManager.GetRearSelector().ForwardOnce();
+        p2pNetEntityManager.GetLeftSelector().ProcessInput();
+        p2pNetEntityManager.GetRightSelector().ProcessInput();
     }
 
 
@@ -248,13 +248,13 @@ public class p2pWorldServer : MonoBehaviour
             return;
         }
 
-        var pawn = p2pNetEntityManager.GetPawnById(bufferedInput.InstanceId);
-        pawn.SetStickyInput(
-            bufferedInput.Mx,
-            bufferedInput.My,
-            bufferedInput.Jump,
-            bufferedInput.Kick,
-            bufferedInput.Slide);
+        var pawn = p2pNetEntityManager.GetPawnByCanonicalIndex(bufferedInput.InstanceId);
+        pawn.SetInput(
+            bufferedInput.Direction,
+            bufferedInput.JumpDown,
+            bufferedInput.JumpUp,
+            bufferedInput.Attack1Down,
+            bufferedInput.Attack2Down);
     }
 
 
@@ -264,8 +264,8 @@ public class p2pWorldServer : MonoBehaviour
     /// <param name="bufferedInput"></param>
     void MimicBufferedPawnInputIdle(PawnBufferedInput bufferedInput)
     {
-        var pawn = p2pNetEntityManager.GetPawnById(bufferedInput.InstanceId);
-        pawn.SetStickyInputAsIdle(bufferedInput.Mx);
+        var pawn = p2pNetEntityManager.GetPawnByCanonicalIndex(bufferedInput.InstanceId);
+        pawn.SetWeaponJoystick(bufferedInput.Direction);
     }
 
     /// <summary>
@@ -273,10 +273,10 @@ public class p2pWorldServer : MonoBehaviour
     /// </summary>
     void MimicIdleStateOfPendingPawns()
     {
-        p2pNetEntityManager.GetFrontPawn().ForwardIdleStateOnce();
-        p2pNetEntityManager.GetRearPawn().ForwardIdleStateOnce();
-        p2pNetEntityManager.GetDuoMasterMocha().ForwardIdleStateOnce();
-        p2pNetEntityManager.GetWunderMasterMocha().ForwardIdleStateOnce();
+        p2pNetEntityManager.GetPawnPlayer2L().Simulate();
+        p2pNetEntityManager.GetPawnPlayer2R().Simulate();
+        p2pNetEntityManager.GetPawnPlayer3L().Simulate();
+        p2pNetEntityManager.GetPawnPlayer3R().Simulate();
     }
 
     /// <summary>
@@ -284,10 +284,10 @@ public class p2pWorldServer : MonoBehaviour
     /// </summary>
     void MimicPushStateOfPendingPawns()
     {
-        p2pNetEntityManager.GetFrontPawn().ForwardStateOnce();
-        p2pNetEntityManager.GetRearPawn().ForwardStateOnce();
-        p2pNetEntityManager.GetDuoMasterMocha().ForwardStateOnce();
-        p2pNetEntityManager.GetWunderMasterMocha().ForwardStateOnce();
+        p2pNetEntityManager.GetPawnPlayer2L().PreSimulate();
+        p2pNetEntityManager.GetPawnPlayer2R().PreSimulate();
+        p2pNetEntityManager.GetPawnPlayer3L().PreSimulate();
+        p2pNetEntityManager.GetPawnPlayer3R().PreSimulate();
     }
     
     /// <summary>
@@ -295,10 +295,10 @@ public class p2pWorldServer : MonoBehaviour
     /// </summary>
     void MimicMoveToPendingPawns()
     {
-        p2pNetEntityManager.GetFrontPawn().ForwardMoveOnce();
-        p2pNetEntityManager.GetRearPawn().ForwardMoveOnce();
-        p2pNetEntityManager.GetDuoMasterMocha().ForwardMoveOnce();
-        p2pNetEntityManager.GetWunderMasterMocha().ForwardMoveOnce();
+        p2pNetEntityManager.GetPawnPlayer2L().PostSimulate();
+        p2pNetEntityManager.GetPawnPlayer2R().PostSimulate();
+        p2pNetEntityManager.GetPawnPlayer3L().PostSimulate();
+        p2pNetEntityManager.GetPawnPlayer3R().PostSimulate();
     }
 
     /// <summary>
@@ -306,7 +306,7 @@ public class p2pWorldServer : MonoBehaviour
     /// </summary>
     void MimicWanGods()
     {
-        p2pNetEntityManager.GetWanGods().ForwardOnce();
+        p2pNetEntityManager.GetWanGod().Setup();
     }
 
     /// <summary>

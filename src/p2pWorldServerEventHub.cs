@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using P2p;
 
 /// <summary>
 /// 世界服事件中心
@@ -83,23 +84,23 @@ public class p2pWorldServerEventHub : MonoBehaviour
     {
         var eventRecord = new EventManagerMessage
         {
-            garterexEventManagerSnapshot = EventManagerSnapshot.Take(
+            snapshot = EventManagerSnapshot.Take(
                 garterexEventManager.Instance)
         };
 
 
-        garterexMultiPlatformManager.RunForEveryCharacterOfCurrentRoom(
+        garterexMultiPlatformManager.gph(
             id =>
             {
                 int invokedFrameOfInput = GetInvokedFrameOfBufferedInput(
                     _bufferedSelectorInputListOrderByFrame, id);
 
-                eventRecord.InvokedFrameOfInput = invokedFrameOfInput;
+                eventRecord.frameIndex = invokedFrameOfInput;
 
 
                 // 推送场景事件
 
-                garterexMessageSender.PushFeedbackToFtgClient(
+                garterexMessageSender.Send<EventManagerMessage>(
                     eventRecord,
                     P2PSendTargetType.TargetReliable,
                     id);
@@ -117,41 +118,41 @@ public class p2pWorldServerEventHub : MonoBehaviour
     {
         var simulation = new BattleWorldMessage
         {
-            PawnAcSnapshot = PawnSnapshot.Take(p2pNetEntityManager.GetFrontPawn()),
-            PawnUnacSnapshot = PawnSnapshot.Take(p2pNetEntityManager.GetRearPawn()),
+            pawn1 = PawnSnapshot.Capture(p2pNetEntityManager.GetPawnPlayer2L()),
+            pawn2 = PawnSnapshot.Capture(p2pNetEntityManager.GetPawnPlayer2R()),
 
-            ExternalPawn1PosSnapshot = PawnSnapshot.Take(
-                p2pNetEntityManager.GetDuoMasterMocha()),
+            pawn3 = PawnSnapshot.Capture(
+                p2pNetEntityManager.GetPawnPlayer3L()),
 
-            ExternalPawn2PosSnapshot = PawnSnapshot.Take(
-                p2pNetEntityManager.GetWunderMasterMocha()),
+            pawn4 = PawnSnapshot.Capture(
+                p2pNetEntityManager.GetPawnPlayer3R()),
 
 
-            WanGodsSnapshot = WanGodSnapshot.Take(p2pNetEntityManager.GetWanGods())
+            wanGod = WanGodSnapshot.FromWanGod(p2pNetEntityManager.GetWanGod())
         };
 
 
         var eventRecord = new EventManagerMessage
         {
-            garterexEventManagerSnapshot = EventManagerSnapshot.Take(
+            snapshot = EventManagerSnapshot.Take(
                 garterexEventManager.Instance)
         };
 
 
-        garterexMultiPlatformManager.RunForEveryCharacterOfCurrentRoom(
+        garterexMultiPlatformManager.gph(
             id =>
             {
                 int invokedFrameOfInput = GetInvokedFrameOfBufferedInput(
                     _bufferedPawnInputListOrderByFrame, id);
 
-                simulation.InvokedFrameOfInput = invokedFrameOfInput;
+                simulation.frameIndex = invokedFrameOfInput;
 
-                eventRecord.InvokedFrameOfInput = invokedFrameOfInput;
+                eventRecord.frameIndex = invokedFrameOfInput;
 
 
                 // 推送新场景主要内容
 
-                garterexMessageSender.PushFeedbackToFtgClient(
+                garterexMessageSender.Send<BattleWorldMessage>(
                     simulation,
                     P2PSendTargetType.TargetUnreliable,
                     id);
@@ -159,7 +160,7 @@ public class p2pWorldServerEventHub : MonoBehaviour
 
                 // 推送场景事件
 
-                garterexMessageSender.PushFeedbackToFtgClient(
+                garterexMessageSender.Send<EventManagerMessage>(
                     eventRecord,
                     P2PSendTargetType.TargetReliable,
                     id);
@@ -193,14 +194,14 @@ public class p2pWorldServerEventHub : MonoBehaviour
     /// <param name="message"></param>
     public void UpdateSelectorInput(SelectorInputMessage message)
     {
-        if (!garterexGame.Instance.IsSelectState())
+        if (!garterexGame.Instance.IsInSelect())
         {
             Debug.Log("not select state ignore select input");
             return;
         }
 
 
-        var bufferedInput = SelectorBufferedInput.MakeByMessage(message);
+        var bufferedInput = SelectorBufferedInput.FromMessage(message);
         var instanceId = bufferedInput.InstanceId;
 
         _bufferedSelectorInputsPack.PutIn(instanceId == 0, bufferedInput);
@@ -212,14 +213,14 @@ public class p2pWorldServerEventHub : MonoBehaviour
     /// <param name="message"></param>
     public void UpdatePawnInput(PawnInputMessage message)
     {
-        if (!garterexGame.Instance.IsBattleState())
+        if (!garterexGame.Instance.IsInBattle())
         {
             Debug.Log("not battle state ignore battle input");
             return;
         }
 
 
-        var bufferedInput = PawnBufferedInput.MakeByMessage(message);
+        var bufferedInput = PawnBufferedInput.FromMessage(message);
         var instanceId = bufferedInput.InstanceId; // 高操作性.0,低操作性,1.
 
         _bufferedPawnInputsPack.PutIn(instanceId == 0 || instanceId == 1, bufferedInput);

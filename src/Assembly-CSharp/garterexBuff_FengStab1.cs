@@ -27,22 +27,22 @@ public class garterexBuff_FengStab1 : garterexBuff
         m_Pawn.Presentation.SetCloth(true);
         var weaponTrans = m_Pawn.Weapon.transform;
         var pawnTrans = m_Pawn.transform;
-        m_EffectHead = a3EffectPool.AddWithoutDestroy("FengStabHead", weaponTrans.position,
+        m_EffectHead = a3EffectPool.Spawn("FengStabHead", weaponTrans.position,
             Quaternion.LookRotation(weaponTrans.right), weaponTrans);
         var buff = m_Pawn.GetBuff(BuffType.FengStabAdvance) as garterexBuff_FengStabAdvance;
         if (buff != null)
         {
             var pos = weaponTrans.position;
-            m_EffectPawn = a3EffectPool.AddWithoutDestroy("FengStabAdvancePawn", pos, Quaternion.LookRotation(
+            m_EffectPawn = a3EffectPool.Spawn("FengStabAdvancePawn", pos, Quaternion.LookRotation(
                 m_Pawn.Presentation.FaceLeftOrRight ? Vector3.left : Vector3.right), pawnTrans);
-            m_EffectWeapon = a3EffectPool.AddWithoutDestroy("FengStabAdvanceWeapon", pos,
+            m_EffectWeapon = a3EffectPool.Spawn("FengStabAdvanceWeapon", pos,
                 Quaternion.LookRotation(weaponTrans.right), weaponTrans);
             buff.m_Count--;
             m_IsAdvance = true;
         }
 
         m_Pawn.Weapon.DisableBigHurt = true;
-        garterexAudio.PlayOneShot(m_IsAdvance ? GameAudioEvent.Play_FengZhaoLaoDing_2 : GameAudioEvent.Play_FengZhaoLaoDing_1, m_Pawn.gameObject);
+        garterexAudio.Play(m_IsAdvance ? garterexAudio.Play_FengZhaoLaoDing_2 : garterexAudio.Play_FengZhaoLaoDing_1, m_Pawn.gameObject);
     }
 
     protected override void OnGetCustomData(ISnapshotCustomData a)
@@ -59,13 +59,13 @@ public class garterexBuff_FengStab1 : garterexBuff
         m_Pawn.Presentation.SetCloth(false);
         if (m_EffectHead)
         {
-            m_EffectHead.FadeOutThenDestroySelf(0.2f);
+            m_EffectHead.Stop(0.2f);
         }
 
         m_Pawn.Rigidbody.velocity = Vector3.zero;
         m_Pawn.WeaponRigidbody.angularVelocity = 0;
         m_Pawn.Weapon.DisableBigHurt = false;
-        garterexAudio.StopWithFade(m_IsAdvance?GameAudioEvent.Play_FengZhaoLaoDing_2:GameAudioEvent.Play_FengZhaoLaoDing_1,m_Pawn.gameObject,true);
+        garterexAudio.Stop(m_IsAdvance?garterexAudio.Play_FengZhaoLaoDing_2:garterexAudio.Play_FengZhaoLaoDing_1,m_Pawn.gameObject,true);
     }
 
     private bool TryDoCollision()
@@ -103,11 +103,11 @@ public class garterexBuff_FengStab1 : garterexBuff
             }
 
             float time = LifeTimeFrame;
-            var hurt = Utility.LerpUnclamped(time, 1, DynamicChangeHurt, Damage, Combo);
-            var speed2 = Utility.LerpUnclamped(time, 1, DynamicChangeHurt, MinSpeed, MaxSpeed);
+            var hurt = EvroVel.Tool.Utility.LerpUnclamped(time, 1, DynamicChangeHurt, Damage, Combo);
+            var speed2 = EvroVel.Tool.Utility.LerpUnclamped(time, 1, DynamicChangeHurt, MinSpeed, MaxSpeed);
             targetComp.Rigidbody.velocity = m_Pawn.Weapon.transform.right * speed2;
-            targetComp.AddChange(ChangeType.GeneralBigHurt, (int) hurt, targetComp.Pos(), m_Pawn.LastVelocity);
-            targetComp.AddBuff(BuffType.IgnoreWeaponBigHurt, 0.2f);
+            targetComp.ApplyChange(ChangeType.GeneralBigHurt, (int) hurt, targetComp.GetPosition(), m_Pawn.LastVelocity);
+            targetComp.ApplyBuff(BuffType.IgnoreWeaponBigHurt, 0.2f);
             m_Pawn.Weapon.TriggerVibration?.Invoke(1);
             return true;
         }

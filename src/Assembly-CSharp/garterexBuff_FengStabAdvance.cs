@@ -30,7 +30,7 @@ public class garterexBuff_FengStabAdvance : garterexBuff
     {
         var data = (SyncDataStruct) a;
         m_Count = data.m_Count;
-        m_Pawn.NumericalComp.SetIllustrateMainMp(true, m_Count,0);
+        m_Pawn.NumericalComp.RefreshUltEffectTierAndMargin(true, m_Count,0);
     }
 
     protected override bool OnForwardOnce()
@@ -40,13 +40,13 @@ public class garterexBuff_FengStabAdvance : garterexBuff
             return true;
         }
 
-        m_Pawn.NumericalComp.SetIllustrateMainMp(true, m_Count,0);
+        m_Pawn.NumericalComp.RefreshUltEffectTierAndMargin(true, m_Count,0);
         return false;
     }
 
     protected override void OnDestroyBuff()
     {
-        m_Pawn.NumericalComp.SetIllustrateMainMp(false, 0,0);
+        m_Pawn.NumericalComp.RefreshUltEffectTierAndMargin(false, 0,0);
     }
 
     public override void OnPropCreated(garterexProp prop)
@@ -57,14 +57,14 @@ public class garterexBuff_FengStabAdvance : garterexBuff
     {
         public int m_Count;
 
-        public void Decode(BytePacket ms)
+        public void ReadFrom(BytePacket ms)
         {
-            m_Count = ms.GetInt(0,Count);
+            m_Count = ms.ReadInt(0,Count);
         }
 
-        public void Encode(BytePacket ms)
+        public void WriteTo(BytePacket ms)
         {
-            ms.SetInt(m_Count,0,Count);
+            ms.WriteInt(m_Count,0,Count);
         }
     }
 }

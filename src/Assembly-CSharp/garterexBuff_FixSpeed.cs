@@ -30,14 +30,14 @@ public class garterexBuff_FixSpeed : garterexBuff
     {
         public Vector2 m_FixVelocity;
 
-        public void Decode(BytePacket ms)
+        public void ReadFrom(BytePacket ms)
         {
-            m_FixVelocity = ms.GetVector2_F2();
+            m_FixVelocity = ms.ReadVector2();
         }
 
-        public void Encode(BytePacket ms)
+        public void WriteTo(BytePacket ms)
         {
-            ms.SetVector2_F2(m_FixVelocity);
+            ms.WriteVector2(m_FixVelocity);
         }
     }
 }

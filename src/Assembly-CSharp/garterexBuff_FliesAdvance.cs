@@ -24,7 +24,7 @@ public class garterexBuff_FliesAdvance : garterexBuff
 
     public override void Rewind(ISnapshotCustomData a)
     {
-        m_Pawn.NumericalComp.SetIllustrateMainMp(true, m_Count,0);
+        m_Pawn.NumericalComp.RefreshUltEffectTierAndMargin(true, m_Count,0);
     }
 
     protected override bool OnForwardOnce()
@@ -34,13 +34,13 @@ public class garterexBuff_FliesAdvance : garterexBuff
             return true;
         }
 
-        m_Pawn.NumericalComp.SetIllustrateMainMp(true, m_Count,0);
+        m_Pawn.NumericalComp.RefreshUltEffectTierAndMargin(true, m_Count,0);
         return false;
     }
 
     protected override void OnDestroyBuff()
     {
-        m_Pawn.NumericalComp.SetIllustrateMainMp(false, 0,0);
+        m_Pawn.NumericalComp.RefreshUltEffectTierAndMargin(false, 0,0);
     }
 
     public override void OnPropCreated(garterexProp prop)

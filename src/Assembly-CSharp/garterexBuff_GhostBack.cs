@@ -16,7 +16,7 @@ public class garterexBuff_GhostBack : garterexBuff
         {
             if (prop.PropTypeId == 20)
             {
-                ((garterexProp_Ghost) prop).DeactivateSelf();
+                ((garterexProp_Ghost) prop).OnCounterEvent();
                 CreateGhost(prop.transform.position);
             }
         }
@@ -59,7 +59,7 @@ public class garterexBuff_GhostBack : garterexBuff
     {
         Debug.Log("CreateProp " + pos);
         var dir = (Vector2) m_Pawn.transform.position - pos;
-        m_Pawn.CreatePropWrap(PropType.BackGhost, pos, Quaternion.LookRotation(dir).eulerAngles.z);
+        m_Pawn.CreateProp(PropType.BackGhost, pos, Quaternion.LookRotation(dir).eulerAngles.z, null);
     }
 
     protected override void OnDestroyBuff()

@@ -49,10 +49,10 @@ public class garterexBuff_GhostPawn : garterexBuff
     protected override void OnGetCustomData(ISnapshotCustomData a)
     {
         m_HurtWhiteObj.gameObject.SetActive(false);
-        TimeScaleDOTween.GeneralIndependent(TimeScaleTree.ScaleType.General, 0.1f, DelayFinish);
+        TimeScaleDOTween.DelayedCall(TimeScaleTree.ScaleType.General, 0.1f, DelayFinish);
         m_Data = (CreateDataStruct) a;
-        a3EffectPool.AddImmediately("ExplosionBigBlack", m_Data.m_FarPos, Quaternion.identity);
-        garterexAudio.PlayOneShot(GameAudioEvent.Play_Ghost, m_Pawn.gameObject);
+        a3EffectPool.Spawn("ExplosionBigBlack", m_Data.m_FarPos, Quaternion.identity);
+        garterexAudio.Play(garterexAudio.Play_Ghost, m_Pawn.gameObject);
         if (m_Data.m_IsOut > 0)
         {
             var mirror = m_Data.m_FarPos;
@@ -72,7 +72,7 @@ public class garterexBuff_GhostPawn : garterexBuff
                     break;
             }
 
-            a3EffectPool.AddImmediately("ExplosionBigBlack", mirror, Quaternion.identity);
+            a3EffectPool.Spawn("ExplosionBigBlack", mirror, Quaternion.identity);
         }
     }
 
@@ -95,15 +95,15 @@ public class garterexBuff_GhostPawn : garterexBuff
 
         m_Pawn.Rigidbody.velocity = m_Pawn.Weapon.transform.right * m_CurSpeed;
         m_Pawn.WeaponRigidbody.velocity = m_Pawn.Rigidbody.velocity;
-        m_Pawn.PhysicalComp.WeaponSpeedDamp01 = Utility.Mapping(m_Factor01, 0, 1, SlowDampMin, SlowDampMax);
+        m_Pawn.PhysicalComp.WeaponSpeedDamp01 = EvroVel.Tool.Utility.Mapping(m_Factor01, 0, 1, SlowDampMin, SlowDampMax);
         if (TimeScaleTree.GeneralTimeSinceLoad - m_LastHurtTime > InternalHurtTime)
         {
-            Owner.AddChange(ChangeType.ContinuousHurt, DebuffDuration,
-                Owner.Pos(), m_Pawn.Presentation.FaceLeftOrRight ? Vector2.right : Vector2.left);
+            Owner.ApplyChange(ChangeType.ContinuousHurt, DebuffDuration,
+                Owner.GetPosition(), m_Pawn.Presentation.FaceLeftOrRight ? Vector2.right : Vector2.left);
         }
 
         //角色和武器的位置中点
-        var mid = Vector2.Lerp(m_Pawn.Pos(), m_Pawn.Weapon.WeaponCollider.bounds.center, 0.5f);
+        var mid = Vector2.Lerp(m_Pawn.GetCenter(), m_Pawn.Weapon.WeaponCollider.bounds.center, 0.5f);
         //角色和武器的位置中点是否出界
         var out_bound = 0;
         var is_out = false;
@@ -138,7 +138,7 @@ public class garterexBuff_GhostPawn : garterexBuff
         //如果出界了
         if (is_out)
         {
-            Owner.AddBuff(BuffType.GhostPawn, 3600, new CreateDataStruct
+            Owner.ApplyBuff(BuffType.GhostPawn, 3600, new CreateDataStruct
             {
                 m_FarPos = m_Pawn.transform.position,
                 m_IsOut = out_bound,
@@ -191,7 +191,7 @@ public class garterexBuff_GhostPawn : garterexBuff
             m_List.Add(center - srcUp * 0.125f);
         }
 
-        var targets = Utility.RaycastVector2(m_List, srcRight, distance, 256, 0);
+        var targets = EvroVel.Tool.Utility.GetRayCastHitRbs(m_List, srcRight, distance, 256, 0);
         foreach (var target in targets)
         {
             if (target.isKinematic)
@@ -223,10 +223,10 @@ public class garterexBuff_GhostPawn : garterexBuff
 
             if (can_add_hurt)
             {
-                var hurt = Utility.Mapping(m_Factor01, 0, 1, ChangeHurt, BigHurt);
-                var speed = Utility.Mapping(m_Factor01, 0, 1, ChangeSpeed, BigSpeed);
+                var hurt = EvroVel.Tool.Utility.Mapping(m_Factor01, 0, 1, ChangeHurt, BigHurt);
+                var speed = EvroVel.Tool.Utility.Mapping(m_Factor01, 0, 1, ChangeSpeed, BigSpeed);
                 targetComp.Rigidbody.velocity = m_Pawn.Weapon.transform.right * speed;
-                targetComp.AddChange(ChangeType.GeneralBigHurt, (int) hurt, targetComp.Pos(), m_Pawn.LastVelocity);
+                targetComp.ApplyChange(ChangeType.GeneralBigHurt, (int) hurt, targetComp.GetPosition(), m_Pawn.LastVelocity);
                 m_Pawn.Weapon.TriggerVibration?.Invoke(1);
                 m_Dic[targetComp] = TimeScaleTree.GeneralTimeSinceLoad;
                 m_LastHurtTime = TimeScaleTree.GeneralTimeSinceLoad;
@@ -245,7 +245,7 @@ public class garterexBuff_GhostPawn : garterexBuff
         m_Pawn.Weapon.Rigidbody.SetRotation(rot);
         m_Pawn.Weapon.transform.rotation = Quaternion.Euler(0, 0, rot);
         m_CurSpeed = MinSpeed;
-        Owner.AddChange(ChangeType.SmallHurt, 500, Owner.Pos(), Vector2.up);
+        Owner.ApplyChange(ChangeType.SmallHurt, 500, Owner.GetPosition(), Vector2.up);
     }
 
     private void DelayFinish()
@@ -258,16 +258,16 @@ public class garterexBuff_GhostPawn : garterexBuff
         public Vector2 m_FarPos;
         public int m_IsOut;
 
-        public void Decode(BytePacket ms)
+        public void ReadFrom(BytePacket ms)
         {
-            m_FarPos = ms.GetVector2_F1();
-            m_IsOut = ms.GetInt(0, 4);
+            m_FarPos = ms.ReadVector2();
+            m_IsOut = ms.ReadInt(0, 4);
         }
 
-        public void Encode(BytePacket ms)
+        public void WriteTo(BytePacket ms)
         {
-            ms.SetVector2_F1(m_FarPos);
-            ms.SetInt(m_IsOut, 0, 4);
+            ms.WriteVector2(m_FarPos);
+            ms.WriteInt(m_IsOut, 0, 4);
         }
     }
 }

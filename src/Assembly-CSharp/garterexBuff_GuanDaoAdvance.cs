@@ -15,8 +15,8 @@ public class garterexBuff_GuanDaoAdvance : garterexBuff
     {
         m_Pawn = (garterexPawn) Owner;
         m_Comp = m_Pawn.Weapon.GetComponentInChildren<garterexGuanDao>();
-        m_Comp.SetFel13(true, false);
-        garterexAudio.PlayOneShot(GameAudioEvent.Play_YanChou_Loop, m_Pawn.gameObject);
+        m_Comp.SetFireBig(true, false);
+        garterexAudio.Play(garterexAudio.Play_YanChou_Loop, m_Pawn.gameObject);
     }
 
     protected override void OnGetCustomData(ISnapshotCustomData a)
@@ -58,7 +58,7 @@ public class garterexBuff_GuanDaoAdvance : garterexBuff
     {
         var mainMpCount = (a / 120) + 1;
         var demonCurMp01 = 1f * (a % 120) / 120;
-        m_Pawn.NumericalComp.SetIllustrateMainMp(true, mainMpCount, demonCurMp01);
+        m_Pawn.NumericalComp.RefreshUltEffectTierAndMargin(true, mainMpCount, demonCurMp01);
     }
 
     private void OnTriggerStay(Collider2D other)
@@ -70,25 +70,25 @@ public class garterexBuff_GuanDaoAdvance : garterexBuff
             {
                 var damageData = new garterexBuff_Damage.CreateDataStruct
                 {
-                    m_DamagePerFrame = DamagePer
+                    Damage = DamagePer
                 };
-                targetComp.AddBuff(BuffType.Damage, DisableTime, damageData);
-                targetComp.AddBuff(BuffType.Burning, DisableTime);
+                targetComp.ApplyBuff(BuffType.Damage, DisableTime, damageData);
+                targetComp.ApplyBuff(BuffType.Burning, DisableTime);
             }
         }
 
         var flies = other.attachedRigidbody.GetComponent<garterexProp_Flies>();
         if (flies)
         {
-            flies.GhostBroken();
+            flies.LifeTimeFrameEqual();
         }
     }
 
     protected override void OnDestroyBuff()
     {
-        m_Comp.SetFel13(false, false);
-        m_Pawn.NumericalComp.SetIllustrateMainMp(false, 0, 0);
-        garterexAudio.StopWithFade(GameAudioEvent.Play_YanChou_Loop, m_Pawn.gameObject, true);
+        m_Comp.SetFireBig(false, false);
+        m_Pawn.NumericalComp.RefreshUltEffectTierAndMargin(false, 0, 0);
+        garterexAudio.Stop(garterexAudio.Play_YanChou_Loop, m_Pawn.gameObject, true);
     }
 
     public struct SyncDataStruct : ISnapshotCustomData
@@ -97,14 +97,14 @@ public class garterexBuff_GuanDaoAdvance : garterexBuff
 
         public int m_Fuel;
 
-        public void Decode(BytePacket ms)
+        public void ReadFrom(BytePacket ms)
         {
-            m_Fuel = ms.GetInt(0, UpperBound);
+            m_Fuel = ms.ReadInt(0, UpperBound);
         }
 
-        public void Encode(BytePacket ms)
+        public void WriteTo(BytePacket ms)
         {
-            ms.SetInt(m_Fuel, 0, UpperBound);
+            ms.WriteInt(m_Fuel, 0, UpperBound);
         }
     }
 }

@@ -17,10 +17,10 @@ public class garterexBuff_GuanDaoJet : garterexBuff
     {
         m_Pawn = (garterexPawn) Owner;
         m_Pawn.NumericalComp.PauseMpRecovery = true;
-        garterexAudio.PlayOneShot(GameAudioEvent.Play_YanChou_1, m_Pawn.gameObject);
-        garterexAudio.PlayOneShot(GameAudioEvent.Play_YanChou_HuiWu, m_Pawn.gameObject);
+        garterexAudio.Play(garterexAudio.Play_YanChou_1, m_Pawn.gameObject);
+        garterexAudio.Play(garterexAudio.Play_YanChou_HuiWu, m_Pawn.gameObject);
         m_Comp = m_Pawn.Weapon.GetComponent<garterexGuanDao>();
-        m_Comp.SetJet(true, false);
+        m_Comp.SetFireSmall(true, false);
     }
 
     protected override void OnGetCustomData(ISnapshotCustomData a)
@@ -39,22 +39,22 @@ public class garterexBuff_GuanDaoJet : garterexBuff
     {
         var sync_data = (SyncDataStruct) a;
         FireStrength01 = sync_data.m_FireStrength01;
-        m_Comp.SetFireMesh(FireStrength01);
-        garterexAudio.Update(GameAudioParameter.YanChouFireStrength, FireStrength01, m_Pawn.gameObject);
+        m_Comp.SetLifeTimeRateToZero(FireStrength01);
+        garterexAudio.SetRTPC(garterexAudio.YanChouFireStrength, FireStrength01, m_Pawn.gameObject);
     }
 
     protected override bool OnForwardOnce()
     {
         var speed = Mathf.Abs(m_Pawn.Weapon.Rigidbody.angularVelocity);
-        FireStrength01 = Utility.Mapping(speed, 0, 720, 0, 1);
+        FireStrength01 = EvroVel.Tool.Utility.Mapping(speed, 0, 720, 0, 1);
         FireStrength01 = Mathf.Clamp01(FireStrength01);
-        m_Comp.SetFireMesh(FireStrength01);
-        garterexAudio.Update(GameAudioParameter.YanChouFireStrength, FireStrength01, m_Pawn.gameObject);
+        m_Comp.SetLifeTimeRateToZero(FireStrength01);
+        garterexAudio.SetRTPC(garterexAudio.YanChouFireStrength, FireStrength01, m_Pawn.gameObject);
         m_RayInterval++;
         if (m_RayInterval == 2)
         {
             m_RayInterval = 0;
-            var ret = m_Comp.JetCollision.RaycastSelf(16640);
+            var ret = m_Comp.JetCollision.gqh(16640);
             foreach (var target in ret)
             {
                 OnTriggerStay(target);
@@ -86,39 +86,39 @@ public class garterexBuff_GuanDaoJet : garterexBuff
             {
                 var damageData = new garterexBuff_Damage.CreateDataStruct
                 {
-                    m_DamagePerFrame = DamagePer
+                    Damage = DamagePer
                 };
-                targetComp.AddBuff(BuffType.Damage, DisableTime, damageData);
-                targetComp.AddBuff(BuffType.Burning, DisableTime);
+                targetComp.ApplyBuff(BuffType.Damage, DisableTime, damageData);
+                targetComp.ApplyBuff(BuffType.Burning, DisableTime);
             }
         }
 
         var flies = other.attachedRigidbody.GetComponent<garterexProp_Flies>();
         if (flies)
         {
-            flies.GhostBroken();
+            flies.LifeTimeFrameEqual();
         }
     }
 
     protected override void OnDestroyBuff()
     {
         m_Pawn.NumericalComp.PauseMpRecovery = false;
-        m_Comp.SetFireMesh(0);
-        m_Comp.SetJet(false, false);
+        m_Comp.SetLifeTimeRateToZero(0);
+        m_Comp.SetFireSmall(false, false);
     }
 
     public struct SyncDataStruct : ISnapshotCustomData
     {
         public float m_FireStrength01;
 
-        public void Decode(BytePacket ms)
+        public void ReadFrom(BytePacket ms)
         {
-            m_FireStrength01 = ms.GetFloat(0, 1, 0.1f);
+            m_FireStrength01 = ms.ReadFloat();
         }
 
-        public void Encode(BytePacket ms)
+        public void WriteTo(BytePacket ms)
         {
-            ms.SetFloat(m_FireStrength01, 0, 1, 0.1f);
+            ms.Write(m_FireStrength01);
         }
     }
 }

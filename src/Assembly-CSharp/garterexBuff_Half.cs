@@ -35,7 +35,7 @@ public class garterexBuff_Half : garterexBuff
     public override void Rewind(ISnapshotCustomData a)
     {
         var data = (SyncDataStruct) a;
-        comp.SetHalfSwitch(data.m_Switch);
+        comp.SetYang(data.m_Switch);
     }
 
     protected override bool OnForwardOnce()
@@ -47,7 +47,7 @@ public class garterexBuff_Half : garterexBuff
             m_Switch = !m_Switch;
         }
 
-        comp.SetHalfSwitch(m_Switch);
+        comp.SetYang(m_Switch);
         return false;
     }
 
@@ -60,14 +60,14 @@ public class garterexBuff_Half : garterexBuff
     {
         public bool m_Switch;
 
-        public void Decode(BytePacket ms)
+        public void ReadFrom(BytePacket ms)
         {
-            m_Switch = ms.GetBool();
+            m_Switch = ms.ReadBool();
         }
 
-        public void Encode(BytePacket ms)
+        public void WriteTo(BytePacket ms)
         {
-            ms.SetBool(m_Switch);
+            ms.WriteBool(m_Switch);
         }
     }
 }

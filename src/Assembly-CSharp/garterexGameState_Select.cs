@@ -40,9 +40,9 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
     public override void OnEnter()
     {
         view.gameObject.SetActive(true);
-        if (!garterexGame.NeedSinglePerfect())
+        if (!garterexGame.IsGameModeLocal())
         {
-            garterexHUDManager.Instance.SetDirectButtonsActive(true);
+            garterexHUDManager.Instance.SetRivalInteractTipVisible(true);
         }
         garterexGame.Instance.StartCoroutine(SelectEnterStep());
     }
@@ -50,9 +50,9 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
     public override void OnExit()
     {
         view.gameObject.SetActive(false);
-        if (!garterexGame.NeedSinglePerfect())
+        if (!garterexGame.IsGameModeLocal())
         {
-            garterexHUDManager.Instance.SetDirectButtonsActive(false);
+            garterexHUDManager.Instance.SetRivalInteractTipVisible(false);
         }
 
         for (int i = 0; i < allLiveTextureItems.Length; i++)
@@ -71,7 +71,7 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
             }
         }
 
-        garterexPrefabManager.Instance.DisposeSelectPrefab();
+        garterexPrefabManager.Instance.DestroyTypeSelectorLiveTextures();
     }
 
     public override void Update()
@@ -82,16 +82,16 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
         RefreshArcadeGroundPawnIconStatus();
         // 处理暂停。
         ProcessPause();
-        if (!garterexGame.NeedSinglePerfect())
+        if (!garterexGame.IsGameModeLocal())
         {
             // 处理输入
-            garterexMultiPlatformManager.UpdateAll();
+            garterexMultiPlatformManager.gpv();
         }
     }
 
     private void ProcessPause()
     {
-        if (garterexGame.NeedSinglePerfect())
+        if (garterexGame.IsGameModeLocal())
         {
             if (garterexGame.Instance.IsPause)
             {
@@ -99,7 +99,7 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
                 TimeScaleTree.GeneralScale = 0f;
                 if (fsmStatus == Status.Update)
                 {
-                    p2pWorldServer.Instance.SetPause();
+                    p2pWorldServer.Instance.RunLogicAsDefaultOfSelectStateOnce();
                 }
             }
             else
@@ -109,29 +109,29 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
 
                 if (fsmStatus == Status.Update)
                 {
-                    p2pWorldServer.Instance.LoopReceiveMessagesServer(false);
+                    p2pWorldServer.Instance.RunLogicOfSelectStateOnce(false);
                 }
                 Physics2D.Simulate(TimeScaleTree.GeneralFixedDeltaTime * 0.975f);
             }
         }
-        else if (garterexGame.NeedSinglePerfectStepByStep())
+        else if (garterexGame.IsOnLineServer())
         {
             TimeScaleTree.MomentScale = 1f;
             TimeScaleTree.GeneralScale = 1f;
             if (fsmStatus == Status.Update)
             {
-                p2pWorldServer.Instance.LoopReceiveMessagesServer(true);
+                p2pWorldServer.Instance.RunLogicOfSelectStateOnce(true);
             }
 
             Physics2D.Simulate(TimeScaleTree.GeneralFixedDeltaTime * 0.975f);
         }
-        else if (garterexGame.NeedSinglePerfectReplay())
+        else if (garterexGame.IsOnLineClient())
         {
             TimeScaleTree.MomentScale = 1f;
             TimeScaleTree.GeneralScale = 1f;
             if (fsmStatus == Status.Update)
             {
-                p2pWorldClient.Instance.LoopMessagesReceive();
+                p2pWorldClient.Instance.HandleEventBufferedBuffer();
             }
 
             Physics2D.Simulate(TimeScaleTree.GeneralFixedDeltaTime * 0.975f);
@@ -154,10 +154,10 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
             {
                 bool found = false;
                 {
-                    found = garterexGame.PlayerLeft.IsChoseButton(i)
-                            || garterexGame.PlayerRight.IsChoseButton(i);
+                    found = garterexGame.PlayerLeft.GetIsButtonInState_Wait(i)
+                            || garterexGame.PlayerRight.GetIsButtonInState_Wait(i);
                 }
-                if (garterexMultiPlatformManager.GetChoseDevice(i) != 0)
+                if (garterexMultiPlatformManager.gpt(i) != 0)
                 {
                     buttonPawnIcons[i].CurrentState = garterexPawnIcon.State.Disable;
                 }
@@ -171,7 +171,7 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
                 }
                 if (found)
                 {
-                    buttonPawnIcons[i].SetPicImageIndex(allLiveTextureItems[i].GetImageIndex());
+                    buttonPawnIcons[i].SetIcon(allLiveTextureItems[i].Render());
                 }
             }
         }
@@ -187,11 +187,11 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
         for (int i = 0; i < arcadeGroundPawnIcons.Length; i++)
         {
             int pawnId = garterexArcadeMode.Instance.AllRival[i];
-            arcadeGroundPawnIcons[i].SetPicImageIndex(allLiveTextureItems[pawnId].GetImageIndex());
+            arcadeGroundPawnIcons[i].SetIcon(allLiveTextureItems[pawnId].Render());
         }
     }
 
-    public override void GetFsmStateInfo(ref FSMHelper.FSMStateType outStateType, ref List<Type> transitions)
+    public override void CollectTypesAndStructureType(ref FSMHelper.FSMStateType outStateType, ref List<Type> transitions)
     {
     }
 
@@ -202,37 +202,37 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
         fsmStatus = Status.Enter;
 
         // 播放选角开始语音
-        garterexAudio.PostEvent("Play_UI_Play2");
+        garterexAudio.PlayOnCamera("Play_UI_Play2");
 
-        if (garterexGame.IsServerSide())
+        if (!garterexGame.IsOnLineClient())
         {
-            p2pWorldServer.Instance.EnterSelect();
-            p2pNetEntityManager.InitLocalAsServerT2F();
+            p2pWorldServer.Instance.PrepareEnterCreateCharacterScene();
+            p2pNetEntityManager.SendSelectSetupMessage();
         }
         else
         {
-            p2pWorldClient.Instance.InitT1LocalAsClient();
+            p2pWorldClient.Instance.StartBattleClient();
         }
 
-        if (garterexGame.NeedSinglePerfectStepByStep())
+        if (garterexGame.IsOnLineServer())
         {
             yield return new WaitUntil(() => p2pNetEntityManager.Instance.GotSelectSetupMessageAck);
             p2pNetEntityManager.Instance.GotSelectSetupMessageAck = false;
         }
 
-        while (p2pNetEntityManager.IsEntityReady() == false)
+        while (p2pNetEntityManager.IsSelectorAllNotNull() == false)
         {
             yield return null;
         }
 
         {
             // 设置初始数值。
-            garterexGame.PlayerLeft.InitInputStatus(
-                p2pNetEntityManager.LeftIsServer(),
-                p2pNetEntityManager.RightIsServer());
-            garterexGame.PlayerRight.InitInputStatus(
-                p2pNetEntityManager.RightIsServer(),
-                p2pNetEntityManager.LeftIsServer());
+            garterexGame.PlayerLeft.Init_SelectModel(
+                p2pNetEntityManager.GetLeftSelector(),
+                p2pNetEntityManager.GetRightSelector());
+            garterexGame.PlayerRight.Init_SelectModel(
+                p2pNetEntityManager.GetRightSelector(),
+                p2pNetEntityManager.GetLeftSelector());
             yield return ShowAllMsgAfterReady();
         }
 
@@ -260,76 +260,76 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
         // 游戏主逻辑。
         fsmStatus = Status.Update;
 
-        var leftSelectOver = Utility.WaitUntilWith(() => left.IsSelectOver(), left.WaitUntilAllDataOver());
-        var rightSelectOver = Utility.WaitUntilWith(() => right.IsSelectOver(), right.WaitUntilAllDataOver());
-        var leftBanOver = Utility.WaitUntilWith(() => left.IsBanOver(), left.WaitUntilStepDataOver());
-        var rightBanOver = Utility.WaitUntilWith(() => right.IsBanOver(), right.WaitUntilStepDataOver());
-        var leftPreSelectOver = Utility.WaitUntilWith(() => left.IsPreSelectOver(), left.WaitUntilStepDataOver());
-        var rightPreSelectOver = Utility.WaitUntilWith(() => right.IsPreSelectOver(), right.WaitUntilStepDataOver());
+        var leftSelectOver = Utility.WaitUntilWith(() => left.IsSelectDone(), left.CorSendEvent_ReadySelect());
+        var rightSelectOver = Utility.WaitUntilWith(() => right.IsSelectDone(), right.CorSendEvent_ReadySelect());
+        var leftBanOver = Utility.WaitUntilWith(() => left.IsEveryCareerCardExpectSelf(), left.CorSendEvent_WaitingSelect());
+        var rightBanOver = Utility.WaitUntilWith(() => right.IsEveryCareerCardExpectSelf(), right.CorSendEvent_WaitingSelect());
+        var leftPreSelectOver = Utility.WaitUntilWith(() => left.IsEveryCareerCard(), left.CorSendEvent_WaitingSelect());
+        var rightPreSelectOver = Utility.WaitUntilWith(() => right.IsEveryCareerCard(), right.CorSendEvent_WaitingSelect());
 
         switch (garterexBoot.CurrentGameModeType)
         {
             case GameModeType.SingleChooseRival:
             case GameModeType.Watch:
-                left.SetInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device0);
-                yield return left.SendEventPickSelect();
+                left.Init_SelectInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device0);
+                yield return left.CorSendEvent_PickSelect();
                 yield return leftSelectOver;
-                right.SetInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device0);
-                yield return right.SendEventPickSelect();
+                right.Init_SelectInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device0);
+                yield return right.CorSendEvent_PickSelect();
                 yield return rightSelectOver;
                 break;
             case GameModeType.SingleRandomRival:
-                left.SetInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device0);
-                yield return left.SendEventPickSelect();
+                left.Init_SelectInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device0);
+                yield return left.CorSendEvent_PickSelect();
                 yield return leftSelectOver;
-                right.SetInputer(garterexPlayer.InputerType.Ai, null);
-                yield return right.SendEventPickSelect();
+                right.Init_SelectInputer(garterexPlayer.InputerType.Ai, null);
+                yield return right.CorSendEvent_PickSelect();
                 yield return rightSelectOver;
                 break;
             case GameModeType.VersusFree:
-                left.SetInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device0);
-                yield return left.SendEventPickSelect();
-                right.SetInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device1);
-                yield return right.SendEventPickSelect();
+                left.Init_SelectInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device0);
+                yield return left.CorSendEvent_PickSelect();
+                right.Init_SelectInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device1);
+                yield return right.CorSendEvent_PickSelect();
                 garterexGame.Instance.StartCoroutine(leftSelectOver);
                 garterexGame.Instance.StartCoroutine(rightSelectOver);
                 break;
             case GameModeType.VersusBanPick:
-                left.SetInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device0);
-                yield return left.SendEventBanSelect();
+                left.Init_SelectInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device0);
+                yield return left.CorSendEvent_BanSelect();
                 yield return leftBanOver;
-                right.SetInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device1);
-                yield return right.SendEventBanSelect();
+                right.Init_SelectInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device1);
+                yield return right.CorSendEvent_BanSelect();
                 yield return rightBanOver;
-                yield return left.SendEventPickSelect();
+                yield return left.CorSendEvent_PickSelect();
                 yield return leftPreSelectOver;
-                yield return right.SendEventPickSelect();
+                yield return right.CorSendEvent_PickSelect();
                 yield return rightPreSelectOver;
-                yield return left.SendEventPickSelect();
+                yield return left.CorSendEvent_PickSelect();
                 yield return leftSelectOver;
-                yield return right.SendEventPickSelect();
+                yield return right.CorSendEvent_PickSelect();
                 yield return rightSelectOver;
                 break;
             case GameModeType.OnlineServer:
-                left.SetInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device0);
+                left.Init_SelectInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device0);
                 UnityEngine.Debug.Log("left before send event pick select");
-                yield return left.SendEventPickSelect();
+                yield return left.CorSendEvent_PickSelect();
                 UnityEngine.Debug.Log("left after send event pick select");
-                right.SetInputer(garterexPlayer.InputerType.NoInputer, null);
+                right.Init_SelectInputer(garterexPlayer.InputerType.NoInputer, null);
                 UnityEngine.Debug.Log("right before send event pick select");
-                yield return right.SendEventPickSelect();
+                yield return right.CorSendEvent_PickSelect();
                 UnityEngine.Debug.Log("right after send event pick select");
                 garterexGame.Instance.StartCoroutine(leftSelectOver);
                 garterexGame.Instance.StartCoroutine(rightSelectOver);
                 break;
             case GameModeType.OnlineClient:
-                left.SetInputer(garterexPlayer.InputerType.NoInputer, null);
-                right.SetInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device0);
+                left.Init_SelectInputer(garterexPlayer.InputerType.NoInputer, null);
+                right.Init_SelectInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device0);
                 break;
             default:
                 throw new ArgumentOutOfRangeException();
         }
-        yield return new WaitUntil(() => left.IsSelectOver() && right.IsSelectOver());
+        yield return new WaitUntil(() => left.IsSelectDone() && right.IsSelectDone());
         garterexGame.Instance.StartCoroutine(SelectExitStep());
     }
 
@@ -341,17 +341,17 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
 
         fsmStatus = Status.Update;
 
-        left.SetInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device0);
-        yield return left.SendEventPickSelect();
-        yield return Utility.WaitUntilWith(() => left.IsSelectOver(), left.WaitUntilAllDataOver());
+        left.Init_SelectInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device0);
+        yield return left.CorSendEvent_PickSelect();
+        yield return Utility.WaitUntilWith(() => left.IsSelectDone(), left.CorSendEvent_ReadySelect());
 
         List<garterexSelector.SelectResult> results;
         left.GetSelectResults(out results);
-        garterexArcadeMode.Instance.PlayerFirstPawnId = results[0].PawnId;
-        garterexArcadeMode.Instance.PlayerSecondPawnId = results[1].PawnId;
+        garterexArcadeMode.Instance.PlayerFirstPawnId = results[0].PawnTypeId;
+        garterexArcadeMode.Instance.PlayerSecondPawnId = results[1].PawnTypeId;
 
-        yield return TimeScaleTree.WaitForSeconds(0.3f, TimeScaleTree.ScaleType.General);
-        left.EndSelect();
+        yield return TimeScaleTree.WaitFor(0.3f, TimeScaleTree.ScaleType.General);
+        left.Event_PickPhaseEnd();
         CloseSelectSliderNormal();
     }
 
@@ -365,7 +365,7 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
         if (!garterexArcadeMode.Instance.Inited)
         {
             yield return ArcadeSelectStep();
-            garterexArcadeMode.Instance.InitRivals();
+            garterexArcadeMode.Instance.GenerateAllRival();
             garterexArcadeMode.Instance.Inited = true;
         }
         else if (garterexArcadeMode.Instance.NeedNewSelect)
@@ -377,41 +377,41 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
             var first = garterexArcadeMode.Instance.PlayerFirstPawnId;
             var second = garterexArcadeMode.Instance.PlayerSecondPawnId;
 
-            left.SetScriptInputer();
-            yield return left.SendEventPickSelect();
-            left.SendPawnSelect(first, 0, 0, null);
-            yield return TimeScaleTree.WaitForSeconds(0.5f, TimeScaleTree.ScaleType.General);
-            left.SendPawnSelect(second, 1, 0, null);
-            yield return left.WaitUntilAllDataOver();
+            left.Init_SelectInputer(garterexPlayer.InputerType.NoInputer, null);
+            yield return left.CorSendEvent_PickSelect();
+            left.Init_BenchPosIndex(first, 0, 0, null);
+            yield return TimeScaleTree.WaitFor(0.5f, TimeScaleTree.ScaleType.General);
+            left.Init_BenchPosIndex(second, 1, 0, null);
+            yield return left.CorSendEvent_ReadySelect();
         }
-        yield return TimeScaleTree.WaitForSeconds(0.5f, TimeScaleTree.ScaleType.General);
+        yield return TimeScaleTree.WaitFor(0.5f, TimeScaleTree.ScaleType.General);
 
         InitArcadeGroundPawnIcons();
         yield return OpenSelectSliderArcade();
-        yield return TimeScaleTree.WaitForSeconds(1f, TimeScaleTree.ScaleType.General);
+        yield return TimeScaleTree.WaitFor(1f, TimeScaleTree.ScaleType.General);
 
         {
             var left_selected = garterexArcadeMode.Instance.AllRival[garterexArcadeMode.Instance.CurrentRivalIndex];
             var right_selected =
                 garterexArcadeMode.Instance.AllRival[garterexArcadeMode.Instance.CurrentRivalIndex + 1];
             var langId =
-                garterexArcadeMode.Instance.GetBubbleLangId();
-            right.SetScriptInputer();
-            yield return right.SendEventPickSelect();
+                garterexArcadeMode.Instance.GetCurrentStage();
+            right.Init_SelectInputer(garterexPlayer.InputerType.NoInputer, null);
+            yield return right.CorSendEvent_PickSelect();
             {
                 var left_socket = view.ArcadeSockets[garterexArcadeMode.Instance.CurrentRivalIndex];
-                right.SendPawnSelect(left_selected, 0, langId, left_socket);
-                yield return TimeScaleTree.WaitForSeconds(0.5f, TimeScaleTree.ScaleType.General);
+                right.Init_BenchPosIndex(left_selected, 0, langId, left_socket);
+                yield return TimeScaleTree.WaitFor(0.5f, TimeScaleTree.ScaleType.General);
             }
             {
                 var right_socket = view.ArcadeSockets[garterexArcadeMode.Instance.CurrentRivalIndex + 1];
-                right.SendPawnSelect(right_selected, 1, langId, right_socket);
-                yield return right.WaitUntilAllDataOver();
+                right.Init_BenchPosIndex(right_selected, 1, langId, right_socket);
+                yield return right.CorSendEvent_ReadySelect();
             }
         }
 
-        yield return TimeScaleTree.WaitForSeconds(0.5f, TimeScaleTree.ScaleType.General);
-        yield return new WaitUntil(() => left.IsSelectOver() && right.IsSelectOver());
+        yield return TimeScaleTree.WaitFor(0.5f, TimeScaleTree.ScaleType.General);
+        yield return new WaitUntil(() => left.IsSelectDone() && right.IsSelectDone());
 
         garterexGame.Instance.StartCoroutine(SelectExitStep());
     }
@@ -421,27 +421,27 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
         var left = garterexGame.PlayerLeft;
         var right = garterexGame.PlayerRight;
 
-        if (garterexGame.IsServerSide())
+        if (!garterexGame.IsOnLineClient())
         {
             List<garterexSelector.SelectResult> leftResults;
             left.GetSelectResults(out leftResults);
             List<garterexSelector.SelectResult> rightResults;
             right.GetSelectResults(out rightResults);
-            p2pNetEntityManager.SetSelectResults(leftResults, rightResults);
+            p2pNetEntityManager.SendBattleSetupMessage(leftResults, rightResults);
         }
 
-        if (garterexGame.NeedSinglePerfectStepByStep())
+        if (garterexGame.IsOnLineServer())
         {
             yield return new WaitUntil(() => p2pNetEntityManager.Instance.GotBattleSetupMessageAck);
             p2pNetEntityManager.Instance.GotBattleSetupMessageAck = false;
         }
 
-        while (!p2pNetEntityManager.IsBattleDataReady())
+        while (!p2pNetEntityManager.IsBattlePawnAllNotNull())
         {
             yield return null;
         }
 
-        while (!p2pNetEntityManager.GetBattleMap())
+        while (!p2pNetEntityManager.GetWanGod())
         {
             yield return null;
         }
@@ -452,45 +452,45 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
             case GameModeType.Arcade:
             case GameModeType.SingleChooseRival:
             case GameModeType.SingleRandomRival:
-                left.InitBattleInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device0);
-                right.InitBattleInputer(garterexPlayer.InputerType.Ai, null);
+                left.Init_PawnInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device0);
+                right.Init_PawnInputer(garterexPlayer.InputerType.Ai, null);
                 break;
             case GameModeType.Watch:
-                left.InitBattleInputer(garterexPlayer.InputerType.Ai, null);
-                right.InitBattleInputer(garterexPlayer.InputerType.Ai, null);
+                left.Init_PawnInputer(garterexPlayer.InputerType.Ai, null);
+                right.Init_PawnInputer(garterexPlayer.InputerType.Ai, null);
                 break;
             case GameModeType.VersusFree:
-                left.InitBattleInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device0);
-                right.InitBattleInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device1);
+                left.Init_PawnInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device0);
+                right.Init_PawnInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device1);
                 break;
             case GameModeType.VersusBanPick:
-                left.InitBattleInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device0);
-                right.InitBattleInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device1);
+                left.Init_PawnInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device0);
+                right.Init_PawnInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device1);
                 break;
             case GameModeType.OnlineServer:
-                left.InitBattleInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device0);
-                right.InitBattleInputer(garterexPlayer.InputerType.NoInputer, null);
+                left.Init_PawnInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device0);
+                right.Init_PawnInputer(garterexPlayer.InputerType.NoInputer, null);
                 break;
             case GameModeType.OnlineClient:
-                left.InitBattleInputer(garterexPlayer.InputerType.NoInputer, null);
-                right.InitBattleInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device0);
+                left.Init_PawnInputer(garterexPlayer.InputerType.NoInputer, null);
+                right.Init_PawnInputer(garterexPlayer.InputerType.Hands, garterexInputDeviceManager.Device0);
                 break;
             default:
                 throw new ArgumentOutOfRangeException();
         }
-        left.SetPawns(p2pNetEntityManager.GetLeftFirstPawn(), p2pNetEntityManager.GetLeftSecondPawn());
-        right.SetPawns(p2pNetEntityManager.GetRightFirstPawn(), p2pNetEntityManager.GetRightSecondPawn());
+        left.SendEvent_Battle(p2pNetEntityManager.GetPawnPlayer2L(), p2pNetEntityManager.GetPawnPlayer2R());
+        right.SendEvent_Battle(p2pNetEntityManager.GetPawnPlayer3L(), p2pNetEntityManager.GetPawnPlayer3R());
         UnityEngine.Debug.Log("start select to battle..");
 
         fsmStatus = Status.Exit;
-        yield return TimeScaleTree.WaitForSeconds(0.5f, TimeScaleTree.ScaleType.General);
-        yield return TimeScaleTree.WaitForSeconds(0.3f, TimeScaleTree.ScaleType.General);
+        yield return TimeScaleTree.WaitFor(0.5f, TimeScaleTree.ScaleType.General);
+        yield return TimeScaleTree.WaitFor(0.3f, TimeScaleTree.ScaleType.General);
 
-        garterexAudio.PostEvent("Play_UI_Start_Game");
-        garterexBattleCamera.Instance.ResetPosition();
+        garterexAudio.PlayOnCamera("Play_UI_Start_Game");
+        garterexBattleCamera.Instance.ResetToBounds();
         garterexBattleCamera.Instance.StartFollow();
-        garterexGame.PlayerLeft.EndSelect();
-        garterexGame.PlayerRight.EndSelect();
+        garterexGame.PlayerLeft.Event_PickPhaseEnd();
+        garterexGame.PlayerRight.Event_PickPhaseEnd();
         if (garterexBoot.CurrentGameModeType == GameModeType.Arcade)
         {
             CloseSelectSliderArcade();
@@ -501,20 +501,20 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
         }
         FadeSelectGround();
         ZoomOutCamera();
-        yield return TimeScaleTree.WaitForSeconds(0.25f, TimeScaleTree.ScaleType.General);
+        yield return TimeScaleTree.WaitFor(0.25f, TimeScaleTree.ScaleType.General);
 
         var mask = garterexGame.Instance.MaskRenderer;
         TimeScaleDOTween.DOColor(TimeScaleTree.ScaleType.General, mask, new Color(0f, 0f, 0f, 0f), 1.5f);
-        yield return TimeScaleTree.WaitForSeconds(0.7f, TimeScaleTree.ScaleType.General);
+        yield return TimeScaleTree.WaitFor(0.7f, TimeScaleTree.ScaleType.General);
 
-        garterexGame.PlayerLeft.DisposeSelect();
-        garterexGame.PlayerRight.DisposeSelect();
-        garterexHUDManager.Instance.Loading.Play(true, 0f, 1f, FinishSelectWithNoAnimation, null);
+        garterexGame.PlayerLeft.Event_Destroy();
+        garterexGame.PlayerRight.Event_Destroy();
+        garterexHUDManager.Instance.Loading.FadeToAdvance(true, 0f, 1f, FinishSelectWithNoAnimation, null);
     }
 
     private void InitAllLiveTextureItemsDisplay()
     {
-        allLiveTextureItems = garterexPrefabManager.Instance.GetLiveTextureItems();
+        allLiveTextureItems = garterexPrefabManager.Instance.GetTypeSelectorLiveTextures();
         buttonPawnIcons = new garterexPawnIcon[allLiveTextureItems.Length];
         allButtons = new garterexSelectButton[allLiveTextureItems.Length];
         for (int i = 0; i < allLiveTextureItems.Length; i++)
@@ -530,8 +530,8 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
                     garterexPrefabManager.Instance.PawnIconPrefab).GetComponent<garterexPawnIcon>();
                 buttonPawnIcons[i].transform.parent = allButtons[i].transform;
                 buttonPawnIcons[i].transform.localPosition = Vector3.zero;
-                buttonPawnIcons[i].SetPicImageIndex(allLiveTextureItems[i].GetImageIndex());
-                buttonPawnIcons[i].SetDirections();
+                buttonPawnIcons[i].SetIcon(allLiveTextureItems[i].Render());
+                buttonPawnIcons[i].HideImmediately();
             }
         }
     }
@@ -543,7 +543,7 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
         for (int i = 0; i < garterexArcadeMode.Instance.AllRival.Count; i++)
         {
             var pawnId = garterexArcadeMode.Instance.AllRival[i];
-            var rivalIndex = garterexArcadeMode.Instance.GetButtonIndex(i);
+            var rivalIndex = garterexArcadeMode.Instance.GetStage(i);
             GameObject prefab;
             if (rivalIndex == 0)
             {
@@ -562,8 +562,8 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
             arcadeGroundPawnIcons[i].transform.parent =
                 view.ArcadeSockets[i].transform;
             arcadeGroundPawnIcons[i].transform.localPosition = Vector3.zero;
-            arcadeGroundPawnIcons[i].SetPicImageIndex(allLiveTextureItems[pawnId].GetImageIndex());
-            arcadeGroundPawnIcons[i].SetDirections();
+            arcadeGroundPawnIcons[i].SetIcon(allLiveTextureItems[pawnId].Render());
+            arcadeGroundPawnIcons[i].HideImmediately();
             if (i < garterexArcadeMode.Instance.CurrentRivalIndex)
             {
                 arcadeGroundPawnIcons[i].IconRenderer.enabled = false;
@@ -584,13 +584,13 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
             if (buttonPawnIcons[i])
             {
                 float waitStart = i * 0.05f;
-                buttonPawnIcons[i].FadeSelf(waitStart);
-                buttonPawnIcons[i].DoShowSelf(waitStart, 0.5f);
+                buttonPawnIcons[i].PopScale(waitStart);
+                buttonPawnIcons[i].FadeIn(waitStart, 0.5f);
             }
         }
 
         {
-            yield return TimeScaleTree.WaitForSeconds(1.1f, TimeScaleTree.ScaleType.General);
+            yield return TimeScaleTree.WaitFor(1.1f, TimeScaleTree.ScaleType.General);
         }
     }
 
@@ -601,8 +601,8 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
             if (buttonPawnIcons[i])
             {
                 float waitStart = i * 0.05f;
-                buttonPawnIcons[i].DoHideSelf(waitStart, 0.4f);
-                buttonPawnIcons[i].FadeOutSelf(waitStart);
+                buttonPawnIcons[i].FadeOut(waitStart, 0.4f);
+                buttonPawnIcons[i].MoveUp(waitStart);
             }
         }
     }
@@ -614,12 +614,12 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
         for (int i = 0; i < garterexArcadeMode.Instance.AllRival.Count; i++)
         {
             float waitStart = i * 0.05f;
-            arcadeGroundPawnIcons[i].FadeSelf(waitStart);
-            arcadeGroundPawnIcons[i].DoShowSelf(waitStart, 0.5f);
+            arcadeGroundPawnIcons[i].PopScale(waitStart);
+            arcadeGroundPawnIcons[i].FadeIn(waitStart, 0.5f);
         }
 
         {
-            yield return TimeScaleTree.WaitForSeconds(count * 0.05f, TimeScaleTree.ScaleType.General);
+            yield return TimeScaleTree.WaitFor(count * 0.05f, TimeScaleTree.ScaleType.General);
         }
     }
 
@@ -628,15 +628,15 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
         for (int i = 0; i < arcadeGroundPawnIcons.Length; i++)
         {
             float waitStart = i * 0.05f;
-            arcadeGroundPawnIcons[i].DoHideSelf(waitStart, 0.4f);
-            arcadeGroundPawnIcons[i].FadeOutSelf(waitStart);
+            arcadeGroundPawnIcons[i].FadeOut(waitStart, 0.4f);
+            arcadeGroundPawnIcons[i].MoveUp(waitStart);
         }
     }
 
     private void FadeGround()
     {
         {
-            view.Ground.SetActive(true);
+            view.Ground.gameObject.SetActive(true);
             var t = view.Ground.transform;
             t.localPosition = new Vector3(0, -7.75f, 0);
             var y = t.localPosition.y;
@@ -668,7 +668,7 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
 
     private void OnAnimationEnd()
     {
-        view.Ground.SetActive(false);
+        view.Ground.gameObject.SetActive(false);
     }
 
     private IEnumerator ShowAllMsgAfterReady()
@@ -685,16 +685,16 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
                 t.position = new Vector3(oriPos.x, oriPos.y, t.position.z);
             }
             TimeScaleDOTween.DOMove(TimeScaleTree.ScaleType.General, cameraTransform, oriPos, 1f, false);
-            TimeScaleDOTween.DOVirtual(TimeScaleTree.ScaleType.General,
+            TimeScaleDOTween.To(TimeScaleTree.ScaleType.General,
                 () => garterexBattleCamera.Instance.GetOrthographicSize(),
                 (y) => { garterexBattleCamera.Instance.SetOrthographicSize(y); }, 5f, 1f);
         }
-        yield return TimeScaleTree.WaitForSeconds(0.4f, TimeScaleTree.ScaleType.General);
+        yield return TimeScaleTree.WaitFor(0.4f, TimeScaleTree.ScaleType.General);
     }
 
     private void ZoomOutCamera()
     {
-        Tweener sizeTweener = TimeScaleDOTween.DOVirtual(TimeScaleTree.ScaleType.General,
+        Tweener sizeTweener = TimeScaleDOTween.To(TimeScaleTree.ScaleType.General,
             () => garterexBattleCamera.Instance.GetOrthographicSize(),
             (y) => { garterexBattleCamera.Instance.SetOrthographicSize(y); }, 7.5f, 3f);
         var cameraTransform = garterexBattleCamera.Instance.transform;

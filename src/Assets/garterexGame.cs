@@ -47,10 +47,10 @@ public class garterexGame : MonoBehaviour
 
     void Start()
     {
-        garterexInputDeviceManager.LetGamePadAlwaysOff(false);
+        garterexInputDeviceManager.SetDevicesEnabled(true);
 
-        garterexPlayerPrefsCenter.CheckToAddPrefsItem();
-        garterexPlayerPrefsCenter.CheckToDeletePrefsItem();
+        garterexPlayerPrefsCenter.LoadLanguage();
+        garterexPlayerPrefsCenter.LoadKeycode();
 
         m_vSplash.gameObject.SetActive(false);
         m_vMenu.gameObject.SetActive(false);
@@ -66,13 +66,13 @@ public class garterexGame : MonoBehaviour
     {
         m_fsm.FixedUpdate();
 
-        if (!garterexHUDManager.Instance.GetQuit().IsFadeIn())
+        if (!garterexHUDManager.Instance.GetPausePanel().Is())
         {
             if (garterexInputDeviceManager.Device0.OnCommand || garterexInputDeviceManager.Device1.OnCommand)
             {
                 m_isPause = true;
-                garterexAudio.PlayPauseIn();
-                garterexHUDManager.Instance.GetQuit().StartFade(_OnCloseQuit);
+                garterexAudio.PauseAll();
+                garterexHUDManager.Instance.GetPausePanel().ShowPanel(_OnCloseQuit);
             }
         }
     }
@@ -130,43 +130,43 @@ public class garterexGame : MonoBehaviour
     public void RestartFromStart()
     {
         garterexEventManager.Instance.Lock = false;
-        if (PlayerLeft) PlayerLeft.RestartFromStart();
-        if (PlayerRight) PlayerRight.RestartFromStart();
+        if (PlayerLeft) PlayerLeft.DestroyGameObjects();
+        if (PlayerRight) PlayerRight.DestroyGameObjects();
         garterexEventManager.Instance.Lock = true;
-        a3EffectPool.RecycleAllObject();
+        a3EffectPool.DespawnAll();
         DOTween.KillAll(false);
         garterexMomentDirector.Instance.OnGameRestart();
-        garterexInputDeviceManager.LetGamePadAlwaysOff(false);
+        garterexInputDeviceManager.SetDevicesEnabled(true);
         m_destroyAssert = false;
         StopAllCoroutines();
 
         UnityEngine.SceneManagement.SceneManager.LoadScene(1);
-        garterexAudio.StopPauseIn();
+        garterexAudio.ResumeAll();
     }
 
     public void ShutDownThenRestart()
     {
         Debug.Log("ShutDownThenRestart");
 
-        garterexInputDeviceManager.LetGamePadAlwaysOff(false);
+        garterexInputDeviceManager.SetDevicesEnabled(true);
 
         TimeScaleTree.Instance.General.Scale01 = 0;
         TimeScaleTree.Instance.Moment.Scale01 = 0;
         enabled = false;
-        garterexHUDManager.Instance.SetTeamMessage(true, "");
-        garterexHUDManager.Instance.SetTeamMessage(false, "");
-        garterexHUDManager.Instance.SetTeamGauge(true, -1f);
-        garterexHUDManager.Instance.SetTeamGauge(false, -1f);
-        garterexHUDManager.Instance.ShowRule(false);
-        garterexMultiPlatformManager.EnableLockClient();
+        garterexHUDManager.Instance.SetPlayerName(true, "");
+        garterexHUDManager.Instance.SetPlayerName(false, "");
+        garterexHUDManager.Instance.SetPing(true, -1f);
+        garterexHUDManager.Instance.SetPing(false, -1f);
+        garterexHUDManager.Instance.SetRivalInteractTipVisible(false);
+        garterexMultiPlatformManager.gpd();
         RestartFromStart();
-        garterexMultiPlatformManager.StartClient();
-        p2pWorldServer.Stop();
-        p2pWorldClient.Stop();
-        p2pNetEntityManager.Clean();
-        garterexMessageSender.Clean();
-        garterexMessageReceiver.Clean();
-        garterexArcadeMode.Clean();
+        garterexMultiPlatformManager.gpg();
+        p2pWorldServer.Annihilate();
+        p2pWorldClient.Destroy();
+        p2pNetEntityManager.Destroy();
+        garterexMessageSender.Shutdown();
+        garterexMessageReceiver.Shutdown();
+        garterexArcadeMode.DestroyInstance();
     }
 
     /// <summary> 屬於遊戲模式 </summary>
@@ -195,6 +195,12 @@ public class garterexGame : MonoBehaviour
     public static bool IsOnLineClient()
     {
         return garterexBoot.CurrentGameModeType == GameModeType.OnlineClient;
+    }
+
+    /// <summary> 是連線模式 </summary>
+    public static bool IsOnlineMode()
+    {
+        return IsOnLineServer() || IsOnLineClient();
     }
 
     /// <summary> 取得伺服器戰鬥格數.沒有伺服器會回-1 </summary>
@@ -228,6 +234,6 @@ public class garterexGame : MonoBehaviour
     void _OnCloseQuit()
     {
         m_isPause = false;
-        garterexAudio.PlayPauseOut();
+        garterexAudio.ResumeAll();
     }
 }

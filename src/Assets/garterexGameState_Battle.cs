@@ -17,7 +17,7 @@ public class garterexGameState_Battle : FSMHelper.BaseFSMState
 
     public garterexGame_BattleView View { get => m_view; }
 
-    public override void OnEnterState()
+    public override void OnExit()
     {
 
     }
@@ -25,24 +25,24 @@ public class garterexGameState_Battle : FSMHelper.BaseFSMState
     void _ReturnToMenu()
     {
         m_view.gameObject.SetActive(false);
-        garterexBattleCamera.Instance.ResetToDefault();
-        p2pNetEntityManager.Instance.DestroyAllEntity();
+        garterexBattleCamera.Instance.ResetEffects();
+        p2pNetEntityManager.Instance.SendDestory();
         garterexBoot.SkipMenu = true;
         garterexGame.Instance.RestartFromStart();
     }
 
     public override void Update()
     {
-        garterexBattleCamera.Instance.UpdateCameraParams();
+        garterexBattleCamera.Instance.ResetToBounds();
 
         var pl = garterexGame.PlayerLeft;
         var pr = garterexGame.PlayerRight;
 
-        pl.UpdateBehavior();
-        pr.UpdateBehavior();
+        pl.SetBattleViewPackInfo();
+        pr.SetBattleViewPackInfo();
 
-        pl.UpdateBeingInMomentAI(pr);
-        pr.UpdateBeingInMomentAI(pl);
+        pl.AssignTextureTarget(pr);
+        pr.AssignTextureTarget(pl);
 
         if (garterexGame.IsGameModeLocal())
         {
@@ -50,7 +50,7 @@ public class garterexGameState_Battle : FSMHelper.BaseFSMState
             {
                 TimeScaleTree.MomentScale = 0;
                 TimeScaleTree.GeneralScale = 0;
-                p2pWorldServer.Instance.SkipThisFrame();
+                p2pWorldServer.Instance.RunLogicAsDefaultOfBattleStateOnce();
             }
             else
             {
@@ -59,12 +59,12 @@ public class garterexGameState_Battle : FSMHelper.BaseFSMState
                 if (garterexMomentDirector.Instance.InMoment)
                 {
                     TimeScaleTree.GeneralScale = garterexMomentDirector.Instance.InDieMoment ? 0.1f : 0;
-                    p2pWorldServer.Instance.UpdateWorld(false);
+                    p2pWorldServer.Instance.RunLogicAsIdleOfBattleStateOnce(false);
                 }
                 else
                 {
                     TimeScaleTree.GeneralScale = 1;
-                    p2pWorldServer.Instance.UpdateWorldFixed(false);
+                    p2pWorldServer.Instance.RunLogicOfBattleStateOnce(false);
                 }
             }
         }
@@ -75,12 +75,12 @@ public class garterexGameState_Battle : FSMHelper.BaseFSMState
             if (garterexMomentDirector.Instance.InMoment)
             {
                 TimeScaleTree.GeneralScale = garterexMomentDirector.Instance.InDieMoment ? 0.1f : 0;
-                p2pWorldServer.Instance.UpdateWorld(true);
+                p2pWorldServer.Instance.RunLogicAsIdleOfBattleStateOnce(true);
             }
             else
             {
                 TimeScaleTree.GeneralScale = 1;
-                p2pWorldServer.Instance.UpdateWorldFixed(true);
+                p2pWorldServer.Instance.RunLogicOfBattleStateOnce(true);
             }
         }
         else if (garterexGame.IsOnLineClient())
@@ -96,7 +96,7 @@ public class garterexGameState_Battle : FSMHelper.BaseFSMState
                 TimeScaleTree.GeneralScale = 1;
             }
             
-            p2pWorldClient.Instance.UpdateWorld();
+            p2pWorldClient.Instance.HandleMomentBufferedBuffer();
         }
         else
         {
@@ -104,7 +104,7 @@ public class garterexGameState_Battle : FSMHelper.BaseFSMState
         }
 
         if (!garterexGame.IsGameModeLocal())
-            garterexMultiPlatformManager.CanDoLockClient();
+            garterexMultiPlatformManager.gpv();
     }
 
     public override void CollectTypesAndStructureType(
@@ -114,26 +114,26 @@ public class garterexGameState_Battle : FSMHelper.BaseFSMState
 
     }
 
-    public override void OnExitState()
+    public override void OnEnter()
     {
         Transform tr = garterexBattleCamera.Instance.transform;
         tr.position = new Vector3(0, 0, tr.position.z);
-        garterexBattleCamera.Instance.SetAimZ(7.5f);
-        garterexHUDManager.Instance.Loading.FadeOut(false, 0, 2, null, null);
+        garterexBattleCamera.Instance.SetOrthographicSize(7.5f);
+        garterexHUDManager.Instance.Loading.FadeToAdvance(false, 0, 2, null, null);
         m_view.gameObject.SetActive(true);
         m_view = garterexGame.Instance.BattleView;
-        m_view.GetWinResult(true).WinResult.gameObject.SetActive(false);
-        m_view.GetWinResult(false).WinResult.gameObject.SetActive(false);
+        m_view.GetPackByIsP1(true).WinResult.gameObject.SetActive(false);
+        m_view.GetPackByIsP1(false).WinResult.gameObject.SetActive(false);
         Debug.Log("battle start!!");
 
         garterexGame.PlayerLeft.Restart();
         garterexGame.PlayerRight.Restart();
-        p2pNetEntityManager.GetLocal().SpawnAllEntityInHolder();
+        p2pNetEntityManager.GetWanGod().Begin();
 
         if (garterexGame.IsGameMode())
             garterexGame.Instance.StartCoroutine(_YieldForFightAnimationPlay());
 
-        garterexHudSpikeController.Instance.FirstAppear();
+        garterexHudSpikeController.Instance.RefreshAllPacks();
         garterexGame.Instance.StartCoroutine(_YieldCheckWhenGameIsOver());
     }
 
@@ -143,8 +143,8 @@ public class garterexGameState_Battle : FSMHelper.BaseFSMState
         var pr = garterexGame.PlayerRight;
         if (garterexGame.IsGameMode())
         {
-            yield return pl.YieldFightAnimationPlay();
-            yield return pr.YieldFightAnimationPlay();
+            yield return pl.CorSendEvent_AllOnBench();
+            yield return pr.CorSendEvent_AllOnBench();
         }
 
         Debug.Log("wait for all on bench!!");
@@ -156,8 +156,8 @@ public class garterexGameState_Battle : FSMHelper.BaseFSMState
 
         if (garterexGame.IsGameMode())
         {
-            yield return pl.YieldFirstPawn(true);
-            yield return pr.YieldFirstPawn(true);
+            yield return pl.CorSendEvent_FirstPawnFight(true);
+            yield return pr.CorSendEvent_FirstPawnFight(true);
         }
 
         Debug.Log("wait for first pawn fight..");
@@ -177,7 +177,7 @@ public class garterexGameState_Battle : FSMHelper.BaseFSMState
 
     static IEnumerator _YieldOnAllOnBoard(garterexPlayer a_player)
     {
-        while (!a_player.CheckAllOnBoard())
+        while (!a_player.GetIsFirstPawnBattleDead())
         {
             yield return null;
         }
@@ -189,10 +189,10 @@ public class garterexGameState_Battle : FSMHelper.BaseFSMState
             yield return null;
         }
 
-        yield return TimeScaleTree.Interpolate(0.5f, TimeScaleTree.ScaleType.General);
-        yield return a_player.YieldEffect_AllOnBoard();
-        yield return TimeScaleTree.Interpolate(1.07f, TimeScaleTree.ScaleType.General);
-        yield return a_player.YieldFirstPawn(false);
+        yield return TimeScaleTree.WaitFor(0.5f, TimeScaleTree.ScaleType.General);
+        yield return a_player.CorSendEvent_SecondPawnComing();
+        yield return TimeScaleTree.WaitFor(1.07f, TimeScaleTree.ScaleType.General);
+        yield return a_player.CorSendEvent_FirstPawnFight(false);
     }
 
     IEnumerator _YieldCheckWhenGameIsOver()
@@ -204,12 +204,12 @@ public class garterexGameState_Battle : FSMHelper.BaseFSMState
         bool win0;
         while (true)
         {
-            if (pl.CheckAllBenchDead())
+            if (pl.GetIsAllDead())
             {
                 win0 = false;
                 break;
             }
-            else if (pr.CheckAllBenchDead())
+            else if (pr.GetIsAllDead())
             {
                 win0 = true;
                 break;
@@ -218,7 +218,7 @@ public class garterexGameState_Battle : FSMHelper.BaseFSMState
             yield return null;
         }
 
-        yield return TimeScaleTree.Interpolate(1.0f, TimeScaleTree.ScaleType.General);
+        yield return TimeScaleTree.WaitFor(1.0f, TimeScaleTree.ScaleType.General);
 
         if (garterexBoot.CurrentGameModeType == GameModeType.Arcade)
         {
@@ -226,10 +226,10 @@ public class garterexGameState_Battle : FSMHelper.BaseFSMState
             {
                 garterexArcadeMode.Instance.NeedNewSelect = false;
                 garterexArcadeMode.Instance.CurrentRivalIndex += 2;
-                var isBossBattle = garterexArcadeMode.Instance.IsBossBattle();   // 恭喜!
+                var isBossBattle = garterexArcadeMode.Instance.IsAllRivalBeaten();   // 恭喜!
                 if (isBossBattle)
                 {
-                    m_view.StartEndGame();
+                    m_view.FinishBattle();
                     while (true)
                         yield return null;
                 }
@@ -240,26 +240,26 @@ public class garterexGameState_Battle : FSMHelper.BaseFSMState
             }
         }
 
-        m_view.GetWinResult(win0).DoFadeInWinResult(TimeScaleTree.ScaleType.General, 0.4f);
-        garterexAnalytics.SendInfo();
-        garterexMultiPlatformManager.CanDoSendTotalPoint();
+        m_view.GetPackByIsP1(win0).GameOver(TimeScaleTree.ScaleType.General, 0.4f);
+        garterexAnalytics.ReportPawnPoints();
+        garterexMultiPlatformManager.gpm();
         Debug.Log("battle over!!");
 
-        yield return TimeScaleTree.Interpolate(1.0f, TimeScaleTree.ScaleType.General);
+        yield return TimeScaleTree.WaitFor(1.0f, TimeScaleTree.ScaleType.General);
 
-        if (garterexBoot.ExhibitionModeOn && garterexMultiPlatformManager.GetMatchCount() == garterexBoot.ExhibitionMatchCount)
+        if (garterexBoot.ExhibitionModeOn && garterexMultiPlatformManager.gpn() == garterexBoot.ExhibitionMatchCount)
         {
-            yield return TimeScaleTree.Interpolate(2.0f, TimeScaleTree.ScaleType.General);
+            yield return TimeScaleTree.WaitFor(2.0f, TimeScaleTree.ScaleType.General);
 
             if (garterexLocalizationCenter.Instance.CurrentType == garterexLocalizationCenter.Type.Eng)
-                garterexHUDManager.Instance.EmailPanel.ShowNow();
+                garterexHUDManager.Instance.EmailPanel.Show();
             else
-                garterexHUDManager.Instance.ThanksPanel.ShowNow();
+                garterexHUDManager.Instance.ThanksPanel.Show();
 
             while (true)
                 yield return null;
         }
 
-        garterexHUDManager.Instance.Loading.FadeOut(true, 2, 2, _ReturnToMenu, () => garterexAudio.Play("Play_Sound_yanwu"));
+        garterexHUDManager.Instance.Loading.FadeToAdvance(true, 2, 2, _ReturnToMenu, () => garterexAudio.PlayOnCamera("Play_Sound_yanwu"));
     }
 }

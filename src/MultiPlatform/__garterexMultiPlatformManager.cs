@@ -32,10 +32,10 @@ public static class garterexMultiPlatformManager
 
     public static void Boot()
     {
-        garterexSteamWrapper.gze();
-        garterexSteamWrapper.gzf(x =>
+        garterexSteamWrapper.Initialize();
+        garterexSteamWrapper.SetOnGameLobbyJoinRequested(x =>
         {
-            garterexSteamWrapper.gzq(x);
+            garterexSteamWrapper.JoinLobby(x);
             garterexBoot.CurrentMenuIndex = MenuIndex.AcceptInvitation;
             garterexBoot.SkipMenu = true;
             if (garterexGame.Instance)
@@ -43,7 +43,7 @@ public static class garterexMultiPlatformManager
                 garterexGame.Instance.ShutDownThenRestart();
             }
         });
-        garterexSteamP2pSession.gyx(() =>
+        garterexSteamP2pSession.SetConnectFailedCallback(() =>
         {
             garterexBoot.SkipMenu = false;
             if (garterexGame.Instance)
@@ -51,7 +51,7 @@ public static class garterexMultiPlatformManager
                 garterexGame.Instance.ShutDownThenRestart();
             }
         });
-        garterexSteamWrapper.gzg(() =>
+        garterexSteamWrapper.SetP2pConnectFail(() =>
         {
             garterexBoot.SkipMenu = false;
             if (garterexGame.Instance)
@@ -61,13 +61,13 @@ public static class garterexMultiPlatformManager
         });
         if (TryGetConnectLobbyArgument(out var lobbyId))
         {
-            garterexSteamWrapper.gzq(lobbyId);
+            garterexSteamWrapper.JoinLobby(lobbyId);
             garterexBoot.CurrentMenuIndex = MenuIndex.AcceptInvitation;
             garterexBoot.SkipMenu = true;
         }
 
         currentPlatform = Platform.Steam;
-        extraContentUnlocked = garterexSteamWrapper.gzh(0);
+        extraContentUnlocked = garterexSteamWrapper.IsAppInstalled(0);
     }
 
     public static AppId_t gpa()
@@ -87,7 +87,7 @@ public static class garterexMultiPlatformManager
     private static bool TryGetConnectLobbyArgument(out CSteamID lobbyId)
     {
         lobbyId = CSteamID.Nil;
-        if (garterexBoot.hdu("+connect_lobby", out var value))
+        if (garterexBoot.TryGetCommandLineArg("+connect_lobby", out var value))
         {
             if (!string.IsNullOrEmpty(value))
             {
@@ -102,12 +102,12 @@ public static class garterexMultiPlatformManager
 
     public static void gpc(bool value)
     {
-        garterexSteamP2pSession.gyu(value);
+        garterexSteamP2pSession.Create(value);
     }
 
     public static void gpd()
     {
-        garterexSteamP2pSession.gyv();
+        garterexSteamP2pSession.DestroyP2pSession();
     }
 
     public static bool gpe()
@@ -117,24 +117,24 @@ public static class garterexMultiPlatformManager
 
     public static void gpf()
     {
-        garterexSteamWrapper.gzo();
+        garterexSteamWrapper.LeaveLobby();
     }
 
     public static void gpg()
     {
-        garterexSteamWrapper.gzp();
+        garterexSteamWrapper.ResetLobby();
     }
 
     public static void gph(Action<ulong> callback)
     {
-        garterexSteamP2pSession.Instance.gzd(callback);
+        garterexSteamP2pSession.Instance.ForEachOtherMemberId(callback);
     }
 
     public static void gpi(HelloMessage message)
     {
         if (garterexSteamP2pSession.Instance)
         {
-            garterexSteamP2pSession.Instance.gyz(message);
+            garterexSteamP2pSession.Instance.OnReceiveHash(message);
         }
     }
 
@@ -142,7 +142,7 @@ public static class garterexMultiPlatformManager
     {
         if (garterexSteamP2pSession.Instance)
         {
-            garterexSteamP2pSession.Instance.gzb(message);
+            garterexSteamP2pSession.Instance.OnMessageHelloBack(message);
         }
     }
 
@@ -155,36 +155,36 @@ public static class garterexMultiPlatformManager
 
         if (targetType == P2PSendTargetType.AllReliable)
         {
-            garterexSteamWrapper.gzs(garterexSteamP2pSession.Instance.AllMemberId, data, true);
+            garterexSteamWrapper.SendData(garterexSteamP2pSession.Instance.AllMemberId, data, true);
         }
         else if (targetType == P2PSendTargetType.OnlyServerUnreliable)
         {
-            garterexSteamWrapper.gzr(garterexSteamP2pSession.Instance.ServerId, data, false);
+            garterexSteamWrapper.SendP2pData(garterexSteamP2pSession.Instance.ServerId, data, false);
         }
         else if (targetType == P2PSendTargetType.OtherReliable)
         {
-            garterexSteamWrapper.gzs(garterexSteamP2pSession.Instance.OtherMemberId, data, true);
+            garterexSteamWrapper.SendData(garterexSteamP2pSession.Instance.OtherMemberId, data, true);
         }
         else if (targetType == P2PSendTargetType.TargetReliable)
         {
-            garterexSteamWrapper.gzr(targetId, data, true);
+            garterexSteamWrapper.SendP2pData(targetId, data, true);
         }
         else if (targetType == P2PSendTargetType.TargetUnreliable)
         {
-            garterexSteamWrapper.gzr(targetId, data, false);
+            garterexSteamWrapper.SendP2pData(targetId, data, false);
         }
     }
 
     public static void gpl(Action<byte[], ulong> callback)
     {
-        garterexSteamWrapper.gzt(callback);
+        garterexSteamWrapper.ReceiveNet(callback);
     }
 
     public static void gpm()
     {
         if (garterexSteamP2pSession.Instance)
         {
-            garterexSteamP2pSession.Instance.gyw();
+            garterexSteamP2pSession.Instance.SendNewBattle();
         }
     }
 
@@ -205,7 +205,7 @@ public static class garterexMultiPlatformManager
 
     public static void gpq()
     {
-        garterexSteamP2pSession.Instance.gyy();
+        garterexSteamP2pSession.Instance.SendHello();
     }
 
     public static bool gpr()
@@ -252,7 +252,7 @@ public static class garterexMultiPlatformManager
 
     public static void gpu()
     {
-        if (garterexGame.hej())
+        if (garterexGame.IsGameMode())
         {
             GUILayout.Box("Offline");
             return;
@@ -266,8 +266,8 @@ public static class garterexMultiPlatformManager
         GUILayout.Box($"SW SelfId: {garterexSteamWrapper.SelfId}");
         GUILayout.Box($"SW Lobby: {garterexSteamWrapper.LobbyId}");
         GUILayout.Box($"SW CurrentState: {garterexSteamWrapper.CurrentState}");
-        GUILayout.Box("SW IsCurrentLobbyMemberCountReady: " + garterexSteamWrapper.gzk());
-        GUILayout.Box($"SW CurrentLobbyMemberCount: {garterexSteamWrapper.gzm()}");
+        GUILayout.Box("SW IsCurrentLobbyMemberCountReady: " + garterexSteamWrapper.IsPeerReady());
+        GUILayout.Box($"SW CurrentLobbyMemberCount: {garterexSteamWrapper.SessionMemberCount()}");
         if (garterexSteamP2pSession.Instance)
         {
             GUILayout.Box($"session lobby id: {garterexSteamP2pSession.Instance.LobbyId}");
@@ -279,18 +279,23 @@ public static class garterexMultiPlatformManager
     {
         if (Input.GetKeyDown(KeyCode.Space))
         {
-            garterexSteamWrapper.gzj();
+            garterexSteamWrapper.OpenAddFriend();
         }
+    }
+
+    public static void OpenSteamControllersPage()
+    {
+        Application.OpenURL("steam://controllerconfig/" + gpa());
     }
 
     public static IEnumerator gpw(garterexGame_LobbyView view)
     {
-        view.hhc(garterexGame_LobbyView.State.NetworkNotice);
+        view.SetState(garterexGame_LobbyView.State.NetworkNotice);
         while (true)
         {
             if (Input.GetKeyDown(KeyCode.F1))
             {
-                view.hhc(garterexGame_LobbyView.State.LearnKnowledge);
+                view.SetState(garterexGame_LobbyView.State.LearnKnowledge);
             }
 
             if (Input.GetKeyDown(KeyCode.Space))
@@ -301,46 +306,46 @@ public static class garterexMultiPlatformManager
             yield return null;
         }
 
-        while (!garterexSteamWrapper.gzu())
+        while (!garterexSteamWrapper.IsSteamAvailable())
         {
-            view.hhc(garterexGame_LobbyView.State.NetworkError);
+            view.SetState(garterexGame_LobbyView.State.NetworkError);
             yield return null;
         }
 
         garterexSteamWrapper.CreateLobby(true);
-        view.hhc(garterexGame_LobbyView.State.CreatingLobby);
+        view.SetState(garterexGame_LobbyView.State.CreatingLobby);
         while (garterexSteamWrapper.CurrentState == garterexSteamWrapper.State.LobbyCreating)
         {
             yield return null;
         }
 
-        view.hhc(garterexGame_LobbyView.State.WaitingForFriend);
-        while (!garterexSteamWrapper.gzk())
+        view.SetState(garterexGame_LobbyView.State.WaitingForFriend);
+        while (!garterexSteamWrapper.IsPeerReady())
         {
             yield return null;
             if (Input.GetKeyDown(KeyCode.Space))
             {
-                garterexSteamWrapper.gzi();
+                garterexSteamWrapper.InviteFriend();
             }
         }
     }
 
     public static IEnumerator gpx(garterexGame_LobbyView view)
     {
-        while (!garterexSteamWrapper.gzu())
+        while (!garterexSteamWrapper.IsSteamAvailable())
         {
-            view.hhc(garterexGame_LobbyView.State.NetworkError);
+            view.SetState(garterexGame_LobbyView.State.NetworkError);
             yield return null;
         }
 
-        while (!garterexSteamWrapper.gzk())
+        while (!garterexSteamWrapper.IsPeerReady())
         {
             yield return null;
         }
 
-        while (!garterexSteamWrapper.gzl())
+        while (!garterexSteamWrapper.IsMatchVersion())
         {
-            view.hhc(garterexGame_LobbyView.State.VersionError);
+            view.SetState(garterexGame_LobbyView.State.VersionError);
             yield return null;
         }
 
@@ -349,12 +354,12 @@ public static class garterexMultiPlatformManager
 
     public static IEnumerator gpy(garterexGame_LobbyView view)
     {
-        view.hhc(garterexGame_LobbyView.State.NetworkNotice);
+        view.SetState(garterexGame_LobbyView.State.NetworkNotice);
         while (true)
         {
             if (Input.GetKeyDown(KeyCode.F1))
             {
-                view.hhc(garterexGame_LobbyView.State.LearnKnowledge);
+                view.SetState(garterexGame_LobbyView.State.LearnKnowledge);
             }
 
             if (Input.GetKeyDown(KeyCode.Space))
@@ -365,16 +370,16 @@ public static class garterexMultiPlatformManager
             yield return null;
         }
 
-        while (!garterexSteamWrapper.gzu())
+        while (!garterexSteamWrapper.IsSteamAvailable())
         {
-            view.hhc(garterexGame_LobbyView.State.NetworkError);
+            view.SetState(garterexGame_LobbyView.State.NetworkError);
             yield return null;
         }
 
         List<CSteamID> lobbyList = null;
         Debug.Log("QuickMatch_Co : RequestLobbyList");
-        garterexSteamWrapper.gzn(x => lobbyList = x);
-        view.hhc(garterexGame_LobbyView.State.RequestLobbyList);
+        garterexSteamWrapper.RequestLobbyList(x => lobbyList = x);
+        view.SetState(garterexGame_LobbyView.State.RequestLobbyList);
         while (lobbyList == null)
         {
             yield return null;
@@ -394,21 +399,21 @@ public static class garterexMultiPlatformManager
             }
 
             Debug.Log($"QuickMatch_Co : JoinLobby: " + joinLobby);
-            garterexSteamWrapper.gzq(joinLobby);
+            garterexSteamWrapper.JoinLobby(joinLobby);
         }
         else
         {
             Debug.Log($"QuickMatch_Co : CreateLobby");
             garterexSteamWrapper.CreateLobby(false);
-            view.hhc(garterexGame_LobbyView.State.CreatingLobby);
+            view.SetState(garterexGame_LobbyView.State.CreatingLobby);
             while (garterexSteamWrapper.CurrentState == garterexSteamWrapper.State.LobbyCreating)
             {
                 yield return null;
             }
 
             Debug.Log($"QuickMatch_Co : wait");
-            view.hhc(garterexGame_LobbyView.State.WaitingRandomMatch);
-            while (!garterexSteamWrapper.gzk())
+            view.SetState(garterexGame_LobbyView.State.WaitingRandomMatch);
+            while (!garterexSteamWrapper.IsPeerReady())
             {
                 yield return null;
             }
@@ -418,7 +423,7 @@ public static class garterexMultiPlatformManager
             yield break;
         }
 
-        while (!garterexSteamWrapper.gzk())
+        while (!garterexSteamWrapper.IsPeerReady())
         {
             yield return null;
         }

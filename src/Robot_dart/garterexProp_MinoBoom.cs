@@ -40,7 +40,7 @@ public class garterexProp_MinoBoom : garterexProp
 		this.QueryingFrameInterval = 0;
 		foreach (garterexParticleCollision garterexParticleCollision in this.collisionPsCompArr)
 		{
-			foreach (Collider2D col in garterexParticleCollision.QueryAtZ(256))
+			foreach (Collider2D col in garterexParticleCollision.gqh(256))
 			{
 				this.TryBoom(col);
 			}
@@ -61,9 +61,9 @@ public class garterexProp_MinoBoom : garterexProp
 		garterexPawn garterexPawn = component as garterexPawn;
 		if (garterexPawn && garterexPawn != this.Owner)
 		{
-			garterexPawn.LaunchChange(ChangeType.SmallHurt, this.Damage, garterexPawn.GetDamageSourcePosition(), Vector2.up);
-			component.LaunchBuff(BuffType.PoisonRed, this.Duration, null);
-			component.LaunchChange(ChangeType.StReduction, 25600, Vector2.zero, Vector2.zero);
+			garterexPawn.GetChange(ChangeType.SmallHurt, this.Damage, garterexPawn.GetCenter(), Vector2.up);
+			component.ApplyBuff(BuffType.PoisonRed, this.Duration, null);
+			component.ApplyChange(ChangeType.StReduction, 25600, Vector2.zero, Vector2.zero);
 			this.isBoom = false;
 		}
 	}

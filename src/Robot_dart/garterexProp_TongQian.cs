@@ -33,7 +33,7 @@ public class garterexProp_TongQian : garterexProp
 				garterexWeapon componentInParent = this.HitCollider.GetComponentInParent<garterexWeapon>();
 				if (componentInParent && componentInParent.name.Contains("_Dice"))
 				{
-					componentInParent.ConnectPawn.LaunchChange(ChangeType.TongQianChange, this.AddTongQian, Vector2.zero, Vector2.zero);
+					componentInParent.ConnectPawn.GetChange(ChangeType.TongQianChange, this.AddTongQian, Vector2.zero, Vector2.zero);
 				}
 				else
 				{
@@ -57,19 +57,19 @@ public class garterexProp_TongQian : garterexProp
 	{
 		CreateDataStruct createDataStruct = (CreateDataStruct)CreateData;
 		this.r.velocity = createDataStruct.LaunchVelocity;
-		garterexAudio.PlayAndNoteOwner("Play_BuHu_Coin1", base.gameObject);
-		a3EffectPool.Load("ExplosionTongQian", base.transform.position, Quaternion.identity);
-		a3EffectPool.Load("ExplosionTongQian", Owner.Weapon.WeaponRenderer.bounds.center, Quaternion.identity, Owner.Weapon.WeaponRenderer.transform);
+		garterexAudio.Play("Play_BuHu_Coin1", base.gameObject);
+		a3EffectPool.Spawn("ExplosionTongQian", base.transform.position, Quaternion.identity);
+		a3EffectPool.Spawn("ExplosionTongQian", Owner.Weapon.WeaponRenderer.bounds.center, Quaternion.identity, Owner.Weapon.WeaponRenderer.transform);
 	}
 
 	public override void GeneralForwardOnce()
 	{
-		this.mp.MoveTo(base.transform.position);
+		this.mp.RecaptureVelocity(base.transform.position);
 	}
 
 	public override void Destroy()
 	{
-		a3EffectPool.Load("ExplosionTongQian", base.transform.position, Quaternion.identity);
+		a3EffectPool.Spawn("ExplosionTongQian", base.transform.position, Quaternion.identity);
 		global::UnityEngine.Object.Destroy(base.gameObject);
 	}
 
@@ -80,8 +80,8 @@ public class garterexProp_TongQian : garterexProp
 
 	public override void GetChange(ISnapshotCustomData dataRaw)
 	{
-		a3EffectPool.Load("DestroyTongQianEffect", base.transform.position, Quaternion.identity);
-		garterexAudio.PlayAndNoteOwner("Play_BuHu_CoinDestroy", base.gameObject);
+		a3EffectPool.Spawn("DestroyTongQianEffect", base.transform.position, Quaternion.identity);
+		garterexAudio.Play("Play_BuHu_CoinDestroy", base.gameObject);
 	}
 	
 	public override ISnapshotCustomData GetSyncData()
@@ -103,14 +103,14 @@ public class garterexProp_TongQian : garterexProp
 	public struct CreateDataStruct : ISnapshotCustomData
 	{
 		public Vector2 LaunchVelocity;
-		public void GetSnapshot(BytePacket pkt)
+		public void ReadFrom(BytePacket pkt)
 		{
-			this.LaunchVelocity = pkt.GetVector2compress();
+			this.LaunchVelocity = pkt.ReadVector2();
 		}
 
-		public void FillSnapshot(BytePacket pkt)
+		public void WriteTo(BytePacket pkt)
 		{
-			pkt.FillVector2compress(this.LaunchVelocity);
+			pkt.WriteVector2(this.LaunchVelocity);
 		}
 	}
 
@@ -118,16 +118,16 @@ public class garterexProp_TongQian : garterexProp
 	{
 		public Vector2 pos;
 		public Vector2 velocity;
-		public void GetSnapshot(BytePacket pkt)
+		public void ReadFrom(BytePacket pkt)
 		{
-			this.pos = pkt.GetPos();
-			this.velocity = pkt.GetVector2compress();
+			this.pos = pkt.ReadVector2();
+			this.velocity = pkt.ReadVector2();
 		}
 
-		public void FillSnapshot(BytePacket pkt)
+		public void WriteTo(BytePacket pkt)
 		{
-			pkt.FillPos(this.pos);
-			pkt.FillVector2compress(this.velocity);
+			pkt.WriteVector2(this.pos);
+			pkt.WriteVector2(this.velocity);
 		}
 	}
 }

@@ -30,8 +30,8 @@ public class garterexProp_TongQianDart : garterexProp
 	{
 		this.currentDir = base.transform.right;
 		this.currentSpeed = this.StartSpeed;
-		a3EffectPool.Load("ExplosionTongQian", Owner.Weapon.WeaponRenderer.bounds.center, Quaternion.identity);
-		garterexAudio.PlayAndNoteOwner("Play_BuHu_2", base.gameObject);
+		a3EffectPool.Spawn("ExplosionTongQian", Owner.Weapon.WeaponRenderer.bounds.center, Quaternion.identity);
+		garterexAudio.Play("Play_BuHu_2", base.gameObject);
 	}
 
 	public override void GeneralForwardOnce()
@@ -104,7 +104,7 @@ public class garterexProp_TongQianDart : garterexProp
 			IGetChangeAndBuff component = Collider.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
 			if (this.Damage > 0)
 			{
-				component.LaunchChange(ChangeType.SmallHurt, this.Damage, component.GetDamageSourcePosition(), base.transform.position - component.Transform.position);
+				component.ApplyChange(ChangeType.SmallHurt, this.Damage, component.GetPosition(), base.transform.position - component.Transform.position);
 			}
 		}
 	}
@@ -114,18 +114,18 @@ public class garterexProp_TongQianDart : garterexProp
 		public Vector2 pos;
 		public float angleZ;
 		public float currentSpeed;
-		public void GetSnapshot(BytePacket pkt)
+		public void ReadFrom(BytePacket pkt)
 		{
-			this.pos = pkt.GetPos();
-			this.angleZ = pkt.GetAngleZ();
-			this.currentSpeed = pkt.GetCurrentSpeed();
+			this.pos = pkt.ReadVector2();
+			this.angleZ = pkt.ReadFloat();
+			this.currentSpeed = pkt.ReadFloat();
 		}
 
-		public void FillSnapshot(BytePacket pkt)
+		public void WriteTo(BytePacket pkt)
 		{
-			pkt.FillPos(this.pos);
-			pkt.FillAngleZ(this.angleZ);
-			pkt.FillCurrentSpeed(this.currentSpeed);
+			pkt.WriteVector2(this.pos);
+			pkt.Write(this.angleZ);
+			pkt.Write(this.currentSpeed);
 		}
 	}
 }

@@ -75,13 +75,13 @@ public abstract class garterexSkill : ScriptableObject
 				" ",
 				this.Owner.MpTiers.Length
 			}));
-			this.Owner.DropMp();
+			this.Owner.NumericalComp.ConsumeMp();
 			break;
 		case garterexSkill.CostType.Keep:
 		case garterexSkill.CostType.KeepWithThreshold:
 			break;
 		case garterexSkill.CostType.Ult:
-			this.Owner.ChangeUlt(-this.Owner.NumericalComp.MaxUlt);
+			this.Owner.AddUlt(-this.Owner.NumericalComp.MaxUlt);
 			break;
 		default:
 			throw new ArgumentOutOfRangeException();

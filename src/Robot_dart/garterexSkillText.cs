@@ -28,7 +28,7 @@ public class garterexSkillText : MonoBehaviour
 	{
 		Sprite sprite0;
 		Sprite sprite1;
-		garterexPrefabManager.Instance.GetSkillEditTargetState(skillindex, out sprite0, out sprite1);
+		garterexPrefabManager.Instance.GetTypeSelectorSkillInfos(skillindex, out sprite0, out sprite1);
 		this.HorizontalSkill0.sprite = sprite0;
 		this.HorizontalSkill1.sprite = sprite1;
 		this.VerticalSkill0.sprite = sprite0;

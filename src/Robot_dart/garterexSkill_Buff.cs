@@ -30,7 +30,7 @@ public class garterexSkill_Buff : garterexSkill
 	{
 		if (Enum.TryParse(buffNameStr, true, out BuffType buffType))
 		{
-			this.Owner.LaunchBuff(buffType, _permanent ? 3600f : this.LifeTime, null);
+			this.Owner.AddBuff(buffType, _permanent ? 3600f : this.LifeTime, null);
 			return;
 		}
 		Debug.LogError("pause error, name: " + base.name + " OnPawnBornBuffName: " + this.OnPawnBornBuffName);

@@ -6,12 +6,12 @@ public class garterexSkill_DiceGacha : garterexSkill
 	protected override void OnEnter()
 	{
 		int value = this.Owner.RandomComp.Range(1, 7);
-		garterexAudio.PlayAndNoteOwner("Play_BuHu_1", this.Owner.gameObject);
-		garterexAudio.PlayAndNoteOwner("Reset_BuHu_Coin1", this.Owner.gameObject);
+		garterexAudio.Play("Play_BuHu_1", this.Owner.gameObject);
+		garterexAudio.Play("Reset_BuHu_Coin1", this.Owner.gameObject);
 		garterexBuff_DiceGacha.CreateDataStruct createDataStruct = new garterexBuff_DiceGacha.CreateDataStruct
 		{
-			DiceNumber = value
+			GachaNumber = value
 		};
-		this.Owner.LaunchBuff(BuffType.DiceGacha, 99f, createDataStruct);
+		this.Owner.AddBuff(BuffType.DiceGacha, 99f, createDataStruct);
 	}
 }

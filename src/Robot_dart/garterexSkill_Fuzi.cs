@@ -22,7 +22,7 @@ public class garterexSkill_Fuzi : garterexSkill
 			{
 				return;
 			}
-			this._fuziCache.GetRecoveryForced();
+			this._fuziCache.OnPauseEvent();
 			this._fuziCache.OnOver = new Action(this.OnFuziReturned);
 			return;
 		}
@@ -30,14 +30,14 @@ public class garterexSkill_Fuzi : garterexSkill
 		{
 			this.Owner.Weapon.WeaponRenderer.gameObject.SetActive(false);
 			this.Owner.Weapon.WeaponCollider.gameObject.SetActive(false);
-			this.Owner.Weapon.StartCooldown();
+			this.Owner.Weapon.EndOfVFX();
 			Vector2 vector = weapon.WeaponCollider.transform.position - weapon.transform.right * 0.2f;
 			Quaternion rotation = this.Owner.Weapon.transform.rotation;
 			Vector2 a = weapon.transform.right * this.StartSpeed;
 			garterexProp_Fuzi.CreateDataStruct createDataStruct = default(garterexProp_Fuzi.CreateDataStruct);
-			createDataStruct.LaunchVelocity = a;
+			createDataStruct.Velocity = a;
 			garterexProp_Fuzi.CreateDataStruct createData = createDataStruct;
-			this.Owner.GenerateProp(PropType.Fuzi, vector, rotation.eulerAngles.z, createData);
+			this.Owner.CreateProp(PropType.Fuzi, vector, rotation.eulerAngles.z, createData);
 			return;
 		}
 	}
@@ -63,9 +63,9 @@ public class garterexSkill_Fuzi : garterexSkill
 		this._fuziCache.OnOver = null;
 		this.Owner.Weapon.WeaponRenderer.gameObject.SetActive(true);
 		this.Owner.Weapon.WeaponCollider.gameObject.SetActive(true);
-		TimeScaleDOTween.FromScale(TimeScaleTree.ScaleType.General, this.Owner.Weapon.WeaponCollider.transform, Vector3.zero, 0.2f).From().SetUpdate(UpdateType.Fixed);
-		TimeScaleDOTween.FromScale(TimeScaleTree.ScaleType.General, this.Owner.Weapon.WeaponCollider.transform, 0.5f, 0.2f, false).From(true).SetUpdate(UpdateType.Fixed);
-		garterexAudio.PlayAndNoteOwner("Play_DaKui_FZFlyBack", this.Owner.gameObject);
+		TimeScaleDOTween.DOScale(TimeScaleTree.ScaleType.General, this.Owner.Weapon.WeaponCollider.transform, Vector3.zero, 0.2f).From().SetUpdate(UpdateType.Fixed);
+		TimeScaleDOTween.DOLocalMoveX(TimeScaleTree.ScaleType.General, this.Owner.Weapon.WeaponCollider.transform, 0.5f, 0.2f, false).From(true).SetUpdate(UpdateType.Fixed);
+		garterexAudio.Play("Play_DaKui_FZFlyBack", this.Owner.gameObject);
 	}
 
 	private garterexProp_Fuzi _fuziCache;

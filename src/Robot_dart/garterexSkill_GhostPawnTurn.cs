@@ -5,17 +5,17 @@ public class garterexSkill_GhostPawnTurn : garterexSkill
 {
 	protected override void OnEnter()
 	{
-		a3EffectPool.Load("ExplosionBigBlack", (Vector2)this.Owner.GetDamageSourcePosition(), Quaternion.identity);
+		a3EffectPool.Spawn("ExplosionBigBlack", (Vector2)this.Owner.GetCenter(), Quaternion.identity);
 		(this.Owner.GetBuff(BuffType.GhostPawn) as garterexBuff_GhostPawn).Turn();
-		this.Owner.DropProp();
+		this.Owner.ResetWeaponRotateDir();
 	}
 
 	public override void OnPawnBorn()
 	{
-		this.Owner.LaunchBuff(BuffType.GhostPawn, 3600f, new garterexBuff_GhostPawn.CreateDataStruct
+		this.Owner.AddBuff(BuffType.GhostPawn, 3600f, new garterexBuff_GhostPawn.CreateDataStruct
 		{
-			XDir = 0,
-			Pos = (Vector2)this.Owner.GetDamageSourcePosition()
+			m_IsOut = 0,
+			m_FarPos = (Vector2)this.Owner.GetCenter()
 		});
 	}
 }

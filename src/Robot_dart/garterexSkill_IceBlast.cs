@@ -12,7 +12,7 @@ public class garterexSkill_IceBlast : garterexSkill
 		if (garterexBuff_Swim != null)
 		{
 			vector = this.Owner.Weapon.transform.right;
-			position = (Vector2)this.Owner.GetDamageSourcePosition() + vector * 0.5f;
+			position = (Vector2)this.Owner.GetCenter() + vector * 0.5f;
 			garterexBuff_Swim.Shot();
 		}
 		else
@@ -23,11 +23,11 @@ public class garterexSkill_IceBlast : garterexSkill
 		}
 		garterexProp_IceBlast.CreateDataStruct createData = new garterexProp_IceBlast.CreateDataStruct
 		{
-			LaunchVelocity = vector * 20f
+			bni = vector * 20f
 		};
-		this.Owner.GenerateProp(PropType.IceBlast, position, 0f, createData);
+		this.Owner.CreateProp(PropType.IceBlast, position, 0f, createData);
 		this.Owner.Presentation.Animator.SetTrigger("QBounce");
-		garterexAudio.PlayAndNoteOwner("Play_DongYu_1", this.Owner.gameObject);
+		garterexAudio.Play("Play_DongYu_1", this.Owner.gameObject);
 	}
 
 	public override void OnPawnBorn()

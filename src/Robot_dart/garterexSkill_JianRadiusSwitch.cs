@@ -5,11 +5,11 @@ public class garterexSkill_JianRadiusSwitch : garterexSkill
 {
 	protected override void OnEnter()
 	{
-		((garterexBuff_Jian)this.Owner.GetBuff(BuffType.Jian)).Switch();
+		((garterexBuff_Jian)this.Owner.GetBuff(BuffType.Jian)).SwitchRadius();
 	}
 
 	public override void OnPawnBorn()
 	{
-		this.Owner.LaunchBuff(BuffType.Jian, 3600f, null);
+		this.Owner.AddBuff(BuffType.Jian, 3600f, null);
 	}
 }

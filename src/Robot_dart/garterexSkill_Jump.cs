@@ -11,8 +11,8 @@ public class garterexSkill_Jump : garterexSkill
 
 	protected override void OnEnter()
 	{
-		a3EffectPool.Load("GetGround", this.Owner.transform.position, Quaternion.LookRotation(Vector3.up));
-		garterexAudio.PlayAndNoteOwner("Play_ZhaoLaoDing_1", this.Owner.gameObject);
+		a3EffectPool.Spawn("GetGround", this.Owner.transform.position, Quaternion.LookRotation(Vector3.up));
+		garterexAudio.Play("Play_ZhaoLaoDing_1", this.Owner.gameObject);
 		float num;
 		if (this.Owner.Rigidbody.velocity.y < 0f)
 		{

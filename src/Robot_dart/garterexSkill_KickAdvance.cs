@@ -14,6 +14,6 @@ public class garterexSkill_KickAdvance : garterexSkill
 
 	private void Create()
 	{
-		this.Owner.GenerateProp(PropType.KickJiaoAdvance, this.Owner.GetDamageSourcePosition(), 0f, null);
+		this.Owner.CreateProp(PropType.KickJiaoAdvance, this.Owner.GetCenter(), 0f, null);
 	}
 }

@@ -40,15 +40,15 @@ public class garterexBuff_BoyHelp : garterexBuff
     private void CreateArrow()
     {
         garterexPawn rival = _parentPawn.RivalPawn;
-        Vector2 socketSP = garterexGame.Instance.BattleView.GetBattleController(Owner.Team).AssistSocket.position;
+        Vector2 socketSP = garterexGame.Instance.BattleView.GetTeamPack(Owner.Team).AssistSocket.position;
         Vector2 headRotation = (Vector2) rival.Presentation.BodyRenderer.bounds.center - socketSP;
         Vector3 direction = headRotation.normalized;
         Quaternion right = Utility.GetQuaternionFromUp(direction);
         var vec3 = (Vector2) direction * _arrowFastness;
         garterexProp_Arrow.CreateDataStruct data = new garterexProp_Arrow.CreateDataStruct
         {
-            Ratio01 = 0f,
-            Direction = vec3
+            _Ratio01 = 0f,
+            _Velocity = vec3
         };
         _parentPawn.CreateProp(
             PropType.ArrowLightning, socketSP, right.eulerAngles.z, data);

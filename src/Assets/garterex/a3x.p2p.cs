@@ -12,7 +12,7 @@ public class EventManagerMessage : P2p.Message
 
     public override void WriteTo(P2p.BytePacket w)
     {
-        snapshot.WriteTo(w);
+        snapshot.WriteInto(w);
     }
 
     public static EventManagerMessage New()
@@ -21,9 +21,9 @@ public class EventManagerMessage : P2p.Message
         {
             singleton_EventManagerMessage = new EventManagerMessage();
             singleton_EventManagerMessage.snapshot = new EventManagerSnapshot();
-            singleton_EventManagerMessage.snapshot.___selectorEventList = new System.Collections.Generic.List<SelectorEvent>();
-            singleton_EventManagerMessage.snapshot.___pawnEventList = new System.Collections.Generic.List<PawnEvent>();
-            singleton_EventManagerMessage.snapshot.___wanGodEventList = new System.Collections.Generic.List<WanGodEvent>();
+            singleton_EventManagerMessage.snapshot.SelectorEvents = new System.Collections.Generic.List<SelectorEvent>();
+            singleton_EventManagerMessage.snapshot.PawnEvents = new System.Collections.Generic.List<PawnEvent>();
+            singleton_EventManagerMessage.snapshot.WanGodEvents = new System.Collections.Generic.List<WanGodEvent>();
         }
         return singleton_EventManagerMessage;
     }

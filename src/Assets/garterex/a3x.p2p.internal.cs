@@ -1,3 +1,5 @@
+using P2p;
+
 public class BattleWorldMessage : P2p.Message
 {
     public int frameIndex;
@@ -10,21 +12,21 @@ public class BattleWorldMessage : P2p.Message
     public override void ReadFrom(P2p.BytePacket r)
     {
         frameIndex = r.ReadInt();
-        pawn1.ReadFrom(r);
-        pawn2.ReadFrom(r);
-        pawn3.ReadFrom(r);
-        pawn4.ReadFrom(r);
-        wanGod.ReadFrom(r);
+        pawn1.Read(r);
+        pawn2.Read(r);
+        pawn3.Read(r);
+        pawn4.Read(r);
+        wanGod.Read(r);
     }
 
     public override void WriteTo(P2p.BytePacket w)
     {
         w.Write(frameIndex);
-        pawn1.WriteTo(w);
-        pawn2.WriteTo(w);
-        pawn3.WriteTo(w);
-        pawn4.WriteTo(w);
-        wanGod.WriteTo(w);
+        pawn1.Write(w);
+        pawn2.Write(w);
+        pawn3.Write(w);
+        pawn4.Write(w);
+        wanGod.Write(w);
     }
 }
 
@@ -37,17 +39,17 @@ public class BattleSetupMessage : P2p.Message
 
     public override void ReadFrom(P2p.BytePacket r)
     {
-        p1PawnCD.ReadFrom(r);
-        p2PawnCD.ReadFrom(r);
-        p1ControlPawnCD.ReadFrom(r);
-        p2ControlPawnCD.ReadFrom(r);
+        p1PawnCD.Deserialize(r);
+        p2PawnCD.Deserialize(r);
+        p1ControlPawnCD.Deserialize(r);
+        p2ControlPawnCD.Deserialize(r);
     }
 
     public override void WriteTo(P2p.BytePacket w)
     {
-        p1PawnCD.WriteTo(w);
-        p2PawnCD.WriteTo(w);
-        p1ControlPawnCD.WriteTo(w);
-        p2ControlPawnCD.WriteTo(w);
+        p1PawnCD.Serialize(w);
+        p2PawnCD.Serialize(w);
+        p1ControlPawnCD.Serialize(w);
+        p2ControlPawnCD.Serialize(w);
     }
 }

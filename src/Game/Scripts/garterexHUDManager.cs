@@ -46,8 +46,8 @@ public class garterexHUDManager : MonoBehaviour
         {
             switch (garterexMultiPlatformManager.CurrentPlatform)
             {
-                case garterexMultiPlatformManager.Platform.Mobile:
-                case garterexMultiPlatformManager.Platform.GooglePlay:
+                case garterexMultiPlatformManager.Platform.Steam:
+                case garterexMultiPlatformManager.Platform.WeGame:
                     pausePanel = Instantiate(PausePanelPrefab, transform);
                     break;
                 case garterexMultiPlatformManager.Platform.Switch:

@@ -37,7 +37,7 @@ public class garterexHalf : MonoBehaviour
 
     void Start()
     {
-        weaponRenderer.SetColor(YinColor0);
+        weaponRenderer.SetMultiplier(YinColor0);
     }
 
     void Update()
@@ -51,7 +51,7 @@ public class garterexHalf : MonoBehaviour
     private void RefreshColor()
     {
         Color color = GetCurrentColor();
-        weaponRenderer.SetColor(color);
+        weaponRenderer.SetMultiplier(color);
     }
 
     private Color GetCurrentColor()

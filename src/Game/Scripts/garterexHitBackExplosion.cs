@@ -90,7 +90,7 @@ public class garterexHitBackExplosion : MonoBehaviour
         }
         ChargingEffect.Stop(true);
         ChangeOverEffect.Play(true);
-        yield return TimeScaleTree.WaitForSeconds(2, TimeScaleTree.ScaleType.General);
+        yield return TimeScaleTree.WaitFor(2, TimeScaleTree.ScaleType.General);
         Destroy(gameObject);
     }
 

@@ -57,8 +57,8 @@ public class garterexInputDeviceManager : MonoBehaviour
 
     public static void SetDevicesEnabled(bool enabled)
     {
-        instance.device0.SetEnabled(enabled);
-        instance.device1.SetEnabled(enabled);
+        instance.device0.SetControllersEnabled(enabled);
+        instance.device1.SetControllersEnabled(enabled);
     }
 
     public static bool AnyKeyboardButtonDown()
@@ -110,11 +110,11 @@ public class garterexInputDeviceManager : MonoBehaviour
 
     private void OnEnable()
     {
-        garterexMultiPlatformManager.RegisterInputManager();
+        garterexMultiPlatformManager.gqa();
     }
 
     private void OnDisable()
     {
-        garterexMultiPlatformManager.UnregisterInputManager();
+        garterexMultiPlatformManager.gqb();
     }
 }

@@ -16,13 +16,13 @@ public struct WanGodSnapshot
 
     public void Read(BytePacket recvPacket)
     {
-        CurrentFrameTimerCounter = recvPacket.IntFromUInt2(0, 2000);
-        CurrentState = (garterexWanGod.State) recvPacket.IntFromUInt2(0, 5);
+        CurrentFrameTimerCounter = recvPacket.ReadInt(0, 2000);
+        CurrentState = (garterexWanGod.State) recvPacket.ReadInt(0, 5);
     }
 
     public void Write(BytePacket sendPacket)
     {
-        sendPacket.IntToUInt2(CurrentFrameTimerCounter, 0, 2000);
-        sendPacket.IntToUInt2((int) CurrentState, 0, 5);
+        sendPacket.WriteInt(CurrentFrameTimerCounter, 0, 2000);
+        sendPacket.WriteInt((int) CurrentState, 0, 5);
     }
 }

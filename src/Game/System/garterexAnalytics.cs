@@ -23,10 +23,10 @@ public class garterexAnalytics : MonoBehaviour
            garterexBoot.CurrentGameModeType != GameModeType.OnlineServer)
             return;
         
-        garterexPawn pawn1 = p2pNetEntityManager.GetFirstPawn();
-        garterexPawn pawn2 = p2pNetEntityManager.GetSecondPawn();
-        garterexPawn pawn3 = p2pNetEntityManager.GetThirdPawn();
-        garterexPawn pawn4 = p2pNetEntityManager.GetFourthPawn();
+        garterexPawn pawn1 = p2pNetEntityManager.GetPawnPlayer2L();
+        garterexPawn pawn2 = p2pNetEntityManager.GetPawnPlayer2R();
+        garterexPawn pawn3 = p2pNetEntityManager.GetPawnPlayer3L();
+        garterexPawn pawn4 = p2pNetEntityManager.GetPawnPlayer3R();
         ReportPawn(pawn1);
         ReportPawn(pawn2);
         ReportPawn(pawn3);
@@ -45,9 +45,9 @@ public class garterexAnalytics : MonoBehaviour
             if(pawn.Id == other.Id)
                 continue;
             
-            float finalFactor = (float) item.Value.BeHitCounter / 10000f;
+            float finalFactor = (float) item.Value.ReceiveDamage / 10000f;
             int hpScore = (int) (finalFactor * 100);
-            float finalFactor2 = (float) item.Value.HitCounter / 10000f;
+            float finalFactor2 = (float) item.Value.MakeDamage / 10000f;
             int hpScore2 = (int) (finalFactor2 * 100);
             hpScore = Mathf.Clamp(hpScore, 0, 200);
             hpScore2 = Mathf.Clamp(hpScore2, 0, 100);

@@ -4,6 +4,6 @@ public class garterexAnimationEvent : MonoBehaviour
 {
     public void PlaySquatSound()
     {
-        garterexAudio.PlaySound("Play_Sound_Skill2_squat");
+        garterexAudio.PlayOnCamera("Play_Sound_Skill2_squat");
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TypeSafe;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
@@ -64,25 +63,25 @@ public class garterexArcadeMode : MonoBehaviour
     public void GenerateAllRival()
     {
         int[] tempArr = new int[6];
-        List<int> tempLs = garterexPrefabManager.Instance.GetPawnIdList();
-        garterexPrefabManager.PickTwoPawnIds(out tempArr[0], out tempArr[1], tempLs);
+        List<int> tempLs = garterexPrefabManager.Instance.GetFreePackIndex();
+        garterexPrefabManager.GetTwoIndexWithoutReturn(out tempArr[0], out tempArr[1], tempLs);
         AllRival.Add(tempArr[0]);
         AllRival.Add(tempArr[1]);
-        garterexPrefabManager.PickTwoPawnIds(out tempArr[2], out tempArr[3], tempLs);
+        garterexPrefabManager.GetTwoIndexWithoutReturn(out tempArr[2], out tempArr[3], tempLs);
         AllRival.Add(tempArr[2]);
         AllRival.Add(tempArr[3]);
-        garterexPrefabManager.PickTwoPawnIds(out tempArr[4], out tempArr[5], tempLs);
+        garterexPrefabManager.GetTwoIndexWithoutReturn(out tempArr[4], out tempArr[5], tempLs);
         AllRival.Add(tempArr[4]);
         AllRival.Add(tempArr[5]);
 
-        tempLs = garterexPrefabManager.Instance.GetPawnIdList();
-        garterexPrefabManager.PickTwoPawnIds(out tempArr[0], out tempArr[1], tempLs);
+        tempLs = garterexPrefabManager.Instance.GetFreePackIndex();
+        garterexPrefabManager.GetTwoIndexWithoutReturn(out tempArr[0], out tempArr[1], tempLs);
         AllRival.Add(tempArr[0]);
         AllRival.Add(tempArr[1]);
-        garterexPrefabManager.PickTwoPawnIds(out tempArr[2], out tempArr[3], tempLs);
+        garterexPrefabManager.GetTwoIndexWithoutReturn(out tempArr[2], out tempArr[3], tempLs);
         AllRival.Add(tempArr[2]);
         AllRival.Add(tempArr[3]);
-        garterexPrefabManager.PickTwoPawnIds(out tempArr[4], out tempArr[5], tempLs);
+        garterexPrefabManager.GetTwoIndexWithoutReturn(out tempArr[4], out tempArr[5], tempLs);
         AllRival.Add(tempArr[4]);
         AllRival.Add(tempArr[5]);
     }

@@ -30,12 +30,12 @@ public class garterexGameState_Lobby : FSMHelper.BaseFSMState {
         }
     }
 
-    public override void eve() {
+    public override void OnEnter() {
         this.view.gameObject.SetActive(true);
         garterexGame.Instance.StartCoroutine(EnterRoutine());
     }
 
-    public override void evf() {
+    public override void OnExit() {
         this.view.gameObject.SetActive(false);
     }
 
@@ -56,12 +56,12 @@ public class garterexGameState_Lobby : FSMHelper.BaseFSMState {
         }
     }
 
-    public override void evd(ref FSMHelper.FSMStateType a, ref System.Collections.Generic.List<Type> b) {
+    public override void CollectTypesAndStructureType(ref FSMHelper.FSMStateType a, ref System.Collections.Generic.List<Type> b) {
     }
 
     private IEnumerator EnterRoutine() {
         this.state = Phase.Enter;
-        this.view.hhe();
+        this.view.HideAll();
         Debug.Log("garterexBoot.CurrentMenuIndex : " + garterexBoot.CurrentMenuIndex);
         if (!garterexMultiPlatformManager.gpe()) {
             switch (garterexBoot.CurrentMenuIndex) {
@@ -144,16 +144,16 @@ public class garterexGameState_Lobby : FSMHelper.BaseFSMState {
     private IEnumerator ExitRoutine() {
         this.state = Phase.Exit;
         yield return null;
-        base.ixi(typeof(garterexGameState_Select), null);
+        base.ChangeState(typeof(garterexGameState_Select), null);
     }
 
     private IEnumerator StartLocalMatch() {
         garterexMultiPlatformManager.gpc(true);
-        garterexMessageSender.goh(true);
-        garterexMessageReceiver.god(true);
-        p2pNetEntityManager.gbk();
-        p2pWorldServer.gdf();
-        garterexArcadeMode.ghm();
+        garterexMessageSender.Create(true);
+        garterexMessageReceiver.Create(true);
+        p2pNetEntityManager.Start();
+        p2pWorldServer.Create();
+        garterexArcadeMode.Create();
         yield break;
     }
 
@@ -171,36 +171,36 @@ public class garterexGameState_Lobby : FSMHelper.BaseFSMState {
 
     private IEnumerator StartOnlineServer() {
         garterexMultiPlatformManager.gpc(false);
-        garterexMessageSender.goh(false);
-        garterexMessageReceiver.god(false);
-        p2pNetEntityManager.gbk();
-        p2pWorldServer.gdf();
-        garterexHUDManager.Instance.gmh(true, garterexMultiPlatformManager.gpo());
-        garterexHUDManager.Instance.gmh(false, garterexMultiPlatformManager.gpp());
+        garterexMessageSender.Create(false);
+        garterexMessageReceiver.Create(false);
+        p2pNetEntityManager.Start();
+        p2pWorldServer.Create();
+        garterexHUDManager.Instance.SetPlayerName(true, garterexMultiPlatformManager.gpo());
+        garterexHUDManager.Instance.SetPlayerName(false, garterexMultiPlatformManager.gpp());
         garterexMultiPlatformManager.gpq();
-        this.view.hhc(garterexGame_LobbyView.State.Connecting);
+        this.view.SetState(garterexGame_LobbyView.State.Connecting);
         while (!garterexMultiPlatformManager.gpr()) {
             yield return null;
         }
-        this.view.hhe();
+        this.view.HideAll();
         yield return null;
         garterexMultiPlatformManager.gpf();
     }
 
     private IEnumerator StartOnlineClient() {
         garterexMultiPlatformManager.gpc(false);
-        garterexMessageSender.goh(false);
-        garterexMessageReceiver.god(false);
-        p2pNetEntityManager.gbk();
-        p2pWorldClient.gcm();
-        garterexHUDManager.Instance.gmh(true, garterexMultiPlatformManager.gpp());
-        garterexHUDManager.Instance.gmh(false, garterexMultiPlatformManager.gpo());
+        garterexMessageSender.Create(false);
+        garterexMessageReceiver.Create(false);
+        p2pNetEntityManager.Start();
+        p2pWorldClient.Start();
+        garterexHUDManager.Instance.SetPlayerName(true, garterexMultiPlatformManager.gpp());
+        garterexHUDManager.Instance.SetPlayerName(false, garterexMultiPlatformManager.gpo());
         garterexMultiPlatformManager.gpq();
-        this.view.hhc(garterexGame_LobbyView.State.Connecting);
+        this.view.SetState(garterexGame_LobbyView.State.Connecting);
         while (!garterexMultiPlatformManager.gpr()) {
             yield return null;
         }
-        this.view.hhe();
+        this.view.HideAll();
         yield return null;
         garterexMultiPlatformManager.gpf();
     }

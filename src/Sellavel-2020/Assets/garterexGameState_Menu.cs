@@ -17,12 +17,12 @@ public class garterexGameState_Menu : FSMHelper.BaseFSMState {
     private garterexGame_MenuView view;
     private int frameCount;
 
-    public override void eve() {
-        garterexInputDeviceManager.gnc(true);
-        garterexGame.Instance.hef();
+    public override void OnEnter() {
+        garterexInputDeviceManager.SetDevicesEnabled(true);
+        garterexGame.Instance.CreatePlayers();
         this.state = Phase.EmptyScene;
         this.view = garterexGame.Instance.MenuView;
-        garterexHUDManager.Instance.Loading.hks(false, 0f, 2f);
+        garterexHUDManager.Instance.Loading.FadeToAdvance(false, 0f, 2f);
         if (garterexBoot.SkipMenu) {
             this.state = Phase.Exit;
             garterexGame.Instance.StartCoroutine(ExitToLobby());
@@ -31,10 +31,10 @@ public class garterexGameState_Menu : FSMHelper.BaseFSMState {
             ((Component) this.view).gameObject.SetActive(true);
             switch (garterexMultiPlatformManager.CurrentPlatform) {
                 case garterexMultiPlatformManager.Platform.Steam:
-                case garterexMultiPlatformManager.Platform.PS4:
+                case garterexMultiPlatformManager.Platform.WeGame:
                 case garterexMultiPlatformManager.Platform.Switch: {
-                    this.view.hhm();
-                    garterexBattleCamera.Instance.gjg(7f);
+                    this.view.ResetLogo();
+                    garterexBattleCamera.Instance.SetOrthographicSize(7f);
                     this.frameCount = 0;
                     switch (garterexBoot.CurrentMenuIndex) {
                         case MenuIndex.Arcade: {
@@ -81,13 +81,13 @@ public class garterexGameState_Menu : FSMHelper.BaseFSMState {
                 }
             }
         }
-        garterexHUDManager.Instance.gml(true);
+        garterexHUDManager.Instance.SetVersionVisible(true);
     }
 
-    public override void evf() {
-        this.view.hhy();
+    public override void OnExit() {
+        this.view.BigWordMovePrev();
         ((Component) this.view).gameObject.SetActive(false);
-        garterexHUDManager.Instance.gml(false);
+        garterexHUDManager.Instance.SetVersionVisible(false);
     }
 
     public override void Update() {
@@ -125,7 +125,7 @@ public class garterexGameState_Menu : FSMHelper.BaseFSMState {
             Application.OpenURL("https://store.example/app/game/");
         }
         else if (Input.GetKeyDown(KeyCode.F2)) {
-            if (garterexLocalizationCenter.Instance.CurrentType == garterexLocalizationCenter.SupportLanguage.TW) {
+            if (garterexLocalizationCenter.Instance.CurrentType == garterexLocalizationCenter.Type.Cnt) {
                 Application.OpenURL("https://community.example/group");
             }
             else {
@@ -135,33 +135,33 @@ public class garterexGameState_Menu : FSMHelper.BaseFSMState {
     }
 
     private void UpdateInputHints() {
-        if (garterexInputDeviceManager.gnd() || garterexInputDeviceManager.gne()) {
-            this.view.hhr();
+        if (garterexInputDeviceManager.AnyKeyboardButtonDown() || garterexInputDeviceManager.AnyMouseButtonDown()) {
+            this.view.ShowKeyboardTutorial();
             if (((this.state == Phase.ShowBigWord) ? () => garterexInputDeviceManager.Device0.OnUp || garterexInputDeviceManager.Device0.OnDown || garterexInputDeviceManager.Device0.OnConfirm || garterexInputDeviceManager.Device1.OnUp || garterexInputDeviceManager.Device1.OnDown || garterexInputDeviceManager.Device1.OnConfirm : (Func<bool>) (() => garterexInputDeviceManager.Device0.OnConfirm || garterexInputDeviceManager.Device1.OnConfirm))()) {
-                this.view.hhq();
+                this.view.HideControlTutorial();
             }
             else {
-                this.view.hhp();
+                this.view.ShowControlTutorial();
             }
-            this.view.hho();
+            this.view.HideRecommendTutorial();
         }
-        else if (garterexInputDeviceManager.gnf() || garterexInputDeviceManager.Device0.Any || garterexInputDeviceManager.Device1.Any) {
-            this.view.hhs();
+        else if (garterexInputDeviceManager.AnyJoystickButtonDown() || garterexInputDeviceManager.Device0.Any || garterexInputDeviceManager.Device1.Any) {
+            this.view.HideKeyboardTutorial();
             if (((this.state == Phase.ShowBigWord) ? () => garterexInputDeviceManager.Device0.OnUp || garterexInputDeviceManager.Device0.OnDown || garterexInputDeviceManager.Device0.OnConfirm || garterexInputDeviceManager.Device1.OnUp || garterexInputDeviceManager.Device1.OnDown || garterexInputDeviceManager.Device1.OnConfirm : (Func<bool>) (() => garterexInputDeviceManager.Device0.OnConfirm || garterexInputDeviceManager.Device1.OnConfirm))()) {
-                this.view.hho();
+                this.view.HideRecommendTutorial();
             }
             else {
-                this.view.hhn();
+                this.view.ShowRecommendTutorial();
             }
-            this.view.hhq();
+            this.view.HideControlTutorial();
         }
     }
 
     private void HandleEmptyScene(garterexInputDevice device) {
         if (device.OnConfirm) {
             this.state = Phase.ShowBigWord;
-            this.view.hhw(this.menuIndex);
-            garterexAudio.hmj("Play_UI_Main");
+            this.view.SetDefaultBigWordItem(this.menuIndex);
+            garterexAudio.PlayOnCamera("Play_UI_Main");
         }
     }
 
@@ -170,15 +170,15 @@ public class garterexGameState_Menu : FSMHelper.BaseFSMState {
             if (--this.menuIndex == -1) {
                 this.menuIndex = this.view.BigWordItemCount - 1;
             }
-            this.view.hhv(this.menuIndex, false);
-            garterexAudio.hmj("Play_UI_Switch_Options");
+            this.view.HighlightBigWordItem(this.menuIndex, false);
+            garterexAudio.PlayOnCamera("Play_UI_Switch_Options");
         }
         else if (device.OnDown) {
             if (++this.menuIndex == this.view.BigWordItemCount) {
                 this.menuIndex = 0;
             }
-            this.view.hhv(this.menuIndex, true);
-            garterexAudio.hmj("Play_UI_Switch_Options");
+            this.view.HighlightBigWordItem(this.menuIndex, true);
+            garterexAudio.PlayOnCamera("Play_UI_Switch_Options");
         }
         else if (device.OnConfirm) {
             switch (this.menuIndex) {
@@ -213,24 +213,24 @@ public class garterexGameState_Menu : FSMHelper.BaseFSMState {
             }
             Debug.Log("menu index : " + garterexBoot.CurrentMenuIndex);
             this.state = Phase.Exit;
-            this.view.hhx();
+            this.view.BigWordMoveNext();
             garterexGame.Instance.StartCoroutine(ExitToLobby());
         }
         else if (device.OnCancel) {
             this.state = Phase.EmptyScene;
-            this.view.hhx();
+            this.view.BigWordMoveNext();
         }
     }
 
-    public override void evd(ref FSMHelper.FSMStateType a, ref System.Collections.Generic.List<Type> b) {
+    public override void CollectTypesAndStructureType(ref FSMHelper.FSMStateType a, ref System.Collections.Generic.List<Type> b) {
     }
 
     private IEnumerator ExitToLobby() {
-        garterexAudio.hmj("Play_UI_Play1");
+        garterexAudio.PlayOnCamera("Play_UI_Play1");
         SpriteRenderer maskRenderer = garterexGame.Instance.MaskRenderer;
-        TimeScaleDOTween.ghb(TimeScaleTree.ScaleType.General, maskRenderer, garterexGame.Instance.MaskRendererColor, 0.8f);
-        this.view.hhl(false);
-        yield return TimeScaleTree.ghg(0.4f, TimeScaleTree.ScaleType.General);
-        base.ixi(typeof(garterexGameState_Lobby), null);
+        TimeScaleDOTween.DOColor(TimeScaleTree.ScaleType.General, maskRenderer, garterexGame.Instance.MaskRendererColor, 0.8f);
+        this.view.HideAll(false);
+        yield return TimeScaleTree.WaitFor(0.4f, TimeScaleTree.ScaleType.General);
+        base.ChangeState(typeof(garterexGameState_Lobby), null);
     }
 }

@@ -50,13 +50,13 @@ public class a3DebugPanel : MonoBehaviour
 
                 if (Input.GetKeyDown(KeyCode.F5))
                 {
-                    garterexHUDManager.Instance.HostPanel().OnBackToMenu(() => { });
-                    garterexHUDManager.Instance.HostPanel().gameObject.SendMessage("ButtonMessage_ReturnToMenu");
+                    garterexHUDManager.Instance.GetPausePanel().ShowPanel(() => { });
+                    garterexHUDManager.Instance.GetPausePanel().gameObject.SendMessage("ButtonMessage_ReturnToMenu");
                 }
 
                 if (Input.GetKeyDown(KeyCode.F7))
                 {
-                    p2pNetEntityManager.GetNetDebugPanel().enabled = !p2pNetEntityManager.GetNetDebugPanel().enabled;
+                    p2pNetEntityManager.Instance.enabled = !p2pNetEntityManager.Instance.enabled;
                 }
             }
 
@@ -79,15 +79,15 @@ public class a3DebugPanel : MonoBehaviour
 
             if (!m_IsVisible)
                 return;
-            garterexMultiPlatformManager.ShowCurrentPlatformTrophy();
+            garterexMultiPlatformManager.gpu();
 
             GUILayout.BeginHorizontal();
             if (p2pNetEntityManager.Instance)
             {
-                var p = p2pNetEntityManager.GetPlayer1();
-                var p2 = p2pNetEntityManager.GetPlayer2();
-                var p3 = p2pNetEntityManager.GetPlayer3();
-                var p4 = p2pNetEntityManager.GetPlayer4();
+                var p = p2pNetEntityManager.GetPawnPlayer2L();
+                var p2 = p2pNetEntityManager.GetPawnPlayer2R();
+                var p3 = p2pNetEntityManager.GetPawnPlayer3L();
+                var p4 = p2pNetEntityManager.GetPawnPlayer3R();
                 if (p)
                 {
                     GUILayout.Box(p.CurrentGameState.ToString());

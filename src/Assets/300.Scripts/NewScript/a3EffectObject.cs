@@ -84,7 +84,7 @@ public class a3EffectObject : MonoBehaviour
             return;
         }
 
-        TimeScaleDOTween.Delay(TimeScaleTree.ScaleType.General, delay, () => { m_Ps.Stop(true); });
+        TimeScaleDOTween.DelayedCall(TimeScaleTree.ScaleType.General, delay, () => { m_Ps.Stop(true); });
     }
 
     public void Clear_Ps()

@@ -33,7 +33,7 @@ public class a3HUDLoading : MonoBehaviour
         float target = isFadeIn ? -0.08f : 1.3f;
         float fadeTime = isFadeIn ? ShowFadeTime : HideFadeTime;
         fadeTime *= duration;
-        var dutween = TimeScaleDOTween.To(
+        var dutween = TimeScaleDOTween.VirtualFloat(
             TimeScaleTree.ScaleType.Moment, m_Dissolve.DissolveAmount, target, fadeTime,
             (x) =>
             {

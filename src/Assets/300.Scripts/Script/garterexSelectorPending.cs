@@ -24,7 +24,7 @@ public class garterexSelectorPending : MonoBehaviour
     public void Initialize(bool isLeftPlayer)
     {
         m_IsLeftPlayer = isLeftPlayer;
-        m_Sockets = garterexGameState_Select.Instance.View.SocketGroup(isLeftPlayer);
+        m_Sockets = garterexGameState_Select.Instance.View.GetSelectSockets(isLeftPlayer);
         Reset();
     }
 
@@ -58,7 +58,7 @@ public class garterexSelectorPending : MonoBehaviour
 
     public void ShowAccetpt()
     {
-        ReadyRenderer.ColorMultiplyTo(TimeScaleTree.ScaleType.General, 0f, 0.4f, 0f, null);
+        ReadyRenderer.TweenIntenstiy(TimeScaleTree.ScaleType.General, 0f, 0.4f, 0f, null);
     }
 
     public void ShowWait()
@@ -103,20 +103,20 @@ public class garterexSelectorPending : MonoBehaviour
         tf.DOKill();
         TimeScaleDOTween.DOScale(TimeScaleTree.ScaleType.General, tf, Vector3.one * 2.4f, 0.12f)
             .From();
-        ReadyRenderer.SetColorMultiply(0f);
-        ReadyRenderer.ColorMultiplyTo(TimeScaleTree.ScaleType.General, 1f, 0.08f, 0f, null);
+        ReadyRenderer.SetMultiplierAlpha(0f);
+        ReadyRenderer.TweenIntenstiy(TimeScaleTree.ScaleType.General, 1f, 0.08f, 0f, null);
     }
 
     public void ShowPending(int playerIndex, int sockerIndex)
     {
         Reset();
 
-        var data = garterexPrefabManager.Instance.WeaponPrefab(playerIndex);
+        var data = garterexPrefabManager.Instance.GetWeaponPrefab(playerIndex);
 
         m_Weapon = Instantiate(data).GetComponent<garterexWeapon>();
 
-        m_Weapon.FlipX(!m_IsLeftPlayer);
-        m_Weapon.SetPlayerLayer(m_IsLeftPlayer);
+        m_Weapon.SetFace(!m_IsLeftPlayer);
+        m_Weapon.SetSkin(m_IsLeftPlayer);
 
         m_Weapon.Rigidbody.simulated = false;
         var sock = garterexLocalizationCenter.Instance.UseHorizontalNameBoard
@@ -129,21 +129,21 @@ public class garterexSelectorPending : MonoBehaviour
             : m_Sockets.PendingNameBoardSocketVerticle;
         NameBoardRenderer.gameObject.SetActive(true);
         NameBoardRenderer.transform.position = nameBoardSock.position;
-        NameBoardRenderer.Renderer.sprite = garterexPrefabManager.Instance.NameBoardSprite(playerIndex);
+        NameBoardRenderer.Renderer.sprite = garterexPrefabManager.Instance.GetTypeSelectorName(playerIndex);
 
         var visiblityData = garterexPrefabManager.Instance.SkillPanelVertiPrefab;
 
         m_SkillText = Instantiate(visiblityData).GetComponent<garterexSkillText>();
         if (garterexLocalizationCenter.Instance.ShowSkill)
         {
-            m_SkillText.Initialize(garterexLocalizationCenter.Instance.UseHorizontalNameBoard);
-            m_SkillText.GraphicSwitch(m_IsLeftPlayer);
-            m_SkillText.CreateIcons(playerIndex);
+            m_SkillText.ResetSkillPerform(garterexLocalizationCenter.Instance.UseHorizontalNameBoard);
+            m_SkillText.Flip(m_IsLeftPlayer);
+            m_SkillText.StartSkillStudy(playerIndex);
             m_SkillText.transform.position = m_Sockets.PendingSkillSocket.transform.position;
         }
         else
         {
-            m_SkillText.ShowNone();
+            m_SkillText.StopSkillStudy();
         }
 
         {

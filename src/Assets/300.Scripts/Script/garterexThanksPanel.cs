@@ -34,7 +34,7 @@ public class garterexThanksPanel : MonoBehaviour
 
     public void Show()
     {
-        garterexInputDeviceManager.EnableAnyInputToSelectLanguage(false);
+        garterexInputDeviceManager.SetDevicesEnabled(false);
         gameObject.SetActive(true);
         m_TargetAlpha = 1f;
         m_LoadingGroup.alpha = 0;
@@ -42,7 +42,7 @@ public class garterexThanksPanel : MonoBehaviour
 
     public void Close()
     {
-        garterexInputDeviceManager.EnableAnyInputToSelectLanguage(true);
+        garterexInputDeviceManager.SetDevicesEnabled(true);
         gameObject.SetActive(false);
     }
 }

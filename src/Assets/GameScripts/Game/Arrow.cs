@@ -2,6 +2,7 @@ using System;
 using EvroVel.Tool;
 using P2p;
 using UnityEngine;
+using Utility = EvroVel.Tool.Utility;
 
 public class garterexProp_Arrow : garterexProp
 {
@@ -12,16 +13,16 @@ public class garterexProp_Arrow : garterexProp
         public float _Ratio01;
         public Vector2 _Velocity;
 
-        public void GetFromBytePacket(BytePacket bp)
+        public void ReadFrom(BytePacket bp)
         {
-            _Ratio01 = bp.ReadGrid(0f, 1f, 0.1f);
-            _Velocity = bp.ReadVector2Default();
+            _Ratio01 = bp.ReadFloat();
+            _Velocity = bp.ReadVector2();
         }
 
-        public void PushInBytePacket(BytePacket bp)
+        public void WriteTo(BytePacket bp)
         {
-            bp.PushGrid(_Ratio01, 0f, 1f, 0.1f);
-            bp.PushVector2Default(_Velocity);
+            bp.Write(_Ratio01);
+            bp.WriteVector2(_Velocity);
         }
     }
     #endregion
@@ -34,18 +35,18 @@ public class garterexProp_Arrow : garterexProp
         public float _Rotation;
         public Vector2 _Velocity;
 
-        public void GetFromBytePacket(BytePacket bp)
+        public void ReadFrom(BytePacket bp)
         {
-            _Position = bp.ReadVector2Large();
-            _Rotation = bp.ReadAngle();
-            _Velocity = bp.ReadVector2Default();
+            _Position = bp.ReadVector2();
+            _Rotation = bp.ReadFloat();
+            _Velocity = bp.ReadVector2();
         }
 
-        public void PushInBytePacket(BytePacket bp)
+        public void WriteTo(BytePacket bp)
         {
-            bp.PushVector2Large(_Position);
-            bp.PushAngle(_Rotation);
-            bp.PushVector2Default(_Velocity);
+            bp.WriteVector2(_Position);
+            bp.Write(_Rotation);
+            bp.WriteVector2(_Velocity);
         }
     }
     #endregion
@@ -60,22 +61,22 @@ public class garterexProp_Arrow : garterexProp
         public int PawnInstanceId;
         public int PropInstanceId;
 
-        public void GetFromBytePacket(BytePacket bp)
+        public void ReadFrom(BytePacket bp)
         {
-            Type = (CustomChangeType)bp.ReadUInt16(0, (ushort)CustomChangeType._End);
-            Pos = bp.ReadVector2Large();
-            Right = bp.ReadVector2Small();
-            PawnInstanceId = bp.ReadInt16();
+            Type = (CustomChangeType)bp.ReadInt(0, (ushort)CustomChangeType._End);
+            Pos = bp.ReadVector2();
+            Right = bp.ReadVector2();
+            PawnInstanceId = bp.ReadInt();
             PropInstanceId = bp.ReadInt32();
         }
 
-        public void PushInBytePacket(BytePacket bp)
+        public void WriteTo(BytePacket bp)
         {
-            bp.PushUInt16((ushort)Type, 0, (ushort)CustomChangeType._End);
-            bp.PushVector2Large(Pos);
-            bp.PushVector2Small(Right);
-            bp.PushInt16(PawnInstanceId);
-            bp.PushInt32(PropInstanceId);
+            bp.WriteInt((ushort)Type, 0, (ushort)CustomChangeType._End);
+            bp.WriteVector2(Pos);
+            bp.WriteVector2(Right);
+            bp.Write(PawnInstanceId);
+            bp.WriteInt32(PropInstanceId);
         }
     }
 
@@ -145,20 +146,20 @@ public class garterexProp_Arrow : garterexProp
             // 出现伤害
             var ratio = Utility.Get01With(Ratio01, 0f, 1f, 0.5f, 1f);
             dam = (int) (dam * ratio);
-            var hurtPos = c.GetHurtPosition();
+            var hurtPos = c.GetPosition();
             var normal = (Vector2)transform.position - hurtPos;
             Debug.Log("arrow damage " + dam + " " + Ratio01 + " " + ratio);
-            c.GetChange(ChangeType.SmallHurt, dam, hurtPos + normal * 0.2f, normal);
+            c.ApplyChange(ChangeType.SmallHurt, dam, hurtPos + normal * 0.2f, normal);
             if (LightningBuff)
             {
-                c.GetBuff(BuffType.Shock, 0.5f, null);
+                c.ApplyBuff(BuffType.Shock, 0.5f, null);
             }
 
             var pawn = c as garterexPawn;
             var prop = c as garterexProp;
             if (pawn)
             {
-                var fromPart = pawn.GetPartType((Vector2)_col.transform.position);
+                var fromPart = pawn.GetHitPart((Vector2)_col.transform.position);
                 Complete_With(fromPart == PawnPartType.Body ? CustomChangeType.OverFollowBody : CustomChangeType.OverFollowHead, pawn.InstanceId);
             }
             else if (prop)
@@ -240,11 +241,11 @@ public class garterexProp_Arrow : garterexProp
 
         if (LightningBuff)
         {
-            garterexAudio.PlaySoundByName("Play_DaKui_2", gameObject);
+            garterexAudio.Play("Play_DaKui_2", gameObject);
         }
         else if (!LowDamage)
         {
-            garterexAudio.PlaySoundByName("Play_HuangLaoBing_1", gameObject);
+            garterexAudio.Play("Play_HuangLaoBing_1", gameObject);
         }
     }
 
@@ -296,40 +297,40 @@ public class garterexProp_Arrow : garterexProp
         switch (changeData.Type)
         {
             case CustomChangeType.OverStay:
-                a3EffectPool.Create(effectName1, changeData.Pos, Utility.GetRotation(changeData.Right));
-                garterexWeapon.MakeSound((int)SRLayers.WeaponHeadCollider, (int)SRLayers.Ground, _rigidbody2D.velocity.magnitude, this.gameObject);
+                a3EffectPool.Spawn(effectName1, changeData.Pos, Utility.GetRotation(changeData.Right));
+                garterexWeapon.PlayWeaponHitSound((int)SRLayers.WeaponHeadCollider, (int)SRLayers.Ground, _rigidbody2D.velocity.magnitude, this.gameObject);
                 break;
             case CustomChangeType.OverFollowHead:
-                var pawn = p2pNetEntityManager.GetPawn(changeData.PawnInstanceId);
-                a3EffectPool.CreateFollow(effectName1, changeData.Pos, Utility.GetRotation(changeData.Right), pawn.Head);
-                garterexWeapon.MakeSound((int)SRLayers.WeaponHeadCollider, (int)SRLayers.GetChangeAndBuff, _rigidbody2D.velocity.magnitude, this.gameObject);
+                var pawn = p2pNetEntityManager.GetPawnByCanonicalIndex(changeData.PawnInstanceId);
+                a3EffectPool.Spawn(effectName1, changeData.Pos, Utility.GetRotation(changeData.Right), pawn.Head);
+                garterexWeapon.PlayWeaponHitSound((int)SRLayers.WeaponHeadCollider, (int)SRLayers.GetChangeAndBuff, _rigidbody2D.velocity.magnitude, this.gameObject);
                 break;
             case CustomChangeType.OverFollowBody:
-                var pawn2 = p2pNetEntityManager.GetPawn(changeData.PawnInstanceId);
+                var pawn2 = p2pNetEntityManager.GetPawnByCanonicalIndex(changeData.PawnInstanceId);
 
                 if (changeData.PropInstanceId == -1)
                 {
-                    a3EffectPool.CreateFollow(effectName1, changeData.Pos, Utility.GetRotation(changeData.Right), pawn2.Body);
+                    a3EffectPool.Spawn(effectName1, changeData.Pos, Utility.GetRotation(changeData.Right), pawn2.Body);
                 }
                 else
                 {
                     garterexProp prop;
                     if (pawn2.PropComp.PropDic.TryGetValue(changeData.PropInstanceId, out prop))
                     {
-                        a3EffectPool.CreateFollow(effectName1, changeData.Pos, Utility.GetRotation(changeData.Right), prop.transform);
+                        a3EffectPool.Spawn(effectName1, changeData.Pos, Utility.GetRotation(changeData.Right), prop.transform);
                     }
                 }
-                garterexWeapon.MakeSound((int)SRLayers.WeaponHeadCollider, (int)SRLayers.GetChangeAndBuff, _rigidbody2D.velocity.magnitude, this.gameObject);
+                garterexWeapon.PlayWeaponHitSound((int)SRLayers.WeaponHeadCollider, (int)SRLayers.GetChangeAndBuff, _rigidbody2D.velocity.magnitude, this.gameObject);
                 break;
             case CustomChangeType.OverFollowWeaponGrip:
-                var pn = p2pNetEntityManager.GetPawn(changeData.PawnInstanceId);
+                var pn = p2pNetEntityManager.GetPawnByCanonicalIndex(changeData.PawnInstanceId);
 
-                a3EffectPool.CreateFollow(effectName1, changeData.Pos, Utility.GetRotation(changeData.Right), pn.Weapon.transform);
-                garterexWeapon.MakeSound((int)SRLayers.WeaponHeadCollider, (int)SRLayers.WeaponGripCollider, _rigidbody2D.velocity.magnitude, this.gameObject);
+                a3EffectPool.Spawn(effectName1, changeData.Pos, Utility.GetRotation(changeData.Right), pn.Weapon.transform);
+                garterexWeapon.PlayWeaponHitSound((int)SRLayers.WeaponHeadCollider, (int)SRLayers.WeaponGripCollider, _rigidbody2D.velocity.magnitude, this.gameObject);
                 break;
             case CustomChangeType.OverBroken:
-                a3EffectPool.Create(effectName2, changeData.Pos, Utility.GetRotation(changeData.Right));
-                garterexWeapon.MakeSound((int)SRLayers.WeaponHeadCollider, (int)SRLayers.WeaponHeadCollider, _rigidbody2D.velocity.magnitude, this.gameObject);
+                a3EffectPool.Spawn(effectName2, changeData.Pos, Utility.GetRotation(changeData.Right));
+                garterexWeapon.PlayWeaponHitSound((int)SRLayers.WeaponHeadCollider, (int)SRLayers.WeaponHeadCollider, _rigidbody2D.velocity.magnitude, this.gameObject);
                 break;
             case CustomChangeType._End:
                 break;

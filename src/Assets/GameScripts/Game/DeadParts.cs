@@ -9,14 +9,14 @@ public class garterexProp_DeadPart : garterexProp
     {
         public PawnPartType PartType;
 
-        public void GetFromBytePacket(BytePacket bp)
+        public void ReadFrom(BytePacket bp)
         {
-            PartType = (PawnPartType) bp.ReadUInt16(0, 3);
+            PartType = (PawnPartType) bp.ReadInt(0, 3);
         }
 
-        public void PushInBytePacket(BytePacket bp)
+        public void WriteTo(BytePacket bp)
         {
-            bp.PushUInt16((ushort)PartType, 0, 3);
+            bp.WriteInt((ushort)PartType, 0, 3);
         }
     }
     #endregion
@@ -28,16 +28,16 @@ public class garterexProp_DeadPart : garterexProp
         public Vector2 _Position;
         public Vector2 _Velocity;
 
-        public void GetFromBytePacket(BytePacket bp)
+        public void ReadFrom(BytePacket bp)
         {
-            _Position = bp.ReadVector2Large();
-            _Velocity = bp.ReadVector2Default();
+            _Position = bp.ReadVector2();
+            _Velocity = bp.ReadVector2();
         }
 
-        public void PushInBytePacket(BytePacket bp)
+        public void WriteTo(BytePacket bp)
         {
-            bp.PushVector2Large(_Position);
-            bp.PushVector2Default(_Velocity);
+            bp.WriteVector2(_Position);
+            bp.WriteVector2(_Velocity);
         }
     }
     #endregion
@@ -71,7 +71,7 @@ public class garterexProp_DeadPart : garterexProp
                 CreateParts(Owner.Head.gameObject);
                 BloodPose(false);
 
-                Owner.SetCameraTarget(CameraTarget, _allRenderer);
+                Owner.SetUiAnchor(CameraTarget, _allRenderer);
                 _rigidbody2D.velocity = Vector2.up * 6f + 6 * (Owner.LeftOrRight ? -1 : 1) * Vector2.right;
                 break;
             case PawnPartType.Body:
@@ -87,7 +87,7 @@ public class garterexProp_DeadPart : garterexProp
 
     public override void GeneralForwardOnce()
     {
-        _movementProperty.SetValue(transform.position);
+        _movementProperty.RecaptureVelocity(transform.position);
         SpeedLimit();
     }
 
@@ -146,12 +146,12 @@ public class garterexProp_DeadPart : garterexProp
         if (ir)
         {
             ir.InkShake = false;
-            ir.SetOutlineColor(new Color(0.6f, 0.6f, 0.6f, 0.9f));
+            ir.SetMultiplier(new Color(0.6f, 0.6f, 0.6f, 0.9f));
         }
         var cc = GetComponentInChildren<a3FacePresentation>();
         if (cc)
         {
-            cc.SetFaceName(a3FacePresentation.PawnFaceTypeLayer1.Bland);
+            cc.UpdateShipLayer1(a3FacePresentation.PawnFaceTypeLayer1.Bland);
         }
 
         // 保存组件
@@ -194,7 +194,7 @@ public class garterexProp_DeadPart : garterexProp
         {
             var shot = (Vector2.Reflect(Vector2.Lerp(_movementProperty.LastVelocity.normalized, -nor, 0.33333f), nor) * _movementProperty.LastVelocityMagnitude * 0.8f);
             _rigidbody2D.velocity = (Vector3)shot;
-            a3EffectPool.Create("GetGroundSmall", (Vector3)pos, Quaternion.LookRotation(nor));
+            a3EffectPool.Spawn("GetGroundSmall", (Vector3)pos, Quaternion.LookRotation(nor));
         }
     }
 

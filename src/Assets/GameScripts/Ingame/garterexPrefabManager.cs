@@ -91,10 +91,10 @@ public class garterexPrefabManager : MonoBehaviour
         garterexLiveTextureSystem.Item[] items = new garterexLiveTextureSystem.Item[PlayerPawnPackArr.Length]; 
         for (int i = 0; i < items.Length; i++)
         {
-            var pawn = garterexPawn.Create(i);
-            pawn.Setup(true, Vector3.up * -999, true);
+            var pawn = garterexPawn.CreateByTypeId(i);
+            pawn.InitOffline(true, Vector3.up * -999, true, false, false);
             _pawns.Add(pawn);
-            var item = garterexLiveTextureSystem.Instance.AddItem(pawn.Presentation.Head.name, () => pawn.GetCenter(), () => pawn.Presentation.Head.forward, true, () => pawn.GetRenders(), 0.5f);
+            var item = garterexLiveTextureSystem.Instance.CreateItem(pawn.Presentation.Head.name, () => pawn.GetCenter(), () => pawn.Presentation.Head.forward, true, () => pawn.GetUiRenderers(), 0.5f);
             items[i] = item;
         }
         return items;
@@ -139,7 +139,7 @@ public class garterexPrefabManager : MonoBehaviour
         var res = new List<int>();
         for (int i = 0; i < PlayerPawnPackArr.Length; i++)
         {
-            if (garterexMultiPlatformManager.GetPawnPackState(i) == PawnPackLockState.Unlocked)
+            if (garterexMultiPlatformManager.gpt(i) == PawnPackState.YiNeiBao)
             {
                 res.Add(i);
             }

@@ -43,6 +43,6 @@ public abstract class garterexProp : MonoBehaviour
 
     protected void TriggerChange(ISnapshotCustomData cd)
     {
-        Owner.PropComp.TriggerPropChange(this._propInstanceId, PropTypeId, cd);
+        Owner.PropComp.RequestChangeProp(this._propInstanceId, PropTypeId, cd);
     } 
 }

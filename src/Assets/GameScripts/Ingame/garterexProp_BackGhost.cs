@@ -45,7 +45,7 @@ public class garterexProp_BackGhost : garterexProp
 
     public override void Destroy()
     {
-        a3EffectPool.Create("ExplosionBigBlack", transform.position, Quaternion.identity);
+        a3EffectPool.Spawn("ExplosionBigBlack", transform.position, Quaternion.identity);
         Destroy(this.gameObject);
     }
 
@@ -75,16 +75,16 @@ public class garterexProp_BackGhost : garterexProp
         public Vector2 _Position;
         public float _Rotation;
 
-        public void GetFromBytePacket(BytePacket bp)
+        public void ReadFrom(BytePacket bp)
         {
-            _Position = bp.ReadVector2Large();
-            _Rotation = bp.ReadAngle();
+            _Position = bp.ReadVector2();
+            _Rotation = bp.ReadFloat();
         }
 
-        public void PushInBytePacket(BytePacket bp)
+        public void WriteTo(BytePacket bp)
         {
-            bp.PushVector2Large(_Position);
-            bp.PushAngle(_Rotation);
+            bp.WriteVector2(_Position);
+            bp.Write(_Rotation);
         }
     }
 }

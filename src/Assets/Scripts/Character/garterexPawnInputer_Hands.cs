@@ -42,7 +42,7 @@ public class garterexPawnInputer_Hands : MonoBehaviour
         
         if (_pawn != null)
         {
-            p2pInputEventSender.Send(_pawn, Vector2.zero, false, false, false, false);
+            p2pInputEventSender.SendPawnInput(_pawn, Vector2.zero, false, false, false, false);
         }
 
         Destroy(gameObject);
@@ -68,9 +68,9 @@ public class garterexPawnInputer_Hands : MonoBehaviour
             return;
         }
 
-        _inputDevice.TracePosition = _pawn.GetSensorClusterWorldPosition();
+        _inputDevice.StickOrigin = _pawn.GetCenter();
 
-        p2pInputEventSender.Send(
+        p2pInputEventSender.SendPawnInput(
             _pawn,
             _inputDevice.Stick.normalized,
             _inputDevice.OnSa,
@@ -95,13 +95,13 @@ public class garterexPawnInputer_Hands : MonoBehaviour
         {
             Destroy(_cursor.gameObject);
         }
-        _cursor = garterexHUDManager.Instance.AddCursor(_pawn);
+        _cursor = garterexHUDManager.Instance.CreateCursor(_pawn);
     }
 
     IEnumerator Vibrating(float Duration)
     {
         yield return new WaitForSeconds(0.1f);
-        _inputDevice.SetVibration(Duration);
+        _inputDevice.Vibrate(Duration);
     }
 
     void VibrateHand(float duration)

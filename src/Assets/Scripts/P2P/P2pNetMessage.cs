@@ -113,8 +113,8 @@ public class PawnInputMessage : Message
     public override void ReadFrom(BytePacket packet)
     {
         Index = packet.ReaduInt32int();
-        PawnID = packet.ReaduInt32();
-        Joystick = packet.ReaduVector2();
+        PawnID = packet.ReadInt32();
+        Joystick = packet.ReadVector2();
         IsHolding = packet.ReadBool();
         IsPressingWeaponKey = packet.ReadBool();
         IsPressingPrimaryKey = packet.ReadBool();

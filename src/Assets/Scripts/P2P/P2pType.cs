@@ -9,9 +9,9 @@ public struct PawnEvent
 
     public void ReadFrom(BytePacket packet)
     {
-        PawnID = packet.ReaduInt32();
+        PawnID = packet.ReadInt32();
         Type = (PawnEventType)packet.ReadInt(0, 20);
-        CustomData = StaticPawnData.CreateData(Type);
+        CustomData = StaticPawnData.GetGetSyncData(Type);
         if (CustomData != null)
             CustomData.ReadFrom(packet);
     }
@@ -33,7 +33,7 @@ public struct WanGodEvent
     public void ReadFrom(BytePacket packet)
     {
         Type = (WanGodEventType)packet.ReadInt(0, 5);
-        PawnID = packet.ReaduInt32();
+        PawnID = packet.ReadInt32();
     }
 
     public void WriteTo(BytePacket packet)
@@ -61,7 +61,7 @@ public struct SelectorEvent
         IsP1 = packet.ReadBool();
         Type = (SelectorEventType)packet.ReadInt(0, 5);
         SelectType = packet.ReadUshort();
-        Index = packet.ReadBool() ? 0 : 1;
+        Index = packet.ReadInt(-1, 1);
     }
 
     public void WriteTo(BytePacket packet)
@@ -69,6 +69,6 @@ public struct SelectorEvent
         packet.WriteBool(IsP1);
         packet.WriteInt((int)Type, 0, 5);
         packet.WriteUshort((ushort)SelectType);
-        packet.WriteBool(Index == 0);
+        packet.WriteInt(Index, -1, 1);
     }
 }

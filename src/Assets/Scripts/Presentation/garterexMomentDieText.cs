@@ -27,7 +27,7 @@ public class garterexMomentDieText : MonoBehaviour
 
 	public void PlayDie( Sprite s )
 	{
-		Sequence seq = TimeScaleDOTween.GetSequence( TimeScaleTree.ScaleType.Moment );
+		Sequence seq = TimeScaleDOTween.CreateSequence( TimeScaleTree.ScaleType.Moment );
 
 		seq.AppendInterval( 0.2f );
 		seq.AppendCallback( delegate ()
@@ -36,40 +36,40 @@ public class garterexMomentDieText : MonoBehaviour
 
 			Name.gameObject.SetActive( true );
 			Name.transform.localScale = NameOriginScale;
-			TimeScaleDOTween.GetLocalScale( TimeScaleTree.ScaleType.Moment, Name.transform, Name.transform.localScale * 1.4f, 0.2f ).From().SetEase( Ease.InQuad );
+			TimeScaleDOTween.DOScale( TimeScaleTree.ScaleType.Moment, Name.transform, Name.transform.localScale * 1.4f, 0.2f ).From().SetEase( Ease.InQuad );
 
 			Color c = Name.color;
 			c.a = NameOriginAlpha;
 			Name.color = c;
-			TimeScaleDOTween.GetFade( TimeScaleTree.ScaleType.Moment, Name, 0, 0.2f ).From();
+			TimeScaleDOTween.DOFade( TimeScaleTree.ScaleType.Moment, Name, 0, 0.2f ).From();
 		} );
 		seq.AppendInterval( 0.2f );
 		seq.AppendCallback( delegate ()
 		{
-			garterexAudio.Sound_PlaySoundEffect( "Play_Sound_Death" );
+			garterexAudio.PlayOnCamera( "Play_Sound_Death" );
 		} );
 		seq.AppendCallback( delegate ()
 		{
-			garterexBattleCamera.Instance.AddAccumulationShake( 0.2f );
-			garterexBattleCamera.Instance.TriggerMovableScaleTween( TimeScaleTree.ScaleType.Moment, 0, 0.1f );
+			garterexBattleCamera.Instance.SetShakeBlend( 0.2f );
+			garterexBattleCamera.Instance.TweenShake( TimeScaleTree.ScaleType.Moment, 0, 0.1f );
 		} );
 		seq.AppendInterval( 0.4f );
 		seq.AppendCallback( delegate ()
 		{
 			Zu.gameObject.SetActive( true );
 			Zu.transform.localScale = ZuOriginScale;
-			TimeScaleDOTween.GetLocalScale( TimeScaleTree.ScaleType.Moment, Zu.transform, Zu.transform.localScale * 1.4f, 0.2f ).From().SetEase( Ease.InQuad );
+			TimeScaleDOTween.DOScale( TimeScaleTree.ScaleType.Moment, Zu.transform, Zu.transform.localScale * 1.4f, 0.2f ).From().SetEase( Ease.InQuad );
 
 			Color c = Zu.color;
 			c.a = ZuOriginAlpha;
 			Zu.color = c;
-			TimeScaleDOTween.GetFade( TimeScaleTree.ScaleType.Moment, Zu, 0, 0.2f ).From();
+			TimeScaleDOTween.DOFade( TimeScaleTree.ScaleType.Moment, Zu, 0, 0.2f ).From();
 		} );
 		seq.AppendInterval( 0.2f );
 		seq.AppendCallback( delegate ()
 		{
-			garterexBattleCamera.Instance.AddAccumulationShake( 0.2f );
-			garterexBattleCamera.Instance.TriggerMovableScaleTween( TimeScaleTree.ScaleType.Moment, 0, 0.1f );
+			garterexBattleCamera.Instance.SetShakeBlend( 0.2f );
+			garterexBattleCamera.Instance.TweenShake( TimeScaleTree.ScaleType.Moment, 0, 0.1f );
 		} );
 		seq.AppendInterval( 1.0f );
 		seq.AppendCallback( delegate ()

@@ -144,18 +144,18 @@ public class garterexMomentDirector : MonoBehaviour
 		{
 			var pawn = CurrentTarget;
 			Vector3 headFacePosition = (pawn.Presentation.BodyRenderer.bounds.center + pawn.Presentation.HeadRenderer.bounds.center) * 0.5f;
-			Vector3 cameraPositionOffset = garterexBattleCamera.Instance.GetOffsetWithLimitedRange( headFacePosition );
+			Vector3 cameraPositionOffset = garterexBattleCamera.Instance.WorldToViewportPoint( headFacePosition );
 
 			pawn.Presentation.TimeScaleAnimator.RealOrMoment = false;
-			garterexBattleCamera.Instance.SetFixedPosition( cameraPositionOffset );
-			garterexBattleCamera.Instance.SetTargetMovableScale( TimeScaleTree.ScaleType.Moment, targetCameraSize01, enterTimeMax ).SetEase( easeType );
-			garterexBattleCamera.Instance.SetTargetMovableFlashFilter( Vector2.one * 6 );
-			garterexBattleCamera.Instance.SetTargetSinglePosition( headFacePosition );
-			garterexBattleCamera.Instance.SetTargetMovableFlashFilterPhase( TimeScaleTree.ScaleType.Moment, targetFlashFilterPhase01, enterTimeMax );
+			garterexBattleCamera.Instance.SetZoomInCenter( cameraPositionOffset );
+			garterexBattleCamera.Instance.TweenZoomIn( TimeScaleTree.ScaleType.Moment, targetCameraSize01, enterTimeMax ).SetEase( easeType );
+			garterexBattleCamera.Instance.SetFocusMaskScale( Vector2.one * 6 );
+			garterexBattleCamera.Instance.SetFocusMaskCenter( headFacePosition );
+			garterexBattleCamera.Instance.TweenFocusMask( TimeScaleTree.ScaleType.Moment, targetFlashFilterPhase01, enterTimeMax );
 
-			garterexGame.Instance.BattleView.Set3DCameraActive( false );
-			garterexHUDManager.Instance.SetUIRootActive( false );
-			garterexAudio.Event_SetAllMuteUI( false );
+			garterexGame.Instance.BattleView.ShowWorldHud( false );
+			garterexHUDManager.Instance.SetCursorsVisible( false );
+			garterexAudio.ApplyScaling( false );
 
 			task.item = TimeScaleTree.MomentTimeSinceLoad;
 		}
@@ -195,25 +195,25 @@ public class garterexMomentDirector : MonoBehaviour
 
 
 			Vector3 cameraFacePosition = (pawn.Presentation.BodyRenderer.bounds.center + pawn.Presentation.HeadRenderer.bounds.center) * 0.5f;
-			Vector3 cameraPositionOffset = garterexBattleCamera.Instance.GetOffsetWithLimitedRange( cameraFacePosition );
+			Vector3 cameraPositionOffset = garterexBattleCamera.Instance.WorldToViewportPoint( cameraFacePosition );
 
 			pawn.Presentation.TimeScaleAnimator.RealOrMoment = false;
 
-			garterexBattleCamera.Instance.SetTargetMovableFlashFilter( Vector2.one * 7 );
-			garterexBattleCamera.Instance.SetTargetSinglePosition( cameraFacePosition );
-			garterexBattleCamera.Instance.SetTargetMovableFlashFilterPhase( TimeScaleTree.ScaleType.Moment, targetFlashFilterPhase01, enterTimeMax );
+			garterexBattleCamera.Instance.SetFocusMaskScale( Vector2.one * 7 );
+			garterexBattleCamera.Instance.SetFocusMaskCenter( cameraFacePosition );
+			garterexBattleCamera.Instance.TweenFocusMask( TimeScaleTree.ScaleType.Moment, targetFlashFilterPhase01, enterTimeMax );
 
-			garterexBattleCamera.Instance.SetFixedPosition( cameraPositionOffset );
-			garterexBattleCamera.Instance.SetTargetMovableScale( TimeScaleTree.ScaleType.Moment, targetCameraSize, enterTimeMax );
-			garterexBattleCamera.Instance.AddAccumulationShake( shakeStrength );
-			garterexBattleCamera.Instance.TriggerMovableScaleTween( TimeScaleTree.ScaleType.Moment, 0, enterTimeMax + bgFilterArriveDuration + enterTimeMax );
+			garterexBattleCamera.Instance.SetZoomInCenter( cameraPositionOffset );
+			garterexBattleCamera.Instance.TweenZoomIn( TimeScaleTree.ScaleType.Moment, targetCameraSize, enterTimeMax );
+			garterexBattleCamera.Instance.SetShakeBlend( shakeStrength );
+			garterexBattleCamera.Instance.TweenShake( TimeScaleTree.ScaleType.Moment, 0, enterTimeMax + bgFilterArriveDuration + enterTimeMax );
 
-			garterexBattleCamera.Instance.SetFixedPositionEffectBehind( cameraPositionOffset );
-			garterexBattleCamera.Instance.SetBackgroundFilterMaxRadiusEffectBehind( targetBgFilterMaxRadiusX );
-			garterexBattleCamera.Instance.SetBackgroundFilterMaxRadius( 0f );
-			garterexBattleCamera.Instance.SetTargetBackgroundFilterMaxRadius( TimeScaleTree.ScaleType.Moment, 1f, enterTimeMax + bgFilterArriveDuration + enterTimeMax );
+			garterexBattleCamera.Instance.SetRadialBlurCenter( cameraPositionOffset );
+			garterexBattleCamera.Instance.SetRadialBlurExpandFactor( targetBgFilterMaxRadiusX );
+			garterexBattleCamera.Instance.SetRadialBlurBlend( 0f );
+			garterexBattleCamera.Instance.TweenRadialBlur( TimeScaleTree.ScaleType.Moment, 1f, enterTimeMax + bgFilterArriveDuration + enterTimeMax );
 
-			garterexAudio.Event_SetAllMuteUI( false );
+			garterexAudio.ApplyScaling( false );
 
 			task.item = new BtBigHurtCameraEnterInfo {
 				StartTime = TimeScaleTree.MomentTimeSinceLoad,
@@ -236,25 +236,25 @@ public class garterexMomentDirector : MonoBehaviour
 		{
 			var pawn = Instance.CurrentTarget;
 			Vector3 headFacePosition = (pawn.Presentation.BodyRenderer.bounds.center + pawn.Presentation.HeadRenderer.bounds.center) * 0.5f;
-			Vector3 cameraPositionOffset = garterexBattleCamera.Instance.GetOffsetWithLimitedRange( headFacePosition );
+			Vector3 cameraPositionOffset = garterexBattleCamera.Instance.WorldToViewportPoint( headFacePosition );
 
-			garterexBattleCamera.Instance.SetTargetMovableFlashFilter( Vector2.one * 2 );
-			garterexBattleCamera.Instance.SetTargetSinglePosition( headFacePosition );
-			garterexBattleCamera.Instance.SetTargetMovableFlashFilterPhase( TimeScaleTree.ScaleType.Moment, targetFlashFilterPhase01, enterTimeMax );
+			garterexBattleCamera.Instance.SetFocusMaskScale( Vector2.one * 2 );
+			garterexBattleCamera.Instance.SetFocusMaskCenter( headFacePosition );
+			garterexBattleCamera.Instance.TweenFocusMask( TimeScaleTree.ScaleType.Moment, targetFlashFilterPhase01, enterTimeMax );
 
-			garterexBattleCamera.Instance.SetFixedPosition( cameraPositionOffset );
-			garterexBattleCamera.Instance.SetTargetMovableScale( TimeScaleTree.ScaleType.Moment, 0.6f, enterTimeMax );
-			garterexBattleCamera.Instance.AddAccumulationShake( 0.8f );
-			garterexBattleCamera.Instance.TriggerMovableScaleTween( TimeScaleTree.ScaleType.Moment, 0, enterTimeMax + 0.36f );
+			garterexBattleCamera.Instance.SetZoomInCenter( cameraPositionOffset );
+			garterexBattleCamera.Instance.TweenZoomIn( TimeScaleTree.ScaleType.Moment, 0.6f, enterTimeMax );
+			garterexBattleCamera.Instance.SetShakeBlend( 0.8f );
+			garterexBattleCamera.Instance.TweenShake( TimeScaleTree.ScaleType.Moment, 0, enterTimeMax + 0.36f );
 
-			garterexBattleCamera.Instance.SetFixedPositionEffectBehind( cameraPositionOffset );
-			garterexBattleCamera.Instance.SetBackgroundFilterMaxRadiusEffectBehind( 0.3333f );
-			garterexBattleCamera.Instance.SetBackgroundFilterMaxRadius( 0f );
-			garterexBattleCamera.Instance.SetTargetBackgroundFilterMaxRadius( TimeScaleTree.ScaleType.Moment, 1, enterTimeMax + 0.5f ).SetEase( Ease.Linear );
+			garterexBattleCamera.Instance.SetRadialBlurCenter( cameraPositionOffset );
+			garterexBattleCamera.Instance.SetRadialBlurExpandFactor( 0.3333f );
+			garterexBattleCamera.Instance.SetRadialBlurBlend( 0f );
+			garterexBattleCamera.Instance.TweenRadialBlur( TimeScaleTree.ScaleType.Moment, 1, enterTimeMax + 0.5f ).SetEase( Ease.Linear );
 
-			garterexGame.Instance.BattleView.Set3DCameraActive( false );
-			garterexHUDManager.Instance.SetUIRootActive( false );
-			garterexAudio.Event_SetAllMuteUI( true );
+			garterexGame.Instance.BattleView.ShowWorldHud( false );
+			garterexHUDManager.Instance.SetCursorsVisible( false );
+			garterexAudio.ApplyScaling( true );
 
 			task.item = TimeScaleTree.MomentTimeSinceLoad;
 		}
@@ -273,12 +273,12 @@ public class garterexMomentDirector : MonoBehaviour
 		Panda.Task task = Panda.Task.current;
 		if( task.isStarting )
 		{
-			garterexBattleCamera.Instance.SetTargetMovableScale( TimeScaleTree.ScaleType.Moment, 1, leaveTimeMax ).SetEase( Ease.OutCubic );
-			garterexBattleCamera.Instance.SetTargetMovableFlashFilterPhase( TimeScaleTree.ScaleType.Moment, 0, leaveTimeMax );
+			garterexBattleCamera.Instance.TweenZoomIn( TimeScaleTree.ScaleType.Moment, 1, leaveTimeMax ).SetEase( Ease.OutCubic );
+			garterexBattleCamera.Instance.TweenFocusMask( TimeScaleTree.ScaleType.Moment, 0, leaveTimeMax );
 
-			garterexGame.Instance.BattleView.Set3DCameraActive( true );
-			garterexHUDManager.Instance.SetUIRootActive( true );
-			garterexAudio.Event_RestoreAllMuteUI();
+			garterexGame.Instance.BattleView.ShowWorldHud( true );
+			garterexHUDManager.Instance.SetCursorsVisible( true );
+			garterexAudio.ClearScaling();
 
 			task.item = TimeScaleTree.MomentTimeSinceLoad;
 		}
@@ -313,11 +313,11 @@ public class garterexMomentDirector : MonoBehaviour
 		if( task.isStarting )
 		{
 			var target = CurrentTarget;
-			var dieTextSpr = garterexPrefabManager.Instance.LoadDieText( target.Id );
+			var dieTextSpr = garterexPrefabManager.Instance.GetTypeSelectorName( target.Id );
 			DieText.PlayDie( dieTextSpr );
 
 			Vector3 headFacePosition = ( target.Presentation.BodyRenderer.bounds.center + target.Presentation.HeadRenderer.bounds.center ) * 0.5f;
-			DieText.transform.position = Vector2.MoveTowards( headFacePosition, garterexBattleCamera.Instance.Position(), 1.66f );
+			DieText.transform.position = Vector2.MoveTowards( headFacePosition, garterexBattleCamera.Instance.transform.position, 1.66f );
 			
 			task.item = TimeScaleTree.MomentTimeSinceLoad;
 		}
@@ -340,15 +340,15 @@ public class garterexMomentDirector : MonoBehaviour
 
 
 		pawn.Presentation.Animator.SetBool( "Ult", true );
-		pawn.Presentation.FacePresentation.AddFacesNormalLayer1( a3FacePresentation.PawnFaceTypeLayer1.None, -1f );
-		pawn.Presentation.FacePresentation.AddFacesNormalLayer0( a3FacePresentation.PawnFaceTypeLayer0.Angry, -1f );
+		pawn.Presentation.FacePresentation.UpdateShipLayer1( a3FacePresentation.PawnFaceTypeLayer1.None, -1f );
+		pawn.Presentation.FacePresentation.UpdateShipLayer0( a3FacePresentation.PawnFaceTypeLayer0.Angry, -1f );
 
 		ChargingEffect.transform.position = point;
 		ExplosionEffect.transform.position = point;
 		ChargingEffect.Play( true );
-		garterexBattleCamera.Instance.AddAccumulationShake( 0.14f );
+		garterexBattleCamera.Instance.SetShakeBlend( 0.14f );
 
-		garterexAudio.Sound_PlaySoundEffect( "Play_Sound_Skill2_before" );
+		garterexAudio.PlayOnCamera( "Play_Sound_Skill2_before" );
 
 		task.Succeed();
 	}
@@ -363,24 +363,24 @@ public class garterexMomentDirector : MonoBehaviour
 			ChargingEffect.Stop( true );
 			ExplosionEffect.Play( true );
 
-			garterexBattleCamera.Instance.SetTargetMovableFlashFilterPhase( TimeScaleTree.ScaleType.Moment, 0.5f, bounceDurationMax );
+			garterexBattleCamera.Instance.TweenFocusMask( TimeScaleTree.ScaleType.Moment, 0.5f, bounceDurationMax );
 
-			float crrCamScale = garterexBattleCamera.Instance.MovableScale();
+			float crrCamScale = garterexBattleCamera.Instance.GetZoomInFactor();
 			float bouncedCamScale = crrCamScale - 0.15f;
 			float bouncedCamScale2 = crrCamScale + 0.3f;
 
-			garterexBattleCamera.Instance.SetMovableScale( bouncedCamScale );
-			garterexBattleCamera.Instance.SetTargetMovableScale( TimeScaleTree.ScaleType.Moment, bouncedCamScale2, bounceDurationMax ).SetEase( Ease.OutCubic );
-			garterexBattleCamera.Instance.AddAccumulationShake( 0 );
+			garterexBattleCamera.Instance.SetZoomInFactor( bouncedCamScale );
+			garterexBattleCamera.Instance.TweenZoomIn( TimeScaleTree.ScaleType.Moment, bouncedCamScale2, bounceDurationMax ).SetEase( Ease.OutCubic );
+			garterexBattleCamera.Instance.SetShakeBlend( 0 );
 
 			{
-				garterexAudio.Sound_StopSoundEffect( "Play_Sound_Skill2_before" );
+				garterexAudio.StopOnCamera( "Play_Sound_Skill2_before" );
 			}
 			{
-				garterexAudio.Sound_StopSoundEffect( "Play_Sound_Skill2_squat" );
+				garterexAudio.StopOnCamera( "Play_Sound_Skill2_squat" );
 			}
 			{
-				garterexAudio.Sound_PlaySoundEffect( "Play_Sound_Skill2" );
+				garterexAudio.PlayOnCamera( "Play_Sound_Skill2" );
 			}
 			{
 				pawn.Presentation.Animator.SetBool( "Ult", false );
@@ -388,7 +388,7 @@ public class garterexMomentDirector : MonoBehaviour
 			{
 				var showNameDuration = bounceDurationMax + pauseNormalizedTime;
 				if( garterexLocalizationCenter.Instance.ShowSkill )
-					UltNameText.Show( pawn.Id, pawn.GetName(), showNameDuration, 2 );
+					UltNameText.Show( pawn.Id, pawn.GetCenter(), showNameDuration, 2 );
 			}
 
 			task.item = TimeScaleTree.MomentTimeSinceLoad;

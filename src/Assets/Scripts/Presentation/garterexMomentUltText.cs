@@ -25,7 +25,7 @@ public class garterexMomentUltText : MonoBehaviour
 
 		// 设置图片
 		Sprite sprName, sprZu;
-		garterexPrefabManager.Instance.LoadSkillNameText( ultPawnId, out sprName, out sprZu );
+		garterexPrefabManager.Instance.GetTypeSelectorSkillInfos( ultPawnId, out sprName, out sprZu );
 		_nameRender.sprite = sprZu;
 
 		// 重置颜色 (之前的动画可能吧颜色改了)
@@ -38,12 +38,12 @@ public class garterexMomentUltText : MonoBehaviour
 		yOffset *= 0.6f;
 		var trans = transform;
 		trans.position = pos;
-		_showSequence = TimeScaleDOTween.GetSequence( TimeScaleTree.ScaleType.Moment );
+		_showSequence = TimeScaleDOTween.CreateSequence( TimeScaleTree.ScaleType.Moment );
 
-		var tween_Position = TimeScaleDOTween.GetPosition( TimeScaleTree.ScaleType.Moment, trans, pos + Vector2.right * xOffset + Vector2.up * yOffset, showTime ).SetEase( Ease.OutQuart );
+		var tween_Position = TimeScaleDOTween.DOMove( TimeScaleTree.ScaleType.Moment, trans, pos + Vector2.right * xOffset + Vector2.up * yOffset, showTime ).SetEase( Ease.OutQuart );
 		_showSequence.Append( tween_Position );
 
-		var tween_Fade = TimeScaleDOTween.GetFade( TimeScaleTree.ScaleType.Moment, _nameRender, 0, showDuration ).SetEase( Ease.Linear );
+		var tween_Fade = TimeScaleDOTween.DOFade( TimeScaleTree.ScaleType.Moment, _nameRender, 0, showDuration ).SetEase( Ease.Linear );
 		_showSequence.Append( tween_Fade );
 
 		_showSequence.OnComplete( Hide );

@@ -72,7 +72,7 @@ public class garterexMpBar : MonoBehaviour
 			if( i < WidthArr.Length )
 			{
 				_spriteBarArr[ i ].transform.localPosition = offset;
-				if( CostType == garterexSkill.CostType.OnEvent )
+				if( CostType == garterexSkill.CostType.Once )
 				{
 					offset += Vector3.up * Interval;
 					_spriteBarArr[ i ].Size = new Vector2( WidthArr[ i ], ChargingHeight );
@@ -98,22 +98,22 @@ public class garterexMpBar : MonoBehaviour
 				_spriteBarArr[ i ].Value01 = 1;
 				_spriteBarArr[ i ].Size.y = ReadyHeight;
 				_spriteBarArr[ i ].ForegroundDisable = false;
-				_spriteBarArr[ i ].EnableForeBrightSprite( true );
+				_spriteBarArr[ i ].UpdateBlink( true );
 			}
 			else if( i == FirstEnableTierIndex + 1 )
 			{
 				_spriteBarArr[ i ].Value01 = FirstDisableTierValue01;
-				if( CostType == garterexSkill.CostType.OnEvent || CostType == garterexSkill.CostType.KeepWithThreshold )
+				if( CostType == garterexSkill.CostType.Once || CostType == garterexSkill.CostType.KeepWithThreshold )
 				{
 					_spriteBarArr[ i ].Size.y = ChargingHeight;
 					_spriteBarArr[ i ].ForegroundDisable = true;
-					_spriteBarArr[ i ].EnableForeBrightSprite( false );
+					_spriteBarArr[ i ].UpdateBlink( false );
 				}
 				else if( CostType == garterexSkill.CostType.Keep )
 				{
 					_spriteBarArr[ i ].Size.y = ReadyHeight;
 					_spriteBarArr[ i ].ForegroundDisable = false;
-					_spriteBarArr[ i ].EnableForeBrightSprite( true );
+					_spriteBarArr[ i ].UpdateBlink( true );
 				}
 				else
 				{
@@ -125,15 +125,15 @@ public class garterexMpBar : MonoBehaviour
 				_spriteBarArr[ i ].Value01 = 0;
 				_spriteBarArr[ i ].Size.y = ChargingHeight;
 				_spriteBarArr[ i ].ForegroundDisable = true;
-				_spriteBarArr[ i ].EnableForeBrightSprite( false );
+				_spriteBarArr[ i ].UpdateBlink( false );
 			}
 		}
 		if( immediately )
 		{
 			foreach( var item in _spriteBarArr )
 			{
-				item.ForceUpdatePosition();
-				item.ForceUpdateSize();
+				item.Reset01();
+				item.UpdateSize();
 			}
 		}
 	}
@@ -150,7 +150,7 @@ public class garterexMpBar : MonoBehaviour
 	{
 		if( n < _spriteBarArr.Length )
 		{
-			_spriteBarArr[ n ].PlayEffectDisable();
+			_spriteBarArr[ n ].SqueezeEffect();
 		}
 	}
 }

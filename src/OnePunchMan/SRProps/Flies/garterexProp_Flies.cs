@@ -3,7 +3,6 @@ using DG.Tweening;
 using P2p;
 using SpriteTrail;
 using UnityEngine;
-using USD.CollisionManagement;
 using Object = UnityEngine.Object;
 
 public class garterexProp_Flies : garterexProp
@@ -30,14 +29,14 @@ public class garterexProp_Flies : garterexProp
     {
         public Vector2 Position;
 
-        public void GetData(BytePacket bytePacket)
+        public void ReadFrom(BytePacket bytePacket)
         {
-            Position = bytePacket.GetFloatVector2();
+            Position = bytePacket.ReadVector2();
         }
 
-        public void SetData(BytePacket bytePacket)
+        public void WriteTo(BytePacket bytePacket)
         {
-            bytePacket.AddFloat(Position);
+            bytePacket.WriteVector2(Position);
         }
     }
 
@@ -65,7 +64,7 @@ public class garterexProp_Flies : garterexProp
         _mAppearT = 0;
         _mLifeTimeFrameRemainingCount = LifeTimeFrame;
 
-        garterexAudio.PlayInGameMusicOnSelf("Play_ChongBeiLou_Loop", gameObject);
+        garterexAudio.Play("Play_ChongBeiLou_Loop", gameObject);
     }
 
     #endregion
@@ -83,11 +82,11 @@ public class garterexProp_Flies : garterexProp
     {
         Hitbox.gameObject.SetActive(false);
         Ps.Stop(true);
-        Black.FadeTo(TimeScaleTree.ScaleType.General, 0f, 0.5f, 0f, null);
-        TimeScaleDOTween.To(TimeScaleTree.ScaleType.General, 1f, 0f, 0.5f, ChangeAlpha);
+        Black.TweenIntenstiy(TimeScaleTree.ScaleType.General, 0f, 0.5f, 0f, null);
+        TimeScaleDOTween.VirtualFloat(TimeScaleTree.ScaleType.General, 1f, 0f, 0.5f, ChangeAlpha);
         
-        TimeScaleDOTween.DelayCall(TimeScaleTree.ScaleType.General, 0.5f, () => Destroy(gameObject));
-        garterexAudio.StopInGameMusicOnSelf("Play_ChongBeiLou_Loop", gameObject, true);
+        TimeScaleDOTween.DelayedCall(TimeScaleTree.ScaleType.General, 0.5f, () => Destroy(gameObject));
+        garterexAudio.Stop("Play_ChongBeiLou_Loop", gameObject, true);
     }
 
     private void ChangeAlpha(float a)
@@ -155,7 +154,7 @@ public class garterexProp_Flies : garterexProp
                 if (TmpHero.Id != Owner.Id)
                 {
                     var damage = Damage;
-                    ishero.GetChange(ChangeType.ContinuousHurt, damage, ishero.GetHurtCenter(), Vector2.up);
+                    ishero.ApplyChange(ChangeType.ContinuousHurt, damage, ishero.GetPosition(), Vector2.up);
                 }
             }
         }

@@ -2,7 +2,6 @@ using System;
 using DG.Tweening;
 using P2p;
 using UnityEngine;
-using USD.CollisionManagement;
 
 public class garterexProp_Fuzi : garterexProp
 {
@@ -31,14 +30,14 @@ public class garterexProp_Fuzi : garterexProp
     {
         public Vector2 Velocity;
 
-        public void GetData(BytePacket bytePacket)
+        public void ReadFrom(BytePacket bytePacket)
         {
-            Velocity = bytePacket.GetShortVector2();
+            Velocity = bytePacket.ReadVector2();
         }
 
-        public void SetData(BytePacket bytePacket)
+        public void WriteTo(BytePacket bytePacket)
         {
-            bytePacket.AddShortVector2(Velocity);
+            bytePacket.WriteVector2(Velocity);
         }
     }
 
@@ -50,22 +49,22 @@ public class garterexProp_Fuzi : garterexProp
         public Vector2 LocalVelocity;
         public State State;
 
-        public void GetData(BytePacket bytePacket)
+        public void ReadFrom(BytePacket bytePacket)
         {
-            Position = bytePacket.GetFloatVector2();
-            Angle = bytePacket.GetFloat();
-            Velocity = bytePacket.GetShortVector2();
-            LocalVelocity = bytePacket.GetShortVector2();
-            State = (State)bytePacket.GetEnum(0, 2);
+            Position = bytePacket.ReadVector2();
+            Angle = bytePacket.ReadFloat();
+            Velocity = bytePacket.ReadVector2();
+            LocalVelocity = bytePacket.ReadVector2();
+            State = (State)bytePacket.ReadInt(0, 2);
         }
 
-        public void SetData(BytePacket bytePacket)
+        public void WriteTo(BytePacket bytePacket)
         {
-            bytePacket.AddFloat(Position);
-            bytePacket.AddFloat(Angle);
-            bytePacket.AddShortVector2(Velocity);
-            bytePacket.AddShortVector2(LocalVelocity);
-            bytePacket.AddEnum((int)State, 0, 2);
+            bytePacket.WriteVector2(Position);
+            bytePacket.Write(Angle);
+            bytePacket.WriteVector2(Velocity);
+            bytePacket.WriteVector2(LocalVelocity);
+            bytePacket.WriteInt((int)State, 0, 2);
         }
     }
 
@@ -75,20 +74,20 @@ public class garterexProp_Fuzi : garterexProp
         public int mHurtLm;
         public Vector2 HurtPoint;
         public Vector2 HurtNormal;
-        public void GetData(BytePacket bytePacket)
+        public void ReadFrom(BytePacket bytePacket)
         {
-            CustomType = (CustomChangeType)bytePacket.GetEnum(0, 2);
-            mHurtLm = bytePacket.GetLayerMask();
-            HurtPoint = bytePacket.GetFloatVector2();
-            HurtNormal = bytePacket.GetNormalizedVector2();
+            CustomType = (CustomChangeType)bytePacket.ReadInt(0, 2);
+            mHurtLm = bytePacket.ReadInt();
+            HurtPoint = bytePacket.ReadVector2();
+            HurtNormal = bytePacket.ReadVector2();
         }
 
-        public void SetData(BytePacket bytePacket)
+        public void WriteTo(BytePacket bytePacket)
         {
-            bytePacket.AddEnum((int)CustomType, 0, 2);
-            bytePacket.AddLayerMask(mHurtLm);
-            bytePacket.AddFloat(HurtPoint);
-            bytePacket.AddNormalizedVector2(HurtNormal);
+            bytePacket.WriteInt((int)CustomType, 0, 2);
+            bytePacket.Write(mHurtLm);
+            bytePacket.WriteVector2(HurtPoint);
+            bytePacket.WriteVector2(HurtNormal);
         }
     }
 
@@ -137,11 +136,11 @@ public class garterexProp_Fuzi : garterexProp
         mNormalSpeed = temp.Velocity.magnitude;
 
         Physics2D.IgnoreCollision(mCachedCollider, Owner.Weapon.GripCollider, true);
-        mGhost.SetColor(new Color(1, 1, 1, 0.75f));
+        mGhost.SetMultiplier(new Color(1, 1, 1, 0.75f));
 
         mTimer = mDelayTimer;
 
-        mMovementProperty.Set(transform.position);
+        mMovementProperty.ReevaluateVelocity(transform.position);
     }
 
     #endregion
@@ -158,7 +157,7 @@ public class garterexProp_Fuzi : garterexProp
             if (mTimer > mDelayTimer)
             {
                 mTimer = 0;
-                garterexAudio.PlayInGameMusicOnSelf("Play_DaKui_1", gameObject);
+                garterexAudio.Play("Play_DaKui_1", gameObject);
             }
             else
             {
@@ -190,7 +189,7 @@ public class garterexProp_Fuzi : garterexProp
             if (layer == (int)SRLayers.GetChangeAndBuff)
             {
                 IGetChangeAndBuff ishero = collision.rigidbody.GetComponent<IGetChangeAndBuff>();
-                ishero.GetChange(ChangeType.SmallHurt, OutDamage, point, normal);
+                ishero.ApplyChange(ChangeType.SmallHurt, OutDamage, point, normal);
             }
             else
             {
@@ -211,12 +210,12 @@ public class garterexProp_Fuzi : garterexProp
             if (layer == (int)SRLayers.GetChangeAndBuff)
             {
                 IGetChangeAndBuff ishero = collision.rigidbody.GetComponent<IGetChangeAndBuff>();
-                var change = garterexPawn.AutoComputeHurtFormula(mMovementProperty.LastVelocity, ishero.LastVelocity);
+                var change = garterexPawn.GetPerpendicularSpeed(mMovementProperty.LastVelocity, ishero.LastVelocity);
 
                 if (change > 10)
                 {
-                    var damage = garterexPawn.AutoComputeHurtFormula(change, out float factor);
-                    ishero.GetChange(ChangeType.SmallHurt, (int)(damage), point, normal);
+                    var damage = garterexPawn.VelocityToDamage(change, out float factor);
+                    ishero.ApplyChange(ChangeType.SmallHurt, (int)(damage), point, normal);
                 }
             }
         }
@@ -246,7 +245,7 @@ public class garterexProp_Fuzi : garterexProp
             if (layer == (int)SRLayers.GetChangeAndBuff)
             {
                 IGetChangeAndBuff ishero = collision.rigidbody.GetComponent<IGetChangeAndBuff>();
-                ishero.GetChange(ChangeType.ContinuousHurt, 10, collision.contacts[0].point, collision.contacts[0].normal);
+                ishero.ApplyChange(ChangeType.ContinuousHurt, 10, collision.contacts[0].point, collision.contacts[0].normal);
             }
         }
     }
@@ -267,7 +266,7 @@ public class garterexProp_Fuzi : garterexProp
         TriggerChange(nowStruct);
 
         Physics2D.IgnoreCollision(mCachedCollider, Owner.Weapon.GripCollider, false);
-        mGhost.SetColor(new Color(1, 1, 1, 1f));
+        mGhost.SetMultiplier(new Color(1, 1, 1, 1f));
     }
 
     public override void GeneralForwardOnce()
@@ -295,7 +294,7 @@ public class garterexProp_Fuzi : garterexProp
                 mIsInvalid = true;  
             }
         }
-        mMovementProperty.OnMovement(transform.position);
+        mMovementProperty.RecaptureVelocity(transform.position);
     }
 
     #endregion
@@ -305,7 +304,7 @@ public class garterexProp_Fuzi : garterexProp
     public override void Destroy()
     {
         mSpriteTrail.ClearTrail();
-        a3EffectPool.ShowEffect(OverEffectName, mCachedCollider.bounds.center, Quaternion.identity);
+        a3EffectPool.Spawn(OverEffectName, mCachedCollider.bounds.center, Quaternion.identity);
         mCachedCollider.enabled = false;
         Destroy(this.gameObject);
 
@@ -332,7 +331,7 @@ public class garterexProp_Fuzi : garterexProp
         transform.position = temp.Position;
         transform.eulerAngles = new Vector3(0, 0, temp.Angle);
         mRig.velocity = temp.Velocity;
-        mMovementProperty.Set(temp.LocalVelocity, transform.position);
+        mMovementProperty.RecordVelocity(temp.LocalVelocity, transform.position);
         mState = temp.State;
     }
 
@@ -342,13 +341,13 @@ public class garterexProp_Fuzi : garterexProp
         switch (temp.CustomType)
         {
             case CustomChangeType.Explosion:
-                a3EffectPool.ShowEffect(OverEffectName, mCachedCollider.bounds.center, Quaternion.identity);
+                a3EffectPool.Spawn(OverEffectName, mCachedCollider.bounds.center, Quaternion.identity);
                 break;
             case CustomChangeType.IdleStateHit:
                 {
-                    garterexWeapon.ShowSfx((int)SRLayers.WeaponHeadCollider, temp.mHurtLm,
+                    garterexWeapon.PlayWeaponHitSound((int)SRLayers.WeaponHeadCollider, temp.mHurtLm,
                         mMovementProperty.LastVelocityMagnitude, gameObject);
-                    garterexWeapon.ShowShake((int)SRLayers.WeaponHeadCollider, temp.mHurtLm,
+                    garterexWeapon.ShowWeaponHitVFX((int)SRLayers.WeaponHeadCollider, temp.mHurtLm,
                         mMovementProperty.LastVelocityMagnitude, temp.HurtPoint, temp.HurtNormal);
 
 
@@ -376,7 +375,7 @@ public class garterexProp_Fuzi : garterexProp
         {
             ChangeToIdle();
         }
-        mGhost.SetColor(new Color(1, 1, 1, 0.75f));
+        mGhost.SetMultiplier(new Color(1, 1, 1, 0.75f));
         mState = State.Return;
         mRig.isKinematic = true;
         mCachedCollider.isTrigger = true;
@@ -400,7 +399,7 @@ public class garterexProp_Fuzi : garterexProp
                 IGetChangeAndBuff ihero = collision.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
                 float factor = ihero.Team == Owner.Team ? 0.5f : 1;
                 int damage = (int)(BackDamage * factor);
-                ihero.GetChange(ChangeType.SmallHurt, damage, ihero.GetHurtCenter(), transform.position - ihero.Transform.position);
+                ihero.ApplyChange(ChangeType.SmallHurt, damage, ihero.GetPosition(), transform.position - ihero.Transform.position);
 
                 ChangeDataStruct nowStruct = new ChangeDataStruct
                 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using P2p;
 using SpriteTrail;
 using UnityEngine;
-using USD.CollisionManagement;
 
 public class garterexProp_Ghost : garterexProp
 {
@@ -34,18 +33,18 @@ public class garterexProp_Ghost : garterexProp
         public float Angle;
         public float Speed;
 
-        public void GetData(BytePacket bytePacket)
+        public void ReadFrom(BytePacket bytePacket)
         {
-            Position = bytePacket.GetFloatVector2();
-            Angle = bytePacket.GetFloat();
-            Speed = bytePacket.GetShortFloat();
+            Position = bytePacket.ReadVector2();
+            Angle = bytePacket.ReadFloat();
+            Speed = bytePacket.ReadFloat();
         }
 
-        public void SetData(BytePacket bytePacket)
+        public void WriteTo(BytePacket bytePacket)
         {
-            bytePacket.AddFloat(Position);
-            bytePacket.AddFloat(Angle);
-            bytePacket.AddShortFloat(Speed);
+            bytePacket.WriteVector2(Position);
+            bytePacket.Write(Angle);
+            bytePacket.Write(Speed);
         }
     }
 
@@ -69,7 +68,7 @@ public class garterexProp_Ghost : garterexProp
         mPointer = transform.right;
         mCurSpeed = StartSpeed;
         mTrackFrameCount = 0;
-        garterexAudio.PlayInGameMusicOnSelf("Play_Ghost", gameObject);
+        garterexAudio.Play("Play_Ghost", gameObject);
     }
 
     #endregion
@@ -97,7 +96,7 @@ public class garterexProp_Ghost : garterexProp
             }
 
             HurtedHeroList.Add(tar);
-            tar.GetChange(ChangeType.RealBigHurt, Damage, tar.GetHurtCenter(), transform.position - tar.Transform.position);
+            tar.ApplyChange(ChangeType.RealBigHurt, Damage, tar.GetPosition(), transform.position - tar.Transform.position);
             tar.Rigidbody.velocity = transform.right * StabStrength;
         }
     }

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using A3.Data;
-using A3.Logic;
 using UnityEngine;
 using P2p;
 
@@ -276,7 +274,7 @@ namespace P2p
 			Data = StaticBuffData.GetGetSyncData((BuffType)Type);
 			if (Data != null)
 			{
-				Data.ReadSerialized(packet);
+				Data.ReadFrom(packet);
 			}
 		}
 
@@ -286,7 +284,7 @@ namespace P2p
 			P2p.ExtensionMkII.AddIntTwoByte(packet, Type);
 			if (Data != null)
 			{
-				Data.WriteSerialized(packet);
+				Data.WriteTo(packet);
 			}
 		}
 	}
@@ -330,10 +328,10 @@ namespace P2p
 		{
 			ID = P2p.ExtensionMkII.GetCompactPositive(packet);
 			Type = P2p.ExtensionMkII.GetOneByteOrTwoByte(packet);
-			Data = StaticPropData.GetGetSyncData((PropType)Type);
+			Data = StaticPropData.GetSyncData((PropType)Type);
 			if (Data != null)
 			{
-				Data.ReadSerialized(packet);
+				Data.ReadFrom(packet);
 			}
 		}
 
@@ -344,7 +342,7 @@ namespace P2p
 			P2p.ExtensionMkII.AddOneByteOrTwoByte(packet, Type);
 			if (Data != null)
 			{
-				Data.WriteSerialized(packet);
+				Data.WriteTo(packet);
 			}
 		}
 	}
@@ -625,13 +623,13 @@ namespace P2p
 		public Vector2 Position;
 		public Vector2 Velocity;
 
-		public void ReadSerialized(BytePacket packet)
+		public void ReadFrom(BytePacket packet)
 		{
 			Position = P2p.ExtensionMkII.ReadVector2InFP(packet);
 			Velocity = P2p.ExtensionMkII.ReadDirectionInFP(packet);
 		}
 
-		public void WriteSerialized(BytePacket packet)
+		public void WriteTo(BytePacket packet)
 		{
 			P2p.ExtensionMkII.AddVector2InFP(packet, Position);
 			P2p.ExtensionMkII.AddDirectionInFP(packet, Velocity);
@@ -645,7 +643,7 @@ namespace P2p
 		public Vector2 Position;
 		public Vector2 Velocity;
 
-		public void ReadSerialized(BytePacket packet)
+		public void ReadFrom(BytePacket packet)
 		{
 			pawnId = P2p.ExtensionMkII.GetIntOneByteBestDefault0(packet);
 			weaponType = P2p.ExtensionMkII.GetIntOneByteBestDefault0(packet);
@@ -653,7 +651,7 @@ namespace P2p
 			Velocity = P2p.ExtensionMkII.ReadDirectionInFP(packet);
 		}
 
-		public void WriteSerialized(BytePacket packet)
+		public void WriteTo(BytePacket packet)
 		{
 			P2p.ExtensionMkII.AddIntOneByteBestDefault0(packet, pawnId);
 			P2p.ExtensionMkII.AddIntOneByteBestDefault0(packet, weaponType);
@@ -666,12 +664,12 @@ namespace P2p
 	{
 		public int Value;
 
-		public void ReadSerialized(BytePacket packet)
+		public void ReadFrom(BytePacket packet)
 		{
 			Value = P2p.ExtensionMkII.GetSignedVariableFP(packet);
 		}
 
-		public void WriteSerialized(BytePacket packet)
+		public void WriteTo(BytePacket packet)
 		{
 			P2p.ExtensionMkII.AddSignedVariableFP(packet, Value);
 		}
@@ -683,14 +681,14 @@ namespace P2p
 		public Vector2 Position;
 		public Vector2 Velocity;
 
-		public void ReadSerialized(BytePacket packet)
+		public void ReadFrom(BytePacket packet)
 		{
 			Value = P2p.ExtensionMkII.GetSignedVariableFP(packet);
 			Position = P2p.ExtensionMkII.ReadVector2InFP(packet);
 			Velocity = P2p.ExtensionMkII.ReadDirectionInFP(packet);
 		}
 
-		public void WriteSerialized(BytePacket packet)
+		public void WriteTo(BytePacket packet)
 		{
 			P2p.ExtensionMkII.AddSignedVariableFP(packet, Value);
 			P2p.ExtensionMkII.AddVector2InFP(packet, Position);
@@ -704,24 +702,24 @@ namespace P2p
 		public int SourceInstanceID;
 		public ISnapshotCustomData syncData;
 
-		public void ReadSerialized(BytePacket packet)
+		public void ReadFrom(BytePacket packet)
 		{
 			type = P2p.ExtensionMkII.GetIntTwoByte(packet);
 			SourceInstanceID = P2p.ExtensionMkII.GetVariableInt(packet);
 			syncData = StaticBuffData.GetCreateDataStruct((BuffType)type);
 			if (syncData != null)
 			{
-				syncData.ReadSerialized(packet);
+				syncData.ReadFrom(packet);
 			}
 		}
 
-		public void WriteSerialized(BytePacket packet)
+		public void WriteTo(BytePacket packet)
 		{
 			P2p.ExtensionMkII.AddIntTwoByte(packet, type);
 			P2p.ExtensionMkII.AddVariableInt(packet, SourceInstanceID);
 			if (syncData != null)
 			{
-				syncData.WriteSerialized(packet);
+				syncData.WriteTo(packet);
 			}
 		}
 	}
@@ -730,12 +728,12 @@ namespace P2p
 	{
 		public int type;
 
-		public void ReadSerialized(BytePacket packet)
+		public void ReadFrom(BytePacket packet)
 		{
 			type = P2p.ExtensionMkII.GetIntTwoByte(packet);
 		}
 
-		public void WriteSerialized(BytePacket packet)
+		public void WriteTo(BytePacket packet)
 		{
 			P2p.ExtensionMkII.AddIntTwoByte(packet, type);
 		}
@@ -749,20 +747,20 @@ namespace P2p
 		public float height;
 		public ISnapshotCustomData syncData;
 
-		public void ReadSerialized(BytePacket packet)
+		public void ReadFrom(BytePacket packet)
 		{
 			type = P2p.ExtensionMkII.GetOneByteOrTwoByte(packet);
 			propId = P2p.ExtensionMkII.GetCompactPositive(packet);
 			pos = P2p.ExtensionMkII.ReadVector2InFP(packet);
 			height = P2p.ExtensionMkII.GetFloatNormalization(packet);
-			syncData = StaticPropData.GetGetCreateData((PropType)type);
+			syncData = StaticPropData.GetCreateData((PropType)type);
 			if (syncData != null)
 			{
-				syncData.ReadSerialized(packet);
+				syncData.ReadFrom(packet);
 			}
 		}
 
-		public void WriteSerialized(BytePacket packet)
+		public void WriteTo(BytePacket packet)
 		{
 			P2p.ExtensionMkII.AddOneByteOrTwoByte(packet, type);
 			P2p.ExtensionMkII.AddCompactPositive(packet, propId);
@@ -770,7 +768,7 @@ namespace P2p
 			P2p.ExtensionMkII.AddFloatNormalization(packet, height);
 			if (syncData != null)
 			{
-				syncData.WriteSerialized(packet);
+				syncData.WriteTo(packet);
 			}
 		}
 	}
@@ -779,12 +777,12 @@ namespace P2p
 	{
 		public int id;
 
-		public void ReadSerialized(BytePacket packet)
+		public void ReadFrom(BytePacket packet)
 		{
 			id = P2p.ExtensionMkII.GetCompactPositive(packet);
 		}
 
-		public void WriteSerialized(BytePacket packet)
+		public void WriteTo(BytePacket packet)
 		{
 			P2p.ExtensionMkII.AddCompactPositive(packet, id);
 		}
@@ -796,24 +794,24 @@ namespace P2p
 		public int propId;
 		public ISnapshotCustomData syncData;
 
-		public void ReadSerialized(BytePacket packet)
+		public void ReadFrom(BytePacket packet)
 		{
 			type = P2p.ExtensionMkII.GetOneByteOrTwoByte(packet);
 			propId = P2p.ExtensionMkII.GetCompactPositive(packet);
-			syncData = StaticPropData.GetGetUpdateData((PropType)type);
+			syncData = StaticPropData.GetChangeData((PropType)type);
 			if (syncData != null)
 			{
-				syncData.ReadSerialized(packet);
+				syncData.ReadFrom(packet);
 			}
 		}
 
-		public void WriteSerialized(BytePacket packet)
+		public void WriteTo(BytePacket packet)
 		{
 			P2p.ExtensionMkII.AddOneByteOrTwoByte(packet, type);
 			P2p.ExtensionMkII.AddCompactPositive(packet, propId);
 			if (syncData != null)
 			{
-				syncData.WriteSerialized(packet);
+				syncData.WriteTo(packet);
 			}
 		}
 	}

@@ -58,7 +58,7 @@ public class garterexInputDevice
 				return this.player.GetButtonDown("Confirm");
 			}
 			garterexMultiPlatformManager.Platform currentPlatform = garterexMultiPlatformManager.CurrentPlatform;
-			if (currentPlatform != garterexMultiPlatformManager.Platform.Mac && currentPlatform != garterexMultiPlatformManager.Platform.Win)
+			if (currentPlatform != garterexMultiPlatformManager.Platform.Steam && currentPlatform != garterexMultiPlatformManager.Platform.WeGame)
 			{
 				if (currentPlatform != garterexMultiPlatformManager.Platform.Switch)
 				{
@@ -82,7 +82,7 @@ public class garterexInputDevice
 				return this.player.GetButtonDown("Cancel");
 			}
 			garterexMultiPlatformManager.Platform currentPlatform = garterexMultiPlatformManager.CurrentPlatform;
-			if (currentPlatform != garterexMultiPlatformManager.Platform.Mac && currentPlatform != garterexMultiPlatformManager.Platform.Win)
+			if (currentPlatform != garterexMultiPlatformManager.Platform.Steam && currentPlatform != garterexMultiPlatformManager.Platform.WeGame)
 			{
 				if (currentPlatform != garterexMultiPlatformManager.Platform.Switch)
 				{
@@ -154,7 +154,7 @@ public class garterexInputDevice
 				if (Input.GetMouseButton(0))
 				{
 					Vector2 vector = this.StickOrigin;
-					Vector2 vector2 = garterexBattleCamera.Instance.gje(vector);
+					Vector2 vector2 = garterexBattleCamera.Instance.WorldToScreenPoint(vector);
 					return new Vector2(Input.mousePosition.x - vector2.x, Input.mousePosition.y - vector2.y);
 				}
 				return Vector2.zero;

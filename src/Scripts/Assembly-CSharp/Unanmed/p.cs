@@ -64,7 +64,7 @@ public class garterexMessageReceiver : MonoBehaviour
 		{
 			if (p2pNetEntityManager.Instance)
 			{
-				p2pNetEntityManager.Instance.gbo(selectSetupMessage);
+				p2pNetEntityManager.Instance.Receive(selectSetupMessage);
 			}
 			return;
 		}
@@ -73,7 +73,7 @@ public class garterexMessageReceiver : MonoBehaviour
 		{
 			if (p2pNetEntityManager.Instance)
 			{
-				p2pNetEntityManager.Instance.gbq(selectSetupMessageAck);
+				p2pNetEntityManager.Instance.Receive(selectSetupMessageAck);
 			}
 			return;
 		}
@@ -82,7 +82,7 @@ public class garterexMessageReceiver : MonoBehaviour
 		{
 			if (p2pWorldServerEventHub.Instance)
 			{
-				p2pWorldServerEventHub.Instance.geg(selectorInputMessage);
+				p2pWorldServerEventHub.Instance.UpdateSelectorInput(selectorInputMessage);
 			}
 			return;
 		}
@@ -91,7 +91,7 @@ public class garterexMessageReceiver : MonoBehaviour
 		{
 			if (p2pWorldServerEventHub.Instance)
 			{
-				p2pWorldServerEventHub.Instance.geh(pawnInputMessage);
+				p2pWorldServerEventHub.Instance.UpdatePawnInput(pawnInputMessage);
 			}
 			return;
 		}
@@ -100,7 +100,7 @@ public class garterexMessageReceiver : MonoBehaviour
 		{
 			if (p2pWorldClientEventHub.Instance)
 			{
-				p2pWorldClientEventHub.Instance.gcz(battleWorldMessage);
+				p2pWorldClientEventHub.Instance.ReceiveBattleWorld(battleWorldMessage);
 			}
 			return;
 		}
@@ -109,7 +109,7 @@ public class garterexMessageReceiver : MonoBehaviour
 		{
 			if (p2pWorldClientEventHub.Instance)
 			{
-				p2pWorldClientEventHub.Instance.gda(eventManagerMessage);
+				p2pWorldClientEventHub.Instance.ReceiveEventManager(eventManagerMessage);
 			}
 			return;
 		}
@@ -118,7 +118,7 @@ public class garterexMessageReceiver : MonoBehaviour
 		{
 			if (p2pNetEntityManager.Instance)
 			{
-				p2pNetEntityManager.Instance.gbs(battleSetupMessage);
+				p2pNetEntityManager.Instance.Receive(battleSetupMessage);
 			}
 			return;
 		}
@@ -127,7 +127,7 @@ public class garterexMessageReceiver : MonoBehaviour
 		{
 			if (p2pNetEntityManager.Instance)
 			{
-				p2pNetEntityManager.Instance.gbu(battleSetupMessageAck);
+				p2pNetEntityManager.Instance.Receive(battleSetupMessageAck);
 			}
 			return;
 		}
@@ -136,14 +136,14 @@ public class garterexMessageReceiver : MonoBehaviour
 		{
 			if (p2pNetEntityManager.Instance)
 			{
-				p2pNetEntityManager.Instance.gbw(playerStateChangeMessage);
+				p2pNetEntityManager.Instance.Receive(playerStateChangeMessage);
 			}
 			return;
 		}
 		PlayerStateChangeMessageAck playerStateChangeMessageAck;
 		if ((playerStateChangeMessageAck = (message as PlayerStateChangeMessageAck)) != null && p2pNetEntityManager.Instance)
 		{
-			p2pNetEntityManager.Instance.gby(playerStateChangeMessageAck);
+			p2pNetEntityManager.Instance.Receive(playerStateChangeMessageAck);
 		}
 	}
 

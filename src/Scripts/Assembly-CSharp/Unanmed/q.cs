@@ -57,7 +57,7 @@ public class garterexMessageSender : MonoBehaviour
 			garterexMessageSender.PendingMessage pendingMessage = this.pendingMessages.Dequeue();
 			if (this.simpleMode)
 			{
-				if (pendingMessage.Target == P2PSendTargetType.OnlyServerReliable || pendingMessage.Target == P2PSendTargetType.OnlyServerUnreliable)
+				if (pendingMessage.Target == P2PSendTargetType.AllReliable || pendingMessage.Target == P2PSendTargetType.OnlyServerUnreliable)
 				{
 					garterexMessageReceiver.Instance.Receive(pendingMessage.Data, 0UL);
 				}

@@ -205,8 +205,8 @@ public class garterexWanGod : MonoBehaviour
 	
 	public void DReset(WanGodSnapshot snapshot)
 	{
-		FrameTimer   = snapshot.TimeFrame;
-		_currentState = snapshot.WState;
+		FrameTimer   = snapshot.CurrentFrameTimerCounter;
+		_currentState = snapshot.CurrentState;
 	}
 
 	public void Setup()
@@ -228,7 +228,7 @@ public class garterexWanGod : MonoBehaviour
 		
 		
 		
-		garterexBattleField battleField = garterexBattleFieldManager.Instance.GetCurrentField();
+		garterexBattleField battleField = garterexBattleFieldManager.Instance.GetCurrent();
 
 		switch ( _currentState )
 		{
@@ -237,7 +237,7 @@ public class garterexWanGod : MonoBehaviour
 				int soundDelay = 25 * 60;
 				if ( FrameTimer == soundDelay )
 				{
-					garterexAudio.PlaySFX3D("Play_Sound_Mist_Front", gameObject);
+					garterexAudio.Play("Play_Sound_Mist_Front", gameObject);
 				}
 				
 				float         m01            = ( 1f * FrameTimer / DayToNightFrame ).GetMappedClamped(0.333333f, 1f, 0f, 1f);
@@ -275,9 +275,9 @@ public class garterexWanGod : MonoBehaviour
 	private void UpdateBounds()
 	{
 		garterexPawn a, b;
-		p2pNetEntityManager.GetPawnByPlayerNo(out a, out b);
-		var packLeft  = garterexGame.Instance.BattleView.GetPack(true);
-		var packRight = garterexGame.Instance.BattleView.GetPack(false);
+		p2pNetEntityManager.GetBattlingPawn(out a, out b);
+		var packLeft  = garterexGame.Instance.BattleView.GetPackByIsP1(true);
+		var packRight = garterexGame.Instance.BattleView.GetPackByIsP1(false);
 		if ( a && b && a.UseFixPosForCamera == false && b.UseFixPosForCamera == false )
 		{
 			Vector2 po1 = ( Vector2 )a.transform.position;
@@ -293,12 +293,12 @@ public class garterexWanGod : MonoBehaviour
 	}
 	private void UpdateState()
 	{
-		bool p1Dead = garterexGame.PlayerLeft.IsDead();
-		bool p2Dead  = garterexGame.PlayerRight.IsDead();
+		bool p1Dead = garterexGame.PlayerLeft.GetIsAllDead();
+		bool p2Dead  = garterexGame.PlayerRight.GetIsAllDead();
 		if ( ( p1Dead || p2Dead ) && _currentState != State.Disable)
 		{
 			FrameTimer   = 0;
-			garterexEventManager.BroadcastEvent(WanGodEventType.FadeInDay, 0);
+			garterexEventManager.SendWanGodEvent(WanGodEventType.FadeInDay, 0);
 			_currentState = State.Disable;
 		}
 		
@@ -317,7 +317,7 @@ public class garterexWanGod : MonoBehaviour
 				if ( FrameTimer == DayToNightFrame )
 				{
 					FrameTimer = 0;
-					garterexEventManager.BroadcastEvent(WanGodEventType.FadeInNight, 0);
+					garterexEventManager.SendWanGodEvent(WanGodEventType.FadeInNight, 0);
 					_currentState = State.FadeInNight;
 				}
 				
@@ -329,7 +329,7 @@ public class garterexWanGod : MonoBehaviour
 				if ( FrameTimer == NightToPubgFrame )
 				{
 					FrameTimer = 0;
-					garterexEventManager.BroadcastEvent(WanGodEventType.PubgDown, 0);
+					garterexEventManager.SendWanGodEvent(WanGodEventType.PubgDown, 0);
 					_currentState = State.PubgDown;
 				}
 				
@@ -365,11 +365,11 @@ public class garterexWanGod : MonoBehaviour
 				if ( pawn )
 				{
 					FrameTimer = 0;
-					garterexEventManager.BroadcastEvent(WanGodEventType.Attack, pawn.InstanceId);
-					garterexEventManager.BroadcastEvent(WanGodEventType.FadeInDay, 0);
+					garterexEventManager.SendWanGodEvent(WanGodEventType.Attack, pawn.InstanceId);
+					garterexEventManager.SendWanGodEvent(WanGodEventType.FadeInDay, 0);
 					float percentToHurt = ( pawn.NumericalComp.MaxHp * 1f ).GetMapped(10000f, 15000f, MinDamagePercent, MaxDamagePercent);
 					
-					pawn.AddHpChange(ChangeType.GeneralBigHurt, ( int )( pawn.NumericalComp.MaxHp * percentToHurt ), (Vector2)pawn.Presentation.BodyRenderer.transform.position, Vector2.up);
+					pawn.GetChange(ChangeType.GeneralBigHurt, ( int )( pawn.NumericalComp.MaxHp * percentToHurt ), (Vector2)pawn.Presentation.BodyRenderer.transform.position, Vector2.up);
 
 					
 					
@@ -386,7 +386,7 @@ public class garterexWanGod : MonoBehaviour
 				if ( FrameTimer == NightToPubgFrame )
 				{
 					FrameTimer = 0;
-					garterexEventManager.BroadcastEvent(WanGodEventType.ToDay, 0);
+					garterexEventManager.SendWanGodEvent(WanGodEventType.ToDay, 0);
 					_currentState = State.Day;
 				}
 				
@@ -447,8 +447,8 @@ public class garterexWanGod : MonoBehaviour
 	{
 		gameObject.SetActive(true);
 		
-		var packLeft  = garterexGame.Instance.BattleView.GetPack(true);
-		var packRight = garterexGame.Instance.BattleView.GetPack(false);
+		var packLeft  = garterexGame.Instance.BattleView.GetPackByIsP1(true);
+		var packRight = garterexGame.Instance.BattleView.GetPackByIsP1(false);
 		Bounds.Setup(packLeft.SpawnSocket.position, packRight.SpawnSocket.position);
 		
 		UpdateTransform();
@@ -472,8 +472,8 @@ public class garterexWanGod : MonoBehaviour
 	
 	private void UpdateHudPosition()
 	{
-		var packLeft  = garterexGame.Instance.BattleView.GetPack(true);
-		var packRight = garterexGame.Instance.BattleView.GetPack(false);
+		var packLeft  = garterexGame.Instance.BattleView.GetPackByIsP1(true);
+		var packRight = garterexGame.Instance.BattleView.GetPackByIsP1(false);
 		Transform pack1Up = packLeft.UpperHudGroup;
 		Transform pack2Up = packRight.UpperHudGroup;
 		
@@ -490,15 +490,15 @@ public class garterexWanGod : MonoBehaviour
 	{
 		Attack.gameObject.SetActive(true);
 		TimeUpEffect.Play(true);
-		garterexAudio.PlaySFX3D("Play_Sound_Mist_Finish", gameObject);
-		garterexAudio.PlaySFX3D("Play_UI_Switch_Map", gameObject);
+		garterexAudio.Play("Play_Sound_Mist_Finish", gameObject);
+		garterexAudio.Play("Play_UI_Switch_Map", gameObject);
 	}
 	
 	public void PubgDown()
 	{
 		_pubg.Begin();
 		Charging.Play(true);
-		garterexAudio.PlaySFX3D("Play_Sound_Mist_Drop", gameObject);
+		garterexAudio.Play("Play_Sound_Mist_Drop", gameObject);
 		
 	}
 	
@@ -511,8 +511,8 @@ public class garterexWanGod : MonoBehaviour
 		HealChain.Follow1  = pawn.Presentation.BodyRenderer.transform;
 		HealChain.SetSress(1f);
 		
-		garterexAudio.PlaySFX3D("Play_Sound_Thunderbolt", gameObject);
-		garterexAudio.StopSFX3D("Play_Sound_Mist_Drop", gameObject,false);
+		garterexAudio.Play("Play_Sound_Thunderbolt", gameObject);
+		garterexAudio.Stop("Play_Sound_Mist_Drop", gameObject,false);
 	}
 
 	public void NightHideEffect()
@@ -527,10 +527,10 @@ public class garterexWanGod : MonoBehaviour
 		Charging.Stop(true);
 		_pubg.End();
 		
-		garterexAudio.StopSFX3D("Play_Sound_Mist_Drop", gameObject,false);
-		garterexAudio.StopSFX3D("Play_Sound_Mist_Finish", gameObject,false);
-		garterexAudio.StopSFX3D("Play_UI_Switch_Map", gameObject,false);
-		garterexAudio.StopSFX3D("Play_Sound_Mist_Front", gameObject,false);
+		garterexAudio.Stop("Play_Sound_Mist_Drop", gameObject,false);
+		garterexAudio.Stop("Play_Sound_Mist_Finish", gameObject,false);
+		garterexAudio.Stop("Play_UI_Switch_Map", gameObject,false);
+		garterexAudio.Stop("Play_Sound_Mist_Front", gameObject,false);
 	}
 	public static garterexWanGod Create()
 	{
@@ -566,7 +566,7 @@ public class garterexWanGodPubg : MonoBehaviour
 	{
 		foreach ( var e in AllRenderer )
 		{
-			e.PlayIndicateColor(TimeScaleTree.ScaleType.General, 1f, 0.4f, 0);
+			e.TweenIntenstiy(TimeScaleTree.ScaleType.General, 1f, 0.4f, 0);
 		}
 		foreach ( var e in AllParticle )
 		{
@@ -578,7 +578,7 @@ public class garterexWanGodPubg : MonoBehaviour
 	{
 		foreach ( var e in AllRenderer )
 		{
-			e.PlayIndicateColor(TimeScaleTree.ScaleType.General, 0f, 0.4f, 0);
+			e.TweenIntenstiy(TimeScaleTree.ScaleType.General, 0f, 0.4f, 0);
 		}
 		foreach ( var e in AllParticle )
 		{

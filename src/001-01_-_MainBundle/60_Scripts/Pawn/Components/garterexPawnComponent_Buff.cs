@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using P2p;
 using UnityEngine;
 
 public class garterexPawnComponent_Buff : MonoBehaviour
@@ -11,6 +12,10 @@ public class garterexPawnComponent_Buff : MonoBehaviour
     public void HackAwake(IGetChangeAndBuff pawn)
     {
         _pawn = pawn;
+    }
+
+    public void Setup()
+    {
     }
 
     private readonly List<int> _toBeRemoved = new List<int>();
@@ -41,7 +46,7 @@ public class garterexPawnComponent_Buff : MonoBehaviour
         _buffDic.TryGetValue(type, out var type0);
         if (type0 == null)
         {
-            var buff0 = Activator.CreateInstance(StaticBuffData.GetTypeByTypeId((BuffType)type)) as garterexBuff;
+            var buff0 = Activator.CreateInstance(StaticBuffData.GetBuffClassType((BuffType)type)) as garterexBuff;
             buff0.BuffTypeId = type;
             _buffDic.Add(type, buff0);
             buff0.SetLifeFrame(lifeFrame);
@@ -116,15 +121,15 @@ public class garterexPawnComponent_Buff : MonoBehaviour
 
     public void Rewind(PawnBuffListSnapshot snapshot)
     {
-        foreach (var buffSnapshot in snapshot.BuffSnapshots)
+        foreach (var buffSnapshot in snapshot.BuffList)
         {
-            if (_buffDic.TryGetValue(buffSnapshot.BuffTypeId, out var buff))
+            if (_buffDic.TryGetValue(buffSnapshot.Type, out var buff))
             {
-                buff.Rewind(buffSnapshot.WrtCustomData);
+                buff.Rewind(buffSnapshot.Data);
             }
             else
             {
-                Debug.Log("找不到这个 type id 的 type " + (BuffType)buffSnapshot.BuffTypeId);
+                Debug.Log("找不到这个 type id 的 type " + (BuffType)buffSnapshot.Type);
             }
         }
     }

@@ -1,5 +1,6 @@
 using System.Linq;
 using EvroVel.Tool;
+using P2p;
 using UnityEngine;
 
 public class garterexPawnComponent_Numerical : MonoBehaviour
@@ -85,6 +86,10 @@ public class garterexPawnComponent_Numerical : MonoBehaviour
         _pawn = pawn;
     }
 
+    public void Setup()
+    {
+    }
+
     public void TestRefreshIUESATier()
     {
         RefreshCurrentMpTier();
@@ -130,11 +135,11 @@ public class garterexPawnComponent_Numerical : MonoBehaviour
         {
             return;
         }
-        CurrentHp = snapshot.HpCurrent;
-        CurrentShield = snapshot.ShieldCurrent;
-        CurrentSt = snapshot.SpCurrent;
-        CurrentUlt = snapshot.UltCurrent;
-        CurrentMp = snapshot.MpCurrent;
+        CurrentHp = snapshot.HP;
+        CurrentShield = snapshot.Shield;
+        CurrentSt = snapshot.ST;
+        CurrentUlt = snapshot.ULT;
+        CurrentMp = snapshot.MP;
         CurrentTongQian = snapshot.TongQian;
         RefreshCurrentMpTier();
         CurrentStState = snapshot.StState;

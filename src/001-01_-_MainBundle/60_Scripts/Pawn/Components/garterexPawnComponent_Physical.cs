@@ -1,3 +1,4 @@
+using P2p;
 using UnityEngine;
 
 public class garterexPawnComponent_Physical : MonoBehaviour
@@ -30,6 +31,10 @@ public class garterexPawnComponent_Physical : MonoBehaviour
         _pawnBodyCollider = _pawnCollider.GetComponent<CapsuleCollider2D>();
         _pawnMovementProperty = new MovementProperty();
         _weaponMovementProperty = new MovementProperty();
+    }
+
+    public void Setup()
+    {
     }
 
     public void OnMomentForward()
@@ -79,34 +84,34 @@ public class garterexPawnComponent_Physical : MonoBehaviour
         }
 
         var r = _pawn.Weapon.Rigidbody;
-        r.transform.SetPositionAndRotation(snapshot.WtPos2D, Quaternion.Euler(0, 0, snapshot.WtRotZ));
-        r.position = snapshot.WtPos2D;
-        r.rotation = snapshot.WtRotZ;
-        r.velocity = snapshot.WtVelocity;
-        r.angularVelocity = snapshot.WtRotating;
-        _pawn.Weapon.HackSetHeadLeftRight(snapshot.WtHeadLeftRight);
-        _pawn.WeaponMovementProperty.Rewind(snapshot.WtPosVelocityAcceleration, _pawn.Weapon.WeaponHeadPos);
+        r.transform.SetPositionAndRotation(snapshot.Position, Quaternion.Euler(0, 0, snapshot.Rotation));
+        r.position = snapshot.Position;
+        r.rotation = snapshot.Rotation;
+        r.velocity = snapshot.Velocity;
+        r.angularVelocity = snapshot.AngularVelocity;
+        _pawn.Weapon.SetFace(snapshot.FaceLeftOrRight);
+        _pawn.WeaponMovementProperty.RecordVelocity(snapshot.MoveVelocity, _pawn.Weapon.WeaponHeadPos);
 
         if (p2pWorldClient.Instance.DrawServerState)
         {
-            var dir = Quaternion.Euler(0, 0, snapshot.WtRotZ) * Vector2.right;
-            Debug.DrawLine(snapshot.WtPos2D, snapshot.WtPos2D + (Vector2)dir * 3, Color.green,
+            var dir = Quaternion.Euler(0, 0, snapshot.Rotation) * Vector2.right;
+            Debug.DrawLine(snapshot.Position, snapshot.Position + (Vector2)dir * 3, Color.green,
                 p2pWorldClient.Instance.ServerStateDuration);
         }
     }
     
     public void RewindAlive(PawnAliveSnapshot snapshot)
     {
-        _pawn.transform.position = snapshot.WtPos;
-        _pawn.Rigidbody.position = snapshot.WtPos;
-        _pawn.Rigidbody.velocity = snapshot.WtVelocity;
-        _pawn.MovementProperty.Rewind(snapshot.WtPosVelocityAcceleration, _pawn.transform.position);
+        _pawn.transform.position = snapshot.Position;
+        _pawn.Rigidbody.position = snapshot.Position;
+        _pawn.Rigidbody.velocity = snapshot.Velocity;
+        _pawn.MovementProperty.RecordVelocity(snapshot.MoveVelocity, _pawn.transform.position);
 
-        _pawn.OnSnapshotRewind(snapshot.IsGround);
+        _pawn.SetWeaponJoystick(snapshot.PendingWeaponJoystick);
         
         if (p2pWorldClient.Instance.DrawServerState)
         {
-            p2pWorldClient.DrawCurveRect(snapshot.WtPos, Vector2.one, Color.yellow, p2pWorldClient.Instance.ServerStateDuration);
+            p2pWorldClient.DrawLine(snapshot.Position, Vector2.one, Color.yellow, p2pWorldClient.Instance.ServerStateDuration);
         }
     }
     
@@ -126,7 +131,7 @@ public class garterexPawnComponent_Physical : MonoBehaviour
             _pawnCollider.transform.eulerAngles = (_pawn.Presentation.FaceLeftOrRight ? -1 : 1) * 90 * Vector3.forward;
         }
 
-        _pawnMovementProperty.OnMomentForward(_pawn.transform.position);
+        _pawnMovementProperty.RecaptureVelocity(_pawn.transform.position);
     }
 
     private void MomentRotateWeapon()
@@ -148,11 +153,11 @@ public class garterexPawnComponent_Physical : MonoBehaviour
         if (_pawn.CurrentStState != garterexPawn.StState.Down && _pawn.RivalPawn)
         {
             var toRival = _pawn.RivalPawn.Presentation.HeadRenderer.transform.position - _pawn.transform.position;
-            weapon.HackSetHeadLeftRight(toRival.x < 0);
-            weapon.HackSetHeadLeftRight(toRival.x < 0);
+            weapon.SetFace(toRival.x < 0);
+            weapon.SetFace(toRival.x < 0);
         }
         
-        _weaponMovementProperty.OnMomentForward(_pawn.Weapon.WeaponHeadPos);
+        _weaponMovementProperty.RecaptureVelocity(_pawn.Weapon.WeaponHeadPos);
         weapon.Rigidbody.angularVelocity = Mathf.Clamp(weapon.Rigidbody.angularVelocity, -1024, 1024);
     }
 
@@ -196,7 +201,7 @@ public class garterexPawnComponent_Physical : MonoBehaviour
     {
         var weapon = _pawn.Weapon;
         weapon.Rigidbody.AddForce(Vector2.down);
-        _weaponMovementProperty.OnMomentForward(weapon.WeaponHeadPos);
+        _weaponMovementProperty.RecaptureVelocity(weapon.WeaponHeadPos);
         weapon.Rigidbody.angularVelocity = Mathf.Clamp(weapon.Rigidbody.angularVelocity, -1024, 1024);
     }
     
@@ -224,7 +229,7 @@ public class garterexPawnComponent_Physical : MonoBehaviour
                 if (_hackWeaponHeadColliderFrameTimer == HowManyFrameHack)
                 {
                     Debug.LogError("_hackWeaponHeadColliderFrameTimer == HowManyFrameHack : " + _pawn.gameObject.name);
-                    _pawn.Weapon.HackRefreshCollider();
+                    _pawn.Weapon.TestHackHandleColliderBug();
                     _hackWeaponHeadColliderFrameTimer = 0;
                 }
             }
@@ -250,7 +255,7 @@ public class garterexPawnComponent_Physical : MonoBehaviour
                 if (_hackPawnWeaponColliderFrameTimer == HowManyFrameHack)
                 {
                     Debug.LogError("_hackPawnWeaponColliderFrameTimer == HowManyFrameHack : " + _pawn.gameObject.name);
-                    _pawn.Weapon.HackRefreshCollider();
+                    _pawn.Weapon.TestHackHandleColliderBug();
                     _hackPawnWeaponColliderFrameTimer = 0;
                 }
             }
@@ -290,6 +295,12 @@ public class garterexPawnComponent_Physical : MonoBehaviour
     public void SetPawnBodyCollider(bool b)
     {
         _pawnBodyCollider.enabled = b;
+    }
+
+    public void SetGravity(bool enable)
+    {
+        _pawn.Rigidbody.gravityScale = enable ? 1 : 0;
+        _pawn.Weapon.Rigidbody.gravityScale = enable ? 1 : 0;
     }
 
     private readonly RaycastHit2D[] _detectResult = new RaycastHit2D[5];

@@ -53,7 +53,7 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
 
         if (_pawn != null)
         {
-            p2pInputEventSender.Send(_pawn, Vector2.zero, false, false, false, false);
+            p2pInputEventSender.SendPawnInput(_pawn, Vector2.zero, false, false, false, false);
         }
 
         if (_pandaBt)
@@ -90,7 +90,7 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
             _pandaBt.Tick();
         }
 
-        p2pInputEventSender.Send(
+        p2pInputEventSender.SendPawnInput(
             _pawn,
             PendingWeaponJoystick,
             PendingAction0Down,
@@ -129,7 +129,7 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
 
         if (cursor)
         {
-            _cursor = garterexHUDManager.Instance.AddCursor(_pawn);
+            _cursor = garterexHUDManager.Instance.CreateCursor(_pawn);
         }
 
         gameObject.SetActive(true);
@@ -266,8 +266,8 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
 
         if (leaveCurrentState == false)
         {
-            var direction2Head1 = Pawn.RivalPawn.GetSensorClusterWorldPosition() + Vector2.up * 0.1f - Pawn.GetSensorClusterWorldPosition();
-            var direction2Body1 = (Vector2)Pawn.RivalPawn.Weapon.WeaponCollider.bounds.center - Pawn.GetSensorClusterWorldPosition();
+            var direction2Head1 = Pawn.RivalPawn.GetCenter() + Vector2.up * 0.1f - Pawn.GetCenter();
+            var direction2Body1 = (Vector2)Pawn.RivalPawn.Weapon.WeaponCollider.bounds.center - Pawn.GetCenter();
             direction2Head1.Normalize();
             direction2Body1.Normalize();
             PendingWeaponJoystick = aimHead
@@ -290,7 +290,7 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
             Task.current.Fail();
         }
 
-        var offset = Pawn.GetSensorClusterWorldPosition() - Pawn.RivalPawn.GetSensorClusterWorldPosition();
+        var offset = Pawn.GetCenter() - Pawn.RivalPawn.GetCenter();
         var ele = offset.magnitude;
         Task.current.Complete(ele > dist);
     }
@@ -347,9 +347,9 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
             Task.current.Fail();
         }
 
-        var rivalHead = Pawn.RivalPawn.GetSensorClusterWorldPosition() + Vector2.up * 0.1f;
+        var rivalHead = Pawn.RivalPawn.GetCenter() + Vector2.up * 0.1f;
         var rivalBody = (Vector2)Pawn.RivalPawn.Weapon.WeaponCollider.bounds.center;
-        var selfHead = Pawn.GetSensorClusterWorldPosition() + Vector2.up * 0.1f;
+        var selfHead = Pawn.GetCenter() + Vector2.up * 0.1f;
         var selfBody = (Vector2)Pawn.Weapon.WeaponCollider.bounds.center;
 
         var dir2RivalHeadRootBody = rivalHead - rivalBody;
@@ -419,7 +419,7 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
             return;
         }
 
-        var rivalPos = (Vector3)Pawn.RivalPawn.GetSensorClusterWorldPosition();
+        var rivalPos = (Vector3)Pawn.RivalPawn.GetCenter();
         var muzzlePos = Pawn.Weapon.HeadSocket.transform.position;
         var realDistance = Vector2.Distance(rivalPos, muzzlePos);
         var dir2Enemy = rivalPos - muzzlePos;
@@ -452,7 +452,7 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
     [Panda.Task]
     void BtCheckJianRadius()
     {
-        var buffComp = (garterexBuff_Jian)Pawn.GetBuffByType(BuffType.Jian);
+        var buffComp = (garterexBuff_Jian)Pawn.GetBuff(BuffType.Jian);
         Task.current.Complete(buffComp.RadiusSwitch);
     }
 
@@ -662,7 +662,7 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
     [Panda.Task]
     void BtHasBuff(BuffType type)
     {
-        Task.current.Complete(Pawn.HasBuffByType(type));
+        Task.current.Complete(Pawn.HasBuff(type));
     }
 
     [Panda.Task]

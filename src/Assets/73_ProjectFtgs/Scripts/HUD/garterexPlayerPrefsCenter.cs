@@ -61,6 +61,7 @@ public static class garterexPlayerPrefsCenter
             case SystemLanguage.Ukrainian:
             case SystemLanguage.Unknown:
             case SystemLanguage.Vietnamese:
+                return garterexLocalizationCenter.Type.Eng;
             default:
                 throw new System.ArgumentOutOfRangeException();
         }
@@ -71,7 +72,7 @@ public static class garterexPlayerPrefsCenter
         var language = GetAppropriateLanguage();
         Debug.Log($"DefaultLanguage {language}");
         var currentType = (garterexLocalizationCenter.Type)PlayerPrefs.GetInt("Language", (int)language);
-        garterexLocalizationCenter.Instance.SwitchLanguage(currentType);
+        garterexLocalizationCenter.Instance.SetType(currentType);
         Debug.Log($"LoadLanguage {currentType}");
     }
 
@@ -92,19 +93,19 @@ public static class garterexPlayerPrefsCenter
         keys[2] = (KeyCode)confirm1;
         var cancel1 = PlayerPrefs.GetInt("RightCancel", (int)KeyCode.End);
         keys[3] = (KeyCode)cancel1;
-        garterexInputDeviceManager.SetKeyMap(true, "Confirm", keys[0]);
-        garterexInputDeviceManager.SetKeyMap(true, "Cancel", keys[1]);
-        garterexInputDeviceManager.SetKeyMap(false, "Confirm", keys[2]);
-        garterexInputDeviceManager.SetKeyMap(false, "Cancel", keys[3]);
+        garterexInputDeviceManager.SetKey(true, "Confirm", keys[0]);
+        garterexInputDeviceManager.SetKey(true, "Cancel", keys[1]);
+        garterexInputDeviceManager.SetKey(false, "Confirm", keys[2]);
+        garterexInputDeviceManager.SetKey(false, "Cancel", keys[3]);
         Debug.Log($"LoadKeycode {keys[0]} {keys[1]} {keys[2]} {keys[3]}");
     }
 
     public static void SaveKeycode()
     {
-        var leftConfirmKey = garterexInputDeviceManager.GetKeyMap(true, "Confirm");
-        var leftCancelKey = garterexInputDeviceManager.GetKeyMap(true, "Cancel");
-        var rightConfirmKey = garterexInputDeviceManager.GetKeyMap(false, "Confirm");
-        var rightCancelKey = garterexInputDeviceManager.GetKeyMap(false, "Cancel");
+        var leftConfirmKey = garterexInputDeviceManager.GetKey(true, "Confirm");
+        var leftCancelKey = garterexInputDeviceManager.GetKey(true, "Cancel");
+        var rightConfirmKey = garterexInputDeviceManager.GetKey(false, "Confirm");
+        var rightCancelKey = garterexInputDeviceManager.GetKey(false, "Cancel");
         PlayerPrefs.SetInt("LeftConfirm", (int)leftConfirmKey);
         PlayerPrefs.SetInt("LeftCancel", (int)leftCancelKey);
         PlayerPrefs.SetInt("RightConfirm", (int)rightConfirmKey);

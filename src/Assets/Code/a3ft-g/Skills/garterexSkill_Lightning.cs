@@ -9,7 +9,7 @@ public class garterexSkill_Lightning : garterexSkill
     protected override void OnEnter()
     {
         Vector2 v = Owner.Weapon.WeaponCollider.bounds.center;
-        Owner.CreateProp(PropType.Lightning, v);
+        Owner.CreateProp(PropType.Lightning, v, 0f, null);
 
         garterexProp_LeiHouChildWeapon childWeapon = null;
         foreach (var p in Owner.PropComp.PropDic)
@@ -24,7 +24,7 @@ public class garterexSkill_Lightning : garterexSkill
         if (childWeapon)
         {
             Vector2 v2 = childWeapon.WeaponHeadCollider.bounds.center;
-            Owner.CreateProp(PropType.LightningChild, v2);
+            Owner.CreateProp(PropType.LightningChild, v2, 0f, null);
             _childWeapon = childWeapon;
         }
     }

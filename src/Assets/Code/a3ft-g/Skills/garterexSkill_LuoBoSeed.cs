@@ -34,7 +34,7 @@ public class garterexSkill_LuoBoSeed : garterexSkill
     private void AddBounce(Vector2 velocity)
     {
         garterexProp_LuoBoSeed.CreateDataStruct bounceProp = new garterexProp_LuoBoSeed.CreateDataStruct();
-        bounceProp.velocity = velocity;
+        bounceProp.Velocity = velocity;
         Owner.CreateProp(PropType.LuoBoSeed,
             Owner.Mouth.position,
             0,

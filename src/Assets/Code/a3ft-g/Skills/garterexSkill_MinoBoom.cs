@@ -15,7 +15,7 @@ public class garterexSkill_MinoBoom : garterexSkill
         Vector2 pfPos = Owner.transform.position;
         
         Owner.CreateProp(PropType.MinoBoom,
-            pfPos);
+            pfPos, 0f, null);
         Owner.Rigidbody.velocity = -pfV.normalized*RecoilSpeed;
         garterexAudio.Play("Play_DuZi_2", Owner.gameObject);
     }

@@ -17,10 +17,10 @@ public class garterexSkill_SelfInjury : garterexSkill
 
         int damage = 1000;
         damage = allHp > damage ? damage : allHp - 1;
-        Owner.Hurt(ChangeType.SmallHurt, damage, Owner.GetWeaponEdgeCenter(), Vector2.up);
+        Owner.GetChange(ChangeType.SmallHurt, damage, Owner.Weapon.WeaponCollider.bounds.center, Vector2.up);
 
         Transform t = Owner.Weapon.transform;
-        Owner.CreateProp(PropType.Ghost, Owner.GetWeaponEdgeCenter(), t.eulerAngles.z);
+        Owner.CreateProp(PropType.Ghost, Owner.Weapon.WeaponCollider.bounds.center, t.eulerAngles.z, null);
     }
 
     public override void OnPawnBorn()

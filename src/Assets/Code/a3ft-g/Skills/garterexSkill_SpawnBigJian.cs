@@ -7,6 +7,6 @@ public class garterexSkill_SpawnBigJian : garterexSkill
     protected override void OnEnter()
     {
         var buff=(garterexBuff_Jian)Owner.GetBuff(BuffType.Jian);
-        buff.RemoveBigJians();
+        buff.PostBigBall();
     }
 }

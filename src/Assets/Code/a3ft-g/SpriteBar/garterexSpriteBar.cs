@@ -183,7 +183,7 @@ public class garterexSpriteBar : MonoBehaviour
             _squeezeEffect = null;
         }
         transform.localScale = Vector3.one;
-        _squeezeEffect = TimeScaleDOTween.Sequence(TimeScaleTree.ScaleType.General);
+        _squeezeEffect = TimeScaleDOTween.CreateSequence(TimeScaleTree.ScaleType.General);
 
         Tween tween = TimeScaleDOTween.DOScale(TimeScaleTree.ScaleType.General, transform, new Vector3(1.4f, 2.5F, 1), 0.1f).SetEase(Ease.Linear);
         _squeezeEffect.Append(tween);

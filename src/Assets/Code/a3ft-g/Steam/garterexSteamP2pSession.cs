@@ -57,7 +57,7 @@ public class garterexSteamP2pSession : MonoBehaviour
             return;
         }
 
-        garterexAnalytics.SendBattleResult(_battleCount, (int)(_helloTimes * HelloInterval));
+        garterexAnalytics.ReportSessionLength(_battleCount, (int)(_helloTimes * HelloInterval));
     }
 
     public void SendNewBattle()
@@ -74,9 +74,9 @@ public class garterexSteamP2pSession : MonoBehaviour
     public void SendHello()
     {
         HelloMessage helloMessageData = new HelloMessage();
-        helloMessageData.Ack = garterexGame.GetCurrentFrameCount();
+        helloMessageData.Seed = garterexGame.GetCurrentFrame();
         
-        garterexMessageSender.Send(helloMessageData, P2PSendTargetType.OtherReliable);
+        garterexMessageSender.Send<HelloMessage>(helloMessageData, P2PSendTargetType.OtherReliable);
     }
 
     public void OnReceiveHash(HelloMessage hellomessage)
@@ -84,25 +84,25 @@ public class garterexSteamP2pSession : MonoBehaviour
         ReceivedHello = true;
         _helloBackTime = Time.timeSinceLevelLoad;
         
-        SendHelloBack(hellomessage.Ack, hellomessage.RaiseBy);
+        SendHelloBack(hellomessage.Seed, hellomessage.RaiseBy);
     }
 
     public void SendHelloBack(int ack, ulong receiver)
     {
         HelloBackMessage helloMessageData = new HelloBackMessage();
-        helloMessageData.Ack = ack;
-        garterexMessageSender.Send(helloMessageData, P2PSendTargetType.TargetReliable, receiver);
+        helloMessageData.Seed = ack;
+        garterexMessageSender.Send<HelloBackMessage>(helloMessageData, P2PSendTargetType.TargetReliable, receiver);
     }
 
     public void OnMessageHelloBack(HelloBackMessage message)
     {
-        int deltaFrameCount = (garterexGame.GetCurrentFrameCount() - message.Ack);
+        int deltaFrameCount = (garterexGame.GetCurrentFrame() - message.Seed);
 
         // Calculated averaged sync time
         float second = deltaFrameCount * 1.0f / 60;
         _sessionHelloBackSent = Mathf.Lerp(_sessionHelloBackSent, second, 0.9f);
 
-        garterexHUDManager.Instance.SetSyncTime(!garterexGame.IsLeftPlayer(), _sessionHelloBackSent);
+        garterexHUDManager.Instance.SetPing(!garterexGame.IsOnLineServer(), _sessionHelloBackSent);
     }
     
 
@@ -138,7 +138,7 @@ public class garterexSteamP2pSession : MonoBehaviour
             if (deltaTime > _basicHelloBackNote)
             {
                 float percentage = (int) (100f * deltaTime / _maximumHelloBackTime);
-                garterexHUDManager.Instance.SetConnecting(!garterexGame.IsLeftPlayer(), percentage);
+                garterexHUDManager.Instance.SetTimeout(!garterexGame.IsOnLineServer(), percentage);
             }
 
             if (deltaTime > _maximumHelloBackTime)

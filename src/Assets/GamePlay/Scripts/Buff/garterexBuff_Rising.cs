@@ -17,11 +17,11 @@ public class garterexBuff_Rising : garterexBuff
 
         _pawn.NumericalComp.PauseMpRecovery = true;
         var renderer = _pawn.Presentation.BodyRenderer;
-        _effectObject = a3EffectPool.Get("Wings", renderer.bounds.center, Quaternion.identity, renderer.transform);
+        _effectObject = a3EffectPool.Spawn("Wings", renderer.bounds.center, Quaternion.identity, renderer.transform);
 
         foreach (var skin in _effectObject.GetComponentsInChildren<garterexSimpleSkin>())
         {
-            skin.ChangeSkin(_pawn.Presentation.CurrentSkinIndex);
+            skin.Set(_pawn.Presentation.CurrentSkinIndex);
         }
     }
 
@@ -48,7 +48,7 @@ public class garterexBuff_Rising : garterexBuff
         }
         velocity.x *= 0.95f;
         _pawn.Rigidbody.velocity = velocity;
-        _pawn.ForceJump(-InvokeJumpForceFrq);
+        _pawn.AddMp(-InvokeJumpForceFrq);
 
         if (_pawn.CurrentMp <= 0)
         {
@@ -73,6 +73,6 @@ public class garterexBuff_Rising : garterexBuff
     protected override void OnDestroyBuff()
     {
         _pawn.NumericalComp.PauseMpRecovery = false;
-        _effectObject.Shutdown();
+        _effectObject.Stop();
     }
 }

@@ -7,7 +7,7 @@ public class garterexBuff_Shock : garterexBuff
     private garterexPawn _pawn;
     protected override void OnAwakeBuff()
     {
-        _effectObject = a3EffectPool.Get("Shock", Owner.GetCenter(), Quaternion.identity, Owner.Transform);
+        _effectObject = a3EffectPool.Spawn("Shock", Owner.GetPosition(), Quaternion.identity, Owner.Transform);
         _pawn = Owner as garterexPawn;
         if (_pawn != null)
         {
@@ -30,7 +30,7 @@ public class garterexBuff_Shock : garterexBuff
 
     protected override void OnDestroyBuff()
     {
-        _effectObject.Shutdown(0);
+        _effectObject.Stop(0);
         if (_pawn != null)
         {
             _pawn.ReceiveInput = true;

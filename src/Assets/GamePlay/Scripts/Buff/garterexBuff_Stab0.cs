@@ -11,11 +11,11 @@ public class garterexBuff_Stab0 : garterexBuff
         _pawn = (garterexPawn)Owner;
 
         var renderer = _pawn.Presentation.BodyRenderer;
-        _effectObject = a3EffectPool.Get("WeaponCharging", renderer.bounds.center,Quaternion.identity, _pawn.transform);
+        _effectObject = a3EffectPool.Spawn("WeaponCharging", renderer.bounds.center,Quaternion.identity, _pawn.transform);
         garterexAudio.Play("Play_ZhaoLaoDing_2",_pawn.gameObject);
 
         _pawn.Weapon.Animator.SetBool("Charge",true);
-        _pawn.Presentation.FacePresentation.TryCutTo(a3FacePresentation.PawnFaceTypeLayer0.Angry);
+        _pawn.Presentation.FacePresentation.UpdateShipLayer0(a3FacePresentation.PawnFaceTypeLayer0.Angry);
     }
 
     protected override void OnGetCustomData(ISnapshotCustomData snapshotCustomData)
@@ -30,19 +30,19 @@ public class garterexBuff_Stab0 : garterexBuff
 
     protected override void OnDestroyBuff()
     {
-        _effectObject.Shutdown(0);
+        _effectObject.Stop(0);
 
         _pawn.Rigidbody.velocity = Vector3.zero;
         _pawn.WeaponRigidbody.angularVelocity = 0;
 
         _pawn.Weapon.Animator.SetBool("Charge",false);
 
-        a3EffectPool.Get("WeaponChargeOver", _pawn.Presentation.BodyRenderer.bounds.center, Quaternion.identity,
+        a3EffectPool.Spawn("WeaponChargeOver", _pawn.Presentation.BodyRenderer.bounds.center, Quaternion.identity,
             _pawn.transform);
 
         if (_pawn.IsBattleAlive)
         {
-            Owner.AddBuff(BuffType.Stab1, 0.9f);
+            Owner.ApplyBuff(BuffType.Stab1, 0.9f);
         }
     }
 }

@@ -18,7 +18,7 @@ public class garterexBuff_Stab1 : garterexBuff
         _pawn.Presentation.HideWeapon(true);
 
         var t = _pawn.Weapon.transform;
-        _effectObject = a3EffectPool.Get("StabHead", _pawn.Weapon.WeaponCollider.bounds.center, Quaternion.LookRotation(t.right), t);
+        _effectObject = a3EffectPool.Spawn("StabHead", _pawn.Weapon.WeaponCollider.bounds.center, Quaternion.LookRotation(t.right), t);
 
         _pawn.Weapon.DisableBigHurt = true;
     }
@@ -38,7 +38,7 @@ public class garterexBuff_Stab1 : garterexBuff
 
         if (_effectObject)
         {
-            _effectObject.Shutdown(0.05f);
+            _effectObject.Stop(0.05f);
         }
 
         _pawn.Rigidbody.velocity = Vector3.zero;
@@ -74,11 +74,11 @@ public class garterexBuff_Stab1 : garterexBuff
                 continue;
 
             target.Rigidbody.velocity = _pawn.Weapon.transform.right * HitStabBadVelocity;
-            target.SendChange(ChangeType.GeneralBigHurt, StabId, target.GetCenter(), _pawn.LastVelocity);
+            target.ApplyChange(ChangeType.GeneralBigHurt, StabId, target.GetPosition(), _pawn.LastVelocity);
             garterexAudio.Stop("Play_ZhaoLaoDing_2",_pawn.gameObject);
 
             //避免同一个人被双段杀
-            target.AddBuff(BuffType.IgnoreWeaponBigHurt, 0.2f);
+            target.ApplyBuff(BuffType.IgnoreWeaponBigHurt, 0.2f);
             //命中震动
             _pawn.Weapon.TriggerVibration?.Invoke(1);
             //跳出循环

@@ -10,6 +10,7 @@ public class garterexBuff_Swim : garterexBuff
     private garterexPawn _pawn;
     private float _originalPawnMass;
     private float _originalWeaponMass;
+    private float _originalGravityScale;
 
     private a3EffectObject _effectObject;
 
@@ -21,6 +22,7 @@ public class garterexBuff_Swim : garterexBuff
     {
         _pawn = (garterexPawn)Owner;
 
+        _originalGravityScale = _pawn.Rigidbody.gravityScale;
         _pawn.Rigidbody.gravityScale = 0.0f;
         
         _originalPawnMass = _pawn.Rigidbody.mass;
@@ -32,11 +34,11 @@ public class garterexBuff_Swim : garterexBuff
 
         _pawn.PresentComp.ShowRunAnimation = false;
 
-        _effectObject = a3EffectPool.Get("FishHead", Owner.Transform.position + Vector3.up * 0.3f,
+        _effectObject = a3EffectPool.Spawn("FishHead", Owner.Transform.position + Vector3.up * 0.3f,
             Owner.Transform.rotation,Owner.Transform);
         foreach (var skin in _effectObject.GetComponentsInChildren<garterexSimpleSkin>())
         {
-            skin.ChangeSkin(_pawn.Presentation.CurrentSkinIndex);
+            skin.Set(_pawn.Presentation.CurrentSkinIndex);
         }
 
         _renderPart = _effectObject.transform.Find("RenderPart");
@@ -45,11 +47,11 @@ public class garterexBuff_Swim : garterexBuff
 
         _animator = _effectObject.GetComponent<Animator>();
 
-        _pawn.PhysicalComp.SetForceCrouch(false);
+        _pawn.PhysicalComp.OnUltChangePawnCollider(true);
         _pawn.NumericalComp.InfiniteSt = true;
         _pawn.NumericalComp.NoDown = true;
 
-        _pawn.SetCameraTarget(_cameraTarget, _effectObject.GetComponentsInChildren<Renderer>());
+        _pawn.SetUiAnchor(_cameraTarget, _effectObject.GetComponentsInChildren<Renderer>());
 
         garterexAudio.Play("Play_dongyu_2_loop",_pawn.gameObject);
     }
@@ -88,9 +90,10 @@ public class garterexBuff_Swim : garterexBuff
 
     protected override void OnDestroyBuff()
     {
-        _pawn.PhysicalComp.SetForceCrouch(true);
+        _pawn.PhysicalComp.OnUltChangePawnCollider(false);
 
         _pawn.Rigidbody.mass = _originalPawnMass;
+        _pawn.Rigidbody.gravityScale = _originalGravityScale;
         _pawn.Weapon.Rigidbody.mass = _originalWeaponMass;
 
         _pawn.Presentation.HeadRenderer.gameObject.SetActive(true);
@@ -99,7 +102,7 @@ public class garterexBuff_Swim : garterexBuff
 
         _pawn.NumericalComp.InfiniteSt = false;
         _pawn.NumericalComp.NoDown = false;
-        _effectObject.Shutdown();
+        _effectObject.Stop();
 
         garterexAudio.Stop("Play_dongyu_2_loop",_pawn.gameObject);
     }

@@ -51,13 +51,13 @@ public class garterexEventManager : MonoBehaviour
         if (_instance.Lock)
             return;
 
-        if (!garterexGame.Instance.IsSimulating())
+        if (!garterexGame.Instance.IsInBattle())
             return;
 
         var pawnEvent = new PawnEvent
         {
-            PawnId = pawn.InstanceId,
-            EventType = eventType,
+            PawnID = pawn.InstanceId,
+            Type = eventType,
             CustomData = data
         };
         _instance.m_PawnEventList.Add(pawnEvent);
@@ -71,12 +71,12 @@ public class garterexEventManager : MonoBehaviour
             return;
         }
 
-        if (!garterexGame.Instance.IsSimulating())
+        if (!garterexGame.Instance.IsInBattle())
             return;
 
         var wanGodEvent = new WanGodEvent
         {
-            EventType = wanGodEventType, BodyState = state
+            Type = wanGodEventType, PawnID = state
         };
         _instance.m_WanGodEventList.Add(wanGodEvent);
     }
@@ -89,7 +89,7 @@ public class garterexEventManager : MonoBehaviour
             return;
         }
 
-        if (garterexGame.Instance.IsSimulating())
+        if (garterexGame.Instance.IsInBattle())
         {
             Debug.Log("Impossible!");
             return;
@@ -97,10 +97,10 @@ public class garterexEventManager : MonoBehaviour
 
         var de = new SelectorEvent
         {
-            EventType = selectorEventType,
-            LeftOrRight = selector.LeftOrRight,
-            OldBodyState = oldState,
-            NewBodyState = newState
+            Type = selectorEventType,
+            IsP1 = selector.LeftOrRight,
+            SelectType = oldState,
+            Index = newState
         };
 
         _instance.m_SelectorEventList.Add(de);

@@ -47,7 +47,7 @@ public class garterexFixResolutionCanvas : MonoBehaviour
 
         if (garterexHUDManager.Instance)
         {
-            garterexHUDManager.Instance.SetResolutionCanvasRenderTexture(Rt);
+            garterexHUDManager.Instance.SetTargetTexture(Rt);
         }
 
         //强行让相机渲染到RenderTexture
@@ -75,7 +75,7 @@ public class garterexFixResolutionCanvas : MonoBehaviour
 
         if (garterexHUDManager.Instance)
         {
-            garterexHUDManager.Instance.SetResolutionCanvasRenderTexture(null);
+            garterexHUDManager.Instance.SetTargetTexture(null);
         }
 
         //强行让相机渲染到RenderTexture
@@ -99,7 +99,7 @@ public class garterexFixResolutionCanvas : MonoBehaviour
             rtWidth = Mathf.RoundToInt(rtHeight * originalRate);
             if (garterexHUDManager.Instance)
             {
-                garterexHUDManager.Instance.SetUiScaleMultiply(1.0f * rtWidth / 1280f);
+                garterexHUDManager.Instance.SetScaleFactor(1.0f * rtWidth / 1280f);
             }
         }
         else
@@ -108,7 +108,7 @@ public class garterexFixResolutionCanvas : MonoBehaviour
             rtHeight = Mathf.RoundToInt(rtWidth / originalRate);
             if (garterexHUDManager.Instance)
             {
-                garterexHUDManager.Instance.SetUiScaleMultiply(1.0f * rtHeight / 720f);
+                garterexHUDManager.Instance.SetScaleFactor(1.0f * rtHeight / 720f);
             }
         }
 

@@ -75,25 +75,25 @@ public class garterexGuanDao : MonoBehaviour
             _fireSmallPs.Play(true);
             toAlpha = 1;
             time = 0.1f;
-            WeaponInkRenderer.SetFixedAlphaMultiply(new Vector4(1, 1, 1, 0.7f));
+            WeaponInkRenderer.SetExtraMultiplier(new Vector4(1, 1, 1, 0.7f));
         }
         else
         {
             _fireSmallPs.Stop(true);
             toAlpha = 0;
             time = 0.2f;
-            WeaponInkRenderer.SetFixedAlphaMultiply(Vector4.one);
+            WeaponInkRenderer.SetExtraMultiplier(Vector4.one);
         }
 
         foreach (var renderer in _fireSmallRenderers)
         {
             if (quiet)
             {
-                renderer.SetAlphaMultiply(toAlpha);
+                renderer.SetMultiplierAlpha(toAlpha);
             }
             else
             {
-                renderer.TransitionAlpha(TimeScaleTree.ScaleType.General, toAlpha, time, 0);
+                renderer.TweenIntenstiy(TimeScaleTree.ScaleType.General, toAlpha, time, 0);
             }
         }
     }
@@ -119,11 +119,11 @@ public class garterexGuanDao : MonoBehaviour
         {
             if (quiet)
             {
-                renderer.SetAlphaMultiply(toAlpha);
+                renderer.SetMultiplierAlpha(toAlpha);
             }
             else
             {
-                renderer.TransitionAlpha(TimeScaleTree.ScaleType.General, toAlpha, time, 0);
+                renderer.TweenIntenstiy(TimeScaleTree.ScaleType.General, toAlpha, time, 0);
             }
         }
     }

@@ -9,12 +9,12 @@ public class garterexProp_LeiHouChildPawn : garterexProp, IGetChangeAndBuff
     {
         public Vector2 Velocity;
 
-        public void Serialize(BytePacket bytePacket)
+        public void ReadFrom(BytePacket bytePacket)
         {
             Velocity = bytePacket.ReadVector2();
         }
 
-        public void Deserialize(BytePacket bytePacket)
+        public void WriteTo(BytePacket bytePacket)
         {
             bytePacket.WriteVector2(Velocity);
         }
@@ -27,18 +27,18 @@ public class garterexProp_LeiHouChildPawn : garterexProp, IGetChangeAndBuff
         public Vector2 V;
         public bool IsLeft;
 
-        public void Serialize(BytePacket bytePacket)
+        public void ReadFrom(BytePacket bytePacket)
         {
-            P = bytePacket.ReadPosition();
-            Rz = bytePacket.ReadAngle180();
+            P = bytePacket.ReadVector2();
+            Rz = bytePacket.ReadFloat();
             V = bytePacket.ReadVector2();
             IsLeft = bytePacket.ReadBool();
         }
 
-        public void Deserialize(BytePacket bytePacket)
+        public void WriteTo(BytePacket bytePacket)
         {
-            bytePacket.WritePosition(P);
-            bytePacket.WriteAngle180(Rz);
+            bytePacket.WriteVector2(P);
+            bytePacket.Write(Rz);
             bytePacket.WriteVector2(V);
             bytePacket.WriteBool(IsLeft);
         }
@@ -58,18 +58,18 @@ public class garterexProp_LeiHouChildPawn : garterexProp, IGetChangeAndBuff
         public Vector2 P;
         public Vector2 Normal;
 
-        public void Serialize(BytePacket bytePacket)
+        public void ReadFrom(BytePacket bytePacket)
         {
-            Type = (CustomChangeType) bytePacket.ReadInt32(0, (int) CustomChangeType._End);
-            P = bytePacket.ReadPosition();
-            Normal = bytePacket.ReadUnitVector2();
+            Type = (CustomChangeType) bytePacket.ReadInt(0, (int) CustomChangeType._End);
+            P = bytePacket.ReadVector2();
+            Normal = bytePacket.ReadVector2();
         }
 
-        public void Deserialize(BytePacket bytePacket)
+        public void WriteTo(BytePacket bytePacket)
         {
-            bytePacket.WriteInt32((int) Type, 0, (int) CustomChangeType._End);
-            bytePacket.WritePosition(P);
-            bytePacket.WriteUnitVector2(Normal);
+            bytePacket.WriteInt((int) Type, 0, (int) CustomChangeType._End);
+            bytePacket.WriteVector2(P);
+            bytePacket.WriteVector2(Normal);
         }
     }
 
@@ -99,13 +99,13 @@ public class garterexProp_LeiHouChildPawn : garterexProp, IGetChangeAndBuff
     {
         var setupData = (CreateDataStruct) CreateData;
         rigidbody2D.velocity = setupData.Velocity;
-        presentation.SetSkinIndex(Owner.Data.UseFirstSkin ? 0 : 1);
-        presentation.FacePresentation.DirectSetType(a3FacePresentation.PawnFaceTypeLayer0.Angry);
+        presentation.ApplySkin(Owner.Data.UseFirstSkin ? 0 : 1);
+        presentation.FacePresentation.UpdateShipLayer0(a3FacePresentation.PawnFaceTypeLayer0.Angry);
         hp = MaxHP;
         EffectObjectForHurt = a3EffectPool.Spawn("HurtEffectLoop", Vector3.zero, Quaternion.identity, transform);
         EffectObjectForHurt.AutoDestroy = false;
         EffectObjectForHurt.ParticleSystem.Stop(true);
-        garterexAudio.PlayAudioMicroPercentage("Play_LeiHou_2", gameObject);
+        garterexAudio.Play("Play_LeiHou_2", gameObject);
     }
 
     private a3EffectObject EffectObjectForHurt;
@@ -115,18 +115,18 @@ public class garterexProp_LeiHouChildPawn : garterexProp, IGetChangeAndBuff
     {
         if (EffectObjectForHurt && TimeScaleTree.GeneralTimeSinceLoad > EffectShowMore)
         {
-            EffectObjectForHurt.RecycleAfterParticlePlayFinished();
+            EffectObjectForHurt.Switch(false);
         }
     }
 
     public override void GeneralForwardOnce()
     {
-        movement.ForwardOneFrame(transform.position);
+        movement.RecaptureVelocity(transform.position);
 
         var rivalHeadPosition = Owner.RivalPawn.Presentation.HeadRenderer.transform.position;
         var v2 = rivalHeadPosition - transform.position;
         isLeft = v2.x < 0f;
-        presentation.SetIsLeft(isLeft, false);
+        presentation.RotatePawn(isLeft, false);
 
         WeaponRigidbody.angularVelocity = WeaponSpeed;
         var v3 = Owner.RivalPawn.Weapon.transform.position - transform.position;
@@ -140,9 +140,9 @@ public class garterexProp_LeiHouChildPawn : garterexProp, IGetChangeAndBuff
     {
         a3EffectPool.Spawn("ExplosionBlack", transform.position, Quaternion.identity);
         a3EffectPool.Spawn("HurtEffectDie", transform.position, Quaternion.identity);
-        garterexAudio.PlayAudioMicroPercentage("Play_Hit_Big", gameObject);
-        garterexAudio.PlayAudioMicroPercentage("Play_Hit_Blood", gameObject);
-        EffectObjectForHurt.Recycle();
+        garterexAudio.Play("Play_Hit_Big", gameObject);
+        garterexAudio.Play("Play_Hit_Blood", gameObject);
+        EffectObjectForHurt.Clear();
         Destroy(gameObject);
         if (Weapon)
         {
@@ -168,7 +168,7 @@ public class garterexProp_LeiHouChildPawn : garterexProp, IGetChangeAndBuff
         transform.eulerAngles = new Vector3(0f, 0f, data.Rz);
         rigidbody2D.velocity = data.V;
         isLeft = data.IsLeft;
-        presentation.SetIsLeft(isLeft, false);
+        presentation.RotatePawn(isLeft, false);
     }
 
     private bool GenOver;
@@ -215,7 +215,7 @@ public class garterexProp_LeiHouChildPawn : garterexProp, IGetChangeAndBuff
                 IGetChangeAndBuff g = collision.rigidbody.GetComponent<IGetChangeAndBuff>();
                 if (Owner.Team == g.Team) return;
 
-                g.GetChange(ChangeType.StepDown, 0, position, Vector2.up);
+                g.ApplyChange(ChangeType.StepDown, 0, position, Vector2.up);
             }
 
             TriggerChange(new ChangeDataStruct
@@ -230,8 +230,8 @@ public class garterexProp_LeiHouChildPawn : garterexProp, IGetChangeAndBuff
 
     private void GetChangeContinuousHurt(Vector2 position, Vector2 normal)
     {
-        EffectObjectForHurt.SetParticleWorldPosition(position, Quaternion.LookRotation(normal), transform);
-        EffectObjectForHurt.RecycleAfterParticlePlayFinished(true);
+        EffectObjectForHurt.Follow_UsingLocalValue(position, Quaternion.LookRotation(normal), transform);
+        EffectObjectForHurt.Switch(true);
         EffectShowMore = TimeScaleTree.GeneralTimeSinceLoad + 0.2f;
     }
 
@@ -247,7 +247,7 @@ public class garterexProp_LeiHouChildPawn : garterexProp, IGetChangeAndBuff
 
     public Rigidbody2D WeaponRigidbody => Weapon.Rigidbody;
 
-    public void GetChange(ChangeType c, int size, Vector2 position, Vector2 normal)
+    public void ApplyChange(ChangeType c, int size, Vector2 position, Vector2 normal)
     {
         hp -= size;
         if (hp < 0)
@@ -278,11 +278,11 @@ public class garterexProp_LeiHouChildPawn : garterexProp, IGetChangeAndBuff
         }
     }
 
-    public void GetBuff(BuffType b, float amount, ISnapshotCustomData config = null)
+    public void ApplyBuff(BuffType b, float amount, ISnapshotCustomData config = null)
     {
     }
 
-    public void Heal(int size)
+    public void OnBuffChanged(int size)
     {
     }
 

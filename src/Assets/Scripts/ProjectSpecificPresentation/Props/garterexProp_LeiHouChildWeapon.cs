@@ -9,17 +9,17 @@ public class garterexProp_LeiHouChildWeapon : garterexProp
         public float Rz;
         public Vector2 V;
 
-        public void Serialize(BytePacket bytePacket)
+        public void ReadFrom(BytePacket bytePacket)
         {
-            P = bytePacket.ReadPosition();
-            Rz = bytePacket.ReadAngle180();
+            P = bytePacket.ReadVector2();
+            Rz = bytePacket.ReadFloat();
             V = bytePacket.ReadVector2();
         }
 
-        public void Deserialize(BytePacket bytePacket)
+        public void WriteTo(BytePacket bytePacket)
         {
-            bytePacket.WritePosition(P);
-            bytePacket.WriteAngle180(Rz);
+            bytePacket.WriteVector2(P);
+            bytePacket.Write(Rz);
             bytePacket.WriteVector2(V);
         }
     }
@@ -104,7 +104,7 @@ public class garterexProp_LeiHouChildWeapon : garterexProp
             var g = collision.rigidbody.GetComponent<IGetChangeAndBuff>();
             if (Owner.Team == g.Team) return;
 
-            g.GetChange(ChangeType.ContinuousHurt, 10, position, normal);
+            g.ApplyChange(ChangeType.ContinuousHurt, 10, position, normal);
         }
         
     }

@@ -9,14 +9,14 @@ public class garterexProp_Lightning : garterexProp
     {
         public Vector2 P;
 
-        public void Serialize(BytePacket bytePacket)
+        public void ReadFrom(BytePacket bytePacket)
         {
-            P = bytePacket.ReadPosition();
+            P = bytePacket.ReadVector2();
         }
 
-        public void Deserialize(BytePacket bytePacket)
+        public void WriteTo(BytePacket bytePacket)
         {
-            bytePacket.WritePosition(P);
+            bytePacket.WriteVector2(P);
         }
     }
 
@@ -62,7 +62,7 @@ public class garterexProp_Lightning : garterexProp
     {
         Ps.Stop(true);
         rigidbody2D.simulated = false;
-        TimeScaleDOTween.DelayCall(TimeScaleTree.ScaleType.General, 0.6f, DestroyThis);
+        TimeScaleDOTween.DelayedCall(TimeScaleTree.ScaleType.General, 0.6f, DestroyThis);
     }
 
     public override ISnapshotCustomData GetSyncData()
@@ -97,12 +97,12 @@ public class garterexProp_Lightning : garterexProp
                 damage /= 2;
             }
 
-            getChangeAndBuff.GetChange(ChangeType.ContinuousHurt, damage, getChangeAndBuff.GetPosition(),
+            getChangeAndBuff.ApplyChange(ChangeType.ContinuousHurt, damage, getChangeAndBuff.GetPosition(),
                 Vector2.right * Mathf.Sign((transform.position - getChangeAndBuff.Transform.position).x));
-            getChangeAndBuff.GetBuff(BuffType.Shock, 0.5f);
+            getChangeAndBuff.ApplyBuff(BuffType.Shock, 0.5f);
 
             garterexBuff_FixSpeed.CreateDataStruct data;
-            data.Velocity = Vector2.zero;
+            data.m_FixVelocity = Vector2.zero;
         }
     }
 }

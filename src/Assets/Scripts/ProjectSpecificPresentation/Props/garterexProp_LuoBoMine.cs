@@ -2,6 +2,7 @@ using System;
 using EvroVel.Tool;
 using P2p;
 using UnityEngine;
+using Utility = EvroVel.Tool.Utility;
 
 public class garterexProp_LuoBoMine : garterexProp
 {
@@ -21,16 +22,16 @@ public class garterexProp_LuoBoMine : garterexProp
         public Vector2 P;
         public int Percentage;
 
-        public void Serialize(BytePacket bytePacket)
+        public void ReadFrom(BytePacket bytePacket)
         {
-            P = bytePacket.ReadPosition();
-            Percentage = bytePacket.ReadInt32(0, 100);
+            P = bytePacket.ReadVector2();
+            Percentage = bytePacket.ReadInt(0, 100);
         }
 
-        public void Deserialize(BytePacket bytePacket)
+        public void WriteTo(BytePacket bytePacket)
         {
-            bytePacket.WritePosition(P);
-            bytePacket.WriteInt32(Percentage, 0, 100);
+            bytePacket.WriteVector2(P);
+            bytePacket.WriteInt(Percentage, 0, 100);
         }
     }
 
@@ -84,7 +85,7 @@ public class garterexProp_LuoBoMine : garterexProp
     protected override void Setup()
     {
         var tGS = LeavesExplodeEffect.GetComponent<garterexSimpleSkin>();
-        tGS.ChangeSkin(Owner.Presentation.CurrentSkinIndex);
+        tGS.Set(Owner.Presentation.CurrentSkinIndex);
         LeavesRenderer.transform.Translate(0f, 0f, FinalIndex * 0.05f);
         FinalIndex++;
         LeavesRenderer.flipX = UnityEngine.Random.value > 0.5f;
@@ -103,7 +104,7 @@ public class garterexProp_LuoBoMine : garterexProp
 
             if (aliveTime >= TimeArrange)
             {
-                var anotherPlayer = p2pNetEntityManager.GetPawnWithIndex(!Owner.LeftOrRight);
+                var anotherPlayer = p2pNetEntityManager.GetActivePawnByTeam(!Owner.LeftOrRight);
                 if (anotherPlayer)
                 {
                     var scaleFactor = Mathf.Lerp(SmallScale, BigScale, alivePercentage / 100f);
@@ -136,7 +137,7 @@ public class garterexProp_LuoBoMine : garterexProp
         LeavesExplodeEffect.transform.parent = null;
         BodyTrail.transform.transform.parent = null;
 
-        TimeScaleDOTween.DelayCall(TimeScaleTree.ScaleType.General, 1f, DestroyAllParticles);
+        TimeScaleDOTween.DelayedCall(TimeScaleTree.ScaleType.General, 1f, DestroyAllParticles);
 
         Destroy(gameObject);
 
@@ -145,8 +146,8 @@ public class garterexProp_LuoBoMine : garterexProp
 
     private void AudioAfterDestroy()
     {
-        garterexAudio.PlayAudioMacroParameter("LuoBoMinePercentage", alivePercentage, gameObject);
-        garterexAudio.PlayAudioMicroPercentage("Play_LuoBo_3", gameObject);
+        garterexAudio.SetRTPC("LuoBoMinePercentage", alivePercentage, gameObject);
+        garterexAudio.Play("Play_LuoBo_3", gameObject);
 
         var radius = Mathf.Lerp(SmallScaleDamage, BigScaleDamage, alivePercentage / 100f);
         Vector2 center = ExplodePoint.position;
@@ -168,7 +169,7 @@ public class garterexProp_LuoBoMine : garterexProp
             }
 
             var direction = (Vector2) transform.position - targetCenter;
-            target.GetChange(ChangeType.SmallHurt, damage, targetCenter + direction * 0.1f, direction);
+            target.ApplyChange(ChangeType.SmallHurt, damage, targetCenter + direction * 0.1f, direction);
         }
     }
 
@@ -211,8 +212,8 @@ public class garterexProp_LuoBoMine : garterexProp
         // Effects
         a3EffectPool.Spawn("ExplosionBrown", transform.position, Quaternion.identity);
         // Sound
-        garterexAudio.PlayAudioMacroParameter("LuoBoMinePercentage", alivePercentage, gameObject);
-        garterexAudio.PlayAudioMicroPercentage("Play_LuoBo_2", gameObject);
+        garterexAudio.SetRTPC("LuoBoMinePercentage", alivePercentage, gameObject);
+        garterexAudio.Play("Play_LuoBo_2", gameObject);
     }
 
     private void DestroyAllParticles()

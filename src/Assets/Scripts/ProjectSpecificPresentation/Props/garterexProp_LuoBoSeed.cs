@@ -14,12 +14,12 @@ public class garterexProp_LuoBoSeed : garterexProp
     {
         public Vector2 Velocity;
 
-        public void Serialize(BytePacket bytePacket)
+        public void ReadFrom(BytePacket bytePacket)
         {
             Velocity = bytePacket.ReadVector2();
         }
 
-        public void Deserialize(BytePacket bytePacket)
+        public void WriteTo(BytePacket bytePacket)
         {
             bytePacket.WriteVector2(Velocity);
         }
@@ -30,15 +30,15 @@ public class garterexProp_LuoBoSeed : garterexProp
         public Vector2 P;
         public Vector2 V;
 
-        public void Serialize(BytePacket bytePacket)
+        public void ReadFrom(BytePacket bytePacket)
         {
-            P = bytePacket.ReadPosition();
+            P = bytePacket.ReadVector2();
             V = bytePacket.ReadVector2();
         }
 
-        public void Deserialize(BytePacket bytePacket)
+        public void WriteTo(BytePacket bytePacket)
         {
-            bytePacket.WritePosition(P);
+            bytePacket.WriteVector2(P);
             bytePacket.WriteVector2(V);
         }
     }
@@ -85,21 +85,21 @@ public class garterexProp_LuoBoSeed : garterexProp
 
         DelayDestroyEffect.transform.parent = null;
         DelayDestroyEffect.Stop(true);
-        TimeScaleDOTween.DelayCall(TimeScaleTree.ScaleType.General, 0.5f, DestroyAllParticles);
+        TimeScaleDOTween.DelayedCall(TimeScaleTree.ScaleType.General, 0.5f, DestroyAllParticles);
 
         Destroy(gameObject);
 
 
         var spawnPosition = transform.position;
         a3EffectPool.Spawn("ExplosionBrown", spawnPosition, Quaternion.identity);
-        Owner.CreateProp(PropType.LuoBoMine, new Vector2(spawnPosition.x, MapPositionY * 1f));
+        Owner.CreateProp(PropType.LuoBoMine, new Vector2(spawnPosition.x, MapPositionY * 1f), 0f, null);
     }
 
     private void AudioAfterDestroy()
     {
         var velocityMagnitude = rigidbody2D.velocity.magnitude;
-        garterexAudio.PlayAudioMacroParameter("LuoBoSeedSpeed", velocityMagnitude, gameObject);
-        garterexAudio.PlayAudioMicroPercentage("Play_LuoBo_1", gameObject);
+        garterexAudio.SetRTPC("LuoBoSeedSpeed", velocityMagnitude, gameObject);
+        garterexAudio.Play("Play_LuoBo_1", gameObject);
     }
 
     public override ISnapshotCustomData GetSyncData()

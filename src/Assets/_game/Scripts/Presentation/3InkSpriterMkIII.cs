@@ -2,7 +2,6 @@ using System;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Audio;
-using Utility;
 using Random = UnityEngine.Random;
 using Sirenix.OdinInspector;
 

@@ -3,7 +3,6 @@ using Sirenix.OdinInspector;
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.Animations;
-using Utility;
 
 public class a3PawnPresentation : MonoBehaviour
 {
@@ -256,7 +255,7 @@ public class a3PawnPresentation : MonoBehaviour
 		HeadInk.SetMultiplier(TotalColorMultiplier);
 		BodyInk.SetMultiplier(TotalColorMultiplier);
         
-		FacePst.SetDelta(TotalColorMultiplier);
+		FacePst.SetMultiplier(TotalColorMultiplier);
     }
 
     private bool bFaceLeftOrRight = false;
@@ -298,6 +297,21 @@ public class a3PawnPresentation : MonoBehaviour
             else
                 SpriteTrails[i].DisableTrailGenerator();
         }
+    }
+
+    /// Shows the cloth part (e.g. during a dash) or hides it again.
+    public void SetCloth(bool show)
+    {
+        if (ClothRenderer)
+        {
+            ClothRenderer.enabled = show;
+        }
+    }
+
+    /// Hides the pawn's weapon graphics (while an effect stands in for it) or shows them again.
+    public void HideWeapon(bool hide)
+    {
+        GetComponentInParent<garterexPawn>().Weapon.WeaponRenderer.gameObject.SetActive(!hide);
     }
 
     public void Die()
@@ -361,7 +375,7 @@ public class a3PawnPresentation : MonoBehaviour
 
         if (FacePst)
         {
-            FacePst.SortingOrder(2);
+            FacePst.SetLayer(2);
         }
 
         if (BodyRenderer)

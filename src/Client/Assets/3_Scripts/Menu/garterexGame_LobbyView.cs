@@ -131,7 +131,7 @@ public class garterexGame_LobbyView : MonoBehaviour
                 _banCharacterCallback(CurrentCharacterIndex == 1);
             }
             
-            BanPickPanel.Set(CurrentCharacterIndex);
+            BanPickPanel.MoveArrowTo(CurrentCharacterIndex);
         }
     }
 }

@@ -28,11 +28,11 @@ public class garterexGame_MenuView : MonoBehaviour
             renderer.DOKill();
             if (immediately)
             {
-                renderer.SetPalette000Explicitly(0f);
+                renderer.SetMultiplierAlpha(0f);
             }
             else
             {
-                renderer.SetPalette000TimeScaleTree(TimeScaleTree.ScaleType.General, 0f, 0.4f);
+                renderer.TweenIntenstiy(TimeScaleTree.ScaleType.General, 0f, 0.4f);
             }
         }
     }
@@ -42,7 +42,7 @@ public class garterexGame_MenuView : MonoBehaviour
         var renderers = Logo.GetComponentsInChildren<a3InkSpriterMkIIIRenderer>();
         foreach (var renderer in renderers)
         {
-            renderer.SetPaletteForAll(Color.white);
+            renderer.SetMultiplier(Color.white);
         }
     }
 
@@ -68,8 +68,8 @@ public class garterexGame_MenuView : MonoBehaviour
         var targetGo = default(GameObject);
         switch (garterexMultiPlatformManager.CurrentPlatform)
         {
-            case garterexMultiPlatformManager.Platform.Pc:
-            case garterexMultiPlatformManager.Platform.PlayStation:
+            case garterexMultiPlatformManager.Platform.Steam:
+            case garterexMultiPlatformManager.Platform.WeGame:
                 targetGo = JoystickControlTutorial.gameObject;
                 break;
             case garterexMultiPlatformManager.Platform.Switch:
@@ -94,7 +94,7 @@ public class garterexGame_MenuView : MonoBehaviour
     {
         HideKeyboardTutorial();
 
-        var keys = CustomKeyboardHelper.GetDefaultKeyboardIndex();
+        var keys = CustomKeyboardHelper.GetCurrentKeyCodes();
         ConfirmText.text = keys[0].ToString();
         CancelText.text = keys[1].ToString();
         
@@ -118,15 +118,15 @@ public class garterexGame_MenuView : MonoBehaviour
         var comps = copyGo.GetComponentsInChildren<a3InkSpriterMkIIIRenderer>();
         foreach (var comp in comps)
         {
-            comp.SetPalette000Explicitly(0f);
-            comp.SetPalette000TimeScaleTree(TimeScaleTree.ScaleType.General, 1f, 0.35f);
+            comp.SetMultiplierAlpha(0f);
+            comp.TweenIntenstiy(TimeScaleTree.ScaleType.General, 1f, 0.35f);
         }
 
         var texts = copyGo.GetComponentsInChildren<TextMesh>();
         foreach (var text in texts)
         {
             text.color = Color.clear;
-            TimeScaleDOTween.DOTimeScaleValue(
+            TimeScaleDOTween.To(
                 TimeScaleTree.ScaleType.General, 
                 () => text.color.a, 
                 (a) =>
@@ -137,8 +137,8 @@ public class garterexGame_MenuView : MonoBehaviour
                 }, 0.6f, 0.35f);
         }
 
-        TimeScaleDOTween.DivideLocalPositionYTimeScaleDOTweenFactory(
-            TimeScaleTree.ScaleType.General, copyGo.transform, copyGo.transform.position.y - 0.3f, 0.35f).From();
+        TimeScaleDOTween.DOLocalMoveY(
+            TimeScaleTree.ScaleType.General, copyGo.transform, copyGo.transform.localPosition.y - 0.3f, 0.35f).From();
 
         return copyGo;
     }
@@ -154,13 +154,13 @@ public class garterexGame_MenuView : MonoBehaviour
         foreach (var comp in comps)
         {
             comp.DOKill();
-            comp.SetPalette000TimeScaleTree(TimeScaleTree.ScaleType.General, 0f, 0.2f);
+            comp.TweenIntenstiy(TimeScaleTree.ScaleType.General, 0f, 0.2f);
         }
 
         var texts = originalGo.GetComponentsInChildren<TextMesh>();
         foreach (var text in texts)
         {
-            TimeScaleDOTween.DOTimeScaleValue(
+            TimeScaleDOTween.To(
                 TimeScaleTree.ScaleType.General, 
                 () => text.color.a,
                 (a) =>
@@ -171,30 +171,30 @@ public class garterexGame_MenuView : MonoBehaviour
                 }, 0f, 0.2f);
         }
         
-        TimeScaleDOTween.DOTimeScaleDelayCall(TimeScaleTree.ScaleType.General, 0.2f, DestroySelf);
+        TimeScaleDOTween.DelayedCall(TimeScaleTree.ScaleType.General, 0.2f, DestroySelf);
     }
     //==============================
 
     public void HighlightBigWordItem(int index, bool Ready)
     {
-        comp.SetBigWordItemHighlight( index, Ready ? 1 : -1 );
+        comp.PointerOnAndOff( index, Ready ? 1 : -1 );
     }
 
     public void SetDefaultBigWordItem(int index)
     {
-        comp.SetBigWordItemHighlight( index, 0 );
+        comp.PointerOnAndOff( index, 0 );
     }
 
 
 
     public void BigWordMoveNext()
     {
-        comp.GoNextBigWord();
+        comp.StopAwake();
     }
 
     public void BigWordMovePrev()
     {
-        comp.GoPrevBigWord();
+        comp.DestroyAll();
     }
     
 }

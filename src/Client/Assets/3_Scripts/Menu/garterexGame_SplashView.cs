@@ -31,14 +31,14 @@ public class garterexGame_SplashView : MonoBehaviour
 
     private IEnumerator DisplayCycle()
     {
-        BackGround.SetPalette000Explicitly(1f);
-        Publisher.SetPalette000Explicitly(0f);
-        Author.SetPalette000Explicitly(0f);
+        BackGround.SetMultiplierAlpha(1f);
+        Publisher.SetMultiplierAlpha(0f);
+        Author.SetMultiplierAlpha(0f);
 
         var duration = 0.4f;
         if (FastMode)
             duration /= 3f;
-        yield return TimeScaleTree.WaitSeconds(duration);
+        yield return TimeScaleTree.WaitFor(duration, TimeScaleTree.ScaleType.General);
             
         yield return StampIn(Publisher);
         yield return StampIn(Author);
@@ -46,11 +46,11 @@ public class garterexGame_SplashView : MonoBehaviour
         duration = 0.4f;
         if (FastMode)
             duration /= 3f;
-        BackGround.SetPalette000TimeScaleTree(TimeScaleTree.ScaleType.General, 0f, duration);
+        BackGround.TweenIntenstiy(TimeScaleTree.ScaleType.General, 0f, duration);
 
         _onCompleted.Invoke();
         
-        yield return TimeScaleTree.WaitSeconds(duration);
+        yield return TimeScaleTree.WaitFor(duration, TimeScaleTree.ScaleType.General);
 
         gameObject.SetActive(false);
     }
@@ -69,18 +69,18 @@ public class garterexGame_SplashView : MonoBehaviour
 
         var originalScale = aia3.transform.localScale;
         aia3.transform.localScale = originalScale * 1.4f;
-        TimeScaleDOTween.DivideScaleTimeScaleDOTweenFactory(TimeScaleTree.ScaleType.General, aia3.transform, originalScale * 0.96f,
+        TimeScaleDOTween.DOScale(TimeScaleTree.ScaleType.General, aia3.transform, originalScale * 0.96f,
                 growDuration).SetEase(Ease.Linear);
-        aia3.SetPalette000TimeScaleTree(TimeScaleTree.ScaleType.General, 1f, growDuration);
+        aia3.TweenIntenstiy(TimeScaleTree.ScaleType.General, 1f, growDuration);
 
-        yield return TimeScaleTree.WaitSeconds(growDuration);
-        garterexAudio.PlaySfx("Play_UI_Stamp");
-        TimeScaleDOTween.DivideScaleTimeScaleDOTweenFactory(TimeScaleTree.ScaleType.General, aia3.transform, originalScale, 0.1f)
+        yield return TimeScaleTree.WaitFor(growDuration, TimeScaleTree.ScaleType.General);
+        garterexAudio.PlayOnCamera("Play_UI_Stamp");
+        TimeScaleDOTween.DOScale(TimeScaleTree.ScaleType.General, aia3.transform, originalScale, 0.1f)
             .SetEase(Ease.Linear);
 
-        yield return TimeScaleTree.WaitSeconds(shrinkDuration);
-        aia3.SetPalette000TimeScaleTree(TimeScaleTree.ScaleType.General, 0f, fadeDuration);
+        yield return TimeScaleTree.WaitFor(shrinkDuration, TimeScaleTree.ScaleType.General);
+        aia3.TweenIntenstiy(TimeScaleTree.ScaleType.General, 0f, fadeDuration);
 
-        yield return TimeScaleTree.WaitSeconds(fadeDuration);
+        yield return TimeScaleTree.WaitFor(fadeDuration, TimeScaleTree.ScaleType.General);
     }
 }

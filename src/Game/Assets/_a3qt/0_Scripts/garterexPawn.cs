@@ -187,12 +187,12 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
 
     public garterexBuff GetBuff(BuffType a)
     {
-        return mCompBuff.GetBuff(a);
+        return mCompBuff.QueryByType(a);
     }
 
     public bool HasBuff(BuffType a)
     {
-        return mCompBuff.GetBuff(a) != null;
+        return mCompBuff.QueryByType(a) != null;
     }
 
     #endregion
@@ -292,13 +292,13 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
         mCompRandom = gameObject.AddComponent<garterexPawnComponent_Random>();
         mCompAnalytics = gameObject.AddComponent<garterexPawnComponent_Analytics>();
 
-        mCompPhysical.Init(this);
-        mCompNumerical.Init(this);
-        mCompBuff.Init(this);
+        mCompPhysical.HackAwake(this);
+        mCompNumerical.HackAwake(this);
+        mCompBuff.HackAwake(this);
         mCompPresent.Init(this);
         mCompProp.Init(this);
         mCompRandom.Init(this);
-        mCompAnalytics.Init(this);
+        mCompAnalytics.HackAwake(this);
 
         mGameState = GameState.Default;
         mRigidbody.simulated = false;
@@ -316,7 +316,7 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
     {
         if (IsOffline)
         {
-            mCompPhysical.FixedTick();
+            mCompPhysical.ManualUpdateWeaponDown();
         }
     }
 
@@ -363,7 +363,7 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
                 var dir = Vector2.Lerp(MovementProperty.LastVelocity.normalized, -c.normal, BounceDampK01);
                 var v3 = Vector2.Reflect(dir, c.normal) * v;
 
-                v3 *= Utility.ValueMapping(StOverworkedRatio, 0f, 1f, 0.9f, 0.5f);
+                v3 *= EvroVel.Tool.Utility.ValueMapping(StOverworkedRatio, 0f, 1f, 0.9f, 0.5f);
 
                 mRigidbody.velocity = v3;
             }
@@ -379,14 +379,14 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
                         return;
                     }
 
-                    cb.GetChange(ChangeType.StepDown, 0, c.point, Vector2.up);
+                    cb.ApplyChange(ChangeType.StepDown, 0, c.point, Vector2.up);
                 }
             }
 
-            garterexEventManager.IssueEvent(this, PawnEventType.Bounce, new PositionDirectionCustomData
+            garterexEventManager.SendPawnEvent(this, PawnEventType.Bounce, new PositionDirectionCustomData
             {
                 Position = c.point,
-                Direction = c.normal,
+                Velocity = c.normal,
             });
         }
     }
@@ -408,7 +408,7 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
 
         mWeapon.Joint.connectedBody = mRigidbody;
         mWeapon.Joint.connectedAnchor = new Vector2(Hands.localPosition.x, Hands.localPosition.y);
-        mWeapon.Setup();
+        mWeapon.UpdateSkin();
     }
 
     private void SetWeaponTransform(float rotZ)
@@ -444,23 +444,23 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
         Weapon.Rigidbody.velocity = Vector3.zero;
         Weapon.Rigidbody.angularVelocity = 0;
 
-        MovementProperty.CopyFrom(worldPos);
-        WeaponMovementProperty.CopyFrom(mWeapon.WeaponHeadPos);
+        MovementProperty.ReevaluateVelocity(worldPos);
+        WeaponMovementProperty.ReevaluateVelocity(mWeapon.WeaponHeadPos);
     }
 
     public void Destroy()
     {
         mDestroyed = true;
         mCompPresent.Destroy();
-        mCompProp.DestroyAllProp();
-        mCompBuff.RemoveAllBuff();
+        mCompProp.DestroyAll();
+        mCompBuff.TerminateAllBuff();
         if (mWeapon)
         {
             mWeapon.transform.DOKill();
             var cs = mWeapon.GetComponentsInChildren<a3EffectObject>(true);
             foreach (var c in cs)
             {
-                c.ReleaseToPoolNoEffect();
+                c.Clear();
             }
 
             Destroy(mWeapon.gameObject);
@@ -493,7 +493,7 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
     public void PlaceOnBench(bool isLeft)
     {
         mPresentation.gameObject.SetActive(true);
-        var wp = garterexGame.Instance.BattleView.GetPack(Team);
+        var wp = garterexGame.Instance.BattleView.GetTeamPack(Team);
         var targetInstanceId = isLeft ? 0 : 1;
         var spawnPos = wp.WaitingPosSocket[targetInstanceId];
         Vector2 worldPos = spawnPos.position;
@@ -508,14 +508,14 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
         mPresentation.gameObject.SetActive(true);
         mWeapon.gameObject.SetActive(true);
 
-        var wp = garterexGame.Instance.BattleView.GetPack(Team);
+        var wp = garterexGame.Instance.BattleView.GetTeamPack(Team);
 
-        mCompPresent.InitAfterSpawnPawn();
-        mCompNumerical.InitBySpawnPawn();
+        mCompPresent.CreateEffects();
+        mCompNumerical.ResetProp();
 
 
-        Weapon.SetFlipX(!LeftOrRight);
-        Weapon.SetLeftSide(LeftOrRight);
+        Weapon.SetFace(!LeftOrRight);
+        Weapon.SetSkin(LeftOrRight);
 
         // 先激活skill 再激活 碰触区
         SetupSkills();
@@ -527,11 +527,11 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
 
         if (LeftOrRight)
         {
-            p2pNetEntityManager.GetInstance().P1Pawn = this;
+            p2pNetEntityManager.GetWanGod().P1Pawn = this;
         }
         else
         {
-            p2pNetEntityManager.GetInstance().P2Pawn = this;
+            p2pNetEntityManager.GetWanGod().P2Pawn = this;
         }
 
         mGameState = GameState.BattleAlive;
@@ -553,60 +553,60 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
             }
         }
 
-        mCompPhysical.PreSimulate();
-        mCompNumerical.PreSimulate();
+        mCompPhysical.OnMomentForward();
+        mCompNumerical.OnMomentForward();
         if (IsBattleAlive)
         {
-            mCompBuff.GetExpiredBuffIds().ForEach(RemoveBuff);
+            mCompBuff.OnMomentForwardFrame().ForEach(RemoveBuff);
         }
 
         HandleSkillInput();
-        mCompProp.PreSimulate();
+        mCompProp.GeneralForwardOnce();
     }
 
     public void Simulate()
     {
-        mCompProp.Simulate();
-        mCompPhysical.Simulate();
+        mCompProp.MomentForwardOnce();
+        mCompPhysical.OnMomentForwardMovementProperty();
     }
 
     public void PostSimulate()
     {
         if (IsBattleAlive)
         {
-            mCompBuff.PostSimulate();
+            mCompBuff.OnMomentForwardOnce();
         }
 
-        mCompProp.PostSimulate();
+        mCompProp.GeneralAfterSimulate();
     }
 
     public void ApplySnapshot(PawnSnapshot a)
     {
-        if (a.HasPawnData)
+        if (a.IsBattleAlive)
         {
-            mCompPhysical.ApplySnapshot(a.PawnData);
-            mCompNumerical.ApplySnapshot(a.PawnData);
+            mCompPhysical.RewindAlive(a.AliveSnapshot);
+            mCompNumerical.RewindAliveProperty(a.AliveSnapshot);
             if (mSkill0)
             {
-                mSkill0.CdFrameTimer = a.PawnData.SkillCdFrameTimer;
+                mSkill0.CdFrameTimer = a.AliveSnapshot.SkillCDTimer;
             }
 
-            mCompBuff.ApplySnapshot(a.BuffData);
+            mCompBuff.Rewind(a.BuffList);
         }
 
-        if (a.HasWeaponData)
+        if (a.IsBattleAliveOrDead)
         {
-            mCompPhysical.ApplyWeaponSnapshot(a.Weapon);
+            mCompPhysical.RewindWeaponPosRotXY(a.Weapon);
         }
 
-        if (a.HasPropData)
+        if (a.IsBattleNotDead)
         {
-            mCompProp.ApplySnapshot(a.PropData);
+            mCompProp.Rewind(a.PropList);
         }
 
-        if (a.HasRandomData)
+        if (a.IsBattleLogicFrameTimerNotZero)
         {
-            mCompRandom.ApplySnapshot(a.RandomData);
+            mCompRandom.SetIndex(a.RandomIndex);
         }
     }
 
@@ -617,15 +617,15 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
         if (temp > mCompNumerical.CurrentShield)
         {
             temp -= mCompNumerical.CurrentShield;
-            mCompNumerical.ClearShield();
+            mCompNumerical.ResetShield();
             var c = mCompNumerical.CurrentHp;
-            mCompNumerical.ReduceHp(temp);
+            mCompNumerical.ReceiveShieldAffected(temp);
             var b = mCompNumerical.CurrentHp;
             temp = c - b;
         }
         else
         {
-            mCompNumerical.AddShield(-temp);
+            mCompNumerical.UpdateShield(-temp);
             temp = 0;
         }
 
@@ -634,33 +634,33 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
 
     private void AddShield(int a)
     {
-        mCompNumerical.AddShield(a);
+        mCompNumerical.UpdateShield(a);
     }
 
 
     public void AddMp(int a)
     {
-        mCompNumerical.AddMp(a);
+        mCompNumerical.UpdateMp(a);
     }
 
     public void ResetMp()
     {
-        mCompNumerical.ResetMp();
+        mCompNumerical.ConsumeMp();
     }
 
     public void AddUlt(int a)
     {
-        mCompNumerical.AddUlt(a);
+        mCompNumerical.UpdateUlt(a);
     }
 
     public void AddTongQian(int a)
     {
-        mCompNumerical.AddTongQian(a);
+        mCompNumerical.UpdateTongQian(a);
     }
 
     public void CreateProp(PropType a, Vector2 b, float c, ISnapshotCustomData d)
     {
-        mCompProp.CreateProp(a, b, c, d);
+        mCompProp.RequestCreateProp(a, b, c, d);
     }
 
     private void OnBorn()
@@ -668,21 +668,21 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
         AddBuff(BuffType.IgnoreInput, 0.5f);
         AddBuff(BuffType.BornEffect, 0.5f);
 
-        garterexHitBackExplosion.Spawn(this);
+        garterexHitBackExplosion.HitBackAround(this);
     }
 
     public void PlayBornAnimation()
     {
-        a3EffectPool.Play("BornExplosion", transform.position, Quaternion.identity);
+        a3EffectPool.Spawn("BornExplosion", transform.position, Quaternion.identity);
 
         // weapon
         var trans = Weapon.transform;
         trans.localScale = Vector3.zero;
-        TimeScaleDOTween.TSScaleTo(TimeScaleTree.ScaleType.General, trans, Vector3.one, 0.3f).SetEase(Ease.Linear).SetUpdate(UpdateType.Fixed).SetDelay(0.1f);
+        TimeScaleDOTween.DOScale(TimeScaleTree.ScaleType.General, trans, Vector3.one, 0.3f).SetEase(Ease.Linear).SetUpdate(UpdateType.Fixed).SetDelay(0.1f);
 
         // pawn
         transform.localScale = Vector3.zero;
-        TimeScaleDOTween.TSScaleTo(TimeScaleTree.ScaleType.General, transform, Vector3.one, 0.3f).SetEase(Ease.Linear).SetUpdate(UpdateType.Fixed).SetDelay(0.1f);
+        TimeScaleDOTween.DOScale(TimeScaleTree.ScaleType.General, transform, Vector3.one, 0.3f).SetEase(Ease.Linear).SetUpdate(UpdateType.Fixed).SetDelay(0.1f);
     }
 
 
@@ -723,11 +723,11 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
         {
             if (Skill0)
             {
-                if ((Skill0.CurrentCostType == CostType.Down ? skill0Down : skill0Stay))
+                if ((Skill0.CurrentCostType == garterexSkill.CostType.Once ? skill0Down : skill0Stay))
                 {
                     if (Skill0.Check())
                     {
-                        garterexEventManager.IssueEvent(this, PawnEventType.ActionSa, null);
+                        garterexEventManager.SendPawnEvent(this, PawnEventType.ActionSa, null);
                     }
                 }
             }
@@ -738,7 +738,7 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
                 {
                     if (Skill1.Check())
                     {
-                        garterexEventManager.IssueEvent(this, PawnEventType.ActionUltMoment, null);
+                        garterexEventManager.SendPawnEvent(this, PawnEventType.ActionUltMoment, null);
                     }
                 }
             }
@@ -765,8 +765,8 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
 
         var pwp = mPresentation;
 
-        pwp.SetSkin(Data.UseFirstSkin ? 0 : 1);
-        pwp.SetFacing(!LeftOrRight, false);
+        pwp.ApplySkin(Data.UseFirstSkin ? 0 : 1);
+        pwp.RotatePawn(!LeftOrRight, false);
 
         CreateWeapon(LeftOrRight);
 
@@ -776,8 +776,8 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
         mCompPhysical.Setup();
         mCompNumerical.Setup();
         mCompBuff.Setup();
-        mCompPresent.Setup();
-        mCompRandom.Setup();
+        mCompPresent.OnStart();
+        mCompRandom.GenerateRandomArr();
     }
 
     public void InitOffline(bool isLeft, Vector3 pos, bool useFirstSkin, bool enablePawn, bool enableWeapon)
@@ -791,9 +791,9 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
 
         var pwp = mPresentation;
 
-        pwp.SetSkin(useFirstSkin ? 0 : 1);
+        pwp.ApplySkin(useFirstSkin ? 0 : 1);
         transform.position = pos;
-        pwp.SetFacing(!isLeft, false);
+        pwp.RotatePawn(!isLeft, false);
 
         mRigidbody.simulated = enablePawn;
         if (enableWeapon)
@@ -885,14 +885,14 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
 
     public void PlayGroundHit(Vector2 a, Vector2 b)
     {
-        a3EffectPool.Play("GetGround", a, Quaternion.LookRotation(b));
+        a3EffectPool.Spawn("GetGround", a, Quaternion.LookRotation(b));
         Presentation.Animator.SetTrigger("QBounce");
 
         var v = MovementProperty.LastVelocityMagnitude;
         if (v > 2f)
         {
-            garterexAudio.SetRtpc("PawnBounceSpeed", v, gameObject);
-            garterexAudio.PostEvent("Play_Hit_PawnGround", gameObject);
+            garterexAudio.SetRTPC("PawnBounceSpeed", v, gameObject);
+            garterexAudio.Play("Play_Hit_PawnGround", gameObject);
         }
     }
 
@@ -916,33 +916,33 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
     {
         int dmg = TakeDamage(a);
         AddUlt((int) (dmg * 1.6666666f));
-        mCompAnalytics.RecordHurtBy(RivalPawn, dmg);
-        RivalPawn.AnalyticsComp.RecordDamageDealt(this, dmg);
+        mCompAnalytics.ReceiveDamage(RivalPawn, dmg);
+        RivalPawn.AnalyticsComp.MakeDamage(this, dmg);
         Presentation.Animator.SetTrigger("QBounceHead");
-        a3EffectPool.PlayAttached("HurtEffectOneShotSmall", b, Quaternion.LookRotation(c), transform);
+        a3EffectPool.Spawn("HurtEffectOneShotSmall", b, Quaternion.LookRotation(c), transform);
 
-        garterexAudio.PostEvent("Play_Hit_Small", gameObject);
-        garterexAudio.PostEvent("Play_Hit_Small_Blood", gameObject);
+        garterexAudio.Play("Play_Hit_Small", gameObject);
+        garterexAudio.Play("Play_Hit_Small_Blood", gameObject);
     }
 
     public void GetSilentHurt(int a)
     {
         int temp = TakeDamage(a);
         AddUlt((int) (temp * 1.6666666f));
-        mCompAnalytics.RecordHurtBy(RivalPawn, temp);
-        RivalPawn.AnalyticsComp.RecordDamageDealt(this, temp);
+        mCompAnalytics.ReceiveDamage(RivalPawn, temp);
+        RivalPawn.AnalyticsComp.MakeDamage(this, temp);
         Vector2 pos = mPresentation.BodyRenderer.bounds.center;
         var dir = (Vector2) Vector3.up;
-        a3EffectPool.PlayAttached("HurtEffectOneShotSmall", pos, Quaternion.LookRotation(dir), transform);
+        a3EffectPool.Spawn("HurtEffectOneShotSmall", pos, Quaternion.LookRotation(dir), transform);
     }
 
     public void GetContinuousHurt(int a, Vector2 b, Vector2 c)
     {
         int temp = TakeDamage(a);
         AddUlt((int) (temp * 1.6666666f));
-        mCompAnalytics.RecordHurtBy(RivalPawn, temp);
-        RivalPawn.AnalyticsComp.RecordDamageDealt(this, temp);
-        mCompPresent.PlayContinuousHurt(b, c);
+        mCompAnalytics.ReceiveDamage(RivalPawn, temp);
+        RivalPawn.AnalyticsComp.MakeDamage(this, temp);
+        mCompPresent.PlayHurtEffect(b, c);
     }
 
     public void GetHeal(int a)
@@ -950,8 +950,8 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
         AddShield(a);
         Vector2 pos = mPresentation.BodyRenderer.bounds.center;
         Quaternion rot = Quaternion.identity;
-        a3EffectPool.PlayAttached("HealEffect", pos, rot, transform);
-        garterexAudio.PostEvent("Play_Heal", gameObject);
+        a3EffectPool.Spawn("HealEffect", pos, rot, transform);
+        garterexAudio.Play("Play_Heal", gameObject);
     }
 
     public void ReduceSt(int a)
@@ -965,9 +965,9 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
         if (a > 0)
         {
             var effecTrans = mWeapon.WeaponCollider.transform;
-            a3EffectPool.PlayAttached("AddTongQianEffect", effecTrans.position, Quaternion.identity, effecTrans);
+            a3EffectPool.Spawn("AddTongQianEffect", effecTrans.position, Quaternion.identity, effecTrans);
 
-            garterexAudio.PostEvent("Play_BuHu_CoinGet", gameObject);
+            garterexAudio.Play("Play_BuHu_CoinGet", gameObject);
         }
     }
 
@@ -975,12 +975,12 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
     {
         int temp = TakeDamage(a);
         AddUlt((int) (temp * 1.6666666f));
-        mCompAnalytics.RecordHurtBy(RivalPawn, temp);
-        RivalPawn.AnalyticsComp.RecordDamageDealt(this, temp);
+        mCompAnalytics.ReceiveDamage(RivalPawn, temp);
+        RivalPawn.AnalyticsComp.MakeDamage(this, temp);
         Presentation.Animator.SetTrigger("QBounceHead");
-        a3EffectPool.PlayAttached("HurtEffectOneShot", b, Quaternion.LookRotation(c), transform);
-        garterexAudio.PostEvent("Play_Hit_Big", gameObject);
-        garterexAudio.PostEvent("Play_Hit_Blood", gameObject);
+        a3EffectPool.Spawn("HurtEffectOneShot", b, Quaternion.LookRotation(c), transform);
+        garterexAudio.Play("Play_Hit_Big", gameObject);
+        garterexAudio.Play("Play_Hit_Blood", gameObject);
 
         if (d)
         {
@@ -989,7 +989,7 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
             garterexMomentDirector.Instance.PlayBigHurt(this, fff);
         }
 
-        mCompNumerical.AddComboProtection(a);
+        mCompNumerical.IncreaseByComboProtection(a);
         mCompAnalytics.GetBigHurt++;
     }
 
@@ -998,8 +998,8 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
         CurrentStState = StState.Down;
         mCompNumerical.CurrentSt = 0;
         Presentation.Animator.SetTrigger("QBounceHead");
-        a3EffectPool.PlayAttached("ToDownStep", pos, Quaternion.identity, transform);
-        garterexAudio.PostEvent("Play_Sound_Down", gameObject);
+        a3EffectPool.Spawn("ToDownStep", pos, Quaternion.identity, transform);
+        garterexAudio.Play("Play_Sound_Down", gameObject);
         garterexMomentDirector.Instance.PlayDown(this, null);
         mCompAnalytics.GetStepDown++;
     }
@@ -1009,8 +1009,8 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
         CurrentStState = StState.Down;
         mCompNumerical.CurrentSt = 0;
         Presentation.Animator.SetTrigger("QBounceHead");
-        a3EffectPool.PlayAttached("ToDownAttack", mPresentation.BodyRenderer.bounds.center, Quaternion.identity, transform);
-        garterexAudio.PostEvent("Play_Sound_Down", gameObject);
+        a3EffectPool.Spawn("ToDownAttack", mPresentation.BodyRenderer.bounds.center, Quaternion.identity, transform);
+        garterexAudio.Play("Play_Sound_Down", gameObject);
         garterexMomentDirector.Instance.PlayDown(this, null);
         mCompAnalytics.GetHitDown++;
     }
@@ -1023,14 +1023,14 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
             return;
         }
 
-        a3EffectPool.PlayAttached("HurtEffectDie", Presentation.HeadRenderer.transform.position, Quaternion.identity, transform);
-        garterexAudio.PostEvent("Play_Hit_Dead_Blood", gameObject);
+        a3EffectPool.Spawn("HurtEffectDie", Presentation.HeadRenderer.transform.position, Quaternion.identity, transform);
+        garterexAudio.Play("Play_Hit_Dead_Blood", gameObject);
 
         mGameState = GameState.BattleDead;
         mRigidbody.simulated = false;
 
         mCompPhysical.Die(NoStuffAfterDead);
-        mCompBuff.RemoveAllBuff();
+        mCompBuff.TerminateAllBuff();
         mCompPresent.Die();
         mCompNumerical.Die();
         OnDie?.Invoke(this);
@@ -1056,7 +1056,7 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
         garterexProp_DeadPart.CreateDataStruct b;
         b = new garterexProp_DeadPart.CreateDataStruct
         {
-            Part = a,
+            PartType = a,
         };
         CreateProp(PropType.DeadPart, Vector2.zero, 0f, b);
     }
@@ -1082,7 +1082,7 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
     /// </summary>
     public void ApplyCreateProp(int a, int b, Vector2 c, float d, ISnapshotCustomData e)
     {
-        var result = mCompProp.ApplyCreateProp(a, b, c, d, e);
+        var result = mCompProp.CreateProp(a, b, c, d, e);
 
         mSkill0.OnPropCreated(result);
         mSkill1.OnPropCreated(result);
@@ -1092,12 +1092,12 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
 
     public void ApplyDestroyProp(int a)
     {
-        mCompProp.ApplyDestroyProp(a);
+        mCompProp.DestroyProp(a);
     }
 
     public void ApplyPropEvent(int a, ISnapshotCustomData b)
     {
-        mCompProp.ApplyPropEvent(a, b);
+        mCompProp.ChangeProp(a, b);
     }
 
 
@@ -1119,10 +1119,15 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
             return;
         }
 
+        if (type == ChangeType.GeneralBigHurt)
+        {
+            type = ChangeType.BigHurt;
+        }
+
         if (type == ChangeType.WeaponBigHurt || type == ChangeType.BigHurt)
         {
             var tempDmg = damage;
-            damage = mCompNumerical.ApplyComboProtection(damage);
+            damage = mCompNumerical.DecreaseByComboProtection(damage);
             Debug.LogFormat("ComboProtect: {0} -> {1}  (protection:{2}  multiplier:{3})  {4}",
                 tempDmg,
                 damage,
@@ -1138,7 +1143,7 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
             {
                 Value = damage,
                 Position = pos,
-                Direction = dir.normalized
+                Velocity = dir.normalized
             };
         }
 
@@ -1160,26 +1165,26 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
         {
             if ((CurrentHp + CurrentShield) - damage <= 0)
             {
-                garterexEventManager.IssueEvent(this, PawnEventType.DieMoment, null);
+                garterexEventManager.SendPawnEvent(this, PawnEventType.DieMoment, null);
 
                 if (type == ChangeType.BigHurt || type == ChangeType.WeaponBigHurt)
                 {
-                    garterexEventManager.IssueEvent(this, PawnEventType.BigHurt, ValueChangeDirectedBoxing());
+                    garterexEventManager.SendPawnEvent(this, PawnEventType.BigHurt, ValueChangeDirectedBoxing());
                 }
 
                 if (type == ChangeType.SmallHurt)
                 {
-                    garterexEventManager.IssueEvent(this, PawnEventType.SmallHurt, ValueChangeDirectedBoxing());
+                    garterexEventManager.SendPawnEvent(this, PawnEventType.SmallHurt, ValueChangeDirectedBoxing());
                 }
 
                 if (type == ChangeType.SilentHurt)
                 {
-                    garterexEventManager.IssueEvent(this, PawnEventType.SilentHurt, ValueChangeBoxing());
+                    garterexEventManager.SendPawnEvent(this, PawnEventType.SilentHurt, ValueChangeBoxing());
                 }
 
                 if (type == ChangeType.ContinuousHurt)
                 {
-                    garterexEventManager.IssueEvent(this, PawnEventType.ContinuousHurt, ValueChangeDirectedBoxing());
+                    garterexEventManager.SendPawnEvent(this, PawnEventType.ContinuousHurt, ValueChangeDirectedBoxing());
                 }
 
                 return;
@@ -1204,37 +1209,37 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
 
             if (hitDown && !mCompNumerical.NoDown)
             {
-                garterexEventManager.IssueEvent(this, PawnEventType.HitDownMoment, null);
+                garterexEventManager.SendPawnEvent(this, PawnEventType.HitDownMoment, null);
                 if (type == ChangeType.BigHurt || type == ChangeType.WeaponBigHurt || type == ChangeType.RealBigHurt)
                 {
-                    garterexEventManager.IssueEvent(this, PawnEventType.BigHurt, ValueChangeDirectedBoxing());
+                    garterexEventManager.SendPawnEvent(this, PawnEventType.BigHurt, ValueChangeDirectedBoxing());
                 }
 
                 if (type == ChangeType.SmallHurt)
                 {
-                    garterexEventManager.IssueEvent(this, PawnEventType.SmallHurt, ValueChangeDirectedBoxing());
+                    garterexEventManager.SendPawnEvent(this, PawnEventType.SmallHurt, ValueChangeDirectedBoxing());
                 }
             }
             else
             {
                 if (type == ChangeType.BigHurt || type == ChangeType.WeaponBigHurt || type == ChangeType.RealBigHurt)
                 {
-                    garterexEventManager.IssueEvent(this, PawnEventType.BigHurtMoment, ValueChangeDirectedBoxing());
+                    garterexEventManager.SendPawnEvent(this, PawnEventType.BigHurtMoment, ValueChangeDirectedBoxing());
                 }
 
                 if (type == ChangeType.SmallHurt)
                 {
-                    garterexEventManager.IssueEvent(this, PawnEventType.SmallHurt, ValueChangeDirectedBoxing());
+                    garterexEventManager.SendPawnEvent(this, PawnEventType.SmallHurt, ValueChangeDirectedBoxing());
                 }
 
                 if (type == ChangeType.SilentHurt)
                 {
-                    garterexEventManager.IssueEvent(this, PawnEventType.SilentHurt, ValueChangeBoxing());
+                    garterexEventManager.SendPawnEvent(this, PawnEventType.SilentHurt, ValueChangeBoxing());
                 }
 
                 if (type == ChangeType.ContinuousHurt)
                 {
-                    garterexEventManager.IssueEvent(this, PawnEventType.ContinuousHurt, ValueChangeDirectedBoxing());
+                    garterexEventManager.SendPawnEvent(this, PawnEventType.ContinuousHurt, ValueChangeDirectedBoxing());
                 }
             }
         }
@@ -1242,21 +1247,21 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
         {
             if (CurrentStState != StState.Down && !mCompNumerical.NoDown)
             {
-                garterexEventManager.IssueEvent(this, PawnEventType.StepDownMoment, ValueChangeDirectedBoxing());
+                garterexEventManager.SendPawnEvent(this, PawnEventType.StepDownMoment, ValueChangeDirectedBoxing());
                 return;
             }
         }
         else if (type == ChangeType.Heal)
         {
-            garterexEventManager.IssueEvent(this, PawnEventType.Heal, ValueChangeBoxing());
+            garterexEventManager.SendPawnEvent(this, PawnEventType.Heal, ValueChangeBoxing());
         }
         else if (type == ChangeType.StReduction)
         {
-            garterexEventManager.IssueEvent(this, PawnEventType.StReduction, ValueChangeBoxing());
+            garterexEventManager.SendPawnEvent(this, PawnEventType.StReduction, ValueChangeBoxing());
         }
         else if (type == ChangeType.TongQianChange)
         {
-            garterexEventManager.IssueEvent(this, PawnEventType.TongQianChange, ValueChangeBoxing());
+            garterexEventManager.SendPawnEvent(this, PawnEventType.TongQianChange, ValueChangeBoxing());
         }
     }
 
@@ -1309,6 +1314,16 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
 
     #region IGetChangeAndBuff
 
+    public void ApplyChange(ChangeType a, int b, Vector2 c, Vector2 d) => GetChange(a, b, c, d);
+
+    public void ApplyBuff(BuffType a, float b, ISnapshotCustomData c = null) => AddBuff(a, b, c);
+
+    public void OnBuffChanged(int a)
+    {
+    }
+
+    public Vector2 GetPosition() => GetCenter();
+
     public void AddBuff(BuffType a, float b, ISnapshotCustomData c = null)
     {
         if (!IsBattleAlive)
@@ -1320,33 +1335,33 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
         var buffType = (int) a;
         var data = new AddBuffData()
         {
-            BuffId = buffType,
+            type = buffType,
         };
 
         if (b > 0)
         {
-            data.LifeTime = (int) (b / Time.fixedDeltaTime);
+            data.SourceInstanceID = (int) (b / Time.fixedDeltaTime);
         }
         else
         {
             Debug.LogError("lifeTime 不应该 <= 0 ");
         }
 
-        data.Custom = c;
+        data.syncData = c;
 
 
-        garterexEventManager.IssueEvent(this, PawnEventType.AddBuff, data);
+        garterexEventManager.SendPawnEvent(this, PawnEventType.AddBuff, data);
     }
 
     public void RemoveBuff(int a)
     {
         RemoveBuffData data = new RemoveBuffData
         {
-            BuffId = a,
+            type = a,
         };
 
 
-        garterexEventManager.IssueEvent(this, PawnEventType.RemoveBuff, data);
+        garterexEventManager.SendPawnEvent(this, PawnEventType.RemoveBuff, data);
     }
 
     #endregion
@@ -1403,20 +1418,20 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
 
         public void Serialize(BytePacket a)
         {
-            a.WriteInt(_instanceId);
-            a.WriteUInt(_typeId);
+            a.Write(_instanceId);
+            a.WriteuInt32int(_typeId);
             a.WriteBool(_useFirstSkin);
-            a.WriteRangedInt(_level, 0, 3);
-            a.WriteRangedInt(_randomSeed, 0, 32);
+            a.WriteInt(_level, 0, 3);
+            a.WriteInt(_randomSeed, 0, 32);
         }
 
         public void Deserialize(BytePacket a)
         {
             _instanceId = a.ReadInt();
-            _typeId = a.ReadUInt();
+            _typeId = a.ReaduInt32int();
             _useFirstSkin = a.ReadBool();
-            _level = a.ReadRangedInt(0, 3);
-            _randomSeed = a.ReadRangedInt(0, 32);
+            _level = a.ReadInt(0, 3);
+            _randomSeed = a.ReadInt(0, 32);
         }
     }
 

@@ -26,7 +26,7 @@ public class garterexSelectorInputer_Hands : MonoBehaviour
 			return;
 
 		// 同步输入设备的情报
-		p2pInputEventSender.SaveInput(
+		p2pInputEventSender.SendSelectorInput(
 			m_selector,
 			m_SelectorInputDevice.OnUp,
 			m_SelectorInputDevice.OnDown,
@@ -34,11 +34,11 @@ public class garterexSelectorInputer_Hands : MonoBehaviour
 			m_SelectorInputDevice.OnRight,
 			m_SelectorInputDevice.OnConfirm,
 			m_SelectorInputDevice.OnCancel,
-			garterexMultiPlatformManager.IsSpecialKeyOnPressed(1),
+			garterexMultiPlatformManager.gps(1),
 
-			garterexMultiPlatformManager.IsSpecialKeyOnPressed(2),
+			garterexMultiPlatformManager.gps(2),
 
-			garterexMultiPlatformManager.IsSpecialKeyOnPressed(3));
+			garterexMultiPlatformManager.gps(3));
 	}
 
 	public void SetOwnerSelector(garterexSelector a)

@@ -199,7 +199,7 @@ public class garterexSelector : MonoBehaviour
 				if (m_selectMark)
 					Destroy(m_selectMark.gameObject);
 
-				m_pendingView.ShowPreLoading();
+				m_pendingView.ShowWait();
 
 				break;
 
@@ -213,7 +213,7 @@ public class garterexSelector : MonoBehaviour
 
 				if (!NoInfoMode)
 				{
-					m_pendingView.ShowReadyText();
+					m_pendingView.ShowReady();
 				}
 
 				break;
@@ -231,7 +231,7 @@ public class garterexSelector : MonoBehaviour
 	{
 		m_selectMark.transform.position = m_currentButton.transform.position;
 
-		garterexPrefabManager.PawnPackState state = garterexMultiPlatformManager.GetPawnStateByIndex(m_currentButton.Index);
+		garterexPrefabManager.PawnPackState state = garterexMultiPlatformManager.gpt(m_currentButton.Index);
 
 		switch (state)
 		{
@@ -239,25 +239,25 @@ public class garterexSelector : MonoBehaviour
 
 				int s = IsKamingSuSkinS(m_currentButton.Index) ? 1 : 0;
 
-				m_pendingView.ShowYiNeiBaoTeXingVoice(m_currentButton.Index, s);
+				m_pendingView.ShowPending(m_currentButton.Index, s);
 
 				break;
 
 			case garterexPrefabManager.PawnPackState.KaMingSu:
 
-				m_pendingView.ShowKaMingSuVoice();
+				m_pendingView.ShowComingSoon();
 
 				break;
 
 			case garterexPrefabManager.PawnPackState.YinDiAiLouXi:
 
-				m_pendingView.ShowYinDiAiLouXiVoice();
+				m_pendingView.ShowInDlc();
 
 				break;
 
 			case garterexPrefabManager.PawnPackState.LaoKe:
 
-				m_pendingView.ShowLaoKeVoice();
+				m_pendingView.ShowLock();
 
 				break;
 
@@ -322,7 +322,7 @@ public class garterexSelector : MonoBehaviour
 			rt = trueButton(rt, b);
 
 		// 不是crossover模式下
-		if (!garterexGame.IsCrossover())
+		if (!garterexGame.CanGetOtherRival())
 		{
 			// 阻挡rival的pick成果
 			if (rt && Rival.m_pickResultPack0 != null && rt == Rival.m_pickResultPack0.SelectButton)
@@ -393,7 +393,7 @@ public class garterexSelector : MonoBehaviour
 	public void GoDownPanel()
 	{
 		// 产生排名表面板
-		m_pendingView.CreateRankPanel();
+		m_pendingView.ShowAccetpt();
 
 		// 移动所有div到视线外
 		SpriteRenderer[] srs = GetComponentsInChildren<SpriteRenderer>();
@@ -459,7 +459,7 @@ public class garterexSelector : MonoBehaviour
 			ownSelectButtonChanged();
 
 		if (isPlaySound)
-			garterexAudio.PlayClip("Play_UI_Switch_Characters");
+			garterexAudio.PlayOnCamera("Play_UI_Switch_Characters");
 	}
 
 	public void ProcessBan(int old)
@@ -476,7 +476,7 @@ public class garterexSelector : MonoBehaviour
 		m_banResultPack0.SelectButton = m_currentButton;
 		m_banResultPack0.BanMark = banMark;
 
-		garterexAudio.PlayClip("Play_UI_Ban");
+		garterexAudio.PlayOnCamera("Play_UI_Ban");
 	}
 
 	public void ProcessSwitchMain(int old, int readyIndex)
@@ -491,24 +491,24 @@ public class garterexSelector : MonoBehaviour
 		
 		p.Skin = s;
 
-		GameObject pm = Instantiate(garterexGame.IsCrossover() ? PickMarkPrefab : ExclusivePickMarkPrefab);
+		GameObject pm = Instantiate(garterexGame.CanGetOtherRival() ? PickMarkPrefab : ExclusivePickMarkPrefab);
 		pm.transform.position = m_currentButton.transform.position;
 		pm.transform.parent = transform;
 		p.PickMark = pm;
 
-		garterexPawn pa = garterexPawn.Create(old);
+		garterexPawn pa = garterexPawn.CreateByTypeId(old);
 
-		pa.DisplaySelectRepeately(
+		pa.InitOffline(
 			m_bLeft,
 			m_selectPosSocket.PawnPosSocketArr[readyIndex].position,
 			s == 0,
 			true,
 			true);
 
-		pa.Weapon.SetFlipX(!m_bLeft);
-		pa.Weapon.SetOrderOnLayer(m_bLeft);
+		pa.Weapon.SetFace(!m_bLeft);
+		pa.Weapon.SetSkin(m_bLeft);
 
-		pa.PlayReady1IdleAction();
+		pa.PlayBornAnimation();
 
 		p.Pawn = pa;
 
@@ -519,7 +519,7 @@ public class garterexSelector : MonoBehaviour
 		else
 			Debug.LogError("error readyIndex: " + readyIndex);
 
-		garterexAudio.PlayClip("Play_UI_Select_Characters");
+		garterexAudio.PlayOnCamera("Play_UI_Select_Characters");
 	}
 
 	public void ProcessSwitchBack(int old, int readyIndex)
@@ -550,7 +550,7 @@ public class garterexSelector : MonoBehaviour
 		if (!NoInfoMode)
 			ownSelectButtonChanged();
 
-		garterexAudio.PlayClip("Play_UI_Cancel2");
+		garterexAudio.PlayOnCamera("Play_UI_Cancel2");
 	}
 
 	/// <summary>
@@ -600,7 +600,7 @@ public class garterexSelector : MonoBehaviour
 				garterexSelectButton rt = trueButton(m_currentButton, d);
 
 				if (rt != m_currentButton)
-					garterexEventManager.PushOperation(
+					garterexEventManager.SendSelectorEvent(
 						this,
 						SelectorEventType.Move,
 						rt.Index,
@@ -634,18 +634,18 @@ public class garterexSelector : MonoBehaviour
 					if (m_pickResultPack0 == null)
 					{
 						// 选中角色(选座的角色)
-						garterexEventManager.PushOperation(this, SelectorEventType.Pick, m_currentButton.Index, 0);
+						garterexEventManager.SendSelectorEvent(this, SelectorEventType.Pick, m_currentButton.Index, 0);
 
 						// 自动移动到有效的指向按钮
 						garterexSelectButton rt = trueButton(m_currentButton, Direction.Right);
 
 						// 如果自身没有发生移动，那么仍然会移动到右边指向的实际按钮存在的位置
-						garterexEventManager.PushOperation(this, SelectorEventType.SilentMove, rt.Index, -1);
+						garterexEventManager.SendSelectorEvent(this, SelectorEventType.SilentMove, rt.Index, -1);
 					}
 					else if (m_pickResultPack1 == null)
 					{
 						// 选中角色
-						garterexEventManager.PushOperation(this, SelectorEventType.Pick, m_currentButton.Index, 1);
+						garterexEventManager.SendSelectorEvent(this, SelectorEventType.Pick, m_currentButton.Index, 1);
 					}
 					else
 					{
@@ -657,13 +657,13 @@ public class garterexSelector : MonoBehaviour
 					if (m_banResultPack0 == null)
 					{
 						// 禁用角色
-						garterexEventManager.PushOperation(this, SelectorEventType.Ban, m_currentButton.Index, -1);
+						garterexEventManager.SendSelectorEvent(this, SelectorEventType.Ban, m_currentButton.Index, -1);
 
 						// 自动移动到有效的指向按钮
 						garterexSelectButton rt = trueButton(m_currentButton, Direction.Right);
 
 						// 如果自身没有发生移动，那么仍然会移动到右边指向的实际按钮存在的位置
-						garterexEventManager.PushOperation(this, SelectorEventType.SilentMove, rt.Index, -1);
+						garterexEventManager.SendSelectorEvent(this, SelectorEventType.SilentMove, rt.Index, -1);
 					}
 					else
 					{
@@ -674,12 +674,12 @@ public class garterexSelector : MonoBehaviour
 		}
 
 		// 只选了一个角色时可以取消
-		if (ready2() && garterexGame.IsCancelPickEnabled())
+		if (ready2() && garterexGame.HasChooseRival())
 		{
 			// 取消键
 			if (isCancel)
 			{
-				garterexEventManager.PushOperation(
+				garterexEventManager.SendSelectorEvent(
 					this,
 					SelectorEventType.Cancel,
 					m_pickResultPack0.SelectButton.Index,
@@ -691,12 +691,12 @@ public class garterexSelector : MonoBehaviour
 	private void CreatePending()
 	{
 		m_pendingView = Instantiate(PendingPrefab).GetComponent<garterexSelectorPending>();
-		m_pendingView.OnCreate(m_bLeft);
+		m_pendingView.Initialize(m_bLeft);
 		m_allButtonsOfSelectUi = garterexGameState_Select.Instance.AllButtons;
-		m_selectPosSocket = garterexGameState_Select.Instance.View.GetSelectPosSocket(m_bLeft);
+		m_selectPosSocket = garterexGameState_Select.Instance.View.GetSelectSockets(m_bLeft);
 
 		if (m_bLeft)
-			garterexAudio.PlayClip("Play_UI_Play_Xian");
+			garterexAudio.PlayOnCamera("Play_UI_Play_Xian");
 	}
 
 	public void SetResult(int i, int readyIndex, int lv, Transform marktrans = null)
@@ -715,25 +715,25 @@ public class garterexSelector : MonoBehaviour
 
 		if (marktrans)
 		{
-			GameObject pm = Instantiate(garterexGame.IsCrossover() ? PickMarkPrefab : ExclusivePickMarkPrefab);
+			GameObject pm = Instantiate(garterexGame.CanGetOtherRival() ? PickMarkPrefab : ExclusivePickMarkPrefab);
 			pm.transform.position = marktrans.position;
 			pm.transform.parent = transform;
 			p.PickMark = pm;
 		}
 
-		garterexPawn pa = garterexPawn.Create(i);
+		garterexPawn pa = garterexPawn.CreateByTypeId(i);
 
-		pa.DisplaySelectRepeately(
+		pa.InitOffline(
 			m_bLeft,
 			m_selectPosSocket.PawnPosSocketArr[readyIndex].position,
 			s == 0,
 			true,
 			true);
 
-		pa.Weapon.SetFlipX(!m_bLeft);
-		pa.Weapon.SetOrderOnLayer(m_bLeft);
+		pa.Weapon.SetFace(!m_bLeft);
+		pa.Weapon.SetSkin(m_bLeft);
 
-		pa.PlayReady1IdleAction();
+		pa.PlayBornAnimation();
 
 		p.Pawn = pa;
 
@@ -744,7 +744,7 @@ public class garterexSelector : MonoBehaviour
 		else
 			Debug.LogError("error readyIndex: " + readyIndex);
 
-		garterexAudio.PlayClip("Play_UI_Select_Characters");
+		garterexAudio.PlayOnCamera("Play_UI_Select_Characters");
 	}
 
 	#region Public Static Method

@@ -28,7 +28,7 @@ public class garterexSelectorInputer_Ai : MonoBehaviour
 
 	private IEnumerator LoopInput1()
 	{
-		yield return TimeScaleTree.Wait(0.5f, TimeScaleTree.ScaleType.General);
+		yield return TimeScaleTree.WaitFor(0.5f, TimeScaleTree.ScaleType.General);
 
 		// 收录解锁部队表
 		unLockedPawnIds.Clear();
@@ -37,19 +37,19 @@ public class garterexSelectorInputer_Ai : MonoBehaviour
 
 		for (int i = 0; i < arr.Length; i++)
 		{
-			garterexPrefabManager.PawnPackState state = garterexMultiPlatformManager.GetPawnStateByIndex(i);
+			garterexPrefabManager.PawnPackState state = garterexMultiPlatformManager.gpt(i);
 
-			if (state == garterexPrefabManager.PawnPackState.Unlock)
+			if (state == garterexPrefabManager.PawnPackState.YiNeiBao)
 			{
 				unLockedPawnIds.Add(i);
 			}
 		}
 
-		garterexPrefabManager.Instance.GetDoubleContainer(out int firstTarget, out int secondTarget);
+		garterexPrefabManager.Instance.GetTwoIndexFromFreePack(out int firstTarget, out int secondTarget);
 
 		yield return StartCoroutine(LoopInput1(firstTarget));
 
-		yield return TimeScaleTree.Wait(0.25f, TimeScaleTree.ScaleType.General);
+		yield return TimeScaleTree.WaitFor(0.25f, TimeScaleTree.ScaleType.General);
 
 		yield return StartCoroutine(LoopInput1(secondTarget));
 	}
@@ -60,7 +60,7 @@ public class garterexSelectorInputer_Ai : MonoBehaviour
 
 		while (true)
 		{
-			yield return TimeScaleTree.Wait(0.1f, TimeScaleTree.ScaleType.General);
+			yield return TimeScaleTree.WaitFor(0.1f, TimeScaleTree.ScaleType.General);
 
 			int currentRow = m_selector.CurrentButton.Index / 6;
 
@@ -90,9 +90,9 @@ public class garterexSelectorInputer_Ai : MonoBehaviour
 
 	private IEnumerator LoopMoveLeft()
 	{
-		garterexMultiPlatformManager.GetPawnStateByIndex(m_selector.CurrentButton.Index);
+		garterexMultiPlatformManager.gpt(m_selector.CurrentButton.Index);
 
-		p2pInputEventSender.SaveInput(
+		p2pInputEventSender.SendSelectorInput(
 			m_selector,
 			false,
 			false,
@@ -100,9 +100,9 @@ public class garterexSelectorInputer_Ai : MonoBehaviour
 			false,
 			false,
 			false,
-			garterexMultiPlatformManager.IsSpecialKeyOnPressed(1),
-			garterexMultiPlatformManager.IsSpecialKeyOnPressed(2),
-			garterexMultiPlatformManager.IsSpecialKeyOnPressed(3));
+			garterexMultiPlatformManager.gps(1),
+			garterexMultiPlatformManager.gps(2),
+			garterexMultiPlatformManager.gps(3));
 
 		yield return new WaitForFixedUpdate();
 
@@ -113,9 +113,9 @@ public class garterexSelectorInputer_Ai : MonoBehaviour
 
 	private IEnumerator LoopMoveDown()
 	{
-		garterexMultiPlatformManager.GetPawnStateByIndex(m_selector.CurrentButton.Index);
+		garterexMultiPlatformManager.gpt(m_selector.CurrentButton.Index);
 
-		p2pInputEventSender.SaveInput(
+		p2pInputEventSender.SendSelectorInput(
 			m_selector,
 			false,
 			true,
@@ -123,9 +123,9 @@ public class garterexSelectorInputer_Ai : MonoBehaviour
 			false,
 			false,
 			false,
-			garterexMultiPlatformManager.IsSpecialKeyOnPressed(1),
-			garterexMultiPlatformManager.IsSpecialKeyOnPressed(2),
-			garterexMultiPlatformManager.IsSpecialKeyOnPressed(3));
+			garterexMultiPlatformManager.gps(1),
+			garterexMultiPlatformManager.gps(2),
+			garterexMultiPlatformManager.gps(3));
 
 		yield return new WaitForFixedUpdate();
 
@@ -136,9 +136,9 @@ public class garterexSelectorInputer_Ai : MonoBehaviour
 
 	private IEnumerator LoopPressConfirmButton()
 	{
-		garterexMultiPlatformManager.GetPawnStateByIndex(m_selector.CurrentButton.Index);
+		garterexMultiPlatformManager.gpt(m_selector.CurrentButton.Index);
 
-		p2pInputEventSender.SaveInput(
+		p2pInputEventSender.SendSelectorInput(
 			m_selector,
 			false,
 			false,
@@ -146,9 +146,9 @@ public class garterexSelectorInputer_Ai : MonoBehaviour
 			false,
 			true,
 			false,
-			garterexMultiPlatformManager.IsSpecialKeyOnPressed(1),
-			garterexMultiPlatformManager.IsSpecialKeyOnPressed(2),
-			garterexMultiPlatformManager.IsSpecialKeyOnPressed(3));
+			garterexMultiPlatformManager.gps(1),
+			garterexMultiPlatformManager.gps(2),
+			garterexMultiPlatformManager.gps(3));
 
 		yield return new WaitForFixedUpdate();
 
@@ -159,9 +159,9 @@ public class garterexSelectorInputer_Ai : MonoBehaviour
 
 	private void ReleaseKeys()
 	{
-		garterexMultiPlatformManager.GetPawnStateByIndex(m_selector.CurrentButton.Index);
+		garterexMultiPlatformManager.gpt(m_selector.CurrentButton.Index);
 
-		p2pInputEventSender.SaveInput(
+		p2pInputEventSender.SendSelectorInput(
 			m_selector,
 			false,
 			false,
@@ -169,8 +169,8 @@ public class garterexSelectorInputer_Ai : MonoBehaviour
 			false,
 			false,
 			false,
-			garterexMultiPlatformManager.IsSpecialKeyOnPressed(1),
-			garterexMultiPlatformManager.IsSpecialKeyOnPressed(2),
-			garterexMultiPlatformManager.IsSpecialKeyOnPressed(3));
+			garterexMultiPlatformManager.gps(1),
+			garterexMultiPlatformManager.gps(2),
+			garterexMultiPlatformManager.gps(3));
 	}
 }

@@ -31,16 +31,16 @@ public class garterexPawnComponent_Present : MonoBehaviour
 	public void CreateEffects()
 	{
 		Transform parent = this.pawn.transform;
-		this.ultFireEffect = a3EffectPool.hlb("UltFire", parent.position + this.pawn.Presentation.BodyRenderer.bounds.extents.y * Vector3.up, Quaternion.identity, parent);
+		this.ultFireEffect = a3EffectPool.Spawn("UltFire", parent.position + this.pawn.Presentation.BodyRenderer.bounds.extents.y * Vector3.up, Quaternion.identity, parent);
 		this.ultFireEffect.AutoDestroy = false;
 		this.ultFireEffect.ParticleSystem.Stop(true);
-		this.sweatEffect = a3EffectPool.hlb("Sweat", parent.position + this.pawn.Presentation.BodyRenderer.bounds.size.y * Vector3.up, Quaternion.identity, parent);
+		this.sweatEffect = a3EffectPool.Spawn("Sweat", parent.position + this.pawn.Presentation.BodyRenderer.bounds.size.y * Vector3.up, Quaternion.identity, parent);
 		this.sweatEffect.AutoDestroy = false;
 		this.sweatEffect.ParticleSystem.Stop(true);
-		a3EffectObject nanShouEffect = a3EffectPool.hlb("NanShou", parent.position + this.pawn.Presentation.BodyRenderer.bounds.size.y * Vector3.up, Quaternion.identity, parent);
+		a3EffectObject nanShouEffect = a3EffectPool.Spawn("NanShou", parent.position + this.pawn.Presentation.BodyRenderer.bounds.size.y * Vector3.up, Quaternion.identity, parent);
 		this.nanShou = nanShouEffect.GetComponentInChildren<garterexNanShou>();
-		this.nanShou.hmv(0f);
-		this.hurtEffect = a3EffectPool.hlb("HurtEffectLoop", Vector3.zero, Quaternion.identity, parent);
+		this.nanShou.UpdateAlphaAll(0f);
+		this.hurtEffect = a3EffectPool.Spawn("HurtEffectLoop", Vector3.zero, Quaternion.identity, parent);
 		this.hurtEffect.AutoDestroy = false;
 		this.hurtEffect.ParticleSystem.Stop(true);
 	}
@@ -51,31 +51,31 @@ public class garterexPawnComponent_Present : MonoBehaviour
 		for (int i = 0; i < componentsInChildren.Length; i++)
 		{
 			Debug.LogError(componentsInChildren[i].gameObject.name + " De spawned");
-			componentsInChildren[i].hku();
+			componentsInChildren[i].Clear();
 		}
 	}
 
 	public void Die()
 	{
-		this.pawn.Weapon.hbj(false);
+		this.pawn.Weapon.SetShiverRatio(false);
 		this.pawn.Presentation.Die();
 	}
 
 	public void PlayHurtEffect(Vector2 position, Vector2 direction)
 	{
-		this.hurtEffect.hky(position, Quaternion.LookRotation(direction), this.pawn.transform);
-		this.hurtEffect.hkx(true, new Action(this.OnHurtEffectStart));
+		this.hurtEffect.Follow_UsingLocalValue(position, Quaternion.LookRotation(direction), this.pawn.transform);
+		this.hurtEffect.Switch(true, new Action(this.OnHurtEffectStart));
 		this.hurtEffectEndTime = TimeScaleTree.GeneralTimeSinceLoad + 0.2f;
 	}
 
 	private void OnHurtEffectStart()
 	{
-		garterexAudio.hmk("Play_Hit_Continuous", base.gameObject);
+		garterexAudio.Play("Play_Hit_Continuous", base.gameObject);
 	}
 
 	private void OnHurtEffectStop()
 	{
-		garterexAudio.hml("Play_Hit_Continuous", base.gameObject, false);
+		garterexAudio.Stop("Play_Hit_Continuous", base.gameObject, false);
 	}
 
 	private void FixedUpdate()
@@ -105,11 +105,11 @@ public class garterexPawnComponent_Present : MonoBehaviour
 			if (this.pawn.IsBattleAlive)
 			{
 				bool value = this.pawn.CurrentStState == garterexPawn.StState.Overworked && this.pawn.StOverworkedRatio > 0f && this.pawn.IsWorking;
-				this.sweatEffect.hkx(value, null);
+				this.sweatEffect.Switch(value, null);
 			}
 			else
 			{
-				this.sweatEffect.hkx(false, null);
+				this.sweatEffect.Switch(false, null);
 			}
 		}
 		if (this.nanShou)
@@ -117,11 +117,11 @@ public class garterexPawnComponent_Present : MonoBehaviour
 			if (this.pawn.IsBattleAlive)
 			{
 				bool value2 = this.pawn.CurrentStState == garterexPawn.StState.Overworked && this.pawn.StOverworkedRatio > 0f && this.pawn.IsWorking;
-				this.nanShou.hmw(value2 ? 1f : 0f);
+				this.nanShou.SetAlphaTarget(value2 ? 1f : 0f);
 			}
 			else
 			{
-				this.nanShou.hmw(0f);
+				this.nanShou.SetAlphaTarget(0f);
 			}
 		}
 		if (this.ultFireEffect)
@@ -129,21 +129,21 @@ public class garterexPawnComponent_Present : MonoBehaviour
 			if (this.pawn.IsBattleAlive)
 			{
 				bool value3 = this.pawn.Skill1 && this.pawn.IsBattleAlive && this.pawn.CurrentUlt == this.pawn.NumericalComp.MaxUlt;
-				this.ultFireEffect.hkx(value3, null);
+				this.ultFireEffect.Switch(value3, null);
 			}
 			else
 			{
-				this.ultFireEffect.hkx(false, null);
+				this.ultFireEffect.Switch(false, null);
 			}
 		}
 		if (this.hurtEffect && TimeScaleTree.GeneralTimeSinceLoad > this.hurtEffectEndTime)
 		{
-			this.hurtEffect.hkx(false, new Action(this.OnHurtEffectStop));
+			this.hurtEffect.Switch(false, new Action(this.OnHurtEffectStop));
 		}
 		if (this.pawn.IsBattleAlive && this.pawn.CurrentStState != garterexPawn.StState.Down && this.pawn.RivalPawn && TimeScaleTree.GeneralScale >= 1f)
 		{
 			Vector3 vector = this.pawn.RivalPawn.Presentation.HeadRenderer.transform.position - this.pawn.transform.position;
-			this.pawn.Presentation.hmc(vector.x < 0f, false);
+			this.pawn.Presentation.RotatePawn(vector.x < 0f, false);
 			if (this.ShowRunAnimation)
 			{
 				float num = vector.x * this.acceleration.x;
@@ -158,11 +158,11 @@ public class garterexPawnComponent_Present : MonoBehaviour
 			}
 			if (this.pawn.IsWorking)
 			{
-				this.pawn.Presentation.FacePresentation.hlh(a3FacePresentation.PawnFaceTypeLayer0.Angry, -1f);
+				this.pawn.Presentation.FacePresentation.UpdateShipLayer0(a3FacePresentation.PawnFaceTypeLayer0.Angry, -1f);
 			}
 			else
 			{
-				this.pawn.Presentation.FacePresentation.hlh(a3FacePresentation.PawnFaceTypeLayer0.Fine, -1f);
+				this.pawn.Presentation.FacePresentation.UpdateShipLayer0(a3FacePresentation.PawnFaceTypeLayer0.Fine, -1f);
 			}
 		}
 		if (this.pawn.IsBattleAlive)
@@ -181,26 +181,26 @@ public class garterexPawnComponent_Present : MonoBehaviour
 			if (this.pawn.CurrentStState == garterexPawn.StState.Normal)
 			{
 				this.pawn.Presentation.Animator.SetBool(Down, false);
-				this.pawn.Presentation.hmg(0f, false, this.pawn.IsWorking);
-				this.pawn.Weapon.hbj(false);
-				this.pawn.Presentation.FacePresentation.hli(a3FacePresentation.PawnFaceTypeLayer1.None, -1f);
+				this.pawn.Presentation.SetCharacterMat(0f, false, this.pawn.IsWorking);
+				this.pawn.Weapon.SetShiverRatio(false);
+				this.pawn.Presentation.FacePresentation.UpdateShipLayer1(a3FacePresentation.PawnFaceTypeLayer1.None, -1f);
 				return;
 			}
 			if (this.pawn.CurrentStState == garterexPawn.StState.Overworked)
 			{
-				this.pawn.Presentation.FacePresentation.hli(a3FacePresentation.PawnFaceTypeLayer1.Sad, -1f);
+				this.pawn.Presentation.FacePresentation.UpdateShipLayer1(a3FacePresentation.PawnFaceTypeLayer1.Sad, -1f);
 				this.pawn.Presentation.Animator.SetBool(Down, false);
 				float hStOverworkedRatio = this.pawn.StOverworkedRatio;
-				this.pawn.Presentation.hmg(hStOverworkedRatio, this.pawn.IsWorking, this.pawn.IsWorking);
-				this.pawn.Weapon.hbj(this.pawn.IsWorking);
+				this.pawn.Presentation.SetCharacterMat(hStOverworkedRatio, this.pawn.IsWorking, this.pawn.IsWorking);
+				this.pawn.Weapon.SetShiverRatio(this.pawn.IsWorking);
 				return;
 			}
 			if (this.pawn.CurrentStState == garterexPawn.StState.Down)
 			{
-				this.pawn.Presentation.FacePresentation.hli(a3FacePresentation.PawnFaceTypeLayer1.Bland, -1f);
+				this.pawn.Presentation.FacePresentation.UpdateShipLayer1(a3FacePresentation.PawnFaceTypeLayer1.Bland, -1f);
 				this.pawn.Presentation.Animator.SetBool(Down, true);
-				this.pawn.Presentation.hmg(0f, false, false);
-				this.Weapon.hbj(false);
+				this.pawn.Presentation.SetCharacterMat(0f, false, false);
+				this.Weapon.SetShiverRatio(false);
 				return;
 			}
 		}
@@ -208,10 +208,10 @@ public class garterexPawnComponent_Present : MonoBehaviour
 		{
 			if (this.pawn.IsBattleDead)
 			{
-				this.pawn.Presentation.FacePresentation.hli(a3FacePresentation.PawnFaceTypeLayer1.Bland, -1f);
+				this.pawn.Presentation.FacePresentation.UpdateShipLayer1(a3FacePresentation.PawnFaceTypeLayer1.Bland, -1f);
 				this.pawn.Presentation.Animator.SetBool(Down, false);
-				this.pawn.Presentation.hmg(0f, false, false);
-				this.Weapon.hbj(false);
+				this.pawn.Presentation.SetCharacterMat(0f, false, false);
+				this.Weapon.SetShiverRatio(false);
 			}
 		}
 	}

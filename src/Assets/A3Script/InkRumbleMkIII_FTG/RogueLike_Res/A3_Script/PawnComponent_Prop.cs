@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using P2p;
 using UnityEngine;
 
 public class garterexPawnComponent_Prop : MonoBehaviour
@@ -71,24 +72,24 @@ public class garterexPawnComponent_Prop : MonoBehaviour
 	{
 		this.currentInstanceId++;
 		CreatePropData createPropData = default(CreatePropData);
-		createPropData.xh = (int)propType;
-		createPropData.xv = this.currentInstanceId;
-		createPropData.xw = position;
-		createPropData.xx = angle;
-		createPropData.xy = customData;
-		garterexEventManager.glr(this.pawn, PawnEventType.CreateProp, createPropData);
+		createPropData.type = (int)propType;
+		createPropData.propId = this.currentInstanceId;
+		createPropData.pos = position;
+		createPropData.height = angle;
+		createPropData.syncData = customData;
+		garterexEventManager.SendPawnEvent(this.pawn, PawnEventType.CreateProp, createPropData);
 	}
 
 	public garterexProp CreateProp(int propType, int instanceId, Vector2 position, float angle, ISnapshotCustomData customData)
 	{
-		garterexProp component = Object.Instantiate<GameObject>(garterexPrefabManager.Instance.gwf(propType), position, Quaternion.Euler(0f, 0f, angle)).GetComponent<garterexProp>();
+		garterexProp component = Object.Instantiate<GameObject>(garterexPrefabManager.Instance.GetPropPrefab(propType), position, Quaternion.Euler(0f, 0f, angle)).GetComponent<garterexProp>();
 		component.Init(instanceId, propType, customData, this.pawn);
 		this.propDic.Add(instanceId, component);
 		garterexSimpleSkin[] componentsInChildren = component.GetComponentsInChildren<garterexSimpleSkin>(true);
 		for (int i = 0; i < componentsInChildren.Length; i++)
 		{
 			garterexSimpleSkin skin = componentsInChildren[i];
-			skin.gye(this.pawn.Presentation.CurrentSkinIndex);
+			skin.Set(this.pawn.Presentation.CurrentSkinIndex);
 		}
 		return component;
 	}
@@ -96,8 +97,8 @@ public class garterexPawnComponent_Prop : MonoBehaviour
 	private void RequestDestroyProp(int instanceId)
 	{
 		DestroyPropData destroyPropData = default(DestroyPropData);
-		destroyPropData.xv = instanceId;
-		garterexEventManager.glr(this.pawn, PawnEventType.DestroyProp, destroyPropData);
+		destroyPropData.id = instanceId;
+		garterexEventManager.SendPawnEvent(this.pawn, PawnEventType.DestroyProp, destroyPropData);
 	}
 
 	public void DestroyProp(int instanceId)
@@ -115,10 +116,10 @@ public class garterexPawnComponent_Prop : MonoBehaviour
 	public void RequestChangeProp(int instanceId, int propType, ISnapshotCustomData customData)
 	{
 		ChangePropData changePropData = default(ChangePropData);
-		changePropData.xh = propType;
-		changePropData.xv = instanceId;
-		changePropData.xz = customData;
-		garterexEventManager.glr(this.pawn, PawnEventType.ChangeProp, changePropData);
+		changePropData.type = propType;
+		changePropData.propId = instanceId;
+		changePropData.syncData = customData;
+		garterexEventManager.SendPawnEvent(this.pawn, PawnEventType.ChangeProp, changePropData);
 	}
 
 	public void ChangeProp(int instanceId, ISnapshotCustomData customData)
@@ -134,16 +135,16 @@ public class garterexPawnComponent_Prop : MonoBehaviour
 
 	public void Rewind(PawnPropListSnapshot snapshot)
 	{
-		foreach (PropSnapshot current in snapshot.xe)
+		foreach (PropSnapshot current in snapshot.PropList)
 		{
 			garterexProp garterexProp;
-			if (this.propDic.TryGetValue(current.wc, out garterexProp))
+			if (this.propDic.TryGetValue(current.ID, out garterexProp))
 			{
-				garterexProp.Rewind(current.xg);
+				garterexProp.Rewind(current.Data);
 			}
 			else
 			{
-				Debug.Log("找不到这个 instance id 的 prop " + current.wc);
+				Debug.Log("找不到这个 instance id 的 prop " + current.ID);
 			}
 		}
 	}

@@ -65,7 +65,7 @@ public class garterexBattleCamera : MonoBehaviour
 
     public void ResetToBounds()
     {
-        var system = p2pNetEntityManager.gcl();
+        var system = p2pNetEntityManager.GetWanGod();
 
         boundsCenter = system.Bounds.CurrentCenter;
         halfHeight = system.Bounds.CurrentSize.y / 2;
@@ -77,7 +77,13 @@ public class garterexBattleCamera : MonoBehaviour
 
         mainCamera.orthographicSize = halfHeight;
 
-        garterexAudio.hmu(halfHeight);
+        garterexAudio.SetCameraSize(halfHeight);
+    }
+
+    /// The camera follows the fight through ResetToBounds, which the battle calls every frame
+    /// (WanGod's bounds track both fighters): nothing more to start here.
+    public void StartFollow()
+    {
     }
 
     public void ResetEffects()
@@ -109,7 +115,7 @@ public class garterexBattleCamera : MonoBehaviour
 
     public Vector2 GetZoomInCenter()
     {
-        return zoomInEffect.euv();
+        return zoomInEffect.ZoomInCenter;
     }
 
     Tweener zoomTweener;
@@ -122,7 +128,7 @@ public class garterexBattleCamera : MonoBehaviour
             zoomTweener = null;
         }
 
-        var result = TimeScaleDOTween.ghc(scaleType, GetZoomInFactor, SetZoomInFactor, lInto, lKeep);
+        var result = TimeScaleDOTween.To(scaleType, GetZoomInFactor, SetZoomInFactor, lInto, lKeep);
         zoomTweener = result;
         return result;
     }
@@ -156,7 +162,7 @@ public class garterexBattleCamera : MonoBehaviour
             radialBlurTweener.Kill();
             radialBlurTweener = null;
         }
-        var result = TimeScaleDOTween.ghc(scaleType, GetRadialBlurBlend, SetRadialBlurBlend, lInto, lKeep);
+        var result = TimeScaleDOTween.To(scaleType, GetRadialBlurBlend, SetRadialBlurBlend, lInto, lKeep);
         radialBlurTweener = result;
         return result;
     }
@@ -180,7 +186,7 @@ public class garterexBattleCamera : MonoBehaviour
             shakeTweener.Kill();
             shakeTweener = null;
         }
-        var result = TimeScaleDOTween.ghc(scaleType, GetShakeBlend, SetShakeBlend, lInto, lKeep);
+        var result = TimeScaleDOTween.To(scaleType, GetShakeBlend, SetShakeBlend, lInto, lKeep);
         shakeTweener = result;
         return result;
     }
@@ -214,7 +220,7 @@ public class garterexBattleCamera : MonoBehaviour
             focusMaskTweener.Kill();
             focusMaskTweener = null;
         }
-        var result = TimeScaleDOTween.ghc(scaleType, GetFocusMaskAlpha, SetFocusMaskAlpha, lInto, lKeep).SetEase(Ease.Linear);
+        var result = TimeScaleDOTween.To(scaleType, GetFocusMaskAlpha, SetFocusMaskAlpha, lInto, lKeep).SetEase(Ease.Linear);
         focusMaskTweener = result;
         return result;
     }
@@ -240,10 +246,10 @@ public class garterexBattleCamera : MonoBehaviour
         fisheyeStrength = MinFisheyeStrength;
         ApplyFisheyeStrength(fisheyeStrength);
 
-        var tweenerSequence = TimeScaleDOTween.ggn(TimeScaleTree.ScaleType.General);
-        var tweener0 = TimeScaleDOTween.ghc(TimeScaleTree.ScaleType.General, GetFisheyeStrengthIn, SetFisheyeStrengthIn, MaxFisheyeStrength, 0.2f).SetEase(Ease.Linear);
+        var tweenerSequence = TimeScaleDOTween.CreateSequence(TimeScaleTree.ScaleType.General);
+        var tweener0 = TimeScaleDOTween.To(TimeScaleTree.ScaleType.General, GetFisheyeStrengthIn, SetFisheyeStrengthIn, MaxFisheyeStrength, 0.2f).SetEase(Ease.Linear);
         tweenerSequence.Append(tweener0);
-        var tweener = TimeScaleDOTween.ghc(TimeScaleTree.ScaleType.General, GetFisheyeStrengthOut, SetFisheyeStrengthOut, MinFisheyeStrength, 0.4f).SetEase(Ease.Linear);
+        var tweener = TimeScaleDOTween.To(TimeScaleTree.ScaleType.General, GetFisheyeStrengthOut, SetFisheyeStrengthOut, MinFisheyeStrength, 0.4f).SetEase(Ease.Linear);
         tweenerSequence.Append(tweener);
         tweenerSequence.OnUpdate(OnFisheyeTweenUpdate);
     }
@@ -254,13 +260,20 @@ public class garterexBattleCamera : MonoBehaviour
         fisheye.strengthY = blendK01;
     }
 
+    /// Lens distortion of the main camera (graphics options: Retro 0.8, else 0), through the fisheye effect.
+    public void SetCameraDistortion(float strength)
+    {
+        fisheyeStrength = strength;
+        ApplyFisheyeStrength(fisheyeStrength);
+    }
+
     public void PlayScreenOverlayFlash()
     {
-        var tweenerSequence = TimeScaleDOTween.ggn(TimeScaleTree.ScaleType.General);
+        var tweenerSequence = TimeScaleDOTween.CreateSequence(TimeScaleTree.ScaleType.General);
         tweenerSequence.AppendCallback(EnableScreenOverlay);
-        var tweener = TimeScaleDOTween.ghc(TimeScaleTree.ScaleType.General, GetOverlayIntensityIn, SetOverlayIntensityIn, 0.7f, MaxFisheyeStrength).SetEase(Ease.Linear);
+        var tweener = TimeScaleDOTween.To(TimeScaleTree.ScaleType.General, GetOverlayIntensityIn, SetOverlayIntensityIn, 0.7f, MaxFisheyeStrength).SetEase(Ease.Linear);
         tweenerSequence.Append(tweener);
-        var tweener2 = TimeScaleDOTween.ghc(TimeScaleTree.ScaleType.General, GetOverlayIntensityOut, SetOverlayIntensityOut, 0, 0.9f).SetEase(Ease.Linear);
+        var tweener2 = TimeScaleDOTween.To(TimeScaleTree.ScaleType.General, GetOverlayIntensityOut, SetOverlayIntensityOut, 0, 0.9f).SetEase(Ease.Linear);
         tweenerSequence.Append(tweener2);
         tweenerSequence.AppendCallback(DisableScreenOverlay);
     }

@@ -49,7 +49,7 @@ public class garterexBattleEventControlCenter : MonoBehaviour
 
     public void Tick()
     {
-        if (garterexGame.Instance.hed())
+        if (garterexGame.Instance.IsInBattle())
         {
             tick++;
             DispatchEvents();
@@ -106,7 +106,7 @@ public class garterexBattleEventControlCenter : MonoBehaviour
 
     private static void InvokeEvents(List<QueuedEvent> a, bool pickOne)
     {
-        if (!garterexGame.Instance.hed()) return;
+        if (!garterexGame.Instance.IsInBattle()) return;
         if (pickOne)
         {
             var r = UnityEngine.Random.Range(0, a.Count);

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using BigMarch.Tool;
+using EvroVel.Tool;
 using UnityEngine;
 
 public class garterexPlayer : MonoBehaviour
@@ -100,7 +100,7 @@ public class garterexPlayer : MonoBehaviour
 
 	public void Init_BenchPosIndex(int benchPosIndex, int setNumLength, int setNumCount, Transform followRoot = null)
 	{
-		Selector.SetupBenchRules(benchPosIndex, setNumLength, setNumCount, followRoot);
+		Selector.SetResult(benchPosIndex, setNumLength, setNumCount, followRoot);
 	}
 
 	public void Init_NoInfoMode()
@@ -115,11 +115,11 @@ public class garterexPlayer : MonoBehaviour
 		{
 		case InputerType.Hands:
 			SelectorInputerHands = garterexSelectorInputer_Hands.Create(device);
-			SelectorInputerHands.Init(Selector);
+			SelectorInputerHands.SetOwnerSelector(Selector);
 			break;
 		case InputerType.Ai:
 			SelectorInputerAi = garterexSelectorInputer_Ai.Create();
-			SelectorInputerAi.Init(Selector);
+			SelectorInputerAi.SetOwnerSelector(Selector);
 			break;
 		default:
 			throw new ArgumentOutOfRangeException("inputerType", inputerType, null);
@@ -130,32 +130,32 @@ public class garterexPlayer : MonoBehaviour
 
 	public bool IsSelectDone()
 	{
-		return Selector.IsSelectDone();
+		return Selector.ready1();
 	}
 
 	public bool IsEveryCareerCard()
 	{
-		return Selector.IsEveryCareerCard();
+		return Selector.ready2();
 	}
 
 	public bool IsEveryCareerCardExpectSelf()
 	{
-		return Selector.IsEveryCareerCardExpectSelf();
+		return Selector.banOnce();
 	}
 
 	public void Event_BanPhaseEnd()
 	{
-		Selector.ExitAndChangeButtonConfirmed();
+		Selector.HideWeaponAndPawn();
 	}
 
 	public void Event_PickPhaseEnd()
 	{
-		Selector.ExitAndChangeButtonSkip();
+		Selector.GoDownPanel();
 	}
 
 	public void GetSelectResults(out List<garterexSelector.SelectResult> selectResults)
 	{
-		Selector.GetSelectResults(out selectResults);
+		Selector.GetResult(out selectResults);
 	}
 
 	public void Event_Destroy()
@@ -176,13 +176,13 @@ public class garterexPlayer : MonoBehaviour
 
 	public void SendEvent_BanSelect()
 	{
-		Selector.ChangeSelectState(garterexSelector.State.BanSelect);
+		Selector.SetCurrentState(garterexSelector.State.BanSelect);
 		_currentState = State.BanSelect;
 	}
 
 	public IEnumerator CorSendEvent_BanSelect()
 	{
-		p2pNetEntityManager.SendPlayerEventToGoRiv(this, garterexPlayer.State.BanSelect);
+		p2pNetEntityManager.SendPlayerStateChangeMessage(this, garterexPlayer.State.BanSelect);
 		if (garterexGame.IsOnlineMode())
 		{
 			yield return new WaitUntil(() => p2pNetEntityManager.Instance.GotPlayerStateChangeMessageAck);
@@ -193,13 +193,13 @@ public class garterexPlayer : MonoBehaviour
 
 	public void SendEvent_PickSelect()
 	{
-		Selector.ChangeSelectState(garterexSelector.State.PickSelect);
+		Selector.SetCurrentState(garterexSelector.State.PickSelect);
 		_currentState = State.PickSelect;
 	}
 
 	public IEnumerator CorSendEvent_PickSelect()
 	{
-		p2pNetEntityManager.SendPlayerEventToGoRiv(this, garterexPlayer.State.PickSelect);
+		p2pNetEntityManager.SendPlayerStateChangeMessage(this, garterexPlayer.State.PickSelect);
 		if (garterexGame.IsOnlineMode())
 		{
 			yield return new WaitUntil(() => p2pNetEntityManager.Instance.GotPlayerStateChangeMessageAck);
@@ -210,13 +210,13 @@ public class garterexPlayer : MonoBehaviour
 
 	public void SendEvent_WaitingSelect()
 	{
-		Selector.ChangeSelectState(garterexSelector.State.Waiting);
+		Selector.SetCurrentState(garterexSelector.State.Waiting);
 		_currentState = State.WaitingSelect;
 	}
 
 	public IEnumerator CorSendEvent_WaitingSelect()
 	{
-		p2pNetEntityManager.SendPlayerEventToGoRiv(this, garterexPlayer.State.WaitingSelect);
+		p2pNetEntityManager.SendPlayerStateChangeMessage(this, garterexPlayer.State.WaitingSelect);
 		if (garterexGame.IsOnlineMode())
 		{
 			yield return new WaitUntil(() => p2pNetEntityManager.Instance.GotPlayerStateChangeMessageAck);
@@ -227,14 +227,14 @@ public class garterexPlayer : MonoBehaviour
 
 	public void SendEvent_ReadySelect()
 	{
-		Selector.ChangeSelectState(garterexSelector.State.Ready);
+		Selector.SetCurrentState(garterexSelector.State.Ready);
 		_currentState = State.ReadySelect;
 	}
 
 	public IEnumerator CorSendEvent_ReadySelect()
 	{
 		Debug.Log("SendEvent_ReadySelect ");
-		p2pNetEntityManager.SendPlayerEventToGoRiv(this, garterexPlayer.State.ReadySelect);
+		p2pNetEntityManager.SendPlayerStateChangeMessage(this, garterexPlayer.State.ReadySelect);
 		if (garterexGame.IsOnlineMode())
 		{
 			yield return new WaitUntil(() => p2pNetEntityManager.Instance.GotPlayerStateChangeMessageAck);
@@ -252,23 +252,23 @@ public class garterexPlayer : MonoBehaviour
 
 	public void SendEvent_AllOnBench()
 	{
-		var battleViewPack = garterexGame.Instance.BattleView.GetBattleViewPack(Team);
-		var iconL = battleViewPack.Icon.GetPawnIcon(0);
-		iconL.ChangeSpriteColor(0f, 0.3f);
+		var battleViewPack = garterexGame.Instance.BattleView.GetTeamPack(Team);
+		var iconL = battleViewPack.Icon.GetIconByTeam(0);
+		iconL.FadeIn(0f, 0.3f);
 		_battlePawnPack0 = new _PawnPack(BattlePawn0, iconL, Team == TeamType.Left);
-		var iconR = battleViewPack.Icon.GetPawnIcon(1);
-		iconR.ChangeSpriteColor(0f, 0.3f);
+		var iconR = battleViewPack.Icon.GetIconByTeam(1);
+		iconR.FadeIn(0f, 0.3f);
 		_battlePawnPack1 = new _PawnPack(BattlePawn1, iconR, Team == TeamType.Left);
-		BattlePawn0.Init_Presentation();
-		BattlePawn1.Init_Presentation();
-		BattlePawn0.ResetByInfoAndTeam(true);
-		BattlePawn1.ResetByInfoAndTeam(false);
+		BattlePawn0.Init();
+		BattlePawn1.Init();
+		BattlePawn0.PlaceOnBench(true);
+		BattlePawn1.PlaceOnBench(false);
 		_currentState = State.AllOnBench;
 	}
 
 	public IEnumerator CorSendEvent_AllOnBench()
 	{
-		p2pNetEntityManager.SendPlayerEventToGoRiv(this, garterexPlayer.State.AllOnBench);
+		p2pNetEntityManager.SendPlayerStateChangeMessage(this, garterexPlayer.State.AllOnBench);
 		if (garterexGame.IsOnlineMode())
 		{
 			yield return new WaitUntil(() => p2pNetEntityManager.Instance.GotPlayerStateChangeMessageAck);
@@ -280,22 +280,22 @@ public class garterexPlayer : MonoBehaviour
 	public void SendEvent_FirstPawnFight(bool b0)
 	{
 		_currentBattlePawn = b0 ? BattlePawn0 : BattlePawn1;
-		_currentBattlePawn.EnableMoveByAction(b0);
+		_currentBattlePawn.SpawnToBattle(b0);
 		SetLastFrameInfo();
-		garterexGame.Instance.BattleView.GetBattleViewPack(this.Team).Icon.SetModifyIndex(b0 ? 0 : 1);
+		garterexGame.Instance.BattleView.GetTeamPack(this.Team).Icon.Swap(b0 ? 0 : 1);
 		FocusOnBattlePawn();
 		SetBattleViewPackInfo();
 		EnableInputerActionOffset(b0);
 		_currentState = (b0 ? State.FirstPawnFight : State.SecondPawnFight);
 		if (!b0)
 		{
-			garterexAudio.PlayGb("Play_UI_Select_Characters");
+			garterexAudio.PlayOnCamera("Play_UI_Select_Characters");
 		}
 	}
 
 	public IEnumerator CorSendEvent_FirstPawnFight(bool b0)
 	{
-		p2pNetEntityManager.SendPlayerEventToGoRiv(this, b0 ? State.FirstPawnFight : State.SecondPawnFight);
+		p2pNetEntityManager.SendPlayerStateChangeMessage(this, b0 ? State.FirstPawnFight : State.SecondPawnFight);
 		if (garterexGame.IsOnlineMode())
 		{
 			yield return new WaitUntil(() => p2pNetEntityManager.Instance.GotPlayerStateChangeMessageAck);
@@ -306,19 +306,23 @@ public class garterexPlayer : MonoBehaviour
 
 	public void SendEvent_SecondPawnComing()
 	{
-		garterexAudio.PlayGb("Play_UI_Character_Entry");
+		garterexAudio.PlayOnCamera("Play_UI_Character_Entry");
 		_currentState = State.SecondPawnComing;
 	}
 
 	public IEnumerator CorSendEvent_SecondPawnComing()
 	{
-		p2pNetEntityManager.SendPlayerEventToGoRiv(this, garterexPlayer.State.SecondPawnComing);
+		p2pNetEntityManager.SendPlayerStateChangeMessage(this, garterexPlayer.State.SecondPawnComing);
 		if (garterexGame.IsOnlineMode())
 		{
 			yield return new WaitUntil(() => p2pNetEntityManager.Instance.GotPlayerStateChangeMessageAck);
 			p2pNetEntityManager.Instance.GotPlayerStateChangeMessageAck = false;
 		}
 		yield break;
+	}
+
+	public void Restart()
+	{
 	}
 
 	public void AssignTextureTarget(garterexPlayer other0)
@@ -353,7 +357,7 @@ public class garterexPlayer : MonoBehaviour
 		switch (_inputerType)
 		{
 		case InputerType.Hands:
-			PawnInputerHands.EnableActionOffset(pawn);
+			PawnInputerHands.SetPawn(pawn);
 			break;
 		case InputerType.Ai:
 			PawnInputerAi.SetAI(pawn.Id);
@@ -370,7 +374,7 @@ public class garterexPlayer : MonoBehaviour
 	{
 		if (_currentBattlePawn && _currentBattlePawn.RivalPawn)
 		{
-			var battleViewPack = garterexGame.Instance.BattleView.GetBattleViewPack(Team);
+			var battleViewPack = garterexGame.Instance.BattleView.GetTeamPack(Team);
 			var hpBar = battleViewPack.HpBar;
 			var shieldBar = battleViewPack.ShieldBar;
 			var mpBar = battleViewPack.MpBarFollow;
@@ -385,7 +389,7 @@ public class garterexPlayer : MonoBehaviour
 			ultBar.Value01 = _currentBattlePawn.CurrentUlt01;
 			if (shieldBar.Value01 > 0f)
 			{
-				shieldBar.transform.position = hpBar.GetFirstBarValueVerticalPosRelative01();
+				shieldBar.transform.position = hpBar.GetLeftWing();
 			}
 			if (_currentBattlePawn.NumericalComp.InfiniteSt)
 			{
@@ -413,8 +417,8 @@ public class garterexPlayer : MonoBehaviour
 			}
 			if (_currentBattlePawn.EnableUltEffect)
 			{
-				buffStateBar.SetBulletNumber(_currentBattlePawn.CurrentUltEffectTier);
-				buffStateBar.SetValue01ForSlash(_currentBattlePawn.CurrentUltEffectMargin01);
+				buffStateBar.Setup(_currentBattlePawn.CurrentUltEffectTier);
+				buffStateBar.SetM01(_currentBattlePawn.CurrentUltEffectMargin01);
 			}
 			var vector = _currentBattlePawn.RivalPawn.transform.position - _currentBattlePawn.transform.position;
 			vector.y = 0f;
@@ -435,16 +439,16 @@ public class garterexPlayer : MonoBehaviour
 			{
 				if (_currentBattlePawn.CurrentMpTier - _currentBattlePawnLastMpTier == 1)
 				{
-					mpBar.StartChangeMp(_currentBattlePawn.CurrentMpTier);
+					mpBar.PlayEffect(_currentBattlePawn.CurrentMpTier);
 				}
 				else if (_currentBattlePawn.CurrentMpTier - _currentBattlePawnLastMpTier == -1)
 				{
-					mpBar.StartChangeMpReverse(_currentBattlePawnLastMpTier);
+					mpBar.EnableTo(_currentBattlePawnLastMpTier);
 				}
 			}
 			if (_currentBattlePawn.CurrentTongQian != _currentBattlePawnLastTongQian)
 			{
-				tongQianBar.SetTongQian(_currentBattlePawn.CurrentTongQian);
+				tongQianBar.SetQian(_currentBattlePawn.CurrentTongQian);
 			}
 			SetLastFrameInfo();
 		}
@@ -463,7 +467,7 @@ public class garterexPlayer : MonoBehaviour
 
 	private void FocusOnBattlePawn()
 	{
-		var battleViewPack = garterexGame.Instance.BattleView.GetBattleViewPack(Team);
+		var battleViewPack = garterexGame.Instance.BattleView.GetTeamPack(Team);
 		var mpBar = battleViewPack.MpBarFollow;
 		var ultBar = battleViewPack.UltBar;
 		var stBar = battleViewPack.StBar;
@@ -475,26 +479,26 @@ public class garterexPlayer : MonoBehaviour
 		{
 			mpBar.WidthArr[j] = ((mpBar.CostType != 0) ? ((float)_currentBattlePawn.NumericalComp.MpTiers[j] * 0.00015f) : ((float)_currentBattlePawn.NumericalComp.MpTiers[j] * 0.0001f));
 		}
-		mpBar.RefreshAsBarWidthArr(true);
+		mpBar.Refresh(true);
 		var bounds = _currentBattlePawn.Presentation.BodyRenderer.bounds;
 		follow.position = bounds.center;
 		battleViewPack.UltBuffStateBarFollow.gameObject.SetActive(false);
 		stBar.Size.x = 3f * (_currentBattlePawn.NumericalComp.MaxSt / 10000f);
-		stBar.UpdateSprites();
-		var _PawnSpikeInfoUIControllerPack = garterexHudSpikeController.Instance.CreatUI_PawnSpikeInfoUIController(stBar);
-		garterexHudSpikeController.Instance.Creat_BgStSpike(_PawnSpikeInfoUIControllerPack);
-		tongQianBar.SetTongQian(0);
+		stBar.UpdateSize();
+		var _PawnSpikeInfoUIControllerPack = garterexHudSpikeController.Instance.FindPack(stBar);
+		garterexHudSpikeController.Instance.RefreshPack(_PawnSpikeInfoUIControllerPack);
+		tongQianBar.SetQian(0);
 		var num = Utility.MapFromLine(_currentBattlePawn.NumericalComp.MaxHp * 1f, 10000f, 15000f, 1f, 2f);
 		var hpBar = battleViewPack.HpBar;
 		hpBar.Value01 = 1f;
 		hpBar.ForegroundVerticalOverflow = num;
-		hpBar.UpdateSprites();
-		hpBar.ChangeFirstValueCount();
+		hpBar.UpdateSize();
+		hpBar.Reset01();
 		var shieldBar = battleViewPack.ShieldBar;
 		shieldBar.Value01 = 0f;
 		shieldBar.ForegroundVerticalOverflow = num;
-		shieldBar.UpdateSprites();
-		shieldBar.ChangeFirstValueCount();
+		shieldBar.UpdateSize();
+		shieldBar.Reset01();
 	}
 
 	private void SetLastFrameInfo()
@@ -560,7 +564,7 @@ public class garterexPlayer : MonoBehaviour
 
 	public bool GetIsButtonInState_Wait(int index)
 	{
-		return Selector && Selector.CurrentState != garterexSelector.State.PickSelect && !Selector.IsSelectDone() && Selector.CurrentButton && Selector.CurrentButton.Index == index;
+		return Selector && Selector.CurrentState != garterexSelector.State.PickSelect && !Selector.ready1() && Selector.CurrentButton && Selector.CurrentButton.Index == index;
 	}
 
 	private class _PawnPack
@@ -575,15 +579,15 @@ public class garterexPlayer : MonoBehaviour
 		{
 			Pawn = pawn;
 			Icon = icon;
-			Func<Vector3> getPosition = () => (Vector2)pawn.GetHeadPosition();
+			Func<Vector3> getPosition = () => (Vector2)pawn.GetUiAnchorPosition();
 			Func<Vector3> getForward = () => pawn.Presentation.Head.forward;
-			Func<Renderer[]> getRenderers = pawn.GetRenderers;
+			Func<Renderer[]> getRenderers = pawn.GetUiRenderers;
 			LiveTexture = garterexLiveTextureSystem.Instance.CreateItem(pawn.Presentation.Head.name, getPosition, getForward, isLeft, getRenderers, 0.5f);
 		}
 
 		public void Update()
 		{
-			Icon.SetTexture(LiveTexture.GetTexture());
+			Icon.SetIcon(LiveTexture.Render());
 		}
 
 		public void Destroy()

@@ -18,7 +18,7 @@ public class garterexTakePhoto : MonoBehaviour
 			a3PawnPresentation pre = AllModel[i].GetComponentInChildren<a3PawnPresentation>();
 			if ( pre )
 			{
-				pre.SetupReinforceRendererColor( 0 );
+				pre.ApplySkin( 0 );
 				Ph.SetCameraOrthographic(AllModel[i].name + "_0.png",Ph.Width,Ph.Height);
 			}
 			else

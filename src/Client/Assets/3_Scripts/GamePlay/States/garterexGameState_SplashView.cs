@@ -19,7 +19,7 @@ public class garterexGameState_Splash : BaseFSMState
             // 已經顯示過則直接跳過
             _view.Hide();
 
-            Tran(typeof(garterexGameState_Menu));
+            ChangeState(typeof(garterexGameState_Menu), null);
         }
         else
         {
@@ -35,11 +35,11 @@ public class garterexGameState_Splash : BaseFSMState
     public override void OnExit()
     {}
 
-    public override void OnSwickState(ref FSMStateType state, ref List<Type> stateRefresh)
+    public override void CollectTypesAndStructureType(ref FSMStateType state, ref List<Type> stateRefresh)
     {}
 
     private void Action()
     {
-        Tran(typeof(garterexGameState_Menu));
+        ChangeState(typeof(garterexGameState_Menu), null);
     }
 }

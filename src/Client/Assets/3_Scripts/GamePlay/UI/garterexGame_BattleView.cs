@@ -40,9 +40,9 @@ public class garterexGame_BattleView : MonoBehaviour
     {
         ArcadeEnd.gameObject.SetActive(true);
         ArcadeEnd.transform.position = Vector3.up * -10f;
-        TimeScaleDOTween.DivideLocalPositionYTimeScaleDOTweenFactory(TimeScaleTree.ScaleType.General, ArcadeEnd, 0f, 3f).SetEase(Ease.Linear).OnComplete(() =>
+        TimeScaleDOTween.DOLocalMoveY(TimeScaleTree.ScaleType.General, ArcadeEnd, 0f, 3f).SetEase(Ease.Linear).OnComplete(() =>
         {
-            garterexAudio.PlaySfx("Play_Sound_Victory");
+            garterexAudio.PlayOnCamera("Play_Sound_Victory");
             LeftBattleViewPack.SetBarsFree();
             RightBattleViewPack.SetBarsFree();
         });
@@ -77,16 +77,16 @@ public class garterexGame_BattleView : MonoBehaviour
 
         public void GameOver(TimeScaleTree.ScaleType scaleType, float duration)
         {
-            garterexAudio.PlaySfx("Play_Sound_Victory");
+            garterexAudio.PlayOnCamera("Play_Sound_Victory");
             
             WinResult.gameObject.SetActive(true);
             var comps = WinResult.GetComponentsInChildren<SpriteRenderer>();
             foreach (var comp in comps)
             {
-                TimeScaleDOTween.DivideScaleTimeScaleDOTweenFactory(scaleType, comp, 0f, 0.15f).From();
+                TimeScaleDOTween.DOFade(scaleType, comp, 0f, 0.15f).From();
 
                 var tr = comp.transform;
-                TimeScaleDOTween.DivideLocalPositionYTimeScaleDOTweenFactory(scaleType, tr, tr.localPosition.y - 0.2f, duration).From()
+                TimeScaleDOTween.DOLocalMoveY(scaleType, tr, tr.localPosition.y - 0.2f, duration).From()
                     .SetEase(Ease.Linear);
             }
         }

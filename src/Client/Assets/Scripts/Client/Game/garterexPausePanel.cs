@@ -61,7 +61,7 @@ public class garterexPausePanel : MonoBehaviour
         if (garterexMultiPlatformManager.CurrentPlatform == garterexMultiPlatformManager.Platform.Steam ||
             garterexMultiPlatformManager.CurrentPlatform == garterexMultiPlatformManager.Platform.WeGame)
         {
-            var currentToUse = CustomKeyboardHelper.GetCurrentToUse();
+            var currentToUse = CustomKeyboardHelper.GetCurrentKeyCodes();
             SetTextValue(LeftConfirm, currentToUse[0].ToString());
             SetTextValue(LeftCancel, currentToUse[1].ToString());
             SetTextValue(RightConfirm, currentToUse[2].ToString());
@@ -76,23 +76,23 @@ public class garterexPausePanel : MonoBehaviour
     {
         if (garterexInputDeviceManager.Device0.OnUp || garterexInputDeviceManager.Device1.OnUp)
         {
-            garterexAudio.Msg("Play_Pause_Confirm");
+            garterexAudio.PlayOnCamera("Play_Pause_Confirm");
         }
         else if (garterexInputDeviceManager.Device0.OnDown || garterexInputDeviceManager.Device1.OnDown)
         {
-            garterexAudio.Msg("Play_Pause_Confirm");
+            garterexAudio.PlayOnCamera("Play_Pause_Confirm");
         }
         else if (garterexInputDeviceManager.Device0.OnConfirm || garterexInputDeviceManager.Device1.OnConfirm)
         {
-            garterexAudio.Msg("Play_Pause_Confirm");
+            garterexAudio.PlayOnCamera("Play_Pause_Confirm");
         }
         else if (garterexInputDeviceManager.Device0.OnCancel || garterexInputDeviceManager.Device1.OnCancel)
         {
-            garterexAudio.Msg("Play_Pause_Cancel");
+            garterexAudio.PlayOnCamera("Play_Pause_Cancel");
         }
         else if (garterexInputDeviceManager.Device0.OnCommand || garterexInputDeviceManager.Device1.OnCommand)
         {
-            garterexAudio.Msg("Play_Pause_Confirm");
+            garterexAudio.PlayOnCamera("Play_Pause_Confirm");
         }
 
         if (!isInsideOtherPanel) // isInsideOtherPanel 时，这个物体会变得 Inactive。这里写个判断防报错。
@@ -263,12 +263,12 @@ public class garterexPausePanel : MonoBehaviour
 
         currentSelectButton = InitButton;
         UpdateButton(currentSelectButton, true);
-        garterexAudio.Msg("Play_Pause_Cancel");
+        garterexAudio.PlayOnCamera("Play_Pause_Cancel");
 
         Mask.color = Color.clear;
         RotateMask.color = Color.clear;
-        TimeScaleDOTween.DoFade(TimeScaleTree.ScaleType.Pause, RotateMask, _rotateMaskColor.a, MaskFadeInDuration).SetEase(Ease.Flash);
-        TimeScaleDOTween.DoFade(TimeScaleTree.ScaleType.Pause, Mask, _maskColor.a, MaskFadeInDuration).SetEase(Ease.Flash);
+        TimeScaleDOTween.DOFade(TimeScaleTree.ScaleType.Pause, RotateMask, _rotateMaskColor.a, MaskFadeInDuration).SetEase(Ease.Flash);
+        TimeScaleDOTween.DOFade(TimeScaleTree.ScaleType.Pause, Mask, _maskColor.a, MaskFadeInDuration).SetEase(Ease.Flash);
 
         BackHowToPlay(-1);
         RefreshMouseInstructionUI();
@@ -295,7 +295,7 @@ public class garterexPausePanel : MonoBehaviour
         var currentButton = (textsConfirm[0].gameObject.activeInHierarchy ? textsConfirm[0] : textsConfirm[1]);
         KeymapArrow.transform.position = currentButton.transform.position;
 
-        yield return CustomKeyboardHelper.ChangeKeyRoutine(isLeftPlayer,
+        yield return CustomKeyboardHelper.Begin(isLeftPlayer,
             () =>
             {
                 KeymapArrow.GetComponent<Animator>().SetTrigger("No");
@@ -314,20 +314,20 @@ public class garterexPausePanel : MonoBehaviour
         KeyboardPanel.gameObject.SetActive(true);
         KeymapArrow.SetActive(false);
 
-        garterexPlayerPrefsCenter.SaveUsingKeyboard();
+        garterexPlayerPrefsCenter.SaveKeycode();
     }
 
     private void KeyboardReset()
     {
-        CustomKeyboardHelper.ResetToDefaultKeyCode();
+        CustomKeyboardHelper.FillDefaultKeyCode();
 
-        var currentToUse = CustomKeyboardHelper.GetCurrentToUse();
+        var currentToUse = CustomKeyboardHelper.GetCurrentKeyCodes();
         SetTextValue(LeftConfirm, currentToUse[0].ToString());
         SetTextValue(LeftCancel, currentToUse[1].ToString());
         SetTextValue(RightConfirm, currentToUse[2].ToString());
         SetTextValue(RightCancel, currentToUse[3].ToString());
 
-        garterexPlayerPrefsCenter.SaveUsingKeyboard();
+        garterexPlayerPrefsCenter.SaveKeycode();
     }
 
     [ContextMenu("RefreshButtonPosSize")]
@@ -370,7 +370,7 @@ public class garterexPausePanel : MonoBehaviour
         else
         {
             DOTween.Kill(component.transform);
-            TimeScaleDOTween.DoScale(TimeScaleTree.ScaleType.Pause, component.transform, scale, 0.1f).SetEase(Ease.OutCubic);
+            TimeScaleDOTween.DOScale(TimeScaleTree.ScaleType.Pause, component.transform, scale, 0.1f).SetEase(Ease.OutCubic);
         }
 
         foreach (var graphic in component.GetComponentsInChildren<Graphic>(true))
@@ -421,33 +421,33 @@ public class garterexPausePanel : MonoBehaviour
     [OPS.Obfuscator.Attribute.DoNotRenameAttribute]
     void ButtonMessage_Cns()
     {
-        garterexLocalizationCenter.Instance.SwitchLabguage(garterexLocalizationCenter.Type.Cns);
-        garterexLocalizationCenter.Instance.ApplyLocalize();
-        garterexPlayerPrefsCenter.SavePlayerPref();
+        garterexLocalizationCenter.Instance.SetType(garterexLocalizationCenter.Type.Cns);
+        garterexLocalizationCenter.Instance.RefreshAll();
+        garterexPlayerPrefsCenter.SaveLanguage();
     }
 
     [OPS.Obfuscator.Attribute.DoNotRenameAttribute]
     void ButtonMessage_Cnt()
     {
-        garterexLocalizationCenter.Instance.SwitchLabguage(garterexLocalizationCenter.Type.Cnt);
-        garterexLocalizationCenter.Instance.ApplyLocalize();
-        garterexPlayerPrefsCenter.SavePlayerPref();
+        garterexLocalizationCenter.Instance.SetType(garterexLocalizationCenter.Type.Cnt);
+        garterexLocalizationCenter.Instance.RefreshAll();
+        garterexPlayerPrefsCenter.SaveLanguage();
     }
 
     [OPS.Obfuscator.Attribute.DoNotRenameAttribute]
     void ButtonMessage_Eng()
     {
-        garterexLocalizationCenter.Instance.SwitchLabguage(garterexLocalizationCenter.Type.Eng);
-        garterexLocalizationCenter.Instance.ApplyLocalize();
-        garterexPlayerPrefsCenter.SavePlayerPref();
+        garterexLocalizationCenter.Instance.SetType(garterexLocalizationCenter.Type.Eng);
+        garterexLocalizationCenter.Instance.RefreshAll();
+        garterexPlayerPrefsCenter.SaveLanguage();
     }
 
     [OPS.Obfuscator.Attribute.DoNotRenameAttribute]
     void ButtonMessage_Jpn()
     {
-        garterexLocalizationCenter.Instance.SwitchLabguage(garterexLocalizationCenter.Type.Jpn);
-        garterexLocalizationCenter.Instance.ApplyLocalize();
-        garterexPlayerPrefsCenter.SavePlayerPref();
+        garterexLocalizationCenter.Instance.SetType(garterexLocalizationCenter.Type.Jpn);
+        garterexLocalizationCenter.Instance.RefreshAll();
+        garterexPlayerPrefsCenter.SaveLanguage();
     }
 
     [OPS.Obfuscator.Attribute.DoNotRenameAttribute]
@@ -462,7 +462,7 @@ public class garterexPausePanel : MonoBehaviour
     {
         garterexFixResolutionCanvas.Instance.ResolutionX = 1280;
         garterexFixResolutionCanvas.Instance.ResolutionY = 720;
-        garterexFixResolutionCanvas.Instance.SetFilterMode(FilterMode.Bilinear);
+        garterexFixResolutionCanvas.Instance.ResetResolutionToLofiAndFixed(FilterMode.Bilinear);
         garterexBattleCamera.Instance.SetCameraDistortion(0);
 
         MaskOn(false);
@@ -473,7 +473,7 @@ public class garterexPausePanel : MonoBehaviour
     {
         garterexFixResolutionCanvas.Instance.ResolutionX = 1280;
         garterexFixResolutionCanvas.Instance.ResolutionY = 720;
-        garterexFixResolutionCanvas.Instance.SetFilterMode(FilterMode.Bilinear);
+        garterexFixResolutionCanvas.Instance.ResetResolutionToLofiAndFixed(FilterMode.Bilinear);
         garterexBattleCamera.Instance.SetCameraDistortion(0);
         
         MaskOn(true);
@@ -484,7 +484,7 @@ public class garterexPausePanel : MonoBehaviour
     {
         garterexFixResolutionCanvas.Instance.ResolutionX = 854;
         garterexFixResolutionCanvas.Instance.ResolutionY = 480;
-        garterexFixResolutionCanvas.Instance.SetFilterMode(FilterMode.Bilinear);
+        garterexFixResolutionCanvas.Instance.ResetResolutionToLofiAndFixed(FilterMode.Bilinear);
         garterexBattleCamera.Instance.SetCameraDistortion(0.8f);
         
         MaskOn(false);
@@ -495,7 +495,7 @@ public class garterexPausePanel : MonoBehaviour
     {
         garterexFixResolutionCanvas.Instance.ResolutionX = 182;
         garterexFixResolutionCanvas.Instance.ResolutionY = 102;
-        garterexFixResolutionCanvas.Instance.SetFilterMode(FilterMode.Point);
+        garterexFixResolutionCanvas.Instance.ResetResolutionToLofiAndFixed(FilterMode.Point);
         garterexBattleCamera.Instance.SetCameraDistortion(0);
         
         MaskOn(false);
@@ -506,9 +506,9 @@ public class garterexPausePanel : MonoBehaviour
         a3PawnPresentation.MaskOn = on;
         foreach (var pawnPresentation in FindObjectsOfType<a3PawnPresentation>())
         {
-            pawnPresentation.InitHead();
+            pawnPresentation.ApplyAntiviral();
         }
-        garterexLiveTextureSystem.Instance.UpdateLiveTexture();
+        garterexLiveTextureSystem.Instance.RenderAll();
     }
 
     [OPS.Obfuscator.Attribute.DoNotRenameAttribute]

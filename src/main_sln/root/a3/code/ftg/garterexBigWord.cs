@@ -16,8 +16,8 @@ public class garterexBigWord : MonoBehaviour
     {
         foreach (var i in renderers)
         {
-            i.SetAlpha(fromAlpha);
-            i.FadeTo(TimeScaleTree.ScaleType.General, toAlpha, AnimationDeltaTime, 0f, null);
+            i.SetMultiplierAlpha(fromAlpha);
+            i.TweenIntenstiy(TimeScaleTree.ScaleType.General, toAlpha, AnimationDeltaTime, 0f, null);
         }
 
         transform.DOKill();
@@ -31,7 +31,7 @@ public class garterexBigWord : MonoBehaviour
     {
         foreach (var i in renderers)
         {
-            i.FadeTo(TimeScaleTree.ScaleType.General, 0f, AnimationDeltaTime, 0f, null);
+            i.TweenIntenstiy(TimeScaleTree.ScaleType.General, 0f, AnimationDeltaTime, 0f, null);
         }
     }
 }

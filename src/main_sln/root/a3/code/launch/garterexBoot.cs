@@ -43,7 +43,7 @@ public class garterexBoot : MonoBehaviour
     // Use this for initialization
     IEnumerator Start()
     {
-        garterexAudio.Instance();
+        garterexAudio.ResetMenu();
 
         //关闭所有根Canvas 编辑器运行时也关闭 防止没打开login窗口玩家点怪
         garterexFixResolutionCanvas.Instance.gameObject.SetActive(false);
@@ -53,7 +53,8 @@ public class garterexBoot : MonoBehaviour
         if( Config.Login )
         {
             garterexLogin.Instance.gameObject.SetActive( true );
-            garterexLogin.Instance.Process( BootText );
+            garterexLogin.Instance.StartLogin( BootText );
+            while( !garterexLogin.Instance.Finished ) yield return null;
             garterexLogin.Instance.gameObject.SetActive( false );
         }
 
@@ -68,7 +69,7 @@ public class garterexBoot : MonoBehaviour
             SkipMenu = true;
         }
 
-        garterexAssetBundleManager.Instance.InitBootAssets();
+        garterexAssetBundleManager.Instance.LoadAll();
 
         while( !garterexAssetBundleManager.Instance.Inited )
         {
@@ -79,8 +80,8 @@ public class garterexBoot : MonoBehaviour
         }
 
         {
-            garterexAssetBundleManager.Instance.LoadBootGameObject(-1, instance.transform);
-            garterexAssetBundleManager.Instance.LoadBootGameObject(0, instance.transform);
+            garterexAssetBundleManager.Instance.InstantiateByPrefix(-1, instance.transform);
+            garterexAssetBundleManager.Instance.InstantiateByPrefix(0, instance.transform);
         }
 
         SceneManager.sceneLoaded += OnSceneLoaded;
@@ -127,7 +128,7 @@ public class garterexBoot : MonoBehaviour
     {
         if( scene.name == "Game" )
         {
-            garterexAssetBundleManager.Instance.LoadBootGameObject(1, null);
+            garterexAssetBundleManager.Instance.InstantiateByPrefix(1, null);
             BootCamera.gameObject.SetActive(false);
             BootText.gameObject.SetActive(false);
             garterexFixResolutionCanvas.Instance.gameObject.SetActive( true );

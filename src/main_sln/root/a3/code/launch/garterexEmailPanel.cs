@@ -86,7 +86,7 @@ public class garterexEmailPanel : MonoBehaviour
 
     public void Show()
     {
-        garterexInputDeviceManager.SetInputEnabled(false);
+        garterexInputDeviceManager.SetDevicesEnabled(false);
         gameObject.SetActive(true);
         Page0.gameObject.SetActive(true);
         Page1.gameObject.SetActive(false);
@@ -98,7 +98,7 @@ public class garterexEmailPanel : MonoBehaviour
 
     public void Hide()
     {
-        garterexInputDeviceManager.SetInputEnabled(true);
+        garterexInputDeviceManager.SetDevicesEnabled(true);
         gameObject.SetActive(false);
     }
 

@@ -8,12 +8,12 @@ public class garterexBuff_Hitback : garterexBuff {
         public Vector2 Velocity;
 
         #region IPacketSerializable Methods
-        public void ToPacket(BytePacket p) {
-            this.Velocity = p.ReadUnityVector2();
+        public void ReadFrom(BytePacket p) {
+            this.Velocity = p.ReadVector2();
         }
 
-        public void FromPacket(BytePacket p) {
-            p.Write(this.Velocity);
+        public void WriteTo(BytePacket p) {
+            p.WriteVector2(this.Velocity);
         }
         #endregion
     }

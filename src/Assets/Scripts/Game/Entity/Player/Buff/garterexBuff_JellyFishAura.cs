@@ -10,12 +10,12 @@ public class garterexBuff_JellyFishAura : garterexBuff {
         public int LeftKeepTime;
 
         #region IPacketSerializable Methods
-        public void ToPacket(BytePacket p) {
+        public void ReadFrom(BytePacket p) {
             this.LeftKeepTime = p.ReadInt(0, SelfKeepLeftTime);
         }
 
-        public void FromPacket(BytePacket p) {
-            p.Write(this.LeftKeepTime, 0, SelfKeepLeftTime);
+        public void WriteTo(BytePacket p) {
+            p.WriteInt(this.LeftKeepTime, 0, SelfKeepLeftTime);
         }
         #endregion
     }
@@ -35,9 +35,9 @@ public class garterexBuff_JellyFishAura : garterexBuff {
 
     protected override void OnAwakeBuff() {
         this.m_Pawn = (garterexPawn)(this.Owner);
-        this.m_Effect = a3EffectPool.AllocEffectObject("JellyFishAura", this.m_Pawn.transform.position + Vector3.up * 0.5f, Quaternion.identity, this.m_Pawn.transform);
+        this.m_Effect = a3EffectPool.Spawn("JellyFishAura", this.m_Pawn.transform.position + Vector3.up * 0.5f, Quaternion.identity, this.m_Pawn.transform);
         this.m_ParticleCollision = this.m_Effect.GetComponentInChildren<garterexParticleCollision>();
-        garterexAudio.PlayOneShot("Play_ShuiMu_2", this.m_Pawn.gameObject);
+        garterexAudio.Play("Play_ShuiMu_2", this.m_Pawn.gameObject);
     }
 
     protected override void OnGetCustomData(ISnapshotCustomData customData) {
@@ -57,12 +57,12 @@ public class garterexBuff_JellyFishAura : garterexBuff {
         this.m_KeepBuffTimer++;
         if (this.m_KeepBuffTimer == 3) {
             this.m_KeepBuffTimer = 0;
-            foreach (var col in this.m_ParticleCollision.GetCollidersFromTree(256)) {
+            foreach (var col in this.m_ParticleCollision.gqh(256)) {
                 var icg = col.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
                 if (icg == this.Owner) { continue; }
-                garterexBuff_Damage.CreateDataStruct damageData = new garterexBuff_Damage.CreateDataStruct {HurtValue = HurtPerSec};
-                icg.CommitBuff(BuffType.Damage, ForwardDeltaTime, damageData);
-                icg.CommitBuff(BuffType.PoisonGreen, ForwardDeltaTime, null);
+                garterexBuff_Damage.CreateDataStruct damageData = new garterexBuff_Damage.CreateDataStruct {Damage = HurtPerSec};
+                icg.ApplyBuff(BuffType.Damage, ForwardDeltaTime, damageData);
+                icg.ApplyBuff(BuffType.PoisonGreen, ForwardDeltaTime, null);
             }
         }
         SetUiData(this.LeftFrame);
@@ -73,13 +73,13 @@ public class garterexBuff_JellyFishAura : garterexBuff {
     private void SetUiData(int leftFrame) {
         int sec = leftFrame / 120 + 1;
         float percent = 1f * leftFrame % 120f / 120f;
-        this.m_Pawn.NumericalComp.SetBuffInfo(true, sec, percent);
+        this.m_Pawn.NumericalComp.RefreshUltEffectTierAndMargin(true, sec, percent);
     }
 
     protected override void OnDestroyBuff() {
-        this.m_Effect.Close(0);
-        this.m_Pawn.NumericalComp.SetBuffInfo(false, 0, 0);
-        garterexAudio.StopOneShotLoop("Play_ShuiMu_2", this.m_Pawn.gameObject, true);
+        this.m_Effect.Stop(0);
+        this.m_Pawn.NumericalComp.RefreshUltEffectTierAndMargin(false, 0, 0);
+        garterexAudio.Stop("Play_ShuiMu_2", this.m_Pawn.gameObject, true);
     }
     #endregion
 }

@@ -26,14 +26,14 @@ public class garterexBuff_JellyFishJet : garterexBuff {
         float v = Vector2.Dot(this.m_Pawn.WeaponMovementProperty.LastVelocity, (Vector2)(-dir));
         this.m_VelocityMagnitude = v;
 
-        this.m_Effect = a3EffectPool.AllocEffectObject("JellyFishJet", this.m_Pawn.Weapon.HeadSocket.position, Quaternion.LookRotation(dir), this.m_Pawn.Weapon.transform);
+        this.m_Effect = a3EffectPool.Spawn("JellyFishJet", this.m_Pawn.Weapon.HeadSocket.position, Quaternion.LookRotation(dir), this.m_Pawn.Weapon.transform);
         this.m_ParticleCollision = this.m_Effect.GetComponentInChildren<garterexParticleCollision>();
         this.m_Pawn.NumericalComp.PauseMpRecovery = true;
 
-        garterexAudio.PlayOneShot("Play_ShuiMu_1", this.m_Pawn.gameObject);
-        garterexAudio.PlayOneShot("Play_ShuiMu_1_loop", this.m_Pawn.gameObject);
+        garterexAudio.Play("Play_ShuiMu_1", this.m_Pawn.gameObject);
+        garterexAudio.Play("Play_ShuiMu_1_loop", this.m_Pawn.gameObject);
         // 武器变色
-        this.m_Pawn.Weapon.WeaponInkRenderer.ChangeColor(m_JetColor);
+        this.m_Pawn.Weapon.WeaponInkRenderer.SetExtraMultiplier(m_JetColor);
     }
 
     protected override void OnGetCustomData(ISnapshotCustomData customData) {
@@ -50,7 +50,7 @@ public class garterexBuff_JellyFishJet : garterexBuff {
         this.m_VelocityMagnitude = Mathf.Clamp(this.m_VelocityMagnitude, -this.MaxSpeed, this.MaxSpeed);
 
         this.m_Pawn.Weapon.Rigidbody.velocity = -(Vector2)(this.m_Pawn.Weapon.transform.right) * this.m_VelocityMagnitude;
-        this.m_Pawn.KeepNearOwner(-SelfKeepLeftTime);
+        this.m_Pawn.AddMp(-SelfKeepLeftTime);
 
         // 蓝没了就结束了
         if (this.m_Pawn.CurrentMp <= 0) { return true; }
@@ -60,12 +60,12 @@ public class garterexBuff_JellyFishJet : garterexBuff {
         this.m_KeepBuffTimer++;
         if (this.m_KeepBuffTimer == 3) {
             this.m_KeepBuffTimer = 0;
-            foreach (var col in this.m_ParticleCollision.GetCollidersFromTree(256)) {
+            foreach (var col in this.m_ParticleCollision.gqh(256)) {
                 var icg = col.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
                 if (icg == this.Owner) { continue; }
-                garterexBuff_Damage.CreateDataStruct damageData = new garterexBuff_Damage.CreateDataStruct { HurtValue = HurtPerSec };
-                icg.CommitBuff(BuffType.Damage, ForwardDeltaTime, damageData);
-                icg.CommitBuff(BuffType.PoisonGreen, ForwardDeltaTime, null);
+                garterexBuff_Damage.CreateDataStruct damageData = new garterexBuff_Damage.CreateDataStruct { Damage = HurtPerSec };
+                icg.ApplyBuff(BuffType.Damage, ForwardDeltaTime, damageData);
+                icg.ApplyBuff(BuffType.PoisonGreen, ForwardDeltaTime, null);
             }
         }
 
@@ -76,10 +76,10 @@ public class garterexBuff_JellyFishJet : garterexBuff {
         this.m_Pawn.Weapon.Rigidbody.velocity *= 0.5f;
         this.m_Pawn.Rigidbody.velocity *= 0.5f;
         this.m_Pawn.NumericalComp.PauseMpRecovery = false;
-        this.m_Effect.Close(0);
-        garterexAudio.StopOneShotLoop("Play_ShuiMu_1_loop", this.m_Pawn.gameObject, false);
+        this.m_Effect.Stop(0);
+        garterexAudio.Stop("Play_ShuiMu_1_loop", this.m_Pawn.gameObject, false);
 
-        this.m_Pawn.Weapon.WeaponInkRenderer.ChangeColor(Vector4.one);
+        this.m_Pawn.Weapon.WeaponInkRenderer.SetExtraMultiplier(Vector4.one);
     }
     #endregion
 }

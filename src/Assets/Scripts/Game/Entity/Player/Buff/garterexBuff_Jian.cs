@@ -121,7 +121,7 @@ public class garterexBuff_Jian : garterexBuff {
         // childBig
         Transform child = this.m_SurroundChildren[emptyIdx];
         // 发射方向与child对应
-        garterexProp_Jian.CreateDataStruct invend = new garterexProp_Jian.CreateDataStruct { Index = emptyIdx };
+        garterexProp_Jian.CreateDataStruct invend = new garterexProp_Jian.CreateDataStruct { boo = emptyIdx };
         this.m_Pawn.CreateProp(PropType.SmallJian, this.m_SurroundHelper.position, child.eulerAngles.z, invend);
     }
 
@@ -137,16 +137,16 @@ public class garterexBuff_Jian : garterexBuff {
     public void SwitchRadius() {
         this.m_Big = !this.m_Big;
         if (this.m_Big) {
-            garterexAudio.PlayOneShot("Play_LiLaoYi_Fang", this.m_Pawn.gameObject);
+            garterexAudio.Play("Play_LiLaoYi_Fang", this.m_Pawn.gameObject);
         } else {
-            garterexAudio.PlayOneShot("Play_LiLaoYi_Shou", this.m_Pawn.gameObject);
+            garterexAudio.Play("Play_LiLaoYi_Shou", this.m_Pawn.gameObject);
         }
     }
 
     public void PostBigBall() {
         // 发射方向与child对应
         var childTransform = this.m_SurroundChildren[this.m_SurroundChildren.Length - 1];
-        garterexProp_Jian.CreateDataStruct invend = new garterexProp_Jian.CreateDataStruct { Index = this.m_SurroundChildren.Length - 1 };
+        garterexProp_Jian.CreateDataStruct invend = new garterexProp_Jian.CreateDataStruct { boo = this.m_SurroundChildren.Length - 1 };
         this.m_Pawn.CreateProp(PropType.BigJian, this.m_SurroundHelper.position, childTransform.eulerAngles.z, invend);
         // 不同步 客户端执行
         this.m_Pawn.Presentation.Body.Find("BodyBackJian").gameObject.SetActive(false);

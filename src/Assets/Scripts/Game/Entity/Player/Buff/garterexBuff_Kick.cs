@@ -9,11 +9,11 @@ public class garterexBuff_Kick : garterexBuff {
         public int Target; //被击中目标
 
         #region IPacketSerializable Methods
-        public void ToPacket(BytePacket p) {
+        public void ReadFrom(BytePacket p) {
             this.Target = p.ReadInt();
         }
 
-        public void FromPacket(BytePacket p) {
+        public void WriteTo(BytePacket p) {
             p.Write(this.Target);
         }
         #endregion
@@ -50,9 +50,9 @@ public class garterexBuff_Kick : garterexBuff {
         Vector3 velocity = this.m_Pawn.Rigidbody.velocity;
         velocity.y = YVelocity;
 
-        var otherPawn = p2pNetEntityManager.GetPawnByOwner(!this.m_Pawn.LeftOrRight);
+        var otherPawn = p2pNetEntityManager.GetActivePawnByTeam(!this.m_Pawn.LeftOrRight);
         if (otherPawn) {
-            float dirX = Mathf.Sign((otherPawn.GetPosition() - this.m_Pawn.GetPosition()).x);
+            float dirX = Mathf.Sign((otherPawn.GetCenter() - this.m_Pawn.GetCenter()).x);
             m_FaceLeft = dirX < 0;
         } else {
             m_FaceLeft = this.m_Pawn.Weapon.FaceLeftOrRight;
@@ -66,14 +66,14 @@ public class garterexBuff_Kick : garterexBuff {
         var self = this.m_Pawn.transform;
         var position = (Vector2)self.position;
         var rotation = Quaternion.Euler(0, m_FaceLeft ? 180 : 0, 0);
-        this.m_MagicJiao = a3EffectPool.AllocEffectObject("KickJiao", position, rotation, self);
-        this.m_SmallJiao = a3EffectPool.AllocEffectObject("KickQi", position, rotation, self);
+        this.m_MagicJiao = a3EffectPool.Spawn("KickJiao", position, rotation, self);
+        this.m_SmallJiao = a3EffectPool.Spawn("KickQi", position, rotation, self);
 
         this.m_BackToInitStepTime = TimeScaleTree.GeneralTimeSinceLoad + BackToInitTime;
 
         this.m_TargetPlayerId = -1;
 
-        garterexAudio.PlayOneShot("Play_Jiao_0", this.m_Pawn.gameObject);
+        garterexAudio.Play("Play_Jiao_0", this.m_Pawn.gameObject);
     }
 
     protected override void OnGetCustomData(ISnapshotCustomData customData) {
@@ -108,11 +108,11 @@ public class garterexBuff_Kick : garterexBuff {
             if (otherIcg != null && otherIcg.Team != this.m_Pawn.Team) {
                 // 掐住被击中的人 然后计算伤害
                 Vector2 otherPosition = otherIcg.GetPosition();
-                Vector2 direction = this.m_Pawn.GetPosition() - otherPosition;
-                otherIcg.CommitChange(ChangeType.SmallHurt, MinPlayerHurt, otherPosition + direction * 0.1f, direction);
+                Vector2 direction = this.m_Pawn.GetCenter() - otherPosition;
+                otherIcg.ApplyChange(ChangeType.SmallHurt, MinPlayerHurt, otherPosition + direction * 0.1f, direction);
 
                 var hitback = new garterexBuff_Hitback.CreateDataStruct {Velocity = (this.m_FaceLeft ? Vector2.left : Vector2.right) * Mathf.Abs(this.m_Pawn.Rigidbody.velocity.x)};
-                otherIcg.CommitBuff(BuffType.Hitback, 0.5f, hitback);
+                otherIcg.ApplyBuff(BuffType.Hitback, 0.5f, hitback);
 
                 this.m_Pawn.Rigidbody.velocity = Vector2.zero;
 
@@ -121,16 +121,16 @@ public class garterexBuff_Kick : garterexBuff {
                 garterexPawn other = otherIcg as garterexPawn;
                 if (other != null) {
                     this.m_TargetPlayerId = other.InstanceId;
-                    a3EffectPool.AllocEffectObject("ExplosionJiao", other.GetPosition(), Quaternion.identity, other.Transform);
+                    a3EffectPool.Spawn("ExplosionJiao", other.GetCenter(), Quaternion.identity, other.Transform);
                 }
-                this.m_SmallJiao.Close(0);
+                this.m_SmallJiao.Stop(0);
             }
         }
     }
 
     protected override void OnDestroyBuff() {
-        this.m_MagicJiao.Close(0);
-        this.m_SmallJiao.Close(0);
+        this.m_MagicJiao.Stop(0);
+        this.m_SmallJiao.Stop(0);
     }
 
     public override ISnapshotCustomData GetSyncData() {
@@ -141,9 +141,10 @@ public class garterexBuff_Kick : garterexBuff {
         SyncDataStruct data = (SyncDataStruct)customData;
         if (this.m_TargetPlayerId != data.Target) {
             this.m_TargetPlayerId = data.Target;
-            var pawn = p2pNetEntityManager.GetPawnById(this.m_TargetPlayerId);
-            a3EffectPool.AllocEffectObject("ExplosionJiao", pawn.GetPosition(), Quaternion.identity, pawn.Transform);
-            this.m_SmallJiao.Close(0);
+            if (this.m_TargetPlayerId == -1) { return; }
+            var pawn = p2pNetEntityManager.GetPawnByCanonicalIndex(this.m_TargetPlayerId);
+            a3EffectPool.Spawn("ExplosionJiao", pawn.GetCenter(), Quaternion.identity, pawn.Transform);
+            this.m_SmallJiao.Stop(0);
         }
     }
     #endregion

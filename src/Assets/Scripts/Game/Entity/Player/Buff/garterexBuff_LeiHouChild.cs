@@ -44,9 +44,9 @@ public class garterexBuff_LeiHouChild : garterexBuff {
     }
 
     private void DropPostKaggle() {
-        Vector2 weaponPos = garterexGame.Instance.BattleView.GetTeamPanel(this.Owner.Team).AssistSocket.position;
+        Vector2 weaponPos = garterexGame.Instance.BattleView.GetTeamPack(this.Owner.Team).AssistSocket.position;
         Vector2 euler = (this.m_Pawn.LeftOrRight ? Vector2.right : Vector2.left) * (1f + this.BalanceWeightMagnitude);
-        var pawnInvend = new garterexProp_LeiHouChildPawn.CreateDataStruct { BalanceWeight = euler };
+        var pawnInvend = new garterexProp_LeiHouChildPawn.CreateDataStruct { Velocity = euler };
         this.m_Pawn.CreateProp(PropType.LeiHouChildPawn, weaponPos, 0f, pawnInvend);
         this.m_Pawn.CreateProp(PropType.LeiHouChildWeapon, weaponPos, 0f, null);
     }

@@ -7,12 +7,12 @@ public class garterexBuff_PoLunAdvance : garterexBuff {
         public int LeftKeepTime;
 
         #region IPacketSerializable Methods
-        public void ToPacket(BytePacket p) {
+        public void ReadFrom(BytePacket p) {
             this.LeftKeepTime = p.ReadInt(0, OwnerLeftKeepTimeMax);
         }
 
-        public void FromPacket(BytePacket p) {
-            p.Write(this.LeftKeepTime, 0, OwnerLeftKeepTimeMax);
+        public void WriteTo(BytePacket p) {
+            p.WriteInt(this.LeftKeepTime, 0, OwnerLeftKeepTimeMax);
         }
         #endregion
     }
@@ -36,7 +36,7 @@ public class garterexBuff_PoLunAdvance : garterexBuff {
 
     protected override bool OnForwardOnce() {
         // 如果还在，减少，如果没了，还在
-        if (this.m_Pawn.QueryExistBuff(BuffType.PoLunSpin)) {
+        if (this.m_Pawn.HasBuff(BuffType.PoLunSpin)) {
             this.m_OwnerLeftKeepTime--;
         }
 
@@ -61,13 +61,13 @@ public class garterexBuff_PoLunAdvance : garterexBuff {
     }
 
     protected override void OnDestroyBuff() {
-        this.m_Pawn.NumericalComp.SetBuffInfo(false, 0, 0);
+        this.m_Pawn.NumericalComp.RefreshUltEffectTierAndMargin(false, 0, 0);
     }
 
     private void SetUiData(int leftFrame) {
         int sec = leftFrame / 60 + 1;
         float percent = 1f * leftFrame % 60f / 60f;
-        this.m_Pawn.NumericalComp.SetBuffInfo(true, sec, percent);
+        this.m_Pawn.NumericalComp.RefreshUltEffectTierAndMargin(true, sec, percent);
     }
 
     #endregion

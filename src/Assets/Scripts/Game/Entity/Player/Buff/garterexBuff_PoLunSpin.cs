@@ -7,12 +7,12 @@ public class garterexBuff_PoLunSpin : garterexBuff {
         public float Ratio;
 
         #region IPacketSerializable Methods
-        public void ToPacket(BytePacket p) {
-            this.Ratio = p.ReadFloat(0f, 2f, 0.05f);
+        public void ReadFrom(BytePacket p) {
+            this.Ratio = p.ReadFloat();
         }
 
-        public void FromPacket(BytePacket p) {
-            p.Write(this.Ratio, 0f, 2f, 0.05f);
+        public void WriteTo(BytePacket p) {
+            p.Write(this.Ratio);
         }
         #endregion
     }
@@ -36,7 +36,7 @@ public class garterexBuff_PoLunSpin : garterexBuff {
         this.m_Pawn = (garterexPawn)(this.Owner);
         this.m_Pawn.NumericalComp.PauseMpRecovery = true;
 
-        garterexAudio.PlayOneShot("Play_BNPL_1_loop", this.m_Pawn.gameObject);
+        garterexAudio.Play("Play_BNPL_1_loop", this.m_Pawn.gameObject);
         this.m_PoLun = this.m_Pawn.Weapon.GetComponent<garterexPoLun>();
         this.m_CurPercent = 0;
     }
@@ -53,9 +53,9 @@ public class garterexBuff_PoLunSpin : garterexBuff {
 
         bool needEnd = false;
         if (this.m_FlagAdd) {
-            this.m_Pawn.KeepNearOwner(-SelfKeepLeftTime);
+            this.m_Pawn.AddMp(-SelfKeepLeftTime);
             this.m_CurPercent += RatioAddPerSecond * Time.fixedDeltaTime;
-            float maxR = this.m_Pawn.QueryExistBuff(BuffType.PoLunAdvance) ? 2 : 1;
+            float maxR = this.m_Pawn.HasBuff(BuffType.PoLunAdvance) ? 2 : 1;
             if (this.m_CurPercent >= maxR) {
                 this.m_CurPercent = maxR;
             }
@@ -88,7 +88,7 @@ public class garterexBuff_PoLunSpin : garterexBuff {
             }
         }
 
-        garterexAudio.SetParameter("BNPLWeaponRotateSpeed", this.m_CurPercent, this.m_Pawn.gameObject);
+        garterexAudio.SetRTPC("BNPLWeaponRotateSpeed", this.m_CurPercent, this.m_Pawn.gameObject);
 
         return false;
     }
@@ -100,7 +100,7 @@ public class garterexBuff_PoLunSpin : garterexBuff {
         }
 
         Vector2 toDir = this.m_Pawn.Weapon.WeaponCollider.bounds.center - igcab.Transform.position;
-        igcab.CommitChange(ChangeType.SmallHurt, baseValue, igcab.GetPosition() + toDir * 0.2f, toDir);
+        igcab.ApplyChange(ChangeType.SmallHurt, baseValue, igcab.GetPosition() + toDir * 0.2f, toDir);
     }
 
     public override ISnapshotCustomData GetSyncData() {
@@ -112,12 +112,12 @@ public class garterexBuff_PoLunSpin : garterexBuff {
         this.m_CurPercent = data.Ratio;
         this.m_PoLun.Ratio02 = this.m_CurPercent;
 
-        garterexAudio.SetParameter("BNPLWeaponRotateSpeed", this.m_CurPercent, this.m_Pawn.gameObject);
+        garterexAudio.SetRTPC("BNPLWeaponRotateSpeed", this.m_CurPercent, this.m_Pawn.gameObject);
     }
 
     protected override void OnDestroyBuff() {
         this.m_Pawn.NumericalComp.PauseMpRecovery = false;
-        garterexAudio.StopOneShotLoop("Play_BNPL_1_loop", this.m_Pawn.gameObject, false);
+        garterexAudio.Stop("Play_BNPL_1_loop", this.m_Pawn.gameObject, false);
 
         this.m_PoLun.Ratio02 = 0;
     }

@@ -6,7 +6,7 @@ public class garterexBuff_PoisonGreen : garterexBuff {
     private a3EffectObject m_PoisonEffect;
 
     protected override void OnAwakeBuff() {
-        this.m_PoisonEffect = a3EffectPool.AllocEffectObject("PoisonGreen", this.Owner.GetPosition(), Quaternion.identity, this.Owner.Transform);
+        this.m_PoisonEffect = a3EffectPool.Spawn("PoisonGreen", this.Owner.GetPosition(), Quaternion.identity, this.Owner.Transform);
     }
 
     protected override void OnGetCustomData(ISnapshotCustomData customData) {
@@ -17,6 +17,6 @@ public class garterexBuff_PoisonGreen : garterexBuff {
     }
 
     protected override void OnDestroyBuff() {
-        this.m_PoisonEffect.Close(0);
+        this.m_PoisonEffect.Stop(0);
     }
 }

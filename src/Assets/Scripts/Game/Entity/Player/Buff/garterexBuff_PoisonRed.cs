@@ -7,7 +7,7 @@ public class garterexBuff_PoisonRed : garterexBuff {
     private garterexPawn m_Pawn;
 
     protected override void OnAwakeBuff() {
-        this.m_PoisonEffect = a3EffectPool.AllocEffectObject("PoisonRed", this.Owner.GetPosition(), Quaternion.identity, this.Owner.Transform);
+        this.m_PoisonEffect = a3EffectPool.Spawn("PoisonRed", this.Owner.GetPosition(), Quaternion.identity, this.Owner.Transform);
         this.m_Pawn = (garterexPawn)(this.Owner);
         this.m_Pawn.NumericalComp.StRecoverStop = true;
     }
@@ -20,7 +20,7 @@ public class garterexBuff_PoisonRed : garterexBuff {
     }
 
     protected override void OnDestroyBuff() {
-        this.m_PoisonEffect.Close(0);
+        this.m_PoisonEffect.Stop(0);
         this.m_Pawn.NumericalComp.StRecoverStop = false;
     }
 }

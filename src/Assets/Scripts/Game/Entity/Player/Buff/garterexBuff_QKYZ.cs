@@ -27,7 +27,7 @@ public class garterexBuff_QKYZ : garterexBuff {
                 this.m_DropCounter = this.FirstDropDtg;
 
                 // 扣除铜钱
-                this.m_Pawn.CommitChange(ChangeType.TongQianChange, -1, Vector2.zero, Vector2.zero);
+                this.m_Pawn.GetChange(ChangeType.TongQianChange, -1, Vector2.zero, Vector2.zero);
 
                 // 生成投掷物
                 this.CreateWeapon();

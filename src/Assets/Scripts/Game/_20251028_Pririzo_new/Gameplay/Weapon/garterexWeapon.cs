@@ -1,5 +1,6 @@
 using System;
 using DG.Tweening;
+using P2p;
 using Sirenix.OdinInspector;
 using SpriteTrail;
 using UnityEngine;
@@ -121,7 +122,7 @@ public class garterexWeapon : MonoBehaviour
                 _timer += TimeScaleTree.GeneralDeltaTime;
                 if (_timer > NextWhooshTimeThreshold && _canPlaySwingSound)
                 {
-                    garterexAudio.PlaySoundAndForget("Play_Whoosh", gameObject);
+                    garterexAudio.Play("Play_Whoosh", gameObject);
                     _timer = 0f;
                     _canPlaySwingSound = false;
                 }
@@ -131,7 +132,7 @@ public class garterexWeapon : MonoBehaviour
                 Mathf.Abs(_rigidbody2D.angularVelocity) <
                 garterexPawnComponent_Physical.WeaponSpeed * 0.2f)
             {
-                garterexAudio.StopEvent("Play_Whoosh", gameObject, false);
+                garterexAudio.Stop("Play_Whoosh", gameObject, false);
                 _timer = 0f;
                 _canPlaySwingSound = true;
             }
@@ -163,13 +164,13 @@ public class garterexWeapon : MonoBehaviour
                                && !DisableBigHurt && !_isHackHandleColliderBug)
         {
             IGetChangeAndBuff otherPawn = otherCollision.rigidbody.GetComponent<IGetChangeAndBuff>();
-            float v = garterexPawn.CalculateRelativeVelocityMagnitude(ConnectPawn.WeaponMovementProperty.LastVelocity, otherPawn.LastVelocity);
+            float v = garterexPawn.GetPerpendicularSpeed(ConnectPawn.WeaponMovementProperty.LastVelocity, otherPawn.LastVelocity);
             if (v > HitVelocityThreshold)
             {
-                int force = garterexPawn.CalculateWeaponBigHurtForce(v, out var vibrationStrength); 
-                otherPawn.Change(ChangeType.WeaponBigHurt, force,
+                int force = garterexPawn.VelocityToDamage(v, out var vibrationStrength); 
+                otherPawn.ApplyChange(ChangeType.WeaponBigHurt, force,
                     hitPoint, hitNormal);
-                ConnectPawn.AddHurtToOtherByWeapon(force / 5);
+                ConnectPawn.AddMp(force / 5);
 
                 PlayerAttackAnimation();
 
@@ -183,13 +184,13 @@ public class garterexWeapon : MonoBehaviour
         {
             WeaponContactCustomData customData = new WeaponContactCustomData() 
             {
-                OtherLayer = otherCollision.otherCollider.gameObject.layer,
-                MyLayer = otherCollision.collider.gameObject.layer,
-                HitPoint = hitPoint,
-                HitNormal = hitNormal
+                pawnId = otherCollision.otherCollider.gameObject.layer,
+                weaponType = otherCollision.collider.gameObject.layer,
+                Position = hitPoint,
+                Velocity = hitNormal
             };
 
-            garterexEventManager.AddPawnEvent(ConnectPawn, PawnEventType.WeaponContact, customData);
+            garterexEventManager.SendPawnEvent(ConnectPawn, PawnEventType.WeaponContact, customData);
         }
     }
 
@@ -213,7 +214,7 @@ public class garterexWeapon : MonoBehaviour
             {
                 return;
             }
-            otherPawn.Change(ChangeType.ContinuousHurt, HitStayAttackPerFrame,
+            otherPawn.ApplyChange(ChangeType.ContinuousHurt, HitStayAttackPerFrame,
                 hitPoint, hitNormal);
         }
     }
@@ -222,7 +223,7 @@ public class garterexWeapon : MonoBehaviour
     { 
         //Show WeaponDrop VFX
         EndOfVFX();
-        _traceEmitter = a3EffectPool.Acquire("WeaponDrop", _weaponCollider.bounds.center,
+        _traceEmitter = a3EffectPool.Spawn("WeaponDrop", _weaponCollider.bounds.center,
             _weaponCollider.transform.rotation, transform);
     }
 
@@ -248,7 +249,7 @@ public class garterexWeapon : MonoBehaviour
     public void SetSkin(bool isP1)
     {
         var color = isP1 ? a3GlobalSetting.Instance.P1Color : a3GlobalSetting.Instance.P2Color;
-        _gripRenderer.GetComponent<a3InkSpriterMkIIIRenderer>().SetColor(color);
+        _gripRenderer.GetComponent<a3InkSpriterMkIIIRenderer>().SetMultiplier(color);
     }
 
     public void AfterMatchStart()
@@ -305,7 +306,7 @@ public class garterexWeapon : MonoBehaviour
         var simpleSkins = GetComponentsInChildren<garterexSimpleSkin>();
         foreach (var skin in simpleSkins)
         {
-            skin.ChangeSkin(ConnectPawn.Presentation.CurrentSkinIndex);
+            skin.Set(ConnectPawn.Presentation.CurrentSkinIndex);
         }
     }
 
@@ -322,7 +323,7 @@ public class garterexWeapon : MonoBehaviour
         _isHackHandleColliderBug = true;
         var colliderPart = _colliderPart.transform;
         colliderPart.localScale = Vector3.zero;
-        TimeScaleDOTween.Scale(TimeScaleTree.ScaleType.General, colliderPart, new Vector3(1f, 1f, 1f), 0.2f).SetUpdate(UpdateType.Fixed).OnComplete(EndHackHandleColliderBug);
+        TimeScaleDOTween.DOScale(TimeScaleTree.ScaleType.General, colliderPart, new Vector3(1f, 1f, 1f), 0.2f).SetUpdate(UpdateType.Fixed).OnComplete(EndHackHandleColliderBug);
     }
 
     private void EndHackHandleColliderBug()
@@ -339,7 +340,7 @@ public class garterexWeapon : MonoBehaviour
                 if (hitSpeed >= 4)
                 {
                     garterexAudio.SetRTPC("WeaponHitSpeed", hitSpeed, gameObject);
-                    garterexAudio.PlaySoundAndForget("Play_Hit_Ground", gameObject);
+                    garterexAudio.Play("Play_Hit_Ground", gameObject);
                 }
             }
             else if (myLayer == (int)SRLayers.WeaponHeadCollider)
@@ -347,7 +348,7 @@ public class garterexWeapon : MonoBehaviour
                 if (hitSpeed >= 2)
                 {
                     garterexAudio.SetRTPC("WeaponHitSpeed", hitSpeed, gameObject);
-                    garterexAudio.PlaySoundAndForget("Play_Hit_Metal", gameObject);
+                    garterexAudio.Play("Play_Hit_Metal", gameObject);
                 }
             }
             else if (myLayer == (int)SRLayers.WeaponGripCollider)
@@ -355,7 +356,7 @@ public class garterexWeapon : MonoBehaviour
                 if (hitSpeed >= 2)
                 {
                     garterexAudio.SetRTPC("WeaponHitSpeed", hitSpeed, gameObject);
-                    garterexAudio.PlaySoundAndForget("Play_Hit_Wood", gameObject);
+                    garterexAudio.Play("Play_Hit_Wood", gameObject);
                 }
             }
         }
@@ -364,7 +365,7 @@ public class garterexWeapon : MonoBehaviour
             if (hitSpeed >= 3.5f)
             {
                 garterexAudio.SetRTPC("WeaponHitSpeed", hitSpeed, gameObject);
-                garterexAudio.PlaySoundAndForget("Play_Hit_Ground", gameObject);
+                garterexAudio.Play("Play_Hit_Ground", gameObject);
             }
         }
     }
@@ -376,18 +377,18 @@ public class garterexWeapon : MonoBehaviour
         {
             if (hitSpeed >= HitVelocityThreshold)
             {
-                a3EffectPool.Acquire("GetGround", hitPoint, Quaternion.LookRotation(hitNormal));
+                a3EffectPool.Spawn("GetGround", hitPoint, Quaternion.LookRotation(hitNormal));
             }
             else if (hitSpeed >= 1.0f)
             {
-                a3EffectPool.Acquire("GetGroundSmall", hitPoint, Quaternion.LookRotation(hitNormal));
+                a3EffectPool.Spawn("GetGroundSmall", hitPoint, Quaternion.LookRotation(hitNormal));
             }
         }
         else if (otherLayer == (int)SRLayers.WeaponGripCollider)
         {
             if (hitSpeed >= 1.0f)
             {
-                a3EffectPool.Acquire("GetGroundSmall", hitPoint, Quaternion.LookRotation(hitNormal));
+                a3EffectPool.Spawn("GetGroundSmall", hitPoint, Quaternion.LookRotation(hitNormal));
             }
         }
     }

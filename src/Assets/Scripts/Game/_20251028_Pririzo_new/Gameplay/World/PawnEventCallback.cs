@@ -1,63 +1,65 @@
+using P2p;
+
 public static class PawnEventCallback
 {
     public static void BounceCallBack(int pawnID, ISnapshotCustomData customData)
     {
         PositionDirectionCustomData data = (PositionDirectionCustomData)customData;
-        p2pNetEntityManager.GetPawn(pawnID).SilentPhysicToOtherBy(data.HitPoint, data.HitNormal);
+        p2pNetEntityManager.GetPawnByCanonicalIndex(pawnID).PlayGroundHit(data.Position, data.Velocity);
     }
 
     public static void WeaponContactCallBack(int pawnID, ISnapshotCustomData customData)
     {
         WeaponContactCustomData data = (WeaponContactCustomData)customData;
-        p2pNetEntityManager.GetPawn(pawnID).Weapon.PlayWeaponHitAudioAndVFX(data.OtherLayer, data
-                .MyLayer,
-            data.HitPoint, data.HitNormal);
+        p2pNetEntityManager.GetPawnByCanonicalIndex(pawnID).Weapon.PlayWeaponHitAudioAndVFX(data.pawnId, data
+                .weaponType,
+            data.Position, data.Velocity);
     }
 
     public static void SA(int pawnID)
     {
-        p2pNetEntityManager.GetPawn(pawnID).StingAttack();
+        p2pNetEntityManager.GetPawnByCanonicalIndex(pawnID).ActivateSkill0();
     }
 
     public static void ActionUltMoment(int pawnID)
     {
-        p2pNetEntityManager.GetPawn(pawnID).ExcuteActionUltMoment();
+        p2pNetEntityManager.GetPawnByCanonicalIndex(pawnID).ActivateSkill1();
     }
 
     public static void SmallHurt(int pawnID, ISnapshotCustomData customData)
     {
         ValueChangeDirected data = (ValueChangeDirected)customData;
-        p2pNetEntityManager.GetPawn(pawnID).SmallHurt(data.Value, data.Point, data.Normal);
+        p2pNetEntityManager.GetPawnByCanonicalIndex(pawnID).GetSmallHurt(data.Value, data.Position, data.Velocity);
     }
 
     public static void SilentHurt(int pawnID, ISnapshotCustomData customData)
     {
         ValueChange data = (ValueChange)customData;
-        p2pNetEntityManager.GetPawn(pawnID).SilentHurt(data.Value);
+        p2pNetEntityManager.GetPawnByCanonicalIndex(pawnID).GetSilentHurt(data.Value);
     }
 
     public static void ContinuousHurt(int pawnID, ISnapshotCustomData customData)
     {
         ValueChangeDirected data = (ValueChangeDirected)customData;
-        p2pNetEntityManager.GetPawn(pawnID).ContinuousHurt(data.Value, data.Point, data.Normal);
+        p2pNetEntityManager.GetPawnByCanonicalIndex(pawnID).GetContinuousHurt(data.Value, data.Position, data.Velocity);
     }
 
     public static void Heal(int pawnID, ISnapshotCustomData customData)
     {
         ValueChange data = (ValueChange)customData;
-        p2pNetEntityManager.GetPawn(pawnID).Heal(data.Value);
+        p2pNetEntityManager.GetPawnByCanonicalIndex(pawnID).GetHeal(data.Value);
     }
 
     public static void StReduction(int pawnID, ISnapshotCustomData customData)
     {
         ValueChange data = (ValueChange)customData;
-        p2pNetEntityManager.GetPawn(pawnID).StReduction(data.Value);
+        p2pNetEntityManager.GetPawnByCanonicalIndex(pawnID).ReduceSt(data.Value);
     }
 
     public static void TonqianChange(int pawnID, ISnapshotCustomData customData)
     {
         ValueChange data = (ValueChange)customData;
-        p2pNetEntityManager.GetPawn(pawnID).TonqianChange(data.Value);
+        p2pNetEntityManager.GetPawnByCanonicalIndex(pawnID).ChangeTongQian(data.Value);
     }
 
     /// <summary>
@@ -68,8 +70,8 @@ public static class PawnEventCallback
     public static void BigHurt(int pawnID, ISnapshotCustomData customData)
     {
         ValueChangeDirected data = (ValueChangeDirected)customData;
-        p2pNetEntityManager.GetPawn(pawnID)
-            .BigHurt(data.Value, data.Point, data.Normal, false);
+        p2pNetEntityManager.GetPawnByCanonicalIndex(pawnID)
+            .GetBigHurt(data.Value, data.Position, data.Velocity, false);
     }
 
     /// <summary>
@@ -80,8 +82,8 @@ public static class PawnEventCallback
     public static void BigHurtMoment(int pawnID, ISnapshotCustomData customDatak)
     {
         ValueChangeDirected data = (ValueChangeDirected)customDatak;
-        p2pNetEntityManager.GetPawn(pawnID)
-            .BigHurt(data.Value, data.Point, data.Normal, true);
+        p2pNetEntityManager.GetPawnByCanonicalIndex(pawnID)
+            .GetBigHurt(data.Value, data.Position, data.Velocity, true);
     }
 
     /// <summary>
@@ -92,7 +94,7 @@ public static class PawnEventCallback
     public static void StepDownMoment(int pawnID, ISnapshotCustomData customData)
     {
         ValueChangeDirected data = (ValueChangeDirected)customData;
-        p2pNetEntityManager.GetPawn(pawnID).StepDownMoment(data.Value, data.Point, data.Normal);
+        p2pNetEntityManager.GetPawnByCanonicalIndex(pawnID).GetStepDown(data.Value, data.Position, data.Velocity);
     }
 
     /// <summary>
@@ -101,7 +103,7 @@ public static class PawnEventCallback
     /// <param name="pawnID"></param>
     public static void HitDownMoment(int pawnID)
     {
-        p2pNetEntityManager.GetPawn(pawnID).HitDownMoment();
+        p2pNetEntityManager.GetPawnByCanonicalIndex(pawnID).GetHitDown();
     }
 
     /// <summary>
@@ -110,42 +112,42 @@ public static class PawnEventCallback
     /// <param name="pawnID"></param>
     public static void DieMoment(int pawnID)
     {
-        p2pNetEntityManager.GetPawn(pawnID).DieMoment();
+        p2pNetEntityManager.GetPawnByCanonicalIndex(pawnID).Die();
     }
 
     public static void AddBuff(int pawnID, ISnapshotCustomData customData)
     {
         AddBuffData data = (AddBuffData)customData;
 
-        p2pNetEntityManager.GetPawn(pawnID).AddBuff(data.BuffSnapShot, data.NormalValue, data.Text);
+        p2pNetEntityManager.GetPawnByCanonicalIndex(pawnID).ApplyAddBuff(data.type, data.SourceInstanceID, data.syncData);
     }
 
     public static void RemoveBuff(int pawnID, ISnapshotCustomData customData)
     {
         RemoveBuffData data = (RemoveBuffData)customData;
 
-        p2pNetEntityManager.GetPawn(pawnID).RemoveBuff(data.BuffID);
+        p2pNetEntityManager.GetPawnByCanonicalIndex(pawnID).ApplyRemoveBuff(data.type);
     }
 
     public static void CreateProp(int pawnID, ISnapshotCustomData customData)
     {
         CreatePropData data = (CreatePropData)customData;
 
-        p2pNetEntityManager.GetPawn(pawnID)
-            .CreateProp(data.Key, data.Id, data.MetaPos, data.MetaScale, data.IsLeft);
+        p2pNetEntityManager.GetPawnByCanonicalIndex(pawnID)
+            .ApplyCreateProp(data.type, data.propId, data.pos, data.height, data.syncData);
     }
 
     public static void DestroyProp(int pawnID, ISnapshotCustomData customData)
     {
         DestroyPropData data = (DestroyPropData)customData;
 
-        p2pNetEntityManager.GetPawn(pawnID).DestroyProp(data.Id);
+        p2pNetEntityManager.GetPawnByCanonicalIndex(pawnID).ApplyDestroyProp(data.id);
     }
 
     public static void ChangeProp(int pawnID, ISnapshotCustomData customData)
     {
         ChangePropData data = (ChangePropData)customData;
 
-        p2pNetEntityManager.GetPawn(pawnID).ChangeProp(data.Id, data.ChangeMonoKey);
+        p2pNetEntityManager.GetPawnByCanonicalIndex(pawnID).ApplyPropEvent(data.propId, data.syncData);
     }
 }

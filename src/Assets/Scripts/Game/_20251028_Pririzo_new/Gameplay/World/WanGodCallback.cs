@@ -2,29 +2,29 @@ public static class WanGodCallback
 {
     public static void DayMode()
     {
-        p2pNetEntityManager.GetWanGodManager().ToDay();
+        p2pNetEntityManager.GetWanGod().DayStopEffect();
     }
 
     public static void NightMode()
     {
-        p2pNetEntityManager.GetWanGodManager().FadeIn();
+        p2pNetEntityManager.GetWanGod().NightToDay();
     }
 
     public static void PubgDown()
     {
-        p2pNetEntityManager.GetWanGodManager().PubgDown();
+        p2pNetEntityManager.GetWanGod().PubgDown();
     }
 
     public static void Attack(int pawnID)
     {
-        garterexWanGod wanGod = p2pNetEntityManager.GetWanGodManager();
-        garterexPawn pawn = p2pNetEntityManager.GetPawn(pawnID);
+        garterexWanGod wanGod = p2pNetEntityManager.GetWanGod();
+        garterexPawn pawn = p2pNetEntityManager.GetPawnByCanonicalIndex(pawnID);
 
-        wanGod.CameraAttackedByPawn(pawn);
+        wanGod.AttackLight(pawn);
     }
 
     public static void Twilight()
     {
-        p2pNetEntityManager.GetWanGodManager().FadeInDay();
+        p2pNetEntityManager.GetWanGod().NightHideEffect();
     }
 }

@@ -77,7 +77,7 @@ public class garterexPawnIcon : MonoBehaviour
 		this.IconRenderer.material.SetColor("_TintColor", current);
 		Color current2 = this.BorderColor.Current;
 		current2.a *= this.alpha;
-		this.BorderRenderer.hln(current2);
+		this.BorderRenderer.SetMultiplier(current2);
 		if (this.MaskRenderer)
 		{
 			Color current3 = this.MaskColor.Current;
@@ -104,7 +104,7 @@ public class garterexPawnIcon : MonoBehaviour
 		this.BorderColor.Update(this.CurrentState, TimeScaleTree.GeneralDeltaTime, true);
 		this.MaskColor.Update(this.CurrentState, TimeScaleTree.GeneralDeltaTime, true);
 		this.ApplyColors();
-		TimeScaleDOTween.ggo(TimeScaleTree.ScaleType.General, 0f, 1f, duration, new TweenCallback<float>(this.OnFadeInUpdate)).SetDelay(delay);
+		TimeScaleDOTween.VirtualFloat(TimeScaleTree.ScaleType.General, 0f, 1f, duration, new TweenCallback<float>(this.OnFadeInUpdate)).SetDelay(delay);
 	}
 
 	private void OnFadeInUpdate(float value)
@@ -114,7 +114,7 @@ public class garterexPawnIcon : MonoBehaviour
 
 	public void FadeOut(float delay, float duration)
 	{
-		TimeScaleDOTween.ggo(TimeScaleTree.ScaleType.General, 1f, 0f, duration, new TweenCallback<float>(this.OnFadeOutUpdate)).SetDelay(delay);
+		TimeScaleDOTween.VirtualFloat(TimeScaleTree.ScaleType.General, 1f, 0f, duration, new TweenCallback<float>(this.OnFadeOutUpdate)).SetDelay(delay);
 	}
 
 	private void OnFadeOutUpdate(float value)
@@ -127,15 +127,15 @@ public class garterexPawnIcon : MonoBehaviour
 		Transform transform = base.transform;
 		Vector3 localScale = transform.localScale;
 		transform.localScale = localScale * 1.25f;
-		Sequence sequence = TimeScaleDOTween.ggn(TimeScaleTree.ScaleType.General);
+		Sequence sequence = TimeScaleDOTween.CreateSequence(TimeScaleTree.ScaleType.General);
 		sequence.SetDelay(delay);
-		sequence.Append(TimeScaleDOTween.ggt(TimeScaleTree.ScaleType.General, base.transform, localScale * 0.85f, 0.5f).SetEase(Ease.InOutQuad));
-		sequence.Append(TimeScaleDOTween.ggt(TimeScaleTree.ScaleType.General, base.transform, localScale, 0.3f).SetEase(Ease.Linear));
+		sequence.Append(TimeScaleDOTween.DOScale(TimeScaleTree.ScaleType.General, base.transform, localScale * 0.85f, 0.5f).SetEase(Ease.InOutQuad));
+		sequence.Append(TimeScaleDOTween.DOScale(TimeScaleTree.ScaleType.General, base.transform, localScale, 0.3f).SetEase(Ease.Linear));
 	}
 
 	public void MoveUp(float delay)
 	{
 		float y = base.transform.position.y;
-		TimeScaleDOTween.ggw(TimeScaleTree.ScaleType.General, base.transform, y + 1.2f, 0.4f, false).SetDelay(delay);
+		TimeScaleDOTween.DOMoveY(TimeScaleTree.ScaleType.General, base.transform, y + 1.2f, 0.4f, false).SetDelay(delay);
 	}
 }

@@ -14,14 +14,14 @@ public class garterexBuff_Bow : garterexBuff
     {
         public float Ratio01;
 
-        public void SerializeTo(BytePacket bytePacket)
+        public void ReadFrom(BytePacket bytePacket)
         {
-            Ratio01 = bytePacket.ReadFloatQuantized(0f, 1f, .05f);
+            Ratio01 = bytePacket.ReadFloat();
         }
 
-        public void DeserializeTo(BytePacket bytePacket)
+        public void WriteTo(BytePacket bytePacket)
         {
-            bytePacket.WriteFloatQuantized(Ratio01, 0f, 1f, 0.05f);
+            bytePacket.Write(Ratio01);
         }
     }
 
@@ -34,14 +34,14 @@ public class garterexBuff_Bow : garterexBuff
         _parentPawn = (garterexPawn) Owner;
         _ftgBow = _parentPawn.Weapon.GetComponentInChildren<garterexBow>();
         _ftgBow.Ratio01 = 0f;
-        if (_parentPawn.IndexOf(BuffType.BowAdvance))
+        if (_parentPawn.HasBuff(BuffType.BowAdvance))
         {
-            garterexAudio.PlayOneShot(
+            garterexAudio.Play(
                 "Play_HuangLaoBing_XuLi2", _parentPawn.gameObject);
         }
         else
         {
-            garterexAudio.PlayOneShot(
+            garterexAudio.Play(
                 "Play_HuangLaoBing_XuLi1", _parentPawn.gameObject);
         }
     }
@@ -81,18 +81,18 @@ public class garterexBuff_Bow : garterexBuff
     {
         float angle = Mathf.Lerp(_minAngleDegree, _maxAngleDegree, _ftgBow.Ratio01);
 
-        if (_parentPawn.IndexOf(BuffType.BowAdvance))
+        if (_parentPawn.HasBuff(BuffType.BowAdvance))
         {
-            garterexAudio.PlayOneShot(
+            garterexAudio.Stop(
                 "Play_HuangLaoBing_XuLi2", _parentPawn.gameObject, false);
         }
         else
         {
-            garterexAudio.PlayOneShot(
+            garterexAudio.Stop(
                 "Play_HuangLaoBing_XuLi1", _parentPawn.gameObject, false);
         }
 
-        if (_parentPawn.IndexOf(BuffType.BowAdvance))
+        if (_parentPawn.HasBuff(BuffType.BowAdvance))
         {
             SpawnArrow(-20f, angle, true, _ftgBow.Ratio01);
             SpawnArrow(-10f, angle, true, _ftgBow.Ratio01);
@@ -117,8 +117,8 @@ public class garterexBuff_Bow : garterexBuff
         Vector3 vec3 = down * fastness;
         garterexProp_Arrow.CreateDataStruct data = new garterexProp_Arrow.CreateDataStruct
         {
-            Ratio01 = ratio01,
-            Direction = vec3
+            _Ratio01 = ratio01,
+            _Velocity = vec3
         };
 
         int propId = isDoArrow ? 1 : 0;

@@ -28,7 +28,7 @@ public class garterexBuff_BowAdvance : garterexBuff
 
     public override void Rewind(ISnapshotCustomData syncData)
     {
-        _parentPawn.NumericalComp.SetMpRestoreSystemActive(true, _leftProjectile);
+        _parentPawn.NumericalComp.RefreshUltEffectTierAndMargin(true, _leftProjectile, 0);
     }
 
     protected override bool OnForwardOnce()
@@ -38,19 +38,19 @@ public class garterexBuff_BowAdvance : garterexBuff
             return true;
         }
 
-        _parentPawn.NumericalComp.SetMpRestoreSystemActive(true, _leftProjectile);
+        _parentPawn.NumericalComp.RefreshUltEffectTierAndMargin(true, _leftProjectile, 0);
         return false;
     }
 
     protected override void OnDestroyBuff()
     {
         _ftgBow.Advance(false);
-        _parentPawn.NumericalComp.SetMpRestoreSystemActive(false);
+        _parentPawn.NumericalComp.RefreshUltEffectTierAndMargin(false, 0, 0);
     }
 
     public override void OnPropCreated(garterexProp obj)
     {
-        if (obj.PropTypeId == (int) PropType.BowArrow_Normal)
+        if (obj.PropTypeId == (int) PropType.Arrow)
         {
             _leftProjectile--;
         }

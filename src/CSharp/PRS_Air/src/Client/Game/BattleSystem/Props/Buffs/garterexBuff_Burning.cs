@@ -7,7 +7,7 @@ public class garterexBuff_Burning : garterexBuff
 
     protected override void OnAwakeBuff()
     {
-        _effectObject = a3EffectPool.Get("Burning", Owner.GetCenterPosition(), Quaternion.identity, Owner.Transform);
+        _effectObject = a3EffectPool.Spawn("Burning", Owner.GetPosition(), Quaternion.identity, Owner.Transform);
     }
 
     protected override void OnGetCustomData(ISnapshotCustomData data)
@@ -21,6 +21,6 @@ public class garterexBuff_Burning : garterexBuff
 
     protected override void OnDestroyBuff()
     {
-        _effectObject.StopParticleSystem();
+        _effectObject.Stop();
     }
 }

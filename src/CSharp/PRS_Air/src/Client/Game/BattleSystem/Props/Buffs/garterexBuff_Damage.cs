@@ -7,14 +7,14 @@ public class garterexBuff_Damage : garterexBuff
     {
         public int Damage;
 
-        public void SerializeTo(BytePacket bytePacket)
+        public void ReadFrom(BytePacket bytePacket)
         {
-            Damage = bytePacket.ReadPositiveC1C15();
+            Damage = bytePacket.ReaduInt32int();
         }
 
-        public void DeserializeTo(BytePacket bytePacket)
+        public void WriteTo(BytePacket bytePacket)
         {
-            bytePacket.WritePositiveC1C15(Damage);
+            bytePacket.WriteuInt32int(Damage);
         }
     }
 
@@ -33,7 +33,7 @@ public class garterexBuff_Damage : garterexBuff
     {
         if (_damageData.Damage > 0)
         {
-            Owner.ApplyChangeAction(ChangeType.ContinuousHurt, _damageData.Damage, Owner.GetCenterPosition(),
+            Owner.ApplyChange(ChangeType.ContinuousHurt, _damageData.Damage, Owner.GetPosition(),
                 UnityEngine.Vector2.up);
         }
 

@@ -10,14 +10,14 @@ public class garterexBuff_DiceGacha : garterexBuff
     {
         public int GachaNumber;
 
-        public void SerializeTo(BytePacket bytePacket)
+        public void ReadFrom(BytePacket bytePacket)
         {
-            GachaNumber = bytePacket.ReadIntByBitsQuantized(1, 6);
+            GachaNumber = bytePacket.ReadInt(1, 6);
         }
 
-        public void DeserializeTo(BytePacket bytePacket)
+        public void WriteTo(BytePacket bytePacket)
         {
-            bytePacket.WriteIntByBitsQuantized(GachaNumber, 1, 6);
+            bytePacket.WriteInt(GachaNumber, 1, 6);
         }
     }
 
@@ -66,7 +66,7 @@ public class garterexBuff_DiceGacha : garterexBuff
 
     protected override void OnDestroyBuff()
     {
-        if (_parentPawn.IsBattleAlive && _parentPawn.IndexOf(BuffType.QKYZ))
+        if (_parentPawn.IsBattleAlive && _parentPawn.HasBuff(BuffType.QKYZ))
         {
             _diceHead.CurrentState = garterexDiceHead.State.Crazy;
         }
@@ -80,22 +80,22 @@ public class garterexBuff_DiceGacha : garterexBuff
 
     private IEnumerator DoRest()
     {
-        a3EffectPool.Get("DiceGacha",
+        a3EffectPool.Spawn("DiceGacha",
             _parentPawn.Weapon.WeaponRenderer.bounds.center, Quaternion.identity);
 
         _diceHead.CurrentState = (garterexDiceHead.State)(_createData.GachaNumber - 1);
-        _diceHead.TempEye();
+        _diceHead.DoPerfectScale();
 
-        yield return TimeScaleTree.WaitForSeconds(0.3f);
+        yield return TimeScaleTree.WaitFor(0.3f, TimeScaleTree.ScaleType.General);
 
         for (int i = 0; i < _createData.GachaNumber; i++)
         {
             _spawnProp = true;
-            yield return TimeScaleTree.WaitForSeconds(0.3f);
+            yield return TimeScaleTree.WaitFor(0.3f, TimeScaleTree.ScaleType.General);
         }
 
         {
-            yield return TimeScaleTree.WaitForSeconds(0.05f);
+            yield return TimeScaleTree.WaitFor(0.05f, TimeScaleTree.ScaleType.General);
         }
 
         _cancel = true;
@@ -109,7 +109,7 @@ public class garterexBuff_DiceGacha : garterexBuff
     private void SpawnProp()
     {
         garterexProp_TongQian.CreateDataStruct data = new garterexProp_TongQian.CreateDataStruct();
-        float y = garterexGame.Instance.BattleView.GetBattleController(_parentPawn.Team)
+        float y = garterexGame.Instance.BattleView.GetTeamPack(_parentPawn.Team)
             .AssistSocket.position.y;
 
         int x = _parentPawn.RandomComp.Range(-10, 10);
@@ -124,7 +124,7 @@ public class garterexBuff_DiceGacha : garterexBuff
 
         Vector2 direction = Vector2.up * UpSpeed;
 
-        data.Force = direction;
+        data.LaunchVelocity = direction;
         _parentPawn.CreateProp(PropType.TongQian, vec2, 0f, data);
     }
 }

@@ -17,16 +17,16 @@ public class garterexBuff_FengStab0 : garterexBuff
         _parentPawn = (garterexPawn) Owner;
         _parentPawn.NumericalComp.PauseMpRecovery = true;
 
-        _weaponCharging = a3EffectPool.Get(
+        _weaponCharging = a3EffectPool.Spawn(
             "WeaponCharging",
             _parentPawn.Presentation.BodyRenderer.bounds.center,
             Quaternion.identity,
             _parentPawn.transform);
 
         _parentPawn.Weapon.Animator.SetBool("Charge", true);
-        _parentPawn.Presentation.FacePresentation.TempSet(
+        _parentPawn.Presentation.FacePresentation.UpdateShipLayer0(
             a3FacePresentation.PawnFaceTypeLayer0.Angry, -1f);
-        garterexAudio.PlayOneShot("Play_FengZhaoLaoDing_0", _parentPawn.gameObject);
+        garterexAudio.Play("Play_FengZhaoLaoDing_0", _parentPawn.gameObject);
     }
 
     protected override void OnGetCustomData(ISnapshotCustomData data)
@@ -37,7 +37,7 @@ public class garterexBuff_FengStab0 : garterexBuff
     {
         if (PastFrame == _maxFrame)
         {
-            a3EffectPool.Get(
+            a3EffectPool.Spawn(
                 "WeaponChargeOver",
                 _parentPawn.Presentation.BodyRenderer.bounds.center,
                 Quaternion.identity,
@@ -62,7 +62,7 @@ public class garterexBuff_FengStab0 : garterexBuff
     {
         if (PastFrame == _maxFrame)
         {
-            a3EffectPool.Get(
+            a3EffectPool.Spawn(
                 "WeaponChargeOver",
                 _parentPawn.Presentation.BodyRenderer.bounds.center,
                 Quaternion.identity,
@@ -73,16 +73,16 @@ public class garterexBuff_FengStab0 : garterexBuff
     protected override void OnDestroyBuff()
     {
         _parentPawn.NumericalComp.PauseMpRecovery = false;
-        _weaponCharging.StopParticleSystem();
+        _weaponCharging.Stop();
         _parentPawn.Weapon.Animator.SetBool("Charge", false);
         if (_parentPawn.IsBattleAlive)
         {
             float min = 0.5f;
             float f = Utility.Lerp(PastFrame, 0, _maxFrame, 0, min);
             Debug.Log(_parentPawn.IsBattleAlive);
-            Owner.ApplyNewBuff(BuffType.FengStab1, f);
+            Owner.ApplyBuff(BuffType.FengStab1, f);
         }
 
-        garterexAudio.PlayOneShot("Play_FengZhaoLaoDing_0", _parentPawn.gameObject, false);
+        garterexAudio.Stop("Play_FengZhaoLaoDing_0", _parentPawn.gameObject, false);
     }
 }

@@ -1,0 +1,43 @@
+/// <summary>
+/// Index into StaticBuffData.types: same names, same order.
+/// </summary>
+public enum BuffType
+{
+    BornEffect,
+    Bow,
+    BowAdvance,
+    BoyHelp,
+    Burning,
+    Damage,
+    DiceGacha,
+    FengStab0,
+    FengStab1,
+    FengStabAdvance,
+    FixSpeed,
+    FliesAdvance,
+    GhostBack,
+    GhostCounter,
+    GhostPawn,
+    GhostPawnAdvance,
+    GuanDaoAdvance,
+    GuanDaoJet,
+    Half,
+    Hitback,
+    IgnoreInput,
+    IgnoreWeaponBigHurt,
+    JellyFishAura,
+    JellyFishJet,
+    Jian,
+    Kick,
+    LeiHouChild,
+    PoisonGreen,
+    PoisonRed,
+    PoLunAdvance,
+    PoLunSpin,
+    QKYZ,
+    Rising,
+    Shock,
+    Stab0,
+    Stab1,
+    Swim
+}

@@ -1,0 +1,15 @@
+public enum ChangeType
+{
+    SmallHurt,
+    MediumHurt,
+    BigHurt,
+    GeneralBigHurt,
+    WeaponBigHurt,
+    RealBigHurt,
+    SilentHurt,
+    ContinuousHurt,
+    StepDown,
+    Heal,
+    StReduction,
+    TongQianChange
+}
