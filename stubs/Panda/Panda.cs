@@ -30,10 +30,11 @@ namespace Panda
         public enum UpdateOrder { Update, LateUpdate, FixedUpdate, Manual }
         public UpdateOrder tickOn = UpdateOrder.Update;
         public bool autoReset = true;
-        // The BT scripts last compiled.
-        public string[] scripts = new string[0];
+        // The BT scripts the component runs (set in its prefab), and the sources last compiled.
+        public UnityEngine.TextAsset[] scripts = new UnityEngine.TextAsset[0];
+        string[] sources = new string[0];
 
-        public void Compile(string[] sources) { scripts = sources == null ? new string[0] : (string[])sources.Clone(); }
+        public void Compile(string[] sources) { this.sources = sources == null ? new string[0] : (string[])sources.Clone(); }
         public void Compile(string source) { Compile(new[] { source }); }
         public void Tick() { }
         public void Reset() { }

@@ -232,7 +232,7 @@ namespace UnityEngine
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return SerializableType(t.GetGenericArguments()[0]);
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
             if (t.Assembly == typeof(Object).Assembly && t.IsValueType) return true;
-            return (t.IsValueType || t.IsClass) && !t.IsAbstract && !t.IsGenericType && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t);
+            return (t.IsValueType || t.IsClass) && !t.IsAbstract && !t.IsGenericType && (t.Attributes & TypeAttributes.Serializable) != 0 && !typeof(Delegate).IsAssignableFrom(t);
         }
 
         internal static void CopyFields(object src, object dst, Dictionary<object, object> map)
