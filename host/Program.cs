@@ -83,17 +83,27 @@ public static class Program
                 if (view != null && view.gameObject.activeInHierarchy) sb.AppendLine(Tree(view.transform, ""));
         if (garterexHUDManager.Instance != null && garterexHUDManager.Instance.gameObject.activeInHierarchy)
             sb.AppendLine(Tree(garterexHUDManager.Instance.transform, ""));
-        // Ink sprites drawn outside the views (menu words, fighters, props), by their root object, most opaque first.
+        // Ink sprites in the main camera's view outside the views (menu words, fighters, props), by root object.
+        var cam = Camera.main;
         var drawn = UnityEngine.Object.FindObjectsOfType<a3InkSpriterMkIIIRenderer>()
-            .Where(r => r.Multiplier.a > 0.01f && (game == null || r.transform.root != game.transform.root))
+            .Where(r => r.Multiplier.a > 0.01f && (game == null || r.transform.root != game.transform.root) && InView(cam, r.transform.position))
             .GroupBy(r => r.transform.root).Select(g => new { g.Key.name, alpha = g.Max(r => r.Multiplier.a) })
             .OrderByDescending(x => x.alpha);
         foreach (var d in drawn) sb.AppendLine(string.Format("sprite {0} ({1:0.00})", d.name, d.alpha));
         return sb.ToString();
     }
 
+    static bool InView(Camera cam, Vector3 position)
+    {
+        if (cam == null) return true;
+        var v = cam.WorldToViewportPoint(position);
+        return v.x >= 0f && v.x <= 1f && v.y >= 0f && v.y <= 1f;
+    }
+
     static string Tree(Transform t, string indent)
     {
+        var bar = t.GetComponent<garterexSpriteBar>();
+        if (bar != null) return indent + t.name + string.Format(" {0:0.00}", bar.Value01);
         var children = t.Cast<Transform>().Where(c => c.gameObject.activeSelf).Select(c => Tree(c, indent + "  "));
         return indent + t.name + string.Concat(children.Select(c => "\n" + c));
     }

@@ -43,6 +43,7 @@ namespace UnityEngine
             {
                 Time.BeginFixed();
                 foreach (var mb in Behaviours()) if (mb.started) Send(mb, "FixedUpdate");
+                if (Physics2D.autoSimulation) Physics2D.Simulate(Time.fixedDeltaTime);
                 Resume(c => c.waitingFixed);
                 Time.EndFixed();
             }

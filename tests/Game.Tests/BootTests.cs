@@ -14,6 +14,25 @@ public static class TestGame
         Program.RegisterScenes();
         Engine.Boot();
     }
+
+    // Presses the keys during the next frame, then lets the game run the given frames.
+    public static void Press(int frames, params KeyCode[] keys)
+    {
+        foreach (var k in keys) Input.Press(k);
+        Engine.RunFrames(1 + frames);
+    }
+
+    // From boot to the battle of a local mode: the carousel opens on VersusFree; Down (S) turns it.
+    public static void StartMode(int downs, params KeyCode[][] selectKeys)
+    {
+        Boot();
+        Engine.RunFrames(400);
+        Press(20, KeyCode.F);
+        for (int i = 0; i < downs; i++) Press(20, KeyCode.S);
+        Press(300, KeyCode.F);
+        foreach (var keys in selectKeys) Press(20, keys);
+        Engine.RunFrames(400);
+    }
 }
 
 public class BootTests

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.ParticleSystem: no particles are simulated; it keeps its settings and a play/stop life on game time.
+// Stand-in for UnityEngine.ParticleSystem: it keeps its settings and a play/stop life on game time; while alive it holds one particle.
 using System;
 
 namespace UnityEngine {
@@ -18,7 +18,6 @@ public class ParticleSystem : Component {
     bool started;             // Play has run at least once since the last full stop
     float age, lastTime;      // simulated seconds since Play; game time of the last catch-up
     float stopAge = float.PositiveInfinity, clearAge = float.NegativeInfinity;
-    Particle[] particles = new Particle[0];
 
     void CatchUp() {
         float now = Time.time;
@@ -43,7 +42,7 @@ public class ParticleSystem : Component {
         stopAge = float.PositiveInfinity; clearAge = float.NegativeInfinity;
     }
     void StopSelf() { if (!started) return; CatchUp(); stopAge = Math.Min(stopAge, age); }
-    void ClearSelf() { if (started) { CatchUp(); clearAge = age; } particles = new Particle[0]; }
+    void ClearSelf() { if (started) { CatchUp(); clearAge = age; } }
 
     public void Play(bool withChildren = true) { foreach (var ps in Family(withChildren)) ps.PlaySelf(); }
     public void Stop(bool withChildren = true) { foreach (var ps in Family(withChildren)) ps.StopSelf(); }
@@ -55,16 +54,13 @@ public class ParticleSystem : Component {
     public bool isPlaying => AliveSelf();
     public bool isStopped => !AliveSelf();
 
-    // The particles are whatever SetParticles last put in (none are made by the stand-in itself).
+    // The plainest particles: one at the system's origin (in its simulation space) with the start size and colour, from
+    // Play until startLifetime after the emission ends (Stop, or duration when not looping), or until Clear.
     public int GetParticles(Particle[] buffer) {
-        int n = Math.Min(buffer.Length, particles.Length);
-        Array.Copy(particles, buffer, n);
-        return n;
-    }
-    public void SetParticles(Particle[] source, int size) {
-        var copy = new Particle[Math.Min(size, source.Length)];
-        Array.Copy(source, copy, copy.Length);
-        particles = copy;
+        if (buffer.Length == 0 || !AliveSelf()) return 0;
+        var at = simulationSpace == ParticleSystemSimulationSpace.World ? transform.position : Vector3.zero;
+        buffer[0] = new Particle { position = at, startSize = startSize.constant, startColor = startColor.color };
+        return 1;
     }
 
     public MainModule main => new MainModule(this);
