@@ -65,7 +65,7 @@ public class garterexBigWordMenu : MonoBehaviour
         }
     }
 
-    Pool pool;
+    Pool pool = new Pool();
     readonly garterexBigWord[] words = new garterexBigWord[5];
     readonly int[] prefabIndex = new int[5];
 

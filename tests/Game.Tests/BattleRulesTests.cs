@@ -1,0 +1,105 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// The rules a local battle rests on, in a VersusFree battle where nobody presses a key.
+public class BattleRulesTests
+{
+    static garterexPawn Left => p2pNetEntityManager.GetPawnByCanonicalIndex(0);
+    static garterexPawn Right => p2pNetEntityManager.GetPawnByCanonicalIndex(2);
+
+    static void Fight()
+    {
+        TestGame.StartMode(0, new[] { KeyCode.F, KeyCode.Home }, new[] { KeyCode.A, KeyCode.LeftArrow }, new[] { KeyCode.F, KeyCode.Home });
+        Assert.True(Right.IsBattleAlive);
+    }
+
+    // What a hit or a skill does inside the world server's step: events are taken only while it runs.
+    static void InStep(Action action)
+    {
+        garterexEventManager.Instance.Lock = false;
+        action();
+        garterexEventManager.Instance.Lock = true;
+        Engine.RunFrames(3);
+        for (int i = 0; i < 60 && garterexMomentDirector.Instance.InMoment; i++) Engine.RunFrames(5);
+    }
+
+    static void Hurt(garterexPawn pawn, ChangeType type, int damage)
+    {
+        InStep(() => pawn.GetChange(type, damage, pawn.GetCenter(), Vector2.right));
+    }
+
+    [Fact]
+    public void DamageFollowsSpeedAndComboProtectionSoftensRepeatedBigHits()
+    {
+        float ratio;
+        Assert.Equal(1000, garterexPawn.VelocityToDamage(5f, out ratio));
+        Assert.Equal(1187, garterexPawn.VelocityToDamage(20f, out ratio));
+        Assert.Equal(2500, garterexPawn.VelocityToDamage(40f, out ratio));
+
+        Fight();
+        int hp = Right.CurrentHp;
+        Hurt(Right, ChangeType.BigHurt, 1000);
+        int first = hp - Right.CurrentHp;
+        hp = Right.CurrentHp;
+        Hurt(Right, ChangeType.BigHurt, 1000);
+        int second = hp - Right.CurrentHp;
+        Assert.Equal(1000, first);
+        Assert.InRange(second, 500, 999);
+        Assert.Equal(0, Engine.ExceptionCount);
+    }
+
+    [Fact]
+    public void BuffsReplaceTheirLikeAndExpireAndPropsComeAndGo()
+    {
+        Fight();
+        InStep(() => Right.AddBuff(BuffType.IgnoreWeaponBigHurt, 0.5f));
+        InStep(() => Right.AddBuff(BuffType.IgnoreWeaponBigHurt, 1f));
+        Assert.True(Right.HasBuff(BuffType.IgnoreWeaponBigHurt));
+        Assert.Single(Right.BuffComp.BuffDic);
+        int hp = Right.CurrentHp;
+        Hurt(Right, ChangeType.WeaponBigHurt, 1000);
+        Assert.Equal(hp, Right.CurrentHp);
+        Engine.RunFrames(70);
+        Assert.False(Right.HasBuff(BuffType.IgnoreWeaponBigHurt));
+
+        InStep(() => Left.CreateProp(PropType.HalfWhite, Left.GetCenter(), 0f, new garterexProp_Half.CreateDataStruct { bni = Vector2.right }));
+        Engine.RunFrames(60);
+        Assert.Single(Left.PropComp.PropDic);
+        Engine.RunFrames(360);
+        Assert.Empty(Left.PropComp.PropDic);
+        Assert.Equal(0, Engine.ExceptionCount);
+    }
+
+    [Fact]
+    public void AFighterAtZeroHpDiesAndTheSecondComesIn()
+    {
+        Fight();
+        var second = p2pNetEntityManager.GetPawnByCanonicalIndex(3);
+        Assert.False(second.IsBattleAlive);
+        Hurt(Right, ChangeType.BigHurt, Right.CurrentHp + Right.CurrentShield);
+        Engine.RunFrames(600);
+        Assert.False(Right.IsBattleAlive);
+        Assert.True(second.IsBattleAlive);
+        Assert.Equal(garterexPlayer.State.SecondPawnFight, garterexGame.PlayerRight.CurrentState);
+        Assert.Equal(0, Engine.ExceptionCount);
+    }
+
+    [Fact]
+    public void AtNightTheWanGodStrikesTheFighterOutsideItsCircle()
+    {
+        Fight();
+        var god = p2pNetEntityManager.GetWanGod();
+        Assert.Equal(garterexWanGod.State.Day, god.CurrentState);
+        god.FrameTimer = 120 * 15 - 2;
+        Engine.RunFrames(130);
+        Assert.Equal(garterexWanGod.State.PubgDown, god.CurrentState);
+        int hp = Right.CurrentHp, leftHp = Left.CurrentHp;
+        for (int i = 0; i < 200 && god.CurrentState == garterexWanGod.State.PubgDown; i++) Engine.RunFrames(10);
+        Engine.RunFrames(5);
+        Assert.Equal(garterexWanGod.State.FadeInDay, god.CurrentState);
+        Assert.True(Right.CurrentHp < hp);
+        Assert.Equal(leftHp, Left.CurrentHp);
+        Assert.Equal(0, Engine.ExceptionCount);
+    }
+}

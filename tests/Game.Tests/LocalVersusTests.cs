@@ -1,0 +1,59 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class LocalVersusTests
+{
+    static void AssertBattle(params int[] pawnTypes)
+    {
+        Assert.True(garterexGame.Instance.IsInBattle());
+        Assert.Equal(pawnTypes, new[] { 0, 1, 2, 3 }.Select(i => p2pNetEntityManager.GetPawnByCanonicalIndex(i).Id).ToArray());
+        Assert.True(p2pNetEntityManager.GetPawnByCanonicalIndex(0).IsBattleAlive);
+        Assert.Equal(0, Engine.ExceptionCount);
+    }
+
+    [Fact]
+    public void VersusFreeBothPlayersPickTwoFightersAtOnce()
+    {
+        // The cursors start on the first owned cells right of 5 and 4 (0 and 5); each player picks, moves left (the
+        // row wraps) and picks again.
+        TestGame.StartMode(0, new[] { KeyCode.F, KeyCode.Home }, new[] { KeyCode.A, KeyCode.LeftArrow }, new[] { KeyCode.F, KeyCode.Home });
+        AssertBattle(0, 5, 5, 4);
+    }
+
+    [Fact]
+    public void WatchP1PicksBothSides()
+    {
+        // Left team 0 then 1 (the cursor steps right after a pick), right team from 5: 5, then 0 again (mirrored).
+        TestGame.StartMode(2, new[] { KeyCode.F }, new[] { KeyCode.F }, new[] { KeyCode.F }, new[] { KeyCode.F });
+        AssertBattle(0, 1, 5, 0);
+    }
+
+    [Fact]
+    public void VersusBanPickBansThenPicksInTurns()
+    {
+        // Each bans where its cursor stands, then they pick in turns; the cursors step past bans and picks.
+        TestGame.StartMode(1, new[] { KeyCode.F }, new[] { KeyCode.Home }, new[] { KeyCode.F }, new[] { KeyCode.Home }, new[] { KeyCode.F }, new[] { KeyCode.Home });
+        AssertBattle(1, 3, 2, 4);
+    }
+
+    [Fact]
+    public void AWatchedBattleEndsWithTheWinBannerAndAReturnToSelect()
+    {
+        // Watch: both sides fight with the behaviour-tree AI until one team is dead.
+        TestGame.StartMode(2, new[] { KeyCode.F }, new[] { KeyCode.F }, new[] { KeyCode.F }, new[] { KeyCode.F });
+        var view = garterexGame.Instance.BattleView;
+        bool banner = false;
+        for (int i = 0; i < 800 && !(banner && garterexGame.Instance.SelectView.gameObject.activeInHierarchy); i++)
+        {
+            Engine.RunFrames(10);
+            banner |= view.gameObject.activeInHierarchy &&
+                      (view.GetPackByIsP1(true).WinResult.gameObject.activeSelf || view.GetPackByIsP1(false).WinResult.gameObject.activeSelf);
+        }
+        Assert.True(banner);
+        Engine.RunFrames(10);
+        Assert.True(garterexGame.Instance.IsInSelect());
+        Assert.Equal(GameModeType.Watch, garterexBoot.CurrentGameModeType);
+        Assert.Equal(0, Engine.ExceptionCount);
+    }
+}
