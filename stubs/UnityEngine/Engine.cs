@@ -298,6 +298,7 @@ namespace UnityEngine
             running = true;
             waitingFixed = waitingEndOfFrame = false;
             waitFor = null;
+            var startedNow = new List<IEnumerator>();
             try
             {
                 while (stack.Count > 0 && !done)
@@ -307,11 +308,15 @@ namespace UnityEngine
                     try { more = top.MoveNext(); }
                     catch (Exception e) { Engine.LogException(e); Stop(); return; }
                     if (done) return;
-                    if (!more) { stack.Pop(); continue; }
+                    if (!more)
+                    {
+                        stack.Pop();
+                        // As in Unity, a nested coroutine that ends as soon as it starts still costs its caller a frame.
+                        if (stack.Count > 0 && startedNow.Contains(top)) { waitFrame = Time.frameCount; return; }
+                        continue;
+                    }
                     var y = top.Current;
-                    if (y is IEnumerator nested) { stack.Push(nested); continue; }
-                    if (y is Coroutine c && c.done) continue;
-                    if (y is AsyncOperation op && op.isDone) continue;
+                    if (y is IEnumerator nested) { stack.Push(nested); startedNow.Add(nested); continue; }
                     waitFor = y;
                     waitFrame = Time.frameCount;
                     waitStart = Time.time;
