@@ -67,6 +67,48 @@ public static class garterexPlayerPrefsCenter
         }
     }
 
+    // A new install has no items yet: they are added with their defaults; saved items are loaded.
+    public static void CheckToAddPrefsItem()
+    {
+        LoadLanguage();
+        LoadKeycode();
+        if (!PlayerPrefs.HasKey("Language"))
+        {
+            SaveLanguage();
+        }
+
+        if (!PlayerPrefs.HasKey("LeftConfirm") || !PlayerPrefs.HasKey("LeftCancel") ||
+            !PlayerPrefs.HasKey("RightConfirm") || !PlayerPrefs.HasKey("RightCancel"))
+        {
+            SaveKeycode();
+        }
+    }
+
+    // Items holding a value the game has no language or key for are deleted and added again with their defaults.
+    public static void CheckToDeletePrefsItem()
+    {
+        var deleted = false;
+        if (!System.Enum.IsDefined(typeof(garterexLocalizationCenter.Type), PlayerPrefs.GetInt("Language")))
+        {
+            PlayerPrefs.DeleteKey("Language");
+            deleted = true;
+        }
+
+        foreach (var item in new[] { "LeftConfirm", "LeftCancel", "RightConfirm", "RightCancel" })
+        {
+            if (!System.Enum.IsDefined(typeof(KeyCode), PlayerPrefs.GetInt(item)))
+            {
+                PlayerPrefs.DeleteKey(item);
+                deleted = true;
+            }
+        }
+
+        if (deleted)
+        {
+            CheckToAddPrefsItem();
+        }
+    }
+
     public static void LoadLanguage()
     {
         var language = GetAppropriateLanguage();

@@ -72,8 +72,9 @@ public class garterexPausePanel : MonoBehaviour
         _rotateMaskColor = RotateMask.color;
     }
 
-    private void FixedUpdate()
+    private void Update() // once a frame, after the game's FixedUpdate has read the frame's buttons
     {
+        if (shownFrame == Time.frameCount) return; // the Command that opened the panel
         if (garterexInputDeviceManager.Device0.OnUp || garterexInputDeviceManager.Device1.OnUp)
         {
             garterexAudio.PlayOnCamera("Play_Pause_Confirm");
@@ -243,6 +244,7 @@ public class garterexPausePanel : MonoBehaviour
     public void ShowPanel(Action continueCallback)
     {
         OnShowAction = continueCallback;
+        shownFrame = Time.frameCount;
 
         gameObject.SetActive(true);
 
@@ -282,6 +284,7 @@ public class garterexPausePanel : MonoBehaviour
     }
 
     private bool isInsideOtherPanel;
+    private int shownFrame = -1;
     private IEnumerator KeymapChange(bool isLeftPlayer)
     {
         KeyboardPanel.gameObject.SetActive(false);
