@@ -39,8 +39,8 @@ public class p2pNetEntityManager : MonoBehaviour
 
     public bool GotPlayerStateChangeMessageAck
     {
-        get { return _gotPlayerStateChangeMessageAck; }
-        set { _gotPlayerStateChangeMessageAck = value; }
+        get { return _gotPlayerStateChangeMessageAck > 0; }
+        set { _gotPlayerStateChangeMessageAck = value ? _gotPlayerStateChangeMessageAck + 1 : Math.Max(0, _gotPlayerStateChangeMessageAck - 1); }
     }
 
     public void SendDestory()
@@ -192,7 +192,7 @@ public class p2pNetEntityManager : MonoBehaviour
     
     public void Receive(PlayerStateChangeMessageAck message)
     {
-        _gotPlayerStateChangeMessageAck = true;
+        _gotPlayerStateChangeMessageAck++;
     }
 
     public static bool IsSelectorAllNotNull()
@@ -361,5 +361,5 @@ public class p2pNetEntityManager : MonoBehaviour
 
     private bool _gotBattleSetupMessageAck;
     
-    private bool _gotPlayerStateChangeMessageAck;
+    private int _gotPlayerStateChangeMessageAck; // acks not yet taken: the two players' acks can come in one frame
 }

@@ -117,7 +117,6 @@ public class p2pWorldClientEventHub : MonoBehaviour
         {
             
             _battleWorldMessageQueue.Dequeue();
-            lastPopWorldMessage = _battleWorldMessageQueue.Dequeue();
             messageHistory += "doubleOut\n";
         }
 

@@ -49,8 +49,8 @@ public class garterexGame : MonoBehaviour
     {
         garterexInputDeviceManager.SetDevicesEnabled(true);
 
-        garterexPlayerPrefsCenter.LoadLanguage();
-        garterexPlayerPrefsCenter.LoadKeycode();
+        garterexPlayerPrefsCenter.CheckToAddPrefsItem();
+        garterexPlayerPrefsCenter.CheckToDeletePrefsItem();
 
         m_vSplash.gameObject.SetActive(false);
         m_vMenu.gameObject.SetActive(false);
@@ -207,9 +207,9 @@ public class garterexGame : MonoBehaviour
     public static int GetCurrentFrame()
     {
         if (IsOnLineServer())
-            return p2pWorldServer.Instance.ServerFrame;
+            return p2pWorldServer.Instance ? p2pWorldServer.Instance.ServerFrame : -1;
         else if (IsOnLineClient())
-            return p2pWorldClient.Instance.LocalFrame;
+            return p2pWorldClient.Instance ? p2pWorldClient.Instance.LocalFrame : -1;
         else
         {
             if (p2pWorldServer.Instance)
