@@ -40,6 +40,9 @@ public static class Program
     {
         Engine.FrameRate = 60;
         Time.fixedDeltaTime = 1f / 60f; // the project's fixed timestep: the game simulates at 60 Hz
+        // The project's 2D layer collision matrix: the hud bars (spikes) meet fighters' bodies, not weapons.
+        Physics2D.IgnoreLayerCollision(SRLayers.Hud, SRLayers.WeaponGripCollider);
+        Physics2D.IgnoreLayerCollision(SRLayers.Hud, SRLayers.WeaponHeadCollider);
         Engine.RegisterScene(0, "Boot", BuildBootScene);
         Engine.RegisterScene(1, "Game", null);
     }
@@ -56,6 +59,7 @@ public static class Program
         Child(boot, "Login").AddComponent<garterexLogin>();
         var b = boot.AddComponent<garterexBoot>();
         b.config = ScriptableObject.CreateInstance<garterexBootConfig>();
+        b.config.Login = Environment.GetEnvironmentVariable("WANBA_LOGIN") == "1"; // the boot config asset's Login (default off)
         b.BootText = Child(boot, "BootText").AddComponent<TextMesh>();
         b.BootCamera = Child(boot, "BootCamera").AddComponent<Camera>();
         boot.AddComponent<garterexAssetBundleManager>();
@@ -90,6 +94,9 @@ public static class Program
             .GroupBy(r => r.transform.root).Select(g => new { g.Key.name, alpha = g.Max(r => r.Multiplier.a) })
             .OrderByDescending(x => x.alpha);
         foreach (var d in drawn) sb.AppendLine(string.Format("sprite {0} ({1:0.00})", d.name, d.alpha));
+        foreach (var p in UnityEngine.Object.FindObjectsOfType<garterexPawn>().Where(p => p.IsBattleAlive))
+            sb.AppendLine(string.Format("fighter {0} at ({1:0.00}, {2:0.00}) weapon {3:0} hp {4}", p.GetPawnName(), p.transform.position.x,
+                p.transform.position.y, p.Weapon.transform.eulerAngles.z, p.CurrentHp));
         return sb.ToString();
     }
 

@@ -247,7 +247,7 @@ public class garterexGameState_Battle : FSMHelper.BaseFSMState
 
         yield return TimeScaleTree.WaitFor(1.0f, TimeScaleTree.ScaleType.General);
 
-        if (garterexBoot.ExhibitionModeOn && garterexMultiPlatformManager.gpn() == garterexBoot.ExhibitionMatchCount)
+        if (garterexBoot.ExhibitionModeOn && garterexMultiPlatformManager.gpn() >= garterexBoot.ExhibitionMatchCount)
         {
             yield return TimeScaleTree.WaitFor(2.0f, TimeScaleTree.ScaleType.General);
 

@@ -69,9 +69,18 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> went = new HashSet<KeyCode>(), rose = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> taps = new HashSet<KeyCode>(), tapping = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> holds = new HashSet<KeyCode>(), releases = new HashSet<KeyCode>();
+        static readonly System.Text.StringBuilder typed = new System.Text.StringBuilder();
 
         // Host side (not Unity's): Press = down next frame, up the frame after; Hold / Release = down / up from next frame.
-        public static void Press(KeyCode key) { lock (gate) { taps.Add(key); releases.Remove(key); } }
+        // A pressed key that stands for a character (KeyCode 32-126 are ASCII; Backspace '\b') is also typed, in order.
+        public static void Press(KeyCode key)
+        {
+            lock (gate)
+            {
+                taps.Add(key); releases.Remove(key);
+                if (key == KeyCode.Backspace || (key >= KeyCode.Space && key <= KeyCode.Tilde)) typed.Append((char)key);
+            }
+        }
         public static void Hold(KeyCode key) { lock (gate) { holds.Add(key); releases.Remove(key); } }
         public static void Release(KeyCode key) { lock (gate) { releases.Add(key); holds.Remove(key); taps.Remove(key); } }
         public static void ResetAll()
@@ -79,6 +88,7 @@ namespace UnityEngine
             lock (gate)
             {
                 foreach (var s in new[] { down, last, went, rose, taps, tapping, holds, releases }) s.Clear();
+                typed.Clear(); inputString = "";
                 mousePosition = default;
             }
         }
@@ -105,6 +115,7 @@ namespace UnityEngine
                 taps.Clear(); taps.UnionWith(later);
                 went.Clear(); went.UnionWith(down); went.ExceptWith(last);
                 rose.Clear(); rose.UnionWith(last); rose.ExceptWith(down);
+                inputString = typed.ToString(); typed.Clear();
             }
         }
 
@@ -122,6 +133,9 @@ namespace UnityEngine
 
         // Settable so the host or a test can place the pointer.
         public static Vector3 mousePosition { get; set; }
+
+        // The characters typed this frame (what a selected InputField takes).
+        public static string inputString { get; private set; } = "";
 
         public static bool GetKey(KeyCode key) { lock (gate) return down.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { lock (gate) return went.Contains(key); }

@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 
 namespace EvroVel.Tool
@@ -8,8 +9,7 @@ namespace EvroVel.Tool
         public int Width = 1920;
         public int Height = 1080;
 
-        /// Renders the camera orthographically into a width x height picture for the file fileName (.png).
-        /// The engine stand-in draws nothing, so there are no pixels to read back and write to the file.
+        /// Renders the camera orthographically into a width x height picture and saves it as the PNG file fileName.
         public void SetCameraOrthographic(string fileName, int width, int height)
         {
             var cam = GetComponent<Camera>();
@@ -19,8 +19,17 @@ namespace EvroVel.Tool
             var old = cam.targetTexture;
             cam.targetTexture = rt;
             cam.Render();
+
+            var shot = new Texture2D(width, height, TextureFormat.RGB24, false);
+            var oldActive = RenderTexture.active;
+            RenderTexture.active = rt;
+            shot.ReadPixels(new Rect(0, 0, width, height), 0, 0);
+            RenderTexture.active = oldActive;
             cam.targetTexture = old;
             Destroy(rt);
+
+            File.WriteAllBytes(fileName, shot.EncodeToPNG());
+            Destroy(shot);
         }
     }
 }

@@ -72,7 +72,13 @@ public class Texture : Object {
     public virtual int height { get; set; }
     public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
 }
-public class Texture2D : Texture {}
+public enum TextureFormat { RGB24 = 3 }
+// Nothing is drawn, so a texture's pixels stay blank (black); EncodeToPNG (ImageConversion.cs) writes them out.
+public class Texture2D : Texture {
+    Texture2D() {} // a blank placeholder
+    public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) { this.width = width; this.height = height; }
+    public void ReadPixels(Rect source, int destX, int destY) {} // the active render texture holds no pixels: stays blank
+}
 
 public class RenderTexture : Texture {
     RenderTexture() {} // a blank placeholder
@@ -83,6 +89,7 @@ public class RenderTexture : Texture {
     public int depth { get; set; }
     public RenderTextureFormat format { get; set; }
     public bool useMipMap { get; set; }
+    public static RenderTexture active { get; set; }
     public void Release() {} // there is no video memory to give back
 }
 

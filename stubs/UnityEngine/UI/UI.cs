@@ -42,6 +42,13 @@ public class RawImage : Graphic {
 public class InputField : UIBehaviour {
     public string text { get; set; } = "";
     public void SetTextWithoutNotify(string input) => text = input; // no change listeners exist to skip
+    // While selected in the current event system it takes the characters typed this frame; Backspace deletes one.
+    void LateUpdate() {
+        var es = EventSystem.current;
+        if (es == null || es.currentSelectedGameObject != gameObject) return;
+        foreach (var c in Input.inputString)
+            text = c == '\b' ? (text.Length > 0 ? text.Substring(0, text.Length - 1) : text) : text + c;
+    }
 }
 
 }
