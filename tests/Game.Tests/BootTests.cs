@@ -4,10 +4,12 @@ using Xunit;
 
 public static class TestGame
 {
-    // Starts the game as the host does: a fresh engine, fresh player prefs, scene 0 booted.
+    // Starts the game as the host does: a fresh engine, fresh player prefs, the random numbers from their first draw,
+    // scene 0 booted.
     public static void Boot()
     {
         Engine.Reset();
+        UnityEngine.Random.InitState(0);
         var prefs = Path.Combine(Path.GetTempPath(), "wanba-tests-" + System.Guid.NewGuid().ToString("N"));
         System.Environment.SetEnvironmentVariable("WANBA_PERSISTENT_DATA", prefs);
         PlayerPrefs.Reload();
