@@ -6,28 +6,16 @@ using Xunit;
 // The AI opponent (Panda BT runner, garterexPawnInputer_BtAi and the AI scripts), the Single modes and the Arcade ladder.
 public class AiArcadeTests
 {
-    // Boots with a fixed draw of the game's random numbers, so that a run repeats whatever ran before it.
-    static void Boot()
-    {
-        TestGame.Boot();
-        UnityEngine.Random.InitState(35);
-    }
-
     // From boot to the character select of a local mode: the carousel opens on VersusFree; Up (W) turns it towards
     // Single (1) and Arcade (2). The select keys are pressed one set at a time.
     static void StartMode(int ups, params KeyCode[][] selectKeys)
     {
-        Boot();
+        TestGame.Boot();
         Engine.RunFrames(400);
         TestGame.Press(20, KeyCode.F);
         for (int i = 0; i < ups; i++) TestGame.Press(20, KeyCode.W);
         TestGame.Press(300, KeyCode.F);
         foreach (var keys in selectKeys) TestGame.Press(20, keys);
-    }
-
-    static int[] BattlePawnTypes()
-    {
-        return new[] { 0, 1, 2, 3 }.Select(i => p2pNetEntityManager.GetPawnByCanonicalIndex(i).Id).ToArray();
     }
 
     // Kills the team's fighters one after the other through the game's own change call (the debug panel's way of
@@ -103,7 +91,7 @@ public class AiArcadeTests
     {
         // No menu item leads to SingleRandomRival (the lobby makes Single a SingleChooseRival): the test turns the mode
         // before the select state reads it.
-        Boot();
+        TestGame.Boot();
         Engine.RunFrames(400);
         TestGame.Press(20, KeyCode.F);
         TestGame.Press(20, KeyCode.W);
@@ -116,7 +104,7 @@ public class AiArcadeTests
         RunUntil(() => garterexGame.Instance.IsInBattle(), 1500);
         Engine.RunFrames(200);
 
-        var types = BattlePawnTypes();
+        var types = TestGame.BattlePawnTypes();
         Assert.Equal(new[] { 0, 1 }, types.Take(2));
         Assert.All(types.Skip(2), t => Assert.InRange(t, 0, 5));
         Assert.NotEqual(types[2], types[3]);
@@ -135,7 +123,7 @@ public class AiArcadeTests
         Assert.All(arcade.AllRival, t => Assert.InRange(t, 0, 5));
         Assert.Equal(0, arcade.CurrentRivalIndex);
         Engine.RunFrames(300);
-        Assert.Equal(new[] { 0, 1, arcade.AllRival[0], arcade.AllRival[1] }, BattlePawnTypes());
+        Assert.Equal(new[] { 0, 1, arcade.AllRival[0], arcade.AllRival[1] }, TestGame.BattlePawnTypes());
 
         // A win: the next pair, and P1's fighters come back without a new pick.
         KillTeam(garterexGame.PlayerRight);
@@ -144,7 +132,7 @@ public class AiArcadeTests
         Assert.False(arcade.NeedNewSelect);
         RunUntil(() => garterexGame.Instance.IsInBattle(), 1500);
         Engine.RunFrames(300);
-        Assert.Equal(new[] { 0, 1, arcade.AllRival[2], arcade.AllRival[3] }, BattlePawnTypes());
+        Assert.Equal(new[] { 0, 1, arcade.AllRival[2], arcade.AllRival[3] }, TestGame.BattlePawnTypes());
 
         // A loss: back to the select where P1 picks again (here 1 and 2), against the same pair.
         KillTeam(garterexGame.PlayerLeft);
@@ -157,7 +145,7 @@ public class AiArcadeTests
         TestGame.Press(20, KeyCode.F);
         RunUntil(() => garterexGame.Instance.IsInBattle(), 1500);
         Engine.RunFrames(300);
-        Assert.Equal(new[] { 1, 2, arcade.AllRival[2], arcade.AllRival[3] }, BattlePawnTypes());
+        Assert.Equal(new[] { 1, 2, arcade.AllRival[2], arcade.AllRival[3] }, TestGame.BattlePawnTypes());
 
         // Beating the last pair (the ladder skipped ahead here) plays the ending: the ArcadeEnd rises and the bars
         // fall free; the game stays on it.

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -34,6 +35,12 @@ public static class TestGame
         Press(300, KeyCode.F);
         foreach (var keys in selectKeys) Press(20, keys);
         Engine.RunFrames(400);
+    }
+
+    // The fighters' pack types in canonical order: left first and second, right first and second.
+    public static int[] BattlePawnTypes()
+    {
+        return new[] { 0, 1, 2, 3 }.Select(i => p2pNetEntityManager.GetPawnByCanonicalIndex(i).Id).ToArray();
     }
 }
 

@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -7,7 +6,7 @@ public class LocalVersusTests
     static void AssertBattle(params int[] pawnTypes)
     {
         Assert.True(garterexGame.Instance.IsInBattle());
-        Assert.Equal(pawnTypes, new[] { 0, 1, 2, 3 }.Select(i => p2pNetEntityManager.GetPawnByCanonicalIndex(i).Id).ToArray());
+        Assert.Equal(pawnTypes, TestGame.BattlePawnTypes());
         Assert.True(p2pNetEntityManager.GetPawnByCanonicalIndex(0).IsBattleAlive);
         Assert.Equal(0, Engine.ExceptionCount);
     }
