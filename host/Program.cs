@@ -31,6 +31,7 @@ public static class Program
                 Engine.Step();
             }
         }
+        Engine.Reset(); // Unity destroys every object at quit
         return 0;
     }
 
@@ -111,6 +112,8 @@ public static class Program
     {
         var bar = t.GetComponent<garterexSpriteBar>();
         if (bar != null) return indent + t.name + string.Format(" {0:0.00}", bar.Value01);
+        var ultBar = t.GetComponent<garterexUltBar>();
+        if (ultBar != null) return indent + t.name + string.Format(" {0:0.00}", ultBar.Value01);
         var children = t.Cast<Transform>().Where(c => c.gameObject.activeSelf).Select(c => Tree(c, indent + "  "));
         return indent + t.name + string.Concat(children.Select(c => "\n" + c));
     }

@@ -345,7 +345,18 @@ public class p2pNetEntityManager : MonoBehaviour
         return _instance._wanGod;
     }
 
+    public static p2pNetDebugPanel GetNetDebugPanel()
+    {
+        if (!_netDebugPanel)
+        {
+            _netDebugPanel = p2pNetDebugPanel.Create();
+        }
+        return _netDebugPanel;
+    }
+
     private static p2pNetEntityManager _instance;
+
+    private static p2pNetDebugPanel _netDebugPanel;
     
     private garterexSelector _leftSelector;
     private garterexSelector _rightSelector;

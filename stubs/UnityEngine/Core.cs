@@ -50,8 +50,8 @@ namespace UnityEngine
         {
             get
             {
-                SystemLanguage lang;
-                return Enum.TryParse(Environment.GetEnvironmentVariable("WANBA_SYSTEM_LANGUAGE"), out lang) ? lang : SystemLanguage.English;
+                var name = Environment.GetEnvironmentVariable("WANBA_SYSTEM_LANGUAGE") ?? "";
+                return Enum.IsDefined(typeof(SystemLanguage), name) ? (SystemLanguage)Enum.Parse(typeof(SystemLanguage), name) : SystemLanguage.English;
             }
         }
         public static bool isEditor { get { return false; } }

@@ -42,15 +42,15 @@ namespace UnityEngine
             while (Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-5f)
             {
                 Time.BeginFixed();
-                foreach (var mb in Behaviours()) if (mb.started) Send(mb, "FixedUpdate");
+                SendToLive("FixedUpdate");
                 if (Physics2D.autoSimulation) Physics2D.Simulate(Time.fixedDeltaTime);
                 Resume(c => c.waitingFixed);
                 Time.EndFixed();
             }
             RunStarts();
-            foreach (var mb in Behaviours()) if (mb.started) Send(mb, "Update");
+            SendToLive("Update");
             Resume(c => c.ReadyAfterUpdate());
-            foreach (var mb in Behaviours()) if (mb.started) Send(mb, "LateUpdate");
+            SendToLive("LateUpdate");
             Resume(c => c.waitingEndOfFrame);
             foreach (var pair in timedDestroy.ToArray())
                 if (pair.Value <= Time.time) { timedDestroy.Remove(pair); DestroyAtEndOfFrame(pair.Key); }
@@ -75,6 +75,12 @@ namespace UnityEngine
         {
             return objects.Where(go => go.activeInHierarchy)
                 .SelectMany(go => go.components.OfType<MonoBehaviour>().Where(mb => mb.enabled && !mb.destroyed)).ToArray();
+        }
+
+        // Unity skips a behaviour disabled, destroyed or made inactive earlier in the same pass.
+        static void SendToLive(string message)
+        {
+            foreach (var mb in Behaviours()) if (mb.started && mb.isActiveAndEnabled && !mb.destroyed) Send(mb, message);
         }
 
         static void RunStarts()

@@ -102,4 +102,17 @@ public class BattleRulesTests
         Assert.Equal(leftHp, Left.CurrentHp);
         Assert.Equal(0, Engine.ExceptionCount);
     }
+
+    [Fact]
+    public void DuZisUltBoomHurtsAndPoisonsTheRivalInItsReach()
+    {
+        Fight();
+        Right.Rigidbody.position = Left.Rigidbody.position + new Vector2(0.77f, 0f);
+        Right.NumericalComp.CurrentUlt = Right.NumericalComp.MaxUlt;
+        int hp = Left.CurrentHp;
+        TestGame.Press(200, KeyCode.End); // the ult moment, then the boom
+        Assert.True(Left.CurrentHp < hp);
+        Assert.True(Left.HasBuff(BuffType.PoisonRed));
+        Assert.Equal(0, Engine.ExceptionCount);
+    }
 }

@@ -130,11 +130,11 @@ public class ExhibitionDebugTests
         Assert.Equal(n.MpTiers.Sum(), n.CurrentMp);
         Assert.Equal(n.MaxUlt, n.CurrentUlt);
 
-        var net = p2pNetEntityManager.Instance;
+        // F7: the network debug panel lists the manager's entities, the fighters with their states, then hides again.
         TestGame.Press(2, KeyCode.F7);
-        Assert.False(net.enabled);
+        Assert.Contains("Pawn0: " + pawn.GetPawnName() + " BattleAlive", Program.Screen());
         TestGame.Press(2, KeyCode.F7);
-        Assert.True(net.enabled);
+        Assert.DoesNotContain("Pawn0", Program.Screen());
 
         // F5: the pause panel's return to menu, which for an exhibition is its VersusFree select.
         TestGame.Press(400, KeyCode.F5);

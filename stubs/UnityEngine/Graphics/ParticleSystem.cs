@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.ParticleSystem: it keeps its settings and a play/stop life on game time; while alive it holds one particle.
+// Stand-in for UnityEngine.ParticleSystem: it keeps its settings and a play/stop life on game time; its particles move out along its forward as they age.
 using System;
 
 namespace UnityEngine {
@@ -54,13 +54,24 @@ public class ParticleSystem : Component {
     public bool isPlaying => AliveSelf();
     public bool isStopped => !AliveSelf();
 
-    // The plainest particles: one at the system's origin (in its simulation space) with the start size and colour, from
-    // Play until startLifetime after the emission ends (Stop, or duration when not looping), or until Clear.
+    // Particles leave the emitter at rateOverTime a second (the first at Play, so a system with no rate gives one) until
+    // the emission ends (Stop, or duration when not looping), and each moves out along the system's forward at startSpeed,
+    // in its simulation space, for startLifetime, with the start size and colour; Clear removes those already out.
     public int GetParticles(Particle[] buffer) {
-        if (buffer.Length == 0 || !AliveSelf()) return 0;
-        var at = simulationSpace == ParticleSystemSimulationSpace.World ? transform.position : Vector3.zero;
-        buffer[0] = new Particle { position = at, startSize = startSize.constant, startColor = startColor.color };
-        return 1;
+        if (!AliveSelf()) return 0;
+        float rate = rateOverTime.constant, life = startLifetime.constant, end = Math.Min(age, EmissionEnd);
+        bool world = simulationSpace == ParticleSystemSimulationSpace.World;
+        var origin = world ? transform.position : Vector3.zero;
+        var forward = world ? transform.forward : Vector3.forward;
+        int count = 0;
+        for (int k = rate > 0f ? (int)(Math.Max(0f, Math.Max(age - life, clearAge)) * rate) : 0; count < buffer.Length; k++) {
+            float born = k == 0 ? 0f : rate > 0f ? k / rate : float.PositiveInfinity;
+            if (born > end || born >= EmissionEnd) break;
+            float old = age - born;
+            if (old >= life || born <= clearAge) continue;
+            buffer[count++] = new Particle { position = origin + forward * (startSpeed.constant * old), startSize = startSize.constant, startColor = startColor.color };
+        }
+        return count;
     }
 
     public MainModule main => new MainModule(this);

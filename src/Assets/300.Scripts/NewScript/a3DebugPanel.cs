@@ -56,7 +56,7 @@ public class a3DebugPanel : MonoBehaviour
 
                 if (Input.GetKeyDown(KeyCode.F7))
                 {
-                    p2pNetEntityManager.Instance.enabled = !p2pNetEntityManager.Instance.enabled;
+                    p2pNetEntityManager.GetNetDebugPanel().enabled = !p2pNetEntityManager.GetNetDebugPanel().enabled;
                 }
             }
 
