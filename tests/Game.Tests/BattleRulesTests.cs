@@ -10,7 +10,7 @@ public class BattleRulesTests
 
     static void Fight()
     {
-        TestGame.StartMode(0, new[] { KeyCode.F, KeyCode.Home }, new[] { KeyCode.A, KeyCode.LeftArrow }, new[] { KeyCode.F, KeyCode.Home });
+        TestGame.StartVersusFree();
         Assert.True(Right.IsBattleAlive);
     }
 

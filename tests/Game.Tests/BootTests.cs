@@ -25,14 +25,29 @@ public static class TestGame
         Engine.RunFrames(1 + frames);
     }
 
-    // From boot to the battle of a local mode: the carousel opens on VersusFree; Down (S) turns it.
+    // From boot to the battle of a local mode: the carousel opens on VersusFree; Down (S) turns it towards VersusBanPick
+    // (1) and Watch (2), Up (W) towards Single (-1) and Arcade (-2).
     public static void StartMode(int downs, params KeyCode[][] selectKeys)
     {
         Boot();
         Engine.RunFrames(400);
         Press(20, KeyCode.F);
-        for (int i = 0; i < downs; i++) Press(20, KeyCode.S);
+        for (int i = 0; i < System.Math.Abs(downs); i++) Press(20, downs > 0 ? KeyCode.S : KeyCode.W);
         Press(300, KeyCode.F);
+        Pick(selectKeys);
+    }
+
+    // VersusFree's picks: each player picks, moves left (the row wraps) and picks again.
+    public static readonly KeyCode[][] VersusFreePicks = { new[] { KeyCode.F, KeyCode.Home }, new[] { KeyCode.A, KeyCode.LeftArrow }, new[] { KeyCode.F, KeyCode.Home } };
+
+    public static void StartVersusFree()
+    {
+        StartMode(0, VersusFreePicks);
+    }
+
+    // The select keys, one set at a time, then the battle comes in.
+    public static void Pick(params KeyCode[][] selectKeys)
+    {
         foreach (var keys in selectKeys) Press(20, keys);
         Engine.RunFrames(400);
     }

@@ -28,9 +28,7 @@ public class ExhibitionDebugTests
 
     static void PickAndFight()
     {
-        TestGame.Press(20, KeyCode.F, KeyCode.Home);
-        TestGame.Press(20, KeyCode.A, KeyCode.LeftArrow);
-        TestGame.Press(400, KeyCode.F, KeyCode.Home);
+        TestGame.Pick(TestGame.VersusFreePicks);
         Assert.True(garterexGame.Instance.IsInBattle());
     }
 
@@ -110,7 +108,7 @@ public class ExhibitionDebugTests
     [Fact]
     public void DebugKeysFillHpMpAndUltAndGoBackOnlyInExhibition()
     {
-        TestGame.StartMode(0, new[] { KeyCode.F, KeyCode.Home }, new[] { KeyCode.A, KeyCode.LeftArrow }, new[] { KeyCode.F, KeyCode.Home });
+        TestGame.StartVersusFree();
         var pawn = p2pNetEntityManager.GetPawnByCanonicalIndex(0);
         var n = pawn.NumericalComp;
         n.CurrentHp = 100;

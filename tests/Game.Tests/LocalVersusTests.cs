@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -14,18 +15,13 @@ public class LocalVersusTests
     [Fact]
     public void VersusFreeBothPlayersPickTwoFightersAtOnce()
     {
-        // The cursors start on the first owned cells right of 5 and 4 (0 and 5); each player picks, moves left (the
-        // row wraps) and picks again.
-        TestGame.StartMode(0, new[] { KeyCode.F, KeyCode.Home }, new[] { KeyCode.A, KeyCode.LeftArrow }, new[] { KeyCode.F, KeyCode.Home });
+        // The cursors start on the first owned cells right of 5 and 4 (0 and 5). Each player goes down (the rows wrap)
+        // to a DLC cell (6-11, not owned) and to a coming-soon cell (12 and up): the picks there are refused. Back on
+        // the first row each picks, moves left and picks again.
+        var down = new[] { KeyCode.S, KeyCode.DownArrow };
+        var pick = new[] { KeyCode.F, KeyCode.Home };
+        TestGame.StartMode(0, new[] { down, pick, down, pick, down }.Concat(TestGame.VersusFreePicks).ToArray());
         AssertBattle(0, 5, 5, 4);
-    }
-
-    [Fact]
-    public void WatchP1PicksBothSides()
-    {
-        // Left team 0 then 1 (the cursor steps right after a pick), right team from 5: 5, then 0 again (mirrored).
-        TestGame.StartMode(2, new[] { KeyCode.F }, new[] { KeyCode.F }, new[] { KeyCode.F }, new[] { KeyCode.F });
-        AssertBattle(0, 1, 5, 0);
     }
 
     [Fact]
@@ -39,8 +35,10 @@ public class LocalVersusTests
     [Fact]
     public void AWatchedBattleEndsWithTheWinBannerAndAReturnToSelect()
     {
-        // Watch: both sides fight with the behaviour-tree AI until one team is dead.
+        // Watch: P1 picks both sides, left team 0 then 1 (the cursor steps right after a pick), right team from 5: 5,
+        // then 0 again (mirrored); both sides fight with the behaviour-tree AI until one team is dead.
         TestGame.StartMode(2, new[] { KeyCode.F }, new[] { KeyCode.F }, new[] { KeyCode.F }, new[] { KeyCode.F });
+        AssertBattle(0, 1, 5, 0);
         var view = garterexGame.Instance.BattleView;
         bool banner = false;
         for (int i = 0; i < 800 && !(banner && garterexGame.Instance.SelectView.gameObject.activeInHierarchy); i++)

@@ -224,7 +224,7 @@ public class OnlineTests
     public void TheClientPutsTheFightersWhereTheHostsSnapshotSays()
     {
         // A local battle stands in for the host: its world message is taken as the host's world server takes it.
-        TestGame.StartMode(0, new[] { KeyCode.F, KeyCode.Home }, new[] { KeyCode.A, KeyCode.LeftArrow }, new[] { KeyCode.F, KeyCode.Home });
+        TestGame.StartVersusFree();
         Engine.RunFrames(200);
         var left = p2pNetEntityManager.GetPawnByCanonicalIndex(0);
         var right = p2pNetEntityManager.GetPawnByCanonicalIndex(2);

@@ -18,28 +18,40 @@ public class P2pRoundTripTests
         return (T)back;
     }
 
+    // Each field is written with a value other than its default, in two passes with every bool the other way round.
+    static readonly bool[] Passes = { false, true };
+
+    static void ReadsBackEqual<T>(T message, bool invert) where T : Message
+    {
+        Fill(message, 0, invert);
+        AssertDeepEqual(message, RoundTrip(message), typeof(T).Name);
+    }
+
+    static void ReadsBackEqual(ISnapshotCustomData data, string path)
+    {
+        var packet = new BytePacket();
+        data.WriteTo(packet);
+        var back = (ISnapshotCustomData)Activator.CreateInstance(data.GetType());
+        try { back.ReadFrom(new BytePacket(packet.ToArray())); }
+        catch (InvalidOperationException e) { throw new Exception(path, e); }
+        AssertDeepEqual(data, back, path);
+    }
+
     [Fact]
     public void InputAndHandshakeMessagesReadBackEqual()
     {
-        Assert.Equal(12345, RoundTrip(new HelloMessage { Seed = 12345 }).Seed);
-        Assert.Equal(99, RoundTrip(new HelloBackMessage { Seed = 99 }).Seed);
-        RoundTrip(new SelectSetupMessage());
-        RoundTrip(new SelectSetupMessageAck());
-        RoundTrip(new BattleSetupMessageAck());
-
-        var selector = RoundTrip(new SelectorInputMessage { Index = 40, IsP1 = true, Down = true, Right = true, Cancel = true, Change = true });
-        Assert.Equal(new object[] { 40, true, false, true, false, true, false, true, false, true, false },
-            new object[] { selector.Index, selector.IsP1, selector.Up, selector.Down, selector.Left, selector.Right, selector.Confirm, selector.Cancel, selector.Ban, selector.Change, selector.Hold });
-
-        var pawn = RoundTrip(new PawnInputMessage { Index = 3, PawnID = -1, Joystick = new Vector2(0.25f, -1f), IsHolding = true, IsPressingPrimaryKey = true });
-        Assert.Equal(new object[] { 3, -1, new Vector2(0.25f, -1f), true, false, true, false },
-            new object[] { pawn.Index, pawn.PawnID, pawn.Joystick, pawn.IsHolding, pawn.IsPressingWeaponKey, pawn.IsPressingPrimaryKey, pawn.IsPressingSecondaryKey });
-
-        var state = RoundTrip(new PlayerStateChangeMessage { playerOrOpponent = true, newState = garterexPlayer.State.SecondPawnFight });
-        Assert.True(state.playerOrOpponent);
-        Assert.Equal(garterexPlayer.State.SecondPawnFight, state.newState);
-        var ack = RoundTrip(new PlayerStateChangeMessageAck { playerOrOpponent = false, newState = garterexPlayer.State.BanSelect });
-        Assert.Equal(garterexPlayer.State.BanSelect, ack.newState);
+        foreach (var invert in Passes)
+        {
+            ReadsBackEqual(new HelloMessage(), invert);
+            ReadsBackEqual(new HelloBackMessage(), invert);
+            ReadsBackEqual(new SelectSetupMessage(), invert);
+            ReadsBackEqual(new SelectSetupMessageAck(), invert);
+            ReadsBackEqual(new BattleSetupMessageAck(), invert);
+            ReadsBackEqual(new SelectorInputMessage(), invert);
+            ReadsBackEqual(new PawnInputMessage(), invert);
+            ReadsBackEqual(new PlayerStateChangeMessage(), invert);
+            ReadsBackEqual(new PlayerStateChangeMessageAck(), invert);
+        }
     }
 
     [Fact]
@@ -49,15 +61,19 @@ public class P2pRoundTripTests
             .Where(t => typeof(ISnapshotCustomData).IsAssignableFrom(t) && !t.IsInterface && !t.IsAbstract)
             .Where(t => !Fields(t).Any(f => f.FieldType == typeof(ISnapshotCustomData))).ToList();
         Assert.True(types.Count > 40);
-        foreach (var type in types)
+        foreach (var invert in Passes)
         {
-            var data = (ISnapshotCustomData)Fill(Activator.CreateInstance(type), 0);
-            var packet = new BytePacket();
-            data.WriteTo(packet);
-            var back = (ISnapshotCustomData)Activator.CreateInstance(type);
-            try { back.ReadFrom(new BytePacket(packet.ToArray())); }
-            catch (InvalidOperationException e) { throw new Exception(type.FullName, e); }
-            AssertDeepEqual(data, back, type.FullName);
+            foreach (var type in types) ReadsBackEqual((ISnapshotCustomData)Fill(Activator.CreateInstance(type), 0, invert), type.FullName);
+
+            // A prop's create and change events carry the data the game makes for its prop type.
+            var create = (CreatePropData)Fill(new CreatePropData(), 0, invert);
+            create.type = (int)PropType.HalfWhite;
+            create.syncData = (ISnapshotCustomData)Fill(StaticPropData.GetCreateData(PropType.HalfWhite), 0, invert);
+            ReadsBackEqual(create, "CreatePropData");
+            var change = (ChangePropData)Fill(new ChangePropData(), 0, invert);
+            change.type = (int)PropType.HalfWhite;
+            change.syncData = (ISnapshotCustomData)Fill(StaticPropData.GetChangeData(PropType.HalfWhite), 0, invert);
+            ReadsBackEqual(change, "ChangePropData");
         }
     }
 
@@ -88,8 +104,8 @@ public class P2pRoundTripTests
         AssertDeepEqual(events.snapshot, RoundTrip(events).snapshot, "EventManagerSnapshot");
     }
 
-    // Distinct small values field by field, in ranges every encoder takes.
-    static object Fill(object target, int depth)
+    // Distinct small values field by field, none a default, in ranges every encoder takes; invert turns every bool.
+    static object Fill(object target, int depth, bool invert = false)
     {
         int i = 0;
         foreach (var f in Fields(target.GetType()))
@@ -98,11 +114,11 @@ public class P2pRoundTripTests
             var t = f.FieldType;
             object v = null;
             if (t == typeof(int)) v = i % 3 + 1;
-            else if (t == typeof(bool)) v = i % 2 == 1;
+            else if (t == typeof(bool)) v = (i % 2 == 1) != invert;
             else if (t == typeof(float)) v = 0.5f + i;
             else if (t == typeof(Vector2)) v = new Vector2(0.25f + i, -0.5f - i);
             else if (t.IsEnum) v = Enum.GetValues(t).GetValue(Math.Min(1, Enum.GetValues(t).Length - 1));
-            else if (t.IsValueType && depth < 3 && !t.IsPrimitive) v = Fill(Activator.CreateInstance(t), depth + 1);
+            else if (t.IsValueType && depth < 3 && !t.IsPrimitive) v = Fill(Activator.CreateInstance(t), depth + 1, invert);
             if (v != null) f.SetValue(target, v);
         }
         return target;

@@ -33,7 +33,7 @@ public class PauseSettingsTests
     [Fact]
     public void PauseInBattleStopsItResumeGoesOnAndReturnToMenuTearsTheMatchDown()
     {
-        TestGame.StartMode(0, new[] { KeyCode.F, KeyCode.Home }, new[] { KeyCode.A, KeyCode.LeftArrow }, new[] { KeyCode.F, KeyCode.Home });
+        TestGame.StartVersusFree();
         var pawn = p2pNetEntityManager.GetPawnByCanonicalIndex(0);
         Pause(0);
         Assert.True(Panel.Is());
@@ -130,7 +130,7 @@ public class PauseSettingsTests
     }
 
     [Fact]
-    public void LanguageSwitchChangesTheTextsAndIsKeptForTheNextRun()
+    public void LanguageSwitchIsKeptForTheNextRunAndSavedItemsWithNoSuchLanguageOrKeyAreReplacedByDefaults()
     {
         System.Environment.SetEnvironmentVariable("WANBA_SYSTEM_LANGUAGE", "Japanese");
         try
@@ -151,26 +151,11 @@ public class PauseSettingsTests
             Assert.Equal(garterexLocalizationCenter.Type.Eng, garterexLocalizationCenter.Instance.CurrentType);
             Pause(0);
             Assert.Equal("Resume", Text("Resume"));
-            Assert.Equal(0, Engine.ExceptionCount);
-        }
-        finally
-        {
-            System.Environment.SetEnvironmentVariable("WANBA_SYSTEM_LANGUAGE", null);
-        }
-    }
 
-    [Fact]
-    public void OtherSystemLanguagesStartInEnglishAndSavedItemsWithNoSuchLanguageOrKeyAreReplacedByDefaults()
-    {
-        System.Environment.SetEnvironmentVariable("WANBA_SYSTEM_LANGUAGE", "French");
-        try
-        {
-            TestGame.Boot();
-            Engine.RunFrames(400);
-            Assert.Equal(garterexLocalizationCenter.Type.Eng, garterexLocalizationCenter.Instance.CurrentType);
+            // Saved items with no such language or key, on a system in another language: English and the default keys.
             PlayerPrefs.SetInt("Language", 9);
             PlayerPrefs.SetInt("RightCancel", 5000);
-
+            System.Environment.SetEnvironmentVariable("WANBA_SYSTEM_LANGUAGE", "French");
             Restart();
             Assert.Equal((int)garterexLocalizationCenter.Type.Eng, PlayerPrefs.GetInt("Language", -1));
             Assert.Equal((int)KeyCode.End, PlayerPrefs.GetInt("RightCancel", -1));
