@@ -14,7 +14,7 @@ public class garterexParticleCollision : MonoBehaviour
         particleBuffer = new ParticleSystem.Particle[100];
     }
 
-    public List<Collider2D> gqh(int layerMask)
+    public List<Collider2D> GetCollidersFromTree(int layerMask)
     {
         hitColliders.Clear();
         ForEachParticleCircle((pos, size) =>

@@ -89,7 +89,7 @@ public class p2pWorldServerEventHub : MonoBehaviour
         };
 
 
-        garterexMultiPlatformManager.gph(
+        garterexMultiPlatformManager.RunForEveryCharacterOfCurrentRoom(
             id =>
             {
                 int invokedFrameOfInput = GetInvokedFrameOfBufferedInput(
@@ -139,7 +139,7 @@ public class p2pWorldServerEventHub : MonoBehaviour
         };
 
 
-        garterexMultiPlatformManager.gph(
+        garterexMultiPlatformManager.RunForEveryCharacterOfCurrentRoom(
             id =>
             {
                 int invokedFrameOfInput = GetInvokedFrameOfBufferedInput(

@@ -54,7 +54,7 @@ public class garterexBuff_GuanDaoJet : garterexBuff
         if (m_RayInterval == 2)
         {
             m_RayInterval = 0;
-            var ret = m_Comp.JetCollision.gqh(16640);
+            var ret = m_Comp.JetCollision.GetCollidersFromTree(16640);
             foreach (var target in ret)
             {
                 OnTriggerStay(target);

@@ -85,7 +85,7 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
         if (!garterexGame.IsGameModeLocal())
         {
             // 处理输入
-            garterexMultiPlatformManager.gpv();
+            garterexMultiPlatformManager.CanDoLockClient();
         }
     }
 
@@ -157,7 +157,7 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
                     found = garterexGame.PlayerLeft.GetIsButtonInState_Wait(i)
                             || garterexGame.PlayerRight.GetIsButtonInState_Wait(i);
                 }
-                if (garterexMultiPlatformManager.gpt(i) != 0)
+                if (garterexMultiPlatformManager.GetPawnStateByIndex(i) != 0)
                 {
                     buttonPawnIcons[i].CurrentState = garterexPawnIcon.State.Disable;
                 }

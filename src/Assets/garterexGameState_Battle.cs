@@ -104,7 +104,7 @@ public class garterexGameState_Battle : FSMHelper.BaseFSMState
         }
 
         if (!garterexGame.IsGameModeLocal())
-            garterexMultiPlatformManager.gpv();
+            garterexMultiPlatformManager.CanDoLockClient();
     }
 
     public override void CollectTypesAndStructureType(
@@ -242,12 +242,12 @@ public class garterexGameState_Battle : FSMHelper.BaseFSMState
 
         m_view.GetPackByIsP1(win0).GameOver(TimeScaleTree.ScaleType.General, 0.4f);
         garterexAnalytics.ReportPawnPoints();
-        garterexMultiPlatformManager.gpm();
+        garterexMultiPlatformManager.CanDoSendTotalPoint();
         Debug.Log("battle over!!");
 
         yield return TimeScaleTree.WaitFor(1.0f, TimeScaleTree.ScaleType.General);
 
-        if (garterexBoot.ExhibitionModeOn && garterexMultiPlatformManager.gpn() >= garterexBoot.ExhibitionMatchCount)
+        if (garterexBoot.ExhibitionModeOn && garterexMultiPlatformManager.GetMatchCount() == garterexBoot.ExhibitionMatchCount)
         {
             yield return TimeScaleTree.WaitFor(2.0f, TimeScaleTree.ScaleType.General);
 

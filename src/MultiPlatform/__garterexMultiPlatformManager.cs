@@ -105,7 +105,7 @@ public static class garterexMultiPlatformManager
         garterexSteamP2pSession.Create(value);
     }
 
-    public static void gpd()
+    public static void EnableLockClient()
     {
         garterexSteamP2pSession.DestroyP2pSession();
     }
@@ -120,12 +120,12 @@ public static class garterexMultiPlatformManager
         garterexSteamWrapper.LeaveLobby();
     }
 
-    public static void gpg()
+    public static void StartClient()
     {
         garterexSteamWrapper.ResetLobby();
     }
 
-    public static void gph(Action<ulong> callback)
+    public static void RunForEveryCharacterOfCurrentRoom(Action<ulong> callback)
     {
         garterexSteamP2pSession.Instance.ForEachOtherMemberId(callback);
     }
@@ -180,7 +180,7 @@ public static class garterexMultiPlatformManager
         garterexSteamWrapper.ReceiveNet(callback);
     }
 
-    public static void gpm()
+    public static void CanDoSendTotalPoint()
     {
         if (garterexSteamP2pSession.Instance)
         {
@@ -188,7 +188,7 @@ public static class garterexMultiPlatformManager
         }
     }
 
-    public static int gpn()
+    public static int GetMatchCount()
     {
         return garterexSteamP2pSession.Instance.BattleCount;
     }
@@ -213,7 +213,7 @@ public static class garterexMultiPlatformManager
         return garterexSteamP2pSession.Instance.ReceivedHello;
     }
 
-    public static bool gps(int index)
+    public static bool IsSpecialKeyOnPressed(int index)
     {
         if (index == 1)
         {
@@ -228,7 +228,7 @@ public static class garterexMultiPlatformManager
         return false;
     }
 
-    public static garterexPrefabManager.PawnPackState gpt(int index)
+    public static garterexPrefabManager.PawnPackState GetPawnStateByIndex(int index)
     {
         if (index >= 0 && index < 6)
         {
@@ -250,7 +250,7 @@ public static class garterexMultiPlatformManager
         return garterexPrefabManager.PawnPackState.KaMingSu;
     }
 
-    public static void gpu()
+    public static void ShowCurrentPlatformTrophy()
     {
         if (garterexGame.IsGameMode())
         {
@@ -275,7 +275,7 @@ public static class garterexMultiPlatformManager
         }
     }
 
-    public static void gpv()
+    public static void CanDoLockClient()
     {
         if (Input.GetKeyDown(KeyCode.Space))
         {
@@ -447,13 +447,13 @@ public static class garterexMultiPlatformManager
         return true;
     }
 
-    public static void gqa()
+    public static void RegisterInputManager()
     {
         gqd();
         ReInput.ControllerDisconnectedEvent += OnControllerDisconnected;
     }
 
-    public static void gqb()
+    public static void UnregisterInputManager()
     {
         ReInput.ControllerDisconnectedEvent -= OnControllerDisconnected;
     }

@@ -40,7 +40,7 @@ public class garterexProp_MinoBoom : garterexProp
 		this.QueryingFrameInterval = 0;
 		foreach (garterexParticleCollision garterexParticleCollision in this.collisionPsCompArr)
 		{
-			foreach (Collider2D col in garterexParticleCollision.gqh(256))
+			foreach (Collider2D col in garterexParticleCollision.GetCollidersFromTree(256))
 			{
 				this.TryBoom(col);
 			}

@@ -1,12 +1,11 @@
 // Stand-in for Panda BT's script compiler and runner: parses BT scripts, binds [Task] members by name, ticks nodes.
 //
 // Script syntax: `tree("Name")` at the start of a line defines a tree; a node's children are the lines below it
-// indented further (tabs; a tab counts as 4 columns). Several nodes on one line nest left to right (`not IsX`,
-// `while IsX` with its body indented below). `//` starts a comment. Nodes: tree("Name") (a call, across all
-// sources), sequence, fallback, parallel, race, random / random(w1, w2, ...), repeat / repeat(n), while (condition,
-// body), not, mute; anything else is a task: a [Task] member of a MonoBehaviour on the GameObject (the component's
-// own built-ins: Wait(seconds), Succeed, Fail, Running), with arguments: numbers, "strings", true/false, enum values
-// (`Ease.OutCubic` or `OutCubic`). The root is tree("Root") (else the first tree).
+// indented further (tabs; a tab counts as 4 columns). Several nodes on one line nest left to right (`not IsX`).
+// `//` starts a comment. Nodes: tree("Name") (a call, across all sources), sequence, fallback, parallel, race,
+// random / random(w1, w2, ...), not; anything else is a task: a [Task] member of a MonoBehaviour on the GameObject
+// (the component's own built-ins: Wait(seconds), Succeed, Fail, Running), with arguments: numbers, "strings",
+// true/false, enum values (`Ease.OutCubic` or `OutCubic`). The root is tree("Root") (else the first tree).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -44,8 +43,7 @@ namespace Panda
                     switch (name)
                     {
                         case "tree": return definition ? 1 : 0;
-                        case "not": case "mute": case "repeat": return 1;
-                        case "while": return 2;
+                        case "not": return 1;
                         case "sequence": case "fallback": case "parallel": case "race": case "random": return int.MaxValue;
                         default: return 0;
                     }
@@ -202,21 +200,16 @@ namespace Panda
                     if (!n.definition && !trees.ContainsKey(n.args[0].text)) throw Error(n.where, "no tree named \"" + n.args[0].text + "\"");
                     break;
                 case "sequence": case "fallback": case "parallel": case "race":
-                case "not": case "mute": case "while":
+                case "not":
                     if (n.args.Count != 0) throw Error(n.where, n.name + " takes no arguments");
-                    int need = n.name == "while" ? 2 : n.Capacity == 1 ? 1 : 0;
+                    int need = n.Capacity == 1 ? 1 : 0;
                     if (need > 0 ? count != need : count == 0)
-                        throw Error(n.where, n.name + " needs " + (need > 0 ? "exactly " + need : "at least one") + " child" + (need > 1 ? "ren" : "") + ", has " + count);
+                        throw Error(n.where, n.name + " needs " + (need > 0 ? "exactly one" : "at least one") + " child, has " + count);
                     break;
                 case "random":
                     if (count == 0) throw Error(n.where, "random needs at least one child");
                     if (n.args.Count != 0 && n.args.Count != count) throw Error(n.where, "random has " + count + " children but " + n.args.Count + " weights");
                     foreach (var a in n.args) if (a.kind != Arg.Kind.Number) throw Error(n.where, "random's weights are numbers");
-                    break;
-                case "repeat":
-                    if (count != 1) throw Error(n.where, "repeat needs exactly one child, has " + count);
-                    if (n.args.Count > 1 || n.args.Count == 1 && !int.TryParse(n.args[0].text, NumberStyles.Integer, CultureInfo.InvariantCulture, out _))
-                        throw Error(n.where, "repeat takes no argument or a whole number: repeat(3)");
                     break;
                 default:
                     n.makeTask = Bind(n, tasks);
@@ -330,10 +323,7 @@ namespace Panda
                 case "parallel": node = new Parallel(); break;
                 case "race": node = new Race(); break;
                 case "random": node = new RandomNode(n.args.Select(a => float.Parse(a.text, NumberStyles.Float, CultureInfo.InvariantCulture)).ToArray()); break;
-                case "repeat": node = new Repeat(n.args.Count == 0 ? 0 : int.Parse(n.args[0].text, CultureInfo.InvariantCulture)); break;
-                case "while": node = new While(); break;
                 case "not": node = new Not(); break;
-                case "mute": node = new Mute(); break;
                 default: return n.makeTask();
             }
             foreach (var c in n.children) node.children.Add(Build(c, trees));
@@ -492,51 +482,12 @@ namespace Panda
             }
         }
 
-        // Runs its child again after each success (the next run starts on the next tick): forever, or n times.
-        // Fails when the child fails.
-        sealed class Repeat : Node
-        {
-            readonly int times;
-            int done;
-            public Repeat(int times) { this.times = times; }
-            protected override Status Run(bool starting)
-            {
-                if (starting) done = 0;
-                var child = children[0];
-                if (child.Completed) child.Reset();
-                var s = child.Tick();
-                if (s != Status.Succeeded) return s;
-                done++;
-                return times > 0 && done >= times ? Status.Succeeded : Status.Running;
-            }
-        }
-
-        // Each tick the condition is checked again; while it doesn't fail, the body runs; ends with the body.
-        sealed class While : Node
-        {
-            protected override Status Run(bool starting)
-            {
-                var condition = children[0];
-                if (condition.Completed) condition.Reset();
-                if (condition.Tick() == Status.Failed) return Status.Failed;
-                return children[1].Tick();
-            }
-        }
-
         sealed class Not : Node
         {
             protected override Status Run(bool starting)
             {
                 var s = children[0].Tick();
                 return s == Status.Running ? s : s == Status.Succeeded ? Status.Failed : Status.Succeeded;
-            }
-        }
-
-        sealed class Mute : Node
-        {
-            protected override Status Run(bool starting)
-            {
-                return children[0].Tick() == Status.Running ? Status.Running : Status.Succeeded;
             }
         }
     }

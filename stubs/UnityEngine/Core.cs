@@ -96,9 +96,7 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0) { int v; return Values.TryGetValue(key, out var s) && int.TryParse(s, out v) ? v : defaultValue; }
         public static void SetInt(string key, int value) { Set(key, value.ToString()); }
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out var s) ? s : defaultValue; }
-        public static void SetString(string key, string value) { Set(key, value); }
         public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         static void Set(string key, string value) { Values[key] = value; Save(); }
         public static void Save()
         {

@@ -7,7 +7,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideAndDontSave = 61 }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public class Object
@@ -18,7 +17,6 @@ namespace UnityEngine
         [NonSerialized] string objectName = "";
 
         public virtual string name { get { return objectName; } set { objectName = value; } }
-        public HideFlags hideFlags { get; set; }
         public int GetInstanceID() { return instanceId; }
 
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
@@ -129,9 +127,7 @@ namespace UnityEngine
             c.Run();
             return c;
         }
-        public void StopCoroutine(Coroutine routine) { routine?.Stop(); }
         public void StopAllCoroutines() { foreach (var c in coroutines.ToArray()) c.Stop(); }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class ScriptableObject : Object

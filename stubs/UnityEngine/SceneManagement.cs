@@ -14,11 +14,6 @@ namespace UnityEngine.SceneManagement
         public int buildIndex { get; internal set; }
         public int handle { get; internal set; }
         public bool IsValid() { return handle != 0; }
-        public GameObject[] GetRootGameObjects()
-        {
-            var self = this;
-            return Engine.LiveObjects().Where(go => go.transform.parent == null && go.scene.handle == self.handle).ToArray();
-        }
     }
 
     public static class SceneManager

@@ -50,7 +50,6 @@ namespace UnityEngine
         }
         static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
         public void Translate(Vector3 translation, Space relativeTo = Space.Self)
         {
@@ -75,9 +74,6 @@ namespace UnityEngine
             parentT.children.Remove(this);
             parentT.children.Insert(Math.Max(0, Math.Min(index, parentT.children.Count)), this);
         }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
         public void SetParent(Transform p) { SetParent(p, true); }
@@ -126,15 +122,12 @@ namespace UnityEngine
             t.SetParentRaw(p);
             foreach (var c in children.ToArray()) c.SetParentRaw(t);
         }
-        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
     }
 
     public class RectTransform : Transform
     {
         public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
         public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
         public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
     }

@@ -79,9 +79,9 @@ public class ExhibitionDebugTests
     }
 
     [Fact]
-    public void AVersusMatchSendsPawnPointsAndAnExhibitionPastItsCountThanksInOtherLanguages()
+    public void AVersusMatchSendsPawnPointsAndAnExhibitionAtItsCountThanksInOtherLanguages()
     {
-        StartExhibitionBattle(0); // "+exhibition_mode 0": every match is past the count
+        StartExhibitionBattle(1); // "+exhibition_mode 1": the first match reaches the count
         GameAnalytics.DesignEvents.Clear();
         garterexLocalizationCenter.Instance.SetType(garterexLocalizationCenter.Type.Cns);
         var names = Object.FindObjectsOfType<garterexPawn>().Select(p => "pawnPoint:" + p.GetPawnName()).ToList();

@@ -3,7 +3,7 @@ public enum ChangeType
     SmallHurt,
     MediumHurt,
     BigHurt,
-    GeneralBigHurt,
+    GeneralBigHurt = BigHurt,
     WeaponBigHurt,
     RealBigHurt,
     SilentHurt,

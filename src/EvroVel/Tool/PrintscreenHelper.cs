@@ -3,13 +3,17 @@ using UnityEngine;
 
 namespace EvroVel.Tool
 {
+    /// <summary>
     /// Editor helper that takes a picture with the camera on its object and saves it as an image file.
+    /// </summary>
     public class PrintscreenHelper : MonoBehaviour
     {
         public int Width = 1920;
         public int Height = 1080;
 
+        /// <summary>
         /// Renders the camera orthographically into a width x height picture and saves it as the PNG file fileName.
+        /// </summary>
         public void SetCameraOrthographic(string fileName, int width, int height)
         {
             var cam = GetComponent<Camera>();

@@ -5,62 +5,82 @@ using UnityEngine;
 
 namespace EvroVel.Tool
 {
+    /// <summary>
     /// The maker's toolkit helpers: linear remaps, 2D rotations, raycast helpers, coroutine helpers.
     /// (BigMarch.Tool.Utility is this same helper under another name.)
+    /// </summary>
     public static class Utility
     {
         #region Remap
 
+        /// <summary>
         /// Maps value from [from1, to1] onto [from2, to2], not clamped.
+        /// </summary>
         public static float Remap(float value, float from1, float to1, float from2, float to2)
         {
             return from2 + (value - from1) / (to1 - from1) * (to2 - from2);
         }
 
+        /// <summary>
         /// Same as Remap.
+        /// </summary>
         public static float Mapping(float value, float from1, float to1, float from2, float to2)
         {
             return Remap(value, from1, to1, from2, to2);
         }
 
+        /// <summary>
         /// Same as Remap (the value first: also usable as an extension).
+        /// </summary>
         public static float ValueMapping(this float value, float from1, float to1, float from2, float to2)
         {
             return Remap(value, from1, to1, from2, to2);
         }
 
+        /// <summary>
         /// Same as Remap (the value first: also usable as an extension).
+        /// </summary>
         public static float GetMapped(this float value, float from1, float to1, float from2, float to2)
         {
             return Remap(value, from1, to1, from2, to2);
         }
 
+        /// <summary>
         /// Remap with the result kept inside [from2, to2].
+        /// </summary>
         public static float GetMappedClamped(this float value, float from1, float to1, float from2, float to2)
         {
             return Lerp(value, from1, to1, from2, to2);
         }
 
+        /// <summary>
         /// The point of the line through (x0, y0) and (x1, y1) at x, not clamped.
+        /// </summary>
         public static float MapFromLine(float x, float x0, float x1, float y0, float y1)
         {
             return Remap(x, x0, x1, y0, y1);
         }
 
+        /// <summary>
         /// Lerp from a to b by where value lies in [from, to], clamped to [a, b].
+        /// </summary>
         public static float Lerp(float value, float from, float to, float a, float b)
         {
             float t = Mathf.Clamp01((value - from) / (to - from));
             return Mathf.Lerp(a, b, t);
         }
 
+        /// <summary>
         /// Lerp from a to b by where value lies in [from, to], not clamped.
+        /// </summary>
         public static float LerpUnclamped(float value, float from, float to, float a, float b)
         {
             return Remap(value, from, to, a, b);
         }
 
+        /// <summary>
         /// The 0-1 position of value in [from, to], carried onto [a, b] (clamped).
+        /// </summary>
         public static float Get01With(float value, float from, float to, float a, float b)
         {
             return Lerp(value, from, to, a, b);
@@ -70,38 +90,50 @@ namespace EvroVel.Tool
 
         #region Rotation
 
+        /// <summary>
         /// Rotation about the z axis that turns the right axis (x) onto the given 2D direction.
+        /// </summary>
         public static Quaternion getQuatByVector2(Vector2 direction)
         {
             return Quaternion.Euler(0f, 0f, (float)Math.Atan2(direction.y, direction.x) * Mathf.Rad2Deg);
         }
 
+        /// <summary>
         /// Same as getQuatByVector2.
+        /// </summary>
         public static Quaternion GetRotation(Vector2 direction)
         {
             return getQuatByVector2(direction);
         }
 
+        /// <summary>
         /// Rotation about the z axis (the up axis of the view plane) that points the right axis along direction.
+        /// </summary>
         public static Quaternion GetQuaternionFromUp(Vector3 direction)
         {
             return getQuatByVector2(direction);
         }
 
+        /// <summary>
         /// The point at angle (radians) on the ellipse of the given radii around the origin.
+        /// </summary>
         public static void setXYbyAngle(out float x, out float y, Vector2 radius, float angle)
         {
             x = radius.x * Mathf.Cos(angle);
             y = radius.y * Mathf.Sin(angle);
         }
 
+        /// <summary>
         /// A rotation local to the transform, turned into world space.
+        /// </summary>
         public static Quaternion TransformRotation(this Transform transform, Quaternion localRotation)
         {
             return transform.rotation * localRotation;
         }
 
+        /// <summary>
         /// A world rotation, turned into the transform's local space.
+        /// </summary>
         public static Quaternion InverseTransformRotation(this Transform transform, Quaternion rotation)
         {
             return Quaternion.Inverse(transform.rotation) * rotation;
@@ -113,9 +145,11 @@ namespace EvroVel.Tool
 
         private static readonly RaycastHit2D[] s_Hits = new RaycastHit2D[32];
 
+        /// <summary>
         /// Casts a ray of the given length from every point along direction and returns each rigidbody hit once.
         /// debugDuration: how long the rays stay drawn in the scene view.
-        public static List<Rigidbody2D> RaycastVector2(List<Vector2> points, Vector2 direction, float distance, int layerMask, float debugDuration)
+        /// </summary>
+        public static List<Rigidbody2D> GetRayCastHitRbs(List<Vector2> points, Vector2 direction, float distance, int layerMask, float debugDuration)
         {
             var result = new List<Rigidbody2D>();
             foreach (var point in points)
@@ -133,13 +167,9 @@ namespace EvroVel.Tool
             return result;
         }
 
-        /// Same as RaycastVector2.
-        public static List<Rigidbody2D> GetRayCastHitRbs(List<Vector2> points, Vector2 direction, float distance, int layerMask, float debugDuration)
-        {
-            return RaycastVector2(points, direction, distance, layerMask, debugDuration);
-        }
-
+        /// <summary>
         /// Draws a circle in the scene view for the given duration.
+        /// </summary>
         public static void DrawCircle(Vector2 center, float radius, Color color, float duration)
         {
             const int Segments = 32;
@@ -157,7 +187,9 @@ namespace EvroVel.Tool
 
         #region Coroutine
 
+        /// <summary>
         /// Waits until the condition holds, then runs the given routine to its end.
+        /// </summary>
         public static IEnumerator WaitUntilWith(Func<bool> condition, IEnumerator then)
         {
             while (!condition())
@@ -170,48 +202,15 @@ namespace EvroVel.Tool
         #region Text
 
         private static readonly string[] s_CnsDigits = { "零", "一", "二", "三", "四", "五", "六", "七", "八", "九" };
-        private static readonly string[] s_CnsUnits = { "", "十", "百", "千" };
 
-        /// Writes a number in Chinese numerals (3 -> 三, 12 -> 十二, 105 -> 一百零五).
+        /// <summary>
+        /// Writes a tier count (0-99) in Chinese numerals (3 -> 三, 12 -> 十二, 25 -> 二十五).
+        /// </summary>
         public static string IntToStringCns(int value)
         {
-            if (value < 0)
-                return "负" + IntToStringCns(-value);
-            if (value == 0)
-                return s_CnsDigits[0];
-            if (value >= 10000)
-            {
-                int high = value / 10000;
-                int low = value % 10000;
-                string res = IntToStringCns(high) + "万";
-                if (low == 0)
-                    return res;
-                return res + (low < 1000 ? s_CnsDigits[0] : "") + IntToStringCns(low);
-            }
-
-            var sb = new System.Text.StringBuilder();
-            bool pendingZero = false;
-            for (int unit = 3; unit >= 0; unit--)
-            {
-                int div = (int)Math.Pow(10, unit);
-                int digit = value / div % 10;
-                if (digit == 0)
-                {
-                    if (sb.Length > 0)
-                        pendingZero = true;
-                    continue;
-                }
-                if (pendingZero)
-                {
-                    sb.Append(s_CnsDigits[0]);
-                    pendingZero = false;
-                }
-                // 10-19 are written 十, 十一 ... without a leading 一
-                if (!(unit == 1 && digit == 1 && sb.Length == 0))
-                    sb.Append(s_CnsDigits[digit]);
-                sb.Append(s_CnsUnits[unit]);
-            }
-            return sb.ToString();
+            if (value < 10)
+                return s_CnsDigits[value];
+            return (value >= 20 ? s_CnsDigits[value / 10] : "") + "十" + (value % 10 > 0 ? s_CnsDigits[value % 10] : "");
         }
 
         #endregion

@@ -110,11 +110,11 @@ public class garterexInputDeviceManager : MonoBehaviour
 
     private void OnEnable()
     {
-        garterexMultiPlatformManager.gqa();
+        garterexMultiPlatformManager.RegisterInputManager();
     }
 
     private void OnDisable()
     {
-        garterexMultiPlatformManager.gqb();
+        garterexMultiPlatformManager.UnregisterInputManager();
     }
 }

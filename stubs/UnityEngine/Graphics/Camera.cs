@@ -16,10 +16,6 @@ public static class Screen {
     public static int width { get; private set; } = 1280;
     public static int height { get; private set; } = 720;
     public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.Windowed;
-    public static bool fullScreen {
-        get => fullScreenMode != FullScreenMode.Windowed;
-        set => fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed;
-    }
     public static Resolution currentResolution { get; set; } = new Resolution { width = 1920, height = 1080, refreshRate = 60 };
 
     public static void SetResolution(int width, int height, FullScreenMode fullscreenMode, int preferredRefreshRate = 0) {

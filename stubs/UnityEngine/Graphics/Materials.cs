@@ -21,11 +21,8 @@ public class Shader : Object {
     }
     public static void SetGlobalFloat(int id, float value) { lock (globalFloats) globalFloats[id] = value; }
     public static void SetGlobalFloat(string name, float value) => SetGlobalFloat(PropertyToID(name), value);
-    public static float GetGlobalFloat(int id) { lock (globalFloats) return globalFloats.TryGetValue(id, out var v) ? v : 0f; }
     public static void SetGlobalColor(int id, Color value) { lock (globalColors) globalColors[id] = value; }
-    public static Color GetGlobalColor(int id) { lock (globalColors) return globalColors.TryGetValue(id, out var v) ? v : default; }
     public static void SetGlobalTexture(string name, Texture value) { int id = PropertyToID(name); lock (globalTextures) globalTextures[id] = value; }
-    public static Texture GetGlobalTexture(string name) { int id = PropertyToID(name); lock (globalTextures) return globalTextures.TryGetValue(id, out var v) ? v : null; }
 }
 
 public class Material : Object {
@@ -64,7 +61,6 @@ public class MaterialPropertyBlock {
     public void SetFloat(string name, float value) => floats[Shader.PropertyToID(name)] = value;
     public float GetFloat(string name) => floats.TryGetValue(Shader.PropertyToID(name), out var v) ? v : 0f;
     public void SetVector(string name, Vector4 value) => vectors[Shader.PropertyToID(name)] = value;
-    public Vector4 GetVector(string name) => vectors.TryGetValue(Shader.PropertyToID(name), out var v) ? v : default;
 }
 
 public class Texture : Object {

@@ -229,7 +229,6 @@ namespace UnityEngine
             if (ignore) { ignoredPairs.Add((collider1, collider2)); ignoredPairs.Add((collider2, collider1)); }
             else { ignoredPairs.Remove((collider1, collider2)); ignoredPairs.Remove((collider2, collider1)); }
         }
-        public static bool GetIgnoreCollision(Collider2D collider1, Collider2D collider2) { return ignoredPairs.Contains((collider1, collider2)); }
 
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
         {

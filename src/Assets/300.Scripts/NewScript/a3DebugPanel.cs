@@ -79,7 +79,7 @@ public class a3DebugPanel : MonoBehaviour
 
             if (!m_IsVisible)
                 return;
-            garterexMultiPlatformManager.gpu();
+            garterexMultiPlatformManager.ShowCurrentPlatformTrophy();
 
             GUILayout.BeginHorizontal();
             if (p2pNetEntityManager.Instance)

@@ -139,7 +139,7 @@ public class garterexPrefabManager : MonoBehaviour
         var res = new List<int>();
         for (int i = 0; i < PlayerPawnPackArr.Length; i++)
         {
-            if (garterexMultiPlatformManager.gpt(i) == PawnPackState.YiNeiBao)
+            if (garterexMultiPlatformManager.GetPawnStateByIndex(i) == PawnPackState.YiNeiBao)
             {
                 res.Add(i);
             }

@@ -44,7 +44,9 @@ namespace FSMHelper
         public void ChangeState(Type stateType, object args)
         {
             if (parent != null)
+            {
                 parent.SwitchChild(stateType);
+            }
         }
 
         internal void Build()
@@ -65,7 +67,12 @@ namespace FSMHelper
         {
             OnEnter();
             if (structureType == FSMStateType.Type_AND)
-                foreach (var child in children) child.Enter();
+            {
+                foreach (var child in children)
+                {
+                    child.Enter();
+                }
+            }
             else if (children.Count > 0 && activeChild == null)
             {
                 activeChild = children[0];
@@ -76,7 +83,12 @@ namespace FSMHelper
         internal void Exit()
         {
             if (structureType == FSMStateType.Type_AND)
-                foreach (var child in children) child.Exit();
+            {
+                foreach (var child in children)
+                {
+                    child.Exit();
+                }
+            }
             else if (activeChild != null)
             {
                 var child = activeChild;
@@ -90,14 +102,24 @@ namespace FSMHelper
         {
             Update();
             if (structureType == FSMStateType.Type_AND)
-                foreach (var child in children) child.Tick();
+            {
+                foreach (var child in children)
+                {
+                    child.Tick();
+                }
+            }
             else if (activeChild != null)
+            {
                 activeChild.Tick();
+            }
         }
 
         internal void Destroy()
         {
-            foreach (var child in children) child.Destroy();
+            foreach (var child in children)
+            {
+                child.Destroy();
+            }
             OnDestroy();
         }
 
@@ -105,7 +127,9 @@ namespace FSMHelper
         {
             var next = children.Find(c => c.GetType() == stateType);
             if (next == null)
+            {
                 throw new ArgumentException("FSM: " + GetType().Name + " has no state " + stateType.Name);
+            }
             if (activeChild != null)
             {
                 var previous = activeChild;
@@ -119,7 +143,9 @@ namespace FSMHelper
         internal bool IsActive(Type stateType)
         {
             if (structureType == FSMStateType.Type_AND)
+            {
                 return children.Exists(c => c.GetType() == stateType || c.IsActive(stateType));
+            }
             return activeChild != null && (activeChild.GetType() == stateType || activeChild.IsActive(stateType));
         }
 

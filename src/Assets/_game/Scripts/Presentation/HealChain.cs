@@ -1,7 +1,9 @@
 using EvroVel.Tool;
 using UnityEngine;
 
+/// <summary>
 /// A chain (beam) stretched between two transforms, shown by SetSress and fading out again in game time.
+/// </summary>
 public class HealChain : MonoBehaviour
 {
     public Transform Follow0;
@@ -16,7 +18,9 @@ public class HealChain : MonoBehaviour
         Refresh();
     }
 
+    /// <summary>
     /// Shows the chain with the given strength (alpha); it runs down to nothing in as many seconds.
+    /// </summary>
     public void SetSress(float stress)
     {
         _stress = stress;

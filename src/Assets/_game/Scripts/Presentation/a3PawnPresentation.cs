@@ -299,7 +299,9 @@ public class a3PawnPresentation : MonoBehaviour
         }
     }
 
+    /// <summary>
     /// Shows the cloth part (e.g. during a dash) or hides it again.
+    /// </summary>
     public void SetCloth(bool show)
     {
         if (ClothRenderer)
@@ -308,7 +310,9 @@ public class a3PawnPresentation : MonoBehaviour
         }
     }
 
+    /// <summary>
     /// Hides the pawn's weapon graphics (while an effect stands in for it) or shows them again.
+    /// </summary>
     public void HideWeapon(bool hide)
     {
         GetComponentInParent<garterexPawn>().Weapon.WeaponRenderer.gameObject.SetActive(!hide);

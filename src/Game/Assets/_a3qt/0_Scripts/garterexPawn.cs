@@ -1119,11 +1119,6 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
             return;
         }
 
-        if (type == ChangeType.GeneralBigHurt)
-        {
-            type = ChangeType.BigHurt;
-        }
-
         if (type == ChangeType.WeaponBigHurt || type == ChangeType.BigHurt)
         {
             var tempDmg = damage;

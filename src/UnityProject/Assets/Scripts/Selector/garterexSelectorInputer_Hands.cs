@@ -34,11 +34,11 @@ public class garterexSelectorInputer_Hands : MonoBehaviour
 			m_SelectorInputDevice.OnRight,
 			m_SelectorInputDevice.OnConfirm,
 			m_SelectorInputDevice.OnCancel,
-			garterexMultiPlatformManager.gps(1),
+			garterexMultiPlatformManager.IsSpecialKeyOnPressed(1),
 
-			garterexMultiPlatformManager.gps(2),
+			garterexMultiPlatformManager.IsSpecialKeyOnPressed(2),
 
-			garterexMultiPlatformManager.gps(3));
+			garterexMultiPlatformManager.IsSpecialKeyOnPressed(3));
 	}
 
 	public void SetOwnerSelector(garterexSelector a)

@@ -231,7 +231,7 @@ public class garterexSelector : MonoBehaviour
 	{
 		m_selectMark.transform.position = m_currentButton.transform.position;
 
-		garterexPrefabManager.PawnPackState state = garterexMultiPlatformManager.gpt(m_currentButton.Index);
+		garterexPrefabManager.PawnPackState state = garterexMultiPlatformManager.GetPawnStateByIndex(m_currentButton.Index);
 
 		switch (state)
 		{

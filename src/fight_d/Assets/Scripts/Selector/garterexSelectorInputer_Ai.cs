@@ -37,7 +37,7 @@ public class garterexSelectorInputer_Ai : MonoBehaviour
 
 		for (int i = 0; i < arr.Length; i++)
 		{
-			garterexPrefabManager.PawnPackState state = garterexMultiPlatformManager.gpt(i);
+			garterexPrefabManager.PawnPackState state = garterexMultiPlatformManager.GetPawnStateByIndex(i);
 
 			if (state == garterexPrefabManager.PawnPackState.YiNeiBao)
 			{
@@ -90,7 +90,7 @@ public class garterexSelectorInputer_Ai : MonoBehaviour
 
 	private IEnumerator LoopMoveLeft()
 	{
-		garterexMultiPlatformManager.gpt(m_selector.CurrentButton.Index);
+		garterexMultiPlatformManager.GetPawnStateByIndex(m_selector.CurrentButton.Index);
 
 		p2pInputEventSender.SendSelectorInput(
 			m_selector,
@@ -100,9 +100,9 @@ public class garterexSelectorInputer_Ai : MonoBehaviour
 			false,
 			false,
 			false,
-			garterexMultiPlatformManager.gps(1),
-			garterexMultiPlatformManager.gps(2),
-			garterexMultiPlatformManager.gps(3));
+			garterexMultiPlatformManager.IsSpecialKeyOnPressed(1),
+			garterexMultiPlatformManager.IsSpecialKeyOnPressed(2),
+			garterexMultiPlatformManager.IsSpecialKeyOnPressed(3));
 
 		yield return new WaitForFixedUpdate();
 
@@ -113,7 +113,7 @@ public class garterexSelectorInputer_Ai : MonoBehaviour
 
 	private IEnumerator LoopMoveDown()
 	{
-		garterexMultiPlatformManager.gpt(m_selector.CurrentButton.Index);
+		garterexMultiPlatformManager.GetPawnStateByIndex(m_selector.CurrentButton.Index);
 
 		p2pInputEventSender.SendSelectorInput(
 			m_selector,
@@ -123,9 +123,9 @@ public class garterexSelectorInputer_Ai : MonoBehaviour
 			false,
 			false,
 			false,
-			garterexMultiPlatformManager.gps(1),
-			garterexMultiPlatformManager.gps(2),
-			garterexMultiPlatformManager.gps(3));
+			garterexMultiPlatformManager.IsSpecialKeyOnPressed(1),
+			garterexMultiPlatformManager.IsSpecialKeyOnPressed(2),
+			garterexMultiPlatformManager.IsSpecialKeyOnPressed(3));
 
 		yield return new WaitForFixedUpdate();
 
@@ -136,7 +136,7 @@ public class garterexSelectorInputer_Ai : MonoBehaviour
 
 	private IEnumerator LoopPressConfirmButton()
 	{
-		garterexMultiPlatformManager.gpt(m_selector.CurrentButton.Index);
+		garterexMultiPlatformManager.GetPawnStateByIndex(m_selector.CurrentButton.Index);
 
 		p2pInputEventSender.SendSelectorInput(
 			m_selector,
@@ -146,9 +146,9 @@ public class garterexSelectorInputer_Ai : MonoBehaviour
 			false,
 			true,
 			false,
-			garterexMultiPlatformManager.gps(1),
-			garterexMultiPlatformManager.gps(2),
-			garterexMultiPlatformManager.gps(3));
+			garterexMultiPlatformManager.IsSpecialKeyOnPressed(1),
+			garterexMultiPlatformManager.IsSpecialKeyOnPressed(2),
+			garterexMultiPlatformManager.IsSpecialKeyOnPressed(3));
 
 		yield return new WaitForFixedUpdate();
 
@@ -159,7 +159,7 @@ public class garterexSelectorInputer_Ai : MonoBehaviour
 
 	private void ReleaseKeys()
 	{
-		garterexMultiPlatformManager.gpt(m_selector.CurrentButton.Index);
+		garterexMultiPlatformManager.GetPawnStateByIndex(m_selector.CurrentButton.Index);
 
 		p2pInputEventSender.SendSelectorInput(
 			m_selector,
@@ -169,8 +169,8 @@ public class garterexSelectorInputer_Ai : MonoBehaviour
 			false,
 			false,
 			false,
-			garterexMultiPlatformManager.gps(1),
-			garterexMultiPlatformManager.gps(2),
-			garterexMultiPlatformManager.gps(3));
+			garterexMultiPlatformManager.IsSpecialKeyOnPressed(1),
+			garterexMultiPlatformManager.IsSpecialKeyOnPressed(2),
+			garterexMultiPlatformManager.IsSpecialKeyOnPressed(3));
 	}
 }

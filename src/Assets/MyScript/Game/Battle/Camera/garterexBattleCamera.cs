@@ -80,8 +80,10 @@ public class garterexBattleCamera : MonoBehaviour
         garterexAudio.SetCameraSize(halfHeight);
     }
 
+    /// <summary>
     /// The camera follows the fight through ResetToBounds, which the battle calls every frame
     /// (WanGod's bounds track both fighters): nothing more to start here.
+    /// </summary>
     public void StartFollow()
     {
     }
@@ -260,7 +262,9 @@ public class garterexBattleCamera : MonoBehaviour
         fisheye.strengthY = blendK01;
     }
 
+    /// <summary>
     /// Lens distortion of the main camera (graphics options: Retro 0.8, else 0), through the fisheye effect.
+    /// </summary>
     public void SetCameraDistortion(float strength)
     {
         fisheyeStrength = strength;

@@ -60,7 +60,7 @@ public class garterexBuff_JellyFishJet : garterexBuff {
         this.m_KeepBuffTimer++;
         if (this.m_KeepBuffTimer == 3) {
             this.m_KeepBuffTimer = 0;
-            foreach (var col in this.m_ParticleCollision.gqh(256)) {
+            foreach (var col in this.m_ParticleCollision.GetCollidersFromTree(256)) {
                 var icg = col.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
                 if (icg == this.Owner) { continue; }
                 garterexBuff_Damage.CreateDataStruct damageData = new garterexBuff_Damage.CreateDataStruct { Damage = HurtPerSec };
