@@ -68,12 +68,6 @@ namespace UnityEngine
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public int GetSiblingIndex() { return parentT == null ? 0 : parentT.children.IndexOf(this); }
-        public void SetSiblingIndex(int index)
-        {
-            if (parentT == null) return;
-            parentT.children.Remove(this);
-            parentT.children.Insert(Math.Max(0, Math.Min(index, parentT.children.Count)), this);
-        }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
         public void SetParent(Transform p) { SetParent(p, true); }

@@ -8,9 +8,6 @@ public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default =
 
 public class Shader : Object {
     static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
-    static readonly Dictionary<int, float> globalFloats = new Dictionary<int, float>();
-    static readonly Dictionary<int, Color> globalColors = new Dictionary<int, Color>();
-    static readonly Dictionary<int, Texture> globalTextures = new Dictionary<int, Texture>();
 
     // Each property name gets a number of its own, handed out in the order names are first seen.
     public static int PropertyToID(string name) {
@@ -19,10 +16,11 @@ public class Shader : Object {
             return id;
         }
     }
-    public static void SetGlobalFloat(int id, float value) { lock (globalFloats) globalFloats[id] = value; }
-    public static void SetGlobalFloat(string name, float value) => SetGlobalFloat(PropertyToID(name), value);
-    public static void SetGlobalColor(int id, Color value) { lock (globalColors) globalColors[id] = value; }
-    public static void SetGlobalTexture(string name, Texture value) { int id = PropertyToID(name); lock (globalTextures) globalTextures[id] = value; }
+    // Shader globals only feed drawing, which nothing does here: they are taken and dropped.
+    public static void SetGlobalFloat(int id, float value) {}
+    public static void SetGlobalFloat(string name, float value) {}
+    public static void SetGlobalColor(int id, Color value) {}
+    public static void SetGlobalTexture(string name, Texture value) {}
 }
 
 public class Material : Object {

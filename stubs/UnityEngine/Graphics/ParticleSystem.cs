@@ -59,14 +59,14 @@ public class ParticleSystem : Component {
     // in its simulation space, for startLifetime, with the start size and colour; Clear removes those already out.
     public int GetParticles(Particle[] buffer) {
         if (!AliveSelf()) return 0;
-        float rate = rateOverTime.constant, life = startLifetime.constant, end = Math.Min(age, EmissionEnd);
+        float rate = rateOverTime.constant, life = startLifetime.constant;
         bool world = simulationSpace == ParticleSystemSimulationSpace.World;
         var origin = world ? transform.position : Vector3.zero;
         var forward = world ? transform.forward : Vector3.forward;
         int count = 0;
         for (int k = rate > 0f ? (int)(Math.Max(0f, Math.Max(age - life, clearAge)) * rate) : 0; count < buffer.Length; k++) {
             float born = k == 0 ? 0f : rate > 0f ? k / rate : float.PositiveInfinity;
-            if (born > end || born >= EmissionEnd) break;
+            if (born > age || born >= EmissionEnd) break;
             float old = age - born;
             if (old >= life || born <= clearAge) continue;
             buffer[count++] = new Particle { position = origin + forward * (startSpeed.constant * old), startSize = startSize.constant, startColor = startColor.color };
