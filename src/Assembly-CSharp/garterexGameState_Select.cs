@@ -71,6 +71,15 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
             }
         }
 
+        if (arcadeGroundPawnIcons != null)
+        {
+            for (int i = 0; i < arcadeGroundPawnIcons.Length; i++)
+            {
+                UnityEngine.Object.Destroy(arcadeGroundPawnIcons[i].gameObject);
+            }
+            arcadeGroundPawnIcons = null;
+        }
+
         garterexPrefabManager.Instance.DestroyTypeSelectorLiveTextures();
     }
 

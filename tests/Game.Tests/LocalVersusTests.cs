@@ -33,6 +33,36 @@ public class LocalVersusTests
     }
 
     [Fact]
+    public void ADieMomentCallsItsCallerBackWhenItIsOver()
+    {
+        TestGame.StartVersusFree();
+        bool over = false;
+        garterexMomentDirector.Instance.PlayDie(p2pNetEntityManager.GetPawnByCanonicalIndex(0), () => over = true);
+        Engine.RunFrames(300);
+        Assert.False(garterexMomentDirector.Instance.InMoment);
+        Assert.True(over);
+        Assert.Equal(0, Engine.ExceptionCount);
+    }
+
+    [Fact]
+    public void SelectorsTornDownBeforeTheirPicksAreDoneGoAndTheLobbyViewHides()
+    {
+        // Single: P1 has picked one fighter; the rival's selector has not started yet.
+        TestGame.StartMode(-1, new[] { KeyCode.F });
+        var selectors = new[] { p2pNetEntityManager.GetLeftSelector(), p2pNetEntityManager.GetRightSelector() };
+        Assert.Equal(garterexSelector.State.NotInit, selectors[1].CurrentState);
+        garterexGame.PlayerLeft.Event_Destroy();
+        garterexGame.PlayerRight.Event_Destroy();
+        Engine.RunFrames(1);
+        Assert.All(selectors, s => Assert.True(s == null));
+
+        var lobby = garterexGame.Instance.LobbyView;
+        lobby.SetState(garterexGame_LobbyView.State.NetworkError);
+        lobby.SetState(garterexGame_LobbyView.State.Hide);
+        Assert.False(lobby.NetworkError.activeSelf);
+    }
+
+    [Fact]
     public void AWatchedBattleEndsWithTheWinBannerAndAReturnToSelect()
     {
         // Watch: P1 picks both sides, left team 0 then 1 (the cursor steps right after a pick), right team from 5: 5,

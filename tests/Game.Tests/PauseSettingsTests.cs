@@ -104,6 +104,9 @@ public class PauseSettingsTests
             foreach (var k in new[] { KeyCode.S, KeyCode.S, KeyCode.S, KeyCode.F, KeyCode.S, KeyCode.S, KeyCode.F }) TestGame.Press(5, k); // Quality: Normal, MaskOn, Retro, Unbearable, Back
             Assert.Equal(new[] { 854, 480 }, new[] { canvas.Rt.width, canvas.Rt.height });
             Assert.Equal(0.8f, lens.strengthX);
+            garterexBattleCamera.Instance.PlayFisheyePulse(); // the pulse ends on the chosen distortion
+            Engine.RunFrames(60);
+            Assert.Equal(0.8f, lens.strengthX);
             TestGame.Press(5, KeyCode.S);
             TestGame.Press(5, KeyCode.F);
             Assert.Equal(new[] { 182, 102 }, new[] { canvas.Rt.width, canvas.Rt.height });

@@ -116,7 +116,7 @@ public class garterexMomentDirector : MonoBehaviour
 	{
 		_inDieMoment = true;
 		CurrentTarget = attacker;
-		_onMomentOver = null;
+		_onMomentOver = dieOverCallback;
 	}
 
 

@@ -37,6 +37,11 @@ public class garterexMpBar : MonoBehaviour
 	}
 
 	[ContextMenu("Refresh")]
+	void Refresh()
+	{
+		Refresh( true );
+	}
+
 	public void Refresh( bool immediately )
 	{
 		bool needRebuild = _spriteBarArr.Length != WidthArr.Length;

@@ -63,7 +63,7 @@ public static class garterexPlayerPrefsCenter
             case SystemLanguage.Vietnamese:
                 return garterexLocalizationCenter.Type.Eng;
             default:
-                throw new System.ArgumentOutOfRangeException();
+                return garterexLocalizationCenter.Type.Eng;
         }
     }
 

@@ -70,6 +70,7 @@ public class garterexFixResolutionCanvas : MonoBehaviour
         if (Rt != null)
         {
             Rt.Release();
+            Destroy(Rt);
             Rt = null;
         }
 
@@ -115,6 +116,7 @@ public class garterexFixResolutionCanvas : MonoBehaviour
         if (Rt != null)
         {
             Rt.Release();
+            Destroy(Rt);
             Rt = null;
         }
         Rt = new RenderTexture(rtWidth, rtHeight, 24);

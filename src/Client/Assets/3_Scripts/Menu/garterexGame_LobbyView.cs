@@ -51,6 +51,8 @@ public class garterexGame_LobbyView : MonoBehaviour
         HideAll();
         switch (_currentState)
         {
+            case State.Hide:
+                break;
             case State.RequestLobbyList:
                 RequestLobbyList.gameObject.SetActive(true);
                 break;

@@ -271,8 +271,9 @@ public class garterexSelector : MonoBehaviour
 	/// </summary>
 	/// <param name="a"></param>
 	/// <param name="b"></param>
+	/// <param name="from">推移开始的按钮（跳过被阻挡的按钮时）</param>
 	/// <returns></returns>
-	private garterexSelectButton trueButton(garterexSelectButton a, Direction b)
+	private garterexSelectButton trueButton(garterexSelectButton a, Direction b, garterexSelectButton from = null)
 	{
 		garterexSelectButton rt;
 
@@ -311,32 +312,32 @@ public class garterexSelector : MonoBehaviour
 
 		// 阻挡自己的pick成果
 		if (rt && m_pickResultPack0 != null && rt == m_pickResultPack0.SelectButton)
-			rt = trueButton(rt, b);
+			rt = trueButton(rt, b, from ?? a);
 
 		// 阻挡自己的ban成果
 		if (rt && m_banResultPack0 != null && rt == m_banResultPack0.SelectButton)
-			rt = trueButton(rt, b);
+			rt = trueButton(rt, b, from ?? a);
 
 		// 阻挡rival的ban成果
 		if (rt && Rival.m_banResultPack0 != null && rt == Rival.m_banResultPack0.SelectButton)
-			rt = trueButton(rt, b);
+			rt = trueButton(rt, b, from ?? a);
 
 		// 不是crossover模式下
 		if (!garterexGame.CanGetOtherRival())
 		{
 			// 阻挡rival的pick成果
 			if (rt && Rival.m_pickResultPack0 != null && rt == Rival.m_pickResultPack0.SelectButton)
-				rt = trueButton(rt, b);
+				rt = trueButton(rt, b, from ?? a);
 
 			// 阻挡rival的pick成果
 			if (rt && Rival.m_pickResultPack1 != null && rt == Rival.m_pickResultPack1.SelectButton)
-				rt = trueButton(rt, b);
+				rt = trueButton(rt, b, from ?? a);
 		}
 
 		// 没有选择的对象（撞墙）
 		if (!rt)
 		{
-			rt = a; // 选择自己
+			rt = from ?? a; // 选择自己
 		}
 
 		return rt;
@@ -352,9 +353,12 @@ public class garterexSelector : MonoBehaviour
 	/// </summary>
 	public void Destroy()
 	{
-		m_pendingView.Destroy();
-		m_pickResultPack0.Destroy();
-		m_pickResultPack1.Destroy();
+		if (m_pendingView)
+			m_pendingView.Destroy();
+		if (m_pickResultPack0 != null)
+			m_pickResultPack0.Destroy();
+		if (m_pickResultPack1 != null)
+			m_pickResultPack1.Destroy();
 		m_pickResultPack0 = null;
 		m_pickResultPack1 = null;
 		m_banResultPack0 = null;

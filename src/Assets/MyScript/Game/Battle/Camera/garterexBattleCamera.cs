@@ -24,6 +24,7 @@ public class garterexBattleCamera : MonoBehaviour
     const float MaxFisheyeStrength = 0.12f;
 
     private float fisheyeStrength = 0.2f;
+    private float cameraDistortion;
 
     public static garterexBattleCamera Instance { get { return instance; } }
 
@@ -61,6 +62,7 @@ public class garterexBattleCamera : MonoBehaviour
         fisheye = mainCamera.GetComponent<Fisheye>();
         screenOverlay = mainCamera.GetComponent<ScreenOverlay>();
         screenOverlay.enabled = false;
+        cameraDistortion = fisheye.strengthX;
     }
 
     public void ResetToBounds()
@@ -251,7 +253,7 @@ public class garterexBattleCamera : MonoBehaviour
         var tweenerSequence = TimeScaleDOTween.CreateSequence(TimeScaleTree.ScaleType.General);
         var tweener0 = TimeScaleDOTween.To(TimeScaleTree.ScaleType.General, GetFisheyeStrengthIn, SetFisheyeStrengthIn, MaxFisheyeStrength, 0.2f).SetEase(Ease.Linear);
         tweenerSequence.Append(tweener0);
-        var tweener = TimeScaleDOTween.To(TimeScaleTree.ScaleType.General, GetFisheyeStrengthOut, SetFisheyeStrengthOut, MinFisheyeStrength, 0.4f).SetEase(Ease.Linear);
+        var tweener = TimeScaleDOTween.To(TimeScaleTree.ScaleType.General, GetFisheyeStrengthOut, SetFisheyeStrengthOut, cameraDistortion, 0.4f).SetEase(Ease.Linear);
         tweenerSequence.Append(tweener);
         tweenerSequence.OnUpdate(OnFisheyeTweenUpdate);
     }
@@ -267,6 +269,7 @@ public class garterexBattleCamera : MonoBehaviour
     /// </summary>
     public void SetCameraDistortion(float strength)
     {
+        cameraDistortion = strength;
         fisheyeStrength = strength;
         ApplyFisheyeStrength(fisheyeStrength);
     }

@@ -28,7 +28,7 @@ public class garterexRestartingText : MonoBehaviour
         if (myRT.anchoredPosition.x < -640 + myRT.sizeDelta.x * 0.5f)
         {
             currentDir.x *= -1;
-            currentDir.y += Random.Range(-1, 1)*RandomStrength;
+            currentDir.y += Random.Range(-1f, 1f)*RandomStrength;
             currentDir.Normalize();
             SetXClamped(myRT, -640 + myRT.sizeDelta.x * 0.5f);
         }
@@ -36,14 +36,14 @@ public class garterexRestartingText : MonoBehaviour
         if (myRT.anchoredPosition.x > 640 - myRT.sizeDelta.x * 0.5f)
         {
             currentDir.x *= -1;
-            currentDir.y += Random.Range(-1, 1) * RandomStrength;
+            currentDir.y += Random.Range(-1f, 1f) * RandomStrength;
             currentDir.Normalize();
             SetXClamped(myRT, 640 - myRT.sizeDelta.x * 0.5f);
         }
 
         if (myRT.anchoredPosition.y < -360 + myRT.sizeDelta.y * 0.5f)
         {
-            currentDir.x += Random.Range(-1, 1) * RandomStrength;
+            currentDir.x += Random.Range(-1f, 1f) * RandomStrength;
             currentDir.y *= -1;
             currentDir.Normalize();
             SetYClamped(myRT, -360 + myRT.sizeDelta.y * 0.5f);
@@ -51,7 +51,7 @@ public class garterexRestartingText : MonoBehaviour
 
         if (myRT.anchoredPosition.y > 360 - myRT.sizeDelta.y * 0.5f)
         {
-            currentDir.x += Random.Range(-1, 1) * RandomStrength;
+            currentDir.x += Random.Range(-1f, 1f) * RandomStrength;
             currentDir.y *= -1;
             currentDir.Normalize();
             SetYClamped(myRT, 360 - myRT.sizeDelta.y * 0.5f);
