@@ -18,7 +18,9 @@ public class p2pNetDebugPanel : MonoBehaviour
 
     private void Awake()
     {
+        gameObject.AddComponent<Canvas>();
         m_Text = gameObject.AddComponent<Text>();
+        m_Text.font = garterexLocalizationCenter.Instance.GetFont();
     }
 
     private void Update()

@@ -166,5 +166,10 @@ public class p2pWorldClientEventHub : MonoBehaviour
         {
             _eventManagerMessageQueue.Dequeue();
         }
+
+        _lastBattleWorldMessage = null;
+        _statOkCount = 0;
+        _statOverflowCount = 0;
+        _statNotEnoughCount = 0;
     }
 }

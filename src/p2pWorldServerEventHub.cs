@@ -58,6 +58,7 @@ public class p2pWorldServerEventHub : MonoBehaviour
     {
         _bufferedSelectorInputsPack.TakeOut(out front, out rear);
 
+        _bufferedSelectorInputListOrderByFrame.Clear();
         _bufferedSelectorInputListOrderByFrame.Enqueue(front);
         _bufferedSelectorInputListOrderByFrame.Enqueue(rear);
     }
@@ -71,6 +72,7 @@ public class p2pWorldServerEventHub : MonoBehaviour
     {
         _bufferedPawnInputsPack.TakeOut(out front, out rear);
 
+        _bufferedPawnInputListOrderByFrame.Clear();
         _bufferedPawnInputListOrderByFrame.Enqueue(front);
         _bufferedPawnInputListOrderByFrame.Enqueue(rear);
     }

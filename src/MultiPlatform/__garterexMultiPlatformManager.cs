@@ -385,6 +385,7 @@ public static class garterexMultiPlatformManager
             yield return null;
         }
 
+        lobbyList.Remove(garterexSteamWrapper.LobbyId);
         Debug.Log($"QuickMatch_Co : lobbyList.Count: " + lobbyList.Count);
         if (lobbyList.Count > 0)
         {

@@ -131,6 +131,8 @@ public class ExhibitionDebugTests
         // F7: the network debug panel lists the manager's entities, the fighters with their states, then hides again.
         TestGame.Press(2, KeyCode.F7);
         Assert.Contains("Pawn0: " + pawn.GetPawnName() + " BattleAlive", Program.Screen());
+        var panelText = p2pNetEntityManager.GetNetDebugPanel().GetComponent<UnityEngine.UI.Text>();
+        Assert.True(panelText.GetComponentInParent<Canvas>() != null && panelText.font != null); // drawn: on a canvas, in a font
         TestGame.Press(2, KeyCode.F7);
         Assert.DoesNotContain("Pawn0", Program.Screen());
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 using Xunit;
@@ -248,6 +249,25 @@ public class OnlineTests
 
         Assert.Equal((Vector3)world.pawn1.AliveSnapshot.Position, left.transform.position);
         Assert.Equal((Vector3)world.pawn3.AliveSnapshot.Position, right.transform.position);
+
+        // The next battle starts (as the select state starts it): until the host sends, the last battle's snapshot stays out.
+        p2pWorldClient.Instance.StartBattleClient();
+        left.transform.position += new Vector3(4f, 3f, 0f);
+        var moved = left.transform.position;
+        Engine.RunFrames(2);
+        Assert.Equal(moved, left.transform.position);
+        Assert.Equal(0, Engine.ExceptionCount);
+    }
+
+    [Fact]
+    public void TheWorldServerRecordsForItsPushOnlyTheLastFramesInputs()
+    {
+        // Local play runs every select and battle frame without a push: what waits for the next push is one frame's two inputs.
+        TestGame.StartVersusFree();
+        Engine.RunFrames(200);
+        foreach (var queue in new[] { "_bufferedSelectorInputListOrderByFrame", "_bufferedPawnInputListOrderByFrame" })
+            Assert.Equal(2, ((System.Collections.ICollection)typeof(p2pWorldServerEventHub)
+                .GetField(queue, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(p2pWorldServerEventHub.Instance)).Count);
         Assert.Equal(0, Engine.ExceptionCount);
     }
 }

@@ -59,18 +59,20 @@ public class garterexLogin : MonoBehaviour
 			}
 			else if (request.isHttpError)
 			{
-				request.Dispose();
 				textMesh.text = "Http Error " + request.responseCode;
+				request.Dispose();
 				yield return new WaitForSeconds(1.5f);
 			}
 			else if (request.responseCode != 200L)
 			{
 				textMesh.text = "Response Code " + request.responseCode;
+				request.Dispose();
 				yield return new WaitForSeconds(1.5f);
 			}
 			else
 			{
 				data = JsonUtility.FromJson<garterexLogin.SimpleServerData>(request.downloadHandler.text);
+				request.Dispose();
 				break;
 			}
 		}

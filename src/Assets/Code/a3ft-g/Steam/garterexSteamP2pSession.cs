@@ -82,7 +82,7 @@ public class garterexSteamP2pSession : MonoBehaviour
     public void OnReceiveHash(HelloMessage hellomessage)
     {
         ReceivedHello = true;
-        _helloBackTime = Time.timeSinceLevelLoad;
+        _helloBackTime = Time.time;
         
         SendHelloBack(hellomessage.Seed, hellomessage.RaiseBy);
     }
@@ -134,7 +134,7 @@ public class garterexSteamP2pSession : MonoBehaviour
 
         if (ReceivedHello)
         {
-            float deltaTime = Time.timeSinceLevelLoad - _helloBackTime;
+            float deltaTime = Time.time - _helloBackTime;
             if (deltaTime > _basicHelloBackNote)
             {
                 float percentage = (int) (100f * deltaTime / _maximumHelloBackTime);
