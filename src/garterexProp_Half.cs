@@ -174,7 +174,7 @@ public class garterexProp_Half : garterexProp {
             TimeScaleDOTween.DOScale(TimeScaleTree.ScaleType.General, AttackBoundaryEffect.transform, Vector3.zero, 0.3f).From();
         }
 
-        if ((bool)HealOverEffect) {
+        if (UseHeal) {
             HealOverEffect.Play();
             TimeScaleDOTween.DOScale(TimeScaleTree.ScaleType.General, HealBoundaryEffect.transform, Vector3.zero, 0.3f).From();
         }

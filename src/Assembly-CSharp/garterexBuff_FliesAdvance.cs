@@ -19,11 +19,15 @@ public class garterexBuff_FliesAdvance : garterexBuff
 
     public override ISnapshotCustomData GetSyncData()
     {
-        return base.GetSyncData();
+        return new SyncDataStruct
+        {
+            m_Count = m_Count
+        };
     }
 
     public override void Rewind(ISnapshotCustomData a)
     {
+        m_Count = ((SyncDataStruct) a).m_Count;
         m_Pawn.NumericalComp.RefreshUltEffectTierAndMargin(true, m_Count,0);
     }
 
@@ -48,6 +52,21 @@ public class garterexBuff_FliesAdvance : garterexBuff
         if (prop.PropTypeId == 18)
         {
             m_Count--;
+        }
+    }
+
+    public struct SyncDataStruct : ISnapshotCustomData
+    {
+        public int m_Count;
+
+        public void ReadFrom(BytePacket ms)
+        {
+            m_Count = ms.ReadInt(0,Count);
+        }
+
+        public void WriteTo(BytePacket ms)
+        {
+            ms.WriteInt(m_Count,0,Count);
         }
     }
 }

@@ -59,7 +59,7 @@ public class garterexBuff_GhostBack : garterexBuff
     {
         Debug.Log("CreateProp " + pos);
         var dir = (Vector2) m_Pawn.transform.position - pos;
-        m_Pawn.CreateProp(PropType.BackGhost, pos, Quaternion.LookRotation(dir).eulerAngles.z, null);
+        m_Pawn.CreateProp(PropType.BackGhost, pos, EvroVel.Tool.Utility.getQuatByVector2(dir).eulerAngles.z, null);
     }
 
     protected override void OnDestroyBuff()

@@ -31,7 +31,8 @@ public class garterexBuff_GuanDaoJet : garterexBuff
     {
         return new SyncDataStruct
         {
-            m_FireStrength01 = FireStrength01
+            m_FireStrength01 = FireStrength01,
+            m_RayInterval = m_RayInterval
         };
     }
 
@@ -39,6 +40,7 @@ public class garterexBuff_GuanDaoJet : garterexBuff
     {
         var sync_data = (SyncDataStruct) a;
         FireStrength01 = sync_data.m_FireStrength01;
+        m_RayInterval = sync_data.m_RayInterval;
         m_Comp.SetLifeTimeRateToZero(FireStrength01);
         garterexAudio.SetRTPC(garterexAudio.YanChouFireStrength, FireStrength01, m_Pawn.gameObject);
     }
@@ -110,15 +112,18 @@ public class garterexBuff_GuanDaoJet : garterexBuff
     public struct SyncDataStruct : ISnapshotCustomData
     {
         public float m_FireStrength01;
+        public int m_RayInterval;
 
         public void ReadFrom(BytePacket ms)
         {
             m_FireStrength01 = ms.ReadFloat();
+            m_RayInterval = ms.ReadInt();
         }
 
         public void WriteTo(BytePacket ms)
         {
             ms.Write(m_FireStrength01);
+            ms.Write(m_RayInterval);
         }
     }
 }

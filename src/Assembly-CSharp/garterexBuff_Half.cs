@@ -29,12 +29,15 @@ public class garterexBuff_Half : garterexBuff
         return new SyncDataStruct
         {
             m_Switch = m_Switch,
+            m_Count = m_Count,
         };
     }
 
     public override void Rewind(ISnapshotCustomData a)
     {
         var data = (SyncDataStruct) a;
+        m_Switch = data.m_Switch;
+        m_Count = data.m_Count;
         comp.SetYang(data.m_Switch);
     }
 
@@ -59,15 +62,18 @@ public class garterexBuff_Half : garterexBuff
     public struct SyncDataStruct : ISnapshotCustomData
     {
         public bool m_Switch;
+        public int m_Count;
 
         public void ReadFrom(BytePacket ms)
         {
             m_Switch = ms.ReadBool();
+            m_Count = ms.ReadInt(0, Interval);
         }
 
         public void WriteTo(BytePacket ms)
         {
             ms.WriteBool(m_Switch);
+            ms.WriteInt(m_Count, 0, Interval);
         }
     }
 }

@@ -33,6 +33,6 @@ public class garterexSkill_Buff : garterexSkill
 			this.Owner.AddBuff(buffType, _permanent ? 3600f : this.LifeTime, null);
 			return;
 		}
-		Debug.LogError("pause error, name: " + base.name + " OnPawnBornBuffName: " + this.OnPawnBornBuffName);
+		Debug.LogError("pause error, name: " + base.name + " buff name: " + buffNameStr);
 	}
 }

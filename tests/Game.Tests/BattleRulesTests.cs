@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using P2p;
 using UnityEngine;
 using Xunit;
 
@@ -63,11 +65,82 @@ public class BattleRulesTests
         Engine.RunFrames(70);
         Assert.False(Right.HasBuff(BuffType.IgnoreWeaponBigHurt));
 
+        // While Swim lasts the fighter's UI follows its fish; when it ends, the fighter again.
+        InStep(() => Right.AddBuff(BuffType.Swim, 0.5f));
+        Assert.NotSame(Right.Presentation.AllRenderer, Right.GetUiRenderers());
+        Engine.RunFrames(40);
+        Assert.False(Right.HasBuff(BuffType.Swim));
+        Assert.Same(Right.Presentation.AllRenderer, Right.GetUiRenderers());
+
         InStep(() => Left.CreateProp(PropType.HalfWhite, Left.GetCenter(), 0f, new garterexProp_Half.CreateDataStruct { bni = Vector2.right }));
         Engine.RunFrames(60);
         Assert.Single(Left.PropComp.PropDic);
         Engine.RunFrames(360);
         Assert.Empty(Left.PropComp.PropDic);
+        Assert.Equal(0, Engine.ExceptionCount);
+    }
+
+    // A fighter's state as the world server sends it to a client: captured, written and read back.
+    static PawnSnapshot Sent(garterexPawn pawn)
+    {
+        var packet = new BytePacket();
+        PawnSnapshot.Capture(pawn).Write(packet);
+        var snapshot = default(PawnSnapshot);
+        snapshot.Read(new BytePacket(packet.ToArray()));
+        return snapshot;
+    }
+
+    // What applying it does to the fighter's buffs and props: each one still there goes back to the state sent.
+    static void Rewind(garterexPawn pawn, PawnSnapshot snapshot)
+    {
+        pawn.BuffComp.Rewind(snapshot.BuffList);
+        pawn.PropComp.Rewind(snapshot.PropList);
+    }
+
+    static void RunUntilHurt(garterexPawn pawn)
+    {
+        int hp = pawn.CurrentHp;
+        for (int i = 0; i < 300 && pawn.CurrentHp == hp; i++) Engine.RunFrames(1);
+        Assert.True(pawn.CurrentHp < hp);
+        for (int i = 0; i < 60 && garterexMomentDirector.Instance.InMoment; i++) Engine.RunFrames(5);
+    }
+
+    [Fact]
+    public void ASnapshotBringsBackTheUltCountsAndTheGhostsCourseAndHits()
+    {
+        // Left picks HuangLaoBing (1) and ZhaoLaoDing (0), right DuZi (5) and ChongBeiLou (4).
+        TestGame.StartMode(0, new[] { KeyCode.D }, new[] { KeyCode.F, KeyCode.Home }, new[] { KeyCode.A, KeyCode.LeftArrow }, new[] { KeyCode.F, KeyCode.Home });
+        Assert.Equal(new[] { 1, 0, 5, 4 }, TestGame.BattlePawnTypes());
+
+        // The ults that count their shots (the bow's five arrows, two big flies) show the count sent.
+        InStep(() => { Left.AddBuff(BuffType.BowAdvance, 8f); Right.AddBuff(BuffType.FliesAdvance, 8f); });
+        PawnSnapshot left = Sent(Left), right = Sent(Right);
+        InStep(() =>
+        {
+            Left.CreateProp(PropType.Arrow, Left.GetCenter() + Vector2.up * 3f, 90f, new garterexProp_Arrow.CreateDataStruct { _Velocity = Vector2.up });
+            Right.CreateProp(PropType.FliesBig, Right.GetCenter() + Vector2.up * 3f, 0f, null);
+        });
+        Assert.Equal(4, Left.CurrentUltEffectTier);
+        Assert.Equal(1, Right.CurrentUltEffectTier);
+        Rewind(Left, left);
+        Rewind(Right, right);
+        Assert.Equal(5, Left.CurrentUltEffectTier);
+        Assert.Equal(2, Right.CurrentUltEffectTier);
+
+        // A ghost of the left's hits the right once; sent back to before the hit, it hits again.
+        InStep(() => Left.CreateProp(PropType.Ghost, Right.GetCenter() + new Vector2(-2f, 0f), 0f, null));
+        var ghost = Left.PropComp.PropDic.Values.Single(p => p.PropTypeId == (int)PropType.Ghost);
+        left = Sent(Left);
+        Vector2 start = ghost.transform.position;
+        RunUntilHurt(Right);
+        Rewind(Left, left);
+        Assert.Equal(start, (Vector2)ghost.transform.position);
+        RunUntilHurt(Right);
+
+        // GhostBack turns the ghost into one flying home, headed for its fighter.
+        InStep(() => { Left.AddBuff(BuffType.GhostCounter, 8f); Left.AddBuff(BuffType.GhostBack, 8f); });
+        var back = Left.PropComp.PropDic.Values.Single(p => p.PropTypeId == (int)PropType.BackGhost);
+        Assert.True(Vector2.Dot(back.transform.right, Left.GetCenter() - (Vector2)back.transform.position) > 0f);
         Assert.Equal(0, Engine.ExceptionCount);
     }
 

@@ -53,6 +53,11 @@ public class garterexProp_Flies : garterexProp
 
     private void Start(){}
 
+    private void OnDestroy()
+    {
+        Destroy(mCacheMat);
+    }
+
     private void Update()
     {
         _mAppearT = Mathf.MoveTowards(_mAppearT, 1, TimeScaleTree.GeneralDeltaTime * 4);
@@ -83,7 +88,7 @@ public class garterexProp_Flies : garterexProp
         Hitbox.gameObject.SetActive(false);
         Ps.Stop(true);
         Black.TweenIntenstiy(TimeScaleTree.ScaleType.General, 0f, 0.5f, 0f, null);
-        TimeScaleDOTween.VirtualFloat(TimeScaleTree.ScaleType.General, 1f, 0f, 0.5f, ChangeAlpha);
+        TimeScaleDOTween.VirtualFloat(TimeScaleTree.ScaleType.General, mCacheMat.GetColor(_mColor).a, 0f, 0.5f, ChangeAlpha);
         
         TimeScaleDOTween.DelayedCall(TimeScaleTree.ScaleType.General, 0.5f, () => Destroy(gameObject));
         garterexAudio.Stop("Play_ChongBeiLou_Loop", gameObject, true);
@@ -92,7 +97,7 @@ public class garterexProp_Flies : garterexProp
     private void ChangeAlpha(float a)
     {
         var temp = mCacheMat.GetColor(_mColor);
-        temp.a *= a;
+        temp.a = a;
         mCacheMat.SetColor(_mColor, temp);
     }
 

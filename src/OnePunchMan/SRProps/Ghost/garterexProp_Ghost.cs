@@ -32,12 +32,18 @@ public class garterexProp_Ghost : garterexProp
         public Vector2 Position;
         public float Angle;
         public float Speed;
+        public Vector2 Pointer;
+        public int TrackFrameCount;
+        public int HurtedCount;
 
         public void ReadFrom(BytePacket bytePacket)
         {
             Position = bytePacket.ReadVector2();
             Angle = bytePacket.ReadFloat();
             Speed = bytePacket.ReadFloat();
+            Pointer = bytePacket.ReadVector2();
+            TrackFrameCount = bytePacket.ReadInt();
+            HurtedCount = bytePacket.ReadInt();
         }
 
         public void WriteTo(BytePacket bytePacket)
@@ -45,6 +51,9 @@ public class garterexProp_Ghost : garterexProp
             bytePacket.WriteVector2(Position);
             bytePacket.Write(Angle);
             bytePacket.Write(Speed);
+            bytePacket.WriteVector2(Pointer);
+            bytePacket.Write(TrackFrameCount);
+            bytePacket.Write(HurtedCount);
         }
     }
 
@@ -150,7 +159,10 @@ public class garterexProp_Ghost : garterexProp
         {
             Position = transform.position,
             Angle = transform.eulerAngles.z,
-            Speed = mCurSpeed
+            Speed = mCurSpeed,
+            Pointer = mPointer,
+            TrackFrameCount = mTrackFrameCount,
+            HurtedCount = HurtedHeroList.Count
         };
     }
 
@@ -160,6 +172,13 @@ public class garterexProp_Ghost : garterexProp
         transform.position = temp.Position;
         transform.eulerAngles = new Vector3(0, 0, temp.Angle);
         mCurSpeed = temp.Speed;
+        mPointer = temp.Pointer;
+        mTrackFrameCount = temp.TrackFrameCount;
+        // The hit list only grows: back to its length at the snapshot.
+        if (HurtedHeroList.Count > temp.HurtedCount)
+        {
+            HurtedHeroList.RemoveRange(temp.HurtedCount, HurtedHeroList.Count - temp.HurtedCount);
+        }
     }
     #endregion
 

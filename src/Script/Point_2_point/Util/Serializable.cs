@@ -461,8 +461,14 @@ namespace P2p
 				case BuffType.Bow:
 					ret = default(garterexBuff_Bow.SyncDataStruct);
 					break;
+				case BuffType.BowAdvance:
+					ret = default(garterexBuff_BowAdvance.SyncDataStruct);
+					break;
 				case BuffType.FengStabAdvance:
 					ret = default(garterexBuff_FengStabAdvance.SyncDataStruct);
+					break;
+				case BuffType.FliesAdvance:
+					ret = default(garterexBuff_FliesAdvance.SyncDataStruct);
 					break;
 				case BuffType.GuanDaoAdvance:
 					ret = default(garterexBuff_GuanDaoAdvance.SyncDataStruct);
@@ -486,7 +492,6 @@ namespace P2p
 					ret = default(garterexBuff_PoLunSpin.SyncDataStruct);
 					break;
 				case BuffType.BornEffect:
-				case BuffType.BowAdvance:
 				case BuffType.BoyHelp:
 				case BuffType.Burning:
 				case BuffType.Damage:
@@ -494,7 +499,6 @@ namespace P2p
 				case BuffType.FengStab0:
 				case BuffType.FengStab1:
 				case BuffType.FixSpeed:
-				case BuffType.FliesAdvance:
 				case BuffType.GhostBack:
 				case BuffType.GhostCounter:
 				case BuffType.GhostPawn:

@@ -103,6 +103,7 @@ public class garterexBuff_Swim : garterexBuff
         _pawn.NumericalComp.InfiniteSt = false;
         _pawn.NumericalComp.NoDown = false;
         _effectObject.Stop();
+        _pawn.SetUiAnchor(null, null);
 
         garterexAudio.Stop("Play_dongyu_2_loop",_pawn.gameObject);
     }

@@ -57,6 +57,7 @@ public class garterexBuff_PoLunAdvance : garterexBuff {
 
     public override void Rewind(ISnapshotCustomData customData) {
         SyncDataStruct data = (SyncDataStruct)customData;
+        this.m_OwnerLeftKeepTime = data.LeftKeepTime;
         SetUiData(data.LeftKeepTime);
     }
 

@@ -1,3 +1,5 @@
+using P2p;
+
 [ConflictSolutionAttribute(garterexBuff.ConflictSolution.ReplaceExist)]
 public class garterexBuff_BowAdvance : garterexBuff
 {
@@ -8,6 +10,21 @@ public class garterexBuff_BowAdvance : garterexBuff
     private garterexBow _ftgBow;
 
     private garterexPawn _parentPawn;
+
+    public struct SyncDataStruct : ISnapshotCustomData
+    {
+        public int LeftProjectile;
+
+        public void ReadFrom(BytePacket bytePacket)
+        {
+            LeftProjectile = bytePacket.ReadInt(0, _M);
+        }
+
+        public void WriteTo(BytePacket bytePacket)
+        {
+            bytePacket.WriteInt(LeftProjectile, 0, _M);
+        }
+    }
 
     protected override void OnAwakeBuff()
     {
@@ -23,11 +40,15 @@ public class garterexBuff_BowAdvance : garterexBuff
 
     public override ISnapshotCustomData GetSyncData()
     {
-        return base.GetSyncData();
+        return new SyncDataStruct
+        {
+            LeftProjectile = _leftProjectile
+        };
     }
 
     public override void Rewind(ISnapshotCustomData syncData)
     {
+        _leftProjectile = ((SyncDataStruct) syncData).LeftProjectile;
         _parentPawn.NumericalComp.RefreshUltEffectTierAndMargin(true, _leftProjectile, 0);
     }
 
