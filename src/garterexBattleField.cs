@@ -129,6 +129,10 @@ public class garterexBattleField : MonoBehaviour
         {
             Pair a1 = a.RendererAndColor.FirstOrDefault(i => i.Renderer == item.Renderer);
             Pair b1 = b.RendererAndColor.FirstOrDefault(i => i.Renderer == item.Renderer);
+            if (a1 == null || b1 == null)
+            {
+                continue;
+            }
             item.Color = Color.Lerp(a1.Color, b1.Color, f);
         }
     }

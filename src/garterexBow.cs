@@ -27,7 +27,7 @@ public class garterexBow : MonoBehaviour
 
     void Update()
     {
-        if (String0 && String1 && Bow)
+        if (String0 && String1 && Bow && Center && FakeArrow)
         {
             float c = Center.localPosition.x;
             String0.localEulerAngles = Vector3.forward * Mathf.Lerp(90f, 135f, Ratio01);
@@ -50,14 +50,14 @@ public class garterexBow : MonoBehaviour
 
         if (_advance)
         {
-            if (UltFire.isStopped == true)
+            if (UltFire && UltFire.isStopped == true)
             {
                 UltFire.Play();
             }
         }
         else
         {
-            if (UltFire.isPlaying == true)
+            if (UltFire && UltFire.isPlaying == true)
             {
                 UltFire.Stop();
             }

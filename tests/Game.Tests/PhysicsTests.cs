@@ -32,4 +32,30 @@ public class PhysicsTests
         Assert.True(rival.CurrentHp < hp);
         Assert.Equal(0, Engine.ExceptionCount);
     }
+
+    [Fact]
+    public void AHitBackExplosionChargesOverTheGroundThenThrowsAPlainBodyAndGoesAway()
+    {
+        // A one-second charge at P1's fighter, who stands on the ground (a collider without a body) beside a plain crate
+        // (a body without a fighter): the charge pushes the crate away, the blast throws it up, and the explosion goes
+        // away two seconds later.
+        TestGame.StartVersusFree();
+        var owner = p2pNetEntityManager.GetPawnByCanonicalIndex(0);
+        var crate = new GameObject("Crate");
+        crate.AddComponent<Rigidbody2D>();
+        crate.AddComponent<BoxCollider2D>();
+        crate.transform.position = owner.transform.position + Vector3.left * 2f;
+        var explosion = new GameObject("HitBackExplosion").AddComponent<garterexHitBackExplosion>();
+        explosion.ChargingEffect = explosion.ChangeOverEffect = explosion.gameObject.AddComponent<ParticleSystem>();
+        explosion.transform.position = owner.transform.position;
+
+        explosion.Explode(1f, owner, true);
+        Engine.RunFrames(55);
+        float crateY = crate.transform.position.y;
+        Engine.RunFrames(25);
+        Assert.True(crate.transform.position.y > crateY + 0.5f);
+        Engine.RunFrames(130);
+        Assert.True(explosion == null);
+        Assert.Equal(0, Engine.ExceptionCount);
+    }
 }

@@ -49,7 +49,10 @@ public class garterexHitBackExplosion : MonoBehaviour
                 foreach (Collider2D col in cols)
                 {
                     Vector2 diff = (Vector2)(col.transform.position - transform.position);
-                    col.attachedRigidbody.AddForce(diff.normalized * ChargingForce);
+                    if (col.attachedRigidbody)
+                    {
+                        col.attachedRigidbody.AddForce(diff.normalized * ChargingForce);
+                    }
                 }
             }
 
@@ -69,7 +72,7 @@ public class garterexHitBackExplosion : MonoBehaviour
                 Vector3 dir = diff.normalized;
                 float f = EvroVel.Tool.Utility.Remap(dis, 0, ExplosionRadius, MaxForce, MinForce);
                 var rigid = col.attachedRigidbody;
-                if (rigid)
+                if (rigid && rigid.GetComponent<garterexPawn>())
                 {
                     garterexPawn pawn = rigid.GetComponent<garterexPawn>();
                     if (owner != pawn)

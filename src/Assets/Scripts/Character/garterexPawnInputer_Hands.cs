@@ -42,6 +42,7 @@ public class garterexPawnInputer_Hands : MonoBehaviour
         
         if (_pawn != null)
         {
+            _pawn.Weapon.TriggerVibration -= VibrateHand;
             p2pInputEventSender.SendPawnInput(_pawn, Vector2.zero, false, false, false, false);
         }
 
@@ -89,6 +90,10 @@ public class garterexPawnInputer_Hands : MonoBehaviour
 
     public void SetPawn(garterexPawn pawn)
     {
+        if (_pawn != null)
+        {
+            _pawn.Weapon.TriggerVibration -= VibrateHand;
+        }
         _pawn = pawn;
         _pawn.Weapon.TriggerVibration += VibrateHand;
         if (_cursor)

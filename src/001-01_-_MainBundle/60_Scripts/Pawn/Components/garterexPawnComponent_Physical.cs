@@ -79,7 +79,7 @@ public class garterexPawnComponent_Physical : MonoBehaviour
     {
         if (!_pawn || !_pawn.Weapon)
         {
-            Debug.Log("unknown exception protection: " + _pawn + " " + _pawn.Weapon);
+            Debug.Log("unknown exception protection: " + _pawn + " " + (_pawn ? _pawn.Weapon : null));
             return;
         }
 

@@ -288,6 +288,7 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
         if (Pawn.RivalPawn.IsBattleDead)
         {
             Task.current.Fail();
+            return;
         }
 
         var offset = Pawn.GetCenter() - Pawn.RivalPawn.GetCenter();
@@ -301,6 +302,7 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
         if (Pawn.RivalPawn.IsBattleDead)
         {
             Task.current.Fail();
+            return;
         }
 
         var offset = (Vector2)Pawn.transform.position - (Vector2)Pawn.RivalPawn.transform.position;
@@ -313,6 +315,7 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
         if (Pawn.RivalPawn.IsBattleDead)
         {
             Task.current.Fail();
+            return;
         }
 
         var rivalPos = Pawn.RivalPawn.transform.position;
@@ -330,6 +333,7 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
         if (Pawn.RivalPawn.IsBattleDead)
         {
             Task.current.Fail();
+            return;
         }
 
         var rivalPos = Pawn.RivalPawn.transform.position;
@@ -345,6 +349,7 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
         if (Pawn.RivalPawn.IsBattleDead)
         {
             Task.current.Fail();
+            return;
         }
 
         var rivalHead = Pawn.RivalPawn.GetCenter() + Vector2.up * 0.1f;
@@ -369,6 +374,7 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
         if (Pawn.RivalPawn.IsBattleDead)
         {
             Task.current.Succeed();
+            return;
         }
 
         var rivalInObjectPathCount = 0;
@@ -397,6 +403,7 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
         if (Pawn.RivalPawn.IsBattleDead)
         {
             Task.current.Fail();
+            return;
         }
 
         var rivalPos = Pawn.RivalPawn.transform.position;
@@ -440,6 +447,7 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
         if (Pawn.RivalPawn.IsBattleDead)
         {
             Task.current.Fail();
+            return;
         }
 
         var rivalPos = Pawn.RivalPawn.transform.position;
@@ -500,6 +508,7 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
         if (Pawn.RivalPawn.IsBattleDead)
         {
             Task.current.Fail();
+            return;
         }
 
         var pos = Pawn.RivalPawn.transform.position;
@@ -519,6 +528,7 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
         if (Pawn.RivalPawn.IsBattleDead)
         {
             Task.current.Fail();
+            return;
         }
 
         var value = Pawn.Skill0.Check();
@@ -531,6 +541,7 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
         if (Pawn.RivalPawn.IsBattleDead)
         {
             Task.current.Fail();
+            return;
         }
 
         var value = Pawn.CurrentMpTier >= 1;
@@ -543,6 +554,7 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
         if (Pawn.RivalPawn.IsBattleDead)
         {
             Task.current.Fail();
+            return;
         }
 
         var value = Pawn.Skill1.Check();

@@ -266,9 +266,9 @@ public class garterexWeapon : MonoBehaviour
         var colliderPart = transform.Find("ColliderPart");
         colliderPart.localRotation = Quaternion.identity;
         var weaponCollider = transform.Find("ColliderPart/WeaponCollider");
-        Vector2 position = weaponCollider.position;
+        Vector2 position = weaponCollider.localPosition;
         position.x = Mathf.Abs(position.x);
-        weaponCollider.position = position;
+        weaponCollider.localPosition = position;
         weaponCollider.localRotation = Quaternion.identity;
         weaponCollider.localScale = Vector3.one;
 
