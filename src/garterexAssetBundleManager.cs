@@ -27,7 +27,7 @@ public class garterexAssetBundleManager : MonoBehaviour
 
     public struct AssetBundlePack
     {
-        public string PrefabName;
+        public string BundleName;
         public AssetBundle myAssetBundle;
         public int Prefix;
         public UnityEngine.Object[] prefabs;
@@ -35,12 +35,12 @@ public class garterexAssetBundleManager : MonoBehaviour
 
     public struct AssetBundleConfig
     {
-        public readonly string PrefabName;
+        public readonly string BundleName;
         public readonly int Prefix; // -2: Font, -1: LocalizationCenter, 0: BattleHudCanvas, 1: BattleSystem
 
-        public AssetBundleConfig(string prefabName, int prefix)
+        public AssetBundleConfig(string bundleName, int prefix)
         {
-            PrefabName = prefabName;
+            BundleName = bundleName;
             Prefix = prefix;
         }
     }
@@ -86,17 +86,17 @@ public class garterexAssetBundleManager : MonoBehaviour
 
         foreach (var curConfig in AllAssetBundleConfigs)
         {
-            yield return LoadAssetBundle(curConfig.PrefabName, UpdateLoadingProgress, (ass, assetObjs) =>
+            yield return LoadAssetBundle(curConfig.BundleName, UpdateLoadingProgress, (loadedBundle, assetObjs) =>
             {
-                var pk = new AssetBundlePack()
+                var loadedPack = new AssetBundlePack()
                 {
-                    PrefabName = curConfig.PrefabName,
-                    myAssetBundle = ass,
+                    BundleName = curConfig.BundleName,
+                    myAssetBundle = loadedBundle,
                     Prefix = curConfig.Prefix,
                     prefabs = assetObjs
                 };
 
-                loadedPacks.Add(pk);
+                loadedPacks.Add(loadedPack);
                 loadProgress01 = loadedPacks.Count * 1f / AllAssetBundleConfigs.Length;
             });
         }
@@ -112,31 +112,31 @@ public class garterexAssetBundleManager : MonoBehaviour
         yield break;
     }
 
-    private static IEnumerator LoadAssetBundle(string prefabName, Action progressCallback, Action<AssetBundle, UnityEngine.Object[]> completeCallback)
+    private static IEnumerator LoadAssetBundle(string bundleName, Action progressCallback, Action<AssetBundle, UnityEngine.Object[]> completeCallback)
     {
-        var dataBytes = File.ReadAllBytes(GetAssetBundleFolder() + prefabName);
-        var asyncLoadPrefabRequest = AssetBundle.LoadFromMemoryAsync(dataBytes);
-        yield return new WaitWhile(() => !asyncLoadPrefabRequest.isDone);
+        var dataBytes = File.ReadAllBytes(GetAssetBundleFolder() + bundleName);
+        var bundleRequest = AssetBundle.LoadFromMemoryAsync(dataBytes);
+        yield return new WaitWhile(() => !bundleRequest.isDone);
         progressCallback();
-        Debug.Log("Load asset bundle: " + asyncLoadPrefabRequest.assetBundle.name);
+        Debug.Log("Load asset bundle: " + bundleRequest.assetBundle.name);
 
-        var ass = asyncLoadPrefabRequest.assetBundle;
-        var assetFileNames = ass.GetAllAssetNames();
+        var loadedBundle = bundleRequest.assetBundle;
+        var assetFileNames = loadedBundle.GetAllAssetNames();
 
         var assetObjs = new List<UnityEngine.Object>();
         foreach (var fname in assetFileNames)
         {
-            var asyncLoadRequest = ass.LoadAssetAsync<UnityEngine.Object>(fname);
+            var asyncLoadRequest = loadedBundle.LoadAssetAsync<UnityEngine.Object>(fname);
             yield return new WaitWhile(() => !asyncLoadRequest.isDone);
             Debug.Log("Load asset: " + asyncLoadRequest.asset.name);
             assetObjs.Add(asyncLoadRequest.asset);
         }
-        completeCallback(asyncLoadPrefabRequest.assetBundle, assetObjs.ToArray());
+        completeCallback(bundleRequest.assetBundle, assetObjs.ToArray());
     }
 
     private void UpdateLoadingProgress()
     {
-        loadProgress01 = (1 * loadedPacks.Count + 0.5f) / AllAssetBundleConfigs.Length;
+        loadProgress01 = (loadedPacks.Count + 0.5f) / AllAssetBundleConfigs.Length;
     }
 
     private IEnumerator SkipLoadRoutine()
