@@ -81,7 +81,7 @@ public class garterexEventManager : MonoBehaviour
         _instance.m_WanGodEventList.Add(wanGodEvent);
     }
 
-    public static void SendSelectorEvent(garterexSelector selector, SelectorEventType selectorEventType, int oldState, int newState)
+    public static void SendSelectorEvent(garterexSelector selector, SelectorEventType selectorEventType, int buttonIndex, int readyIndex)
     {
         if (_instance.Lock)
         {
@@ -95,15 +95,15 @@ public class garterexEventManager : MonoBehaviour
             return;
         }
 
-        var de = new SelectorEvent
+        var selectorEvent = new SelectorEvent
         {
             Type = selectorEventType,
             IsP1 = selector.LeftOrRight,
-            SelectType = oldState,
-            Index = newState
+            SelectType = buttonIndex,
+            Index = readyIndex
         };
 
-        _instance.m_SelectorEventList.Add(de);
+        _instance.m_SelectorEventList.Add(selectorEvent);
     }
 
     #region Override
