@@ -20,30 +20,30 @@ public class garterexBattleEventControlCenter : MonoBehaviour
         instance = this;
     }
 
-    public void Register(BattleEventType aType, Action aEvent)
+    public void Register(BattleEventType type, Action callback)
     {
-        QueuedEvent a;
-        a.Tick = tick;
-        a.Callback = aEvent;
-        switch (aType)
+        QueuedEvent queuedEvent;
+        queuedEvent.Tick = tick;
+        queuedEvent.Callback = callback;
+        switch (type)
         {
             case BattleEventType.HpValueChange:
-                hpValueChangeEvents.Add(a);
+                hpValueChangeEvents.Add(queuedEvent);
                 return;
             case BattleEventType.BigHurt:
-                bigHurtEvents.Add(a);
+                bigHurtEvents.Add(queuedEvent);
                 return;
             case BattleEventType.ToDown:
-                toDownEvents.Add(a);
+                toDownEvents.Add(queuedEvent);
                 return;
             case BattleEventType.Die:
-                dieEvents.Add(a);
+                dieEvents.Add(queuedEvent);
                 return;
             case BattleEventType.Ult:
-                ultEvents.Add(a);
+                ultEvents.Add(queuedEvent);
                 return;
             default:
-                throw new ArgumentOutOfRangeException("type", aType, null);
+                throw new ArgumentOutOfRangeException("type", type, null);
         }
     }
 
@@ -104,19 +104,19 @@ public class garterexBattleEventControlCenter : MonoBehaviour
         public Action Callback;
     }
 
-    private static void InvokeEvents(List<QueuedEvent> a, bool pickOne)
+    private static void InvokeEvents(List<QueuedEvent> events, bool pickOne)
     {
         if (!garterexGame.Instance.IsInBattle()) return;
         if (pickOne)
         {
-            var r = UnityEngine.Random.Range(0, a.Count);
-            a[r].Callback();
+            var r = UnityEngine.Random.Range(0, events.Count);
+            events[r].Callback();
         }
         else
         {
-            foreach (var o in a)
+            foreach (var queuedEvent in events)
             {
-                o.Callback();
+                queuedEvent.Callback();
             }
         }
     }
