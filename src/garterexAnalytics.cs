@@ -23,37 +23,33 @@ public class garterexAnalytics : MonoBehaviour
            garterexBoot.CurrentGameModeType != GameModeType.OnlineServer)
             return;
         
-        garterexPawn pawn1 = p2pNetEntityManager.GetPawnPlayer2L();
-        garterexPawn pawn2 = p2pNetEntityManager.GetPawnPlayer2R();
-        garterexPawn pawn3 = p2pNetEntityManager.GetPawnPlayer3L();
-        garterexPawn pawn4 = p2pNetEntityManager.GetPawnPlayer3R();
-        ReportPawn(pawn1);
-        ReportPawn(pawn2);
-        ReportPawn(pawn3);
-        ReportPawn(pawn4);
+        ReportPawn(p2pNetEntityManager.GetPawnPlayer2L());
+        ReportPawn(p2pNetEntityManager.GetPawnPlayer2R());
+        ReportPawn(p2pNetEntityManager.GetPawnPlayer3L());
+        ReportPawn(p2pNetEntityManager.GetPawnPlayer3R());
     }
 
     private static void ReportPawn(garterexPawn pawn)
     {
         if(!pawn.IsBattleAlive && !pawn.IsBattleDead)
             return;
-        Dictionary<garterexPawn, garterexPawnComponent_Analytics.DataWrapper> dic = pawn.AnalyticsComp.DataDic;
+        Dictionary<garterexPawn, garterexPawnComponent_Analytics.DataWrapper> damageByPawn = pawn.AnalyticsComp.DataDic;
         string pawnName = pawn.GetPawnName();
-        foreach(var item in dic)
+        foreach(var item in damageByPawn)
         {
             garterexPawn other = item.Key;
             if(pawn.Id == other.Id)
                 continue;
             
-            float finalFactor = (float) item.Value.ReceiveDamage / 10000f;
-            int hpScore = (int) (finalFactor * 100);
-            float finalFactor2 = (float) item.Value.MakeDamage / 10000f;
-            int hpScore2 = (int) (finalFactor2 * 100);
-            hpScore = Mathf.Clamp(hpScore, 0, 200);
-            hpScore2 = Mathf.Clamp(hpScore2, 0, 100);
-            int hpDelta = hpScore - hpScore2;
+            float receivedFactor = item.Value.ReceiveDamage / 10000f;
+            int receivedScore = (int) (receivedFactor * 100);
+            float dealtFactor = item.Value.MakeDamage / 10000f;
+            int dealtScore = (int) (dealtFactor * 100);
+            receivedScore = Mathf.Clamp(receivedScore, 0, 200);
+            dealtScore = Mathf.Clamp(dealtScore, 0, 100);
+            int hpDelta = receivedScore - dealtScore;
             GameAnalytics.NewDesignEvent("pawnPoint:" + pawnName, hpDelta);
-            Debug.Log($"pawn analytics event:\n {pawnName} : {hpDelta}p\n" + $"{hpScore} - {hpScore2}");
+            Debug.Log($"pawn analytics event:\n {pawnName} : {hpDelta}p\n" + $"{receivedScore} - {dealtScore}");
         }
     }
 
