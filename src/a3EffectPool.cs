@@ -6,7 +6,7 @@ public static class a3EffectPool
 {
     private static Transform s_ContainerRoot;
 
-    public static bool IsGameOver;
+    public static bool IsDespawningAll;
 
     /// <summary> 特效池容器 不存在時才會生出他 </summary>
     public static Transform Container
@@ -75,7 +75,7 @@ public static class a3EffectPool
     /// <summary> 回收所有生出去的特效 </summary>
     public static void DespawnAll()
     {
-        IsGameOver = true;
+        IsDespawningAll = true;
         SpawnPool pool;
         PoolManager.Pools.TryGetValue("Effect", out pool);
         if (pool)
@@ -84,6 +84,6 @@ public static class a3EffectPool
             pool.DespawnAll();
         }
 
-        IsGameOver = false;
+        IsDespawningAll = false;
     }
 }
