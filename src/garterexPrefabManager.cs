@@ -39,7 +39,7 @@ public class garterexPrefabManager : MonoBehaviour
 
     public GameObject[] PropPrefabArr;
     public TextAsset AiLib;
-    private Dictionary<string, GameObject> _prefab;
+    private Dictionary<string, GameObject> _propPrefabByName;
 
     #endregion
 
@@ -76,10 +76,10 @@ public class garterexPrefabManager : MonoBehaviour
     void Awake()
     {
         instance = this;
-        _prefab = new Dictionary<string, GameObject>();
+        _propPrefabByName = new Dictionary<string, GameObject>();
         foreach (var prefab in PropPrefabArr)
         {
-            _prefab.Add(prefab.name, prefab);
+            _propPrefabByName.Add(prefab.name, prefab);
         }
     }
 
