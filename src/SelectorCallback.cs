@@ -1,11 +1,11 @@
 public static class SelectorCallback
 {
-    public static void UpDown(bool isP1, int index)
+    public static void Move(bool isP1, int index)
     {
         p2pNetEntityManager.GetSelectorByTeam(isP1).MoveCurrentTo(index, true);
     }
 
-    public static void LeftRight(bool isP1, int index)
+    public static void SilentMove(bool isP1, int index)
     {
         p2pNetEntityManager.GetSelectorByTeam(isP1).MoveCurrentTo(index, false);
     }
@@ -15,13 +15,13 @@ public static class SelectorCallback
         p2pNetEntityManager.GetSelectorByTeam(isP1).ProcessBan(index);
     }
 
-    public static void Pick(bool isP1, int hpIndex, int mpIndex)
+    public static void Pick(bool isP1, int buttonIndex, int readyIndex)
     {
-        p2pNetEntityManager.GetSelectorByTeam(isP1).ProcessSwitchMain(hpIndex, mpIndex);
+        p2pNetEntityManager.GetSelectorByTeam(isP1).ProcessSwitchMain(buttonIndex, readyIndex);
     }
 
-    public static void Cancel(bool isP1, int hpIndex, int mpIndex)
+    public static void Cancel(bool isP1, int buttonIndex, int readyIndex)
     {
-        p2pNetEntityManager.GetSelectorByTeam(isP1).ProcessSwitchBack(hpIndex, mpIndex);
+        p2pNetEntityManager.GetSelectorByTeam(isP1).ProcessSwitchBack(buttonIndex, readyIndex);
     }
 }

@@ -19,7 +19,7 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
     private static garterexGameState_Select _instance;
 
     private Status fsmStatus;
-    private readonly List<Tween> smallMarchTweens = new List<Tween>();
+    private readonly List<Tween> zoomOutTweens = new List<Tween>();
 
     private garterexLiveTextureSystem.Item[] allLiveTextureItems;
     private garterexPawnIcon[] buttonPawnIcons;
@@ -403,18 +403,18 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
             var left_selected = garterexArcadeMode.Instance.AllRival[garterexArcadeMode.Instance.CurrentRivalIndex];
             var right_selected =
                 garterexArcadeMode.Instance.AllRival[garterexArcadeMode.Instance.CurrentRivalIndex + 1];
-            var langId =
+            var stageLevel =
                 garterexArcadeMode.Instance.GetCurrentStage();
             right.Init_SelectInputer(garterexPlayer.InputerType.NoInputer, null);
             yield return right.CorSendEvent_PickSelect();
             {
                 var left_socket = view.ArcadeSockets[garterexArcadeMode.Instance.CurrentRivalIndex];
-                right.Init_BenchPosIndex(left_selected, 0, langId, left_socket);
+                right.Init_BenchPosIndex(left_selected, 0, stageLevel, left_socket);
                 yield return TimeScaleTree.WaitFor(0.5f, TimeScaleTree.ScaleType.General);
             }
             {
                 var right_socket = view.ArcadeSockets[garterexArcadeMode.Instance.CurrentRivalIndex + 1];
-                right.Init_BenchPosIndex(right_selected, 1, langId, right_socket);
+                right.Init_BenchPosIndex(right_selected, 1, stageLevel, right_socket);
                 yield return right.CorSendEvent_ReadySelect();
             }
         }
@@ -709,17 +709,17 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
         var cameraTransform = garterexBattleCamera.Instance.transform;
         Tweener moveTweener = TimeScaleDOTween.DOMove(TimeScaleTree.ScaleType.General, cameraTransform,
             new Vector3(0f, 0f, cameraTransform.position.z), 3f, false);
-        smallMarchTweens.Add(sizeTweener);
-        smallMarchTweens.Add(moveTweener);
+        zoomOutTweens.Add(sizeTweener);
+        zoomOutTweens.Add(moveTweener);
     }
 
     private void FinishSelectWithNoAnimation()
     {
-        foreach (var t in smallMarchTweens)
+        foreach (var t in zoomOutTweens)
         {
             TweenExtensions.Kill(t, false);
         }
-        smallMarchTweens.Clear();
+        zoomOutTweens.Clear();
         this.ChangeState(typeof(garterexGameState_Battle), null);
     }
 

@@ -51,42 +51,42 @@ public class garterexGame_SelectView : MonoBehaviour
                 int indexUp     = j + (i == 0          ? rows - 1 : i - 1) * columns;
                 int indexDown   = j + (i == rows-1     ? 0        : i + 1) * columns;
 
-                var sso = Sockets[index].GetComponent<garterexSelectButton>();
-                sso.Left  = Sockets[indexLeft ].GetComponent<garterexSelectButton>();
-                sso.Right = Sockets[indexRight].GetComponent<garterexSelectButton>();
-                sso.Up    = Sockets[indexUp   ].GetComponent<garterexSelectButton>();
-                sso.Down  = Sockets[indexDown ].GetComponent<garterexSelectButton>();
+                var selectButton = Sockets[index].GetComponent<garterexSelectButton>();
+                selectButton.Left  = Sockets[indexLeft ].GetComponent<garterexSelectButton>();
+                selectButton.Right = Sockets[indexRight].GetComponent<garterexSelectButton>();
+                selectButton.Up    = Sockets[indexUp   ].GetComponent<garterexSelectButton>();
+                selectButton.Down  = Sockets[indexDown ].GetComponent<garterexSelectButton>();
             }
         }
 
         foreach (var socket in Sockets)
         {
-            var sso = socket.GetComponent<garterexSelectButton>();
-            if (sso.gameObject.activeSelf)
+            var selectButton = socket.GetComponent<garterexSelectButton>();
+            if (selectButton.gameObject.activeSelf)
             {
-                sso.Up    = PickEager(sso.Up, Dir.Up);
-                sso.Down  = PickEager(sso.Down, Dir.Down);
-                sso.Left  = PickEager(sso.Left, Dir.Left);
-                sso.Right = PickEager(sso.Right, Dir.Right);
+                selectButton.Up    = PickEager(selectButton.Up, Dir.Up);
+                selectButton.Down  = PickEager(selectButton.Down, Dir.Down);
+                selectButton.Left  = PickEager(selectButton.Left, Dir.Left);
+                selectButton.Right = PickEager(selectButton.Right, Dir.Right);
             }
         }
     }
 
-    private garterexSelectButton PickEager(garterexSelectButton sso, Dir dir)
+    private garterexSelectButton PickEager(garterexSelectButton selectButton, Dir dir)
     {
-        if (sso.gameObject.activeSelf)
-            return sso;
+        if (selectButton.gameObject.activeSelf)
+            return selectButton;
 
         switch (dir)
         {
             case Dir.Up:
-                return PickEager(sso.Up, dir);
+                return PickEager(selectButton.Up, dir);
             case Dir.Down:
-                return PickEager(sso.Down, dir);
+                return PickEager(selectButton.Down, dir);
             case Dir.Left:
-                return PickEager(sso.Left, dir);
+                return PickEager(selectButton.Left, dir);
             case Dir.Right:
-                return PickEager(sso.Right, dir);
+                return PickEager(selectButton.Right, dir);
             default:
                 throw new ArgumentOutOfRangeException("dir", dir, null);
         }

@@ -237,7 +237,7 @@ public class garterexSelector : MonoBehaviour
 		{
 			case garterexPrefabManager.PawnPackState.YiNeiBao:
 
-				int s = IsKamingSuSkinS(m_currentButton.Index) ? 1 : 0;
+				int s = IsPickedByRivalInDefaultSkin(m_currentButton.Index) ? 1 : 0;
 
 				m_pendingView.ShowPending(m_currentButton.Index, s);
 
@@ -419,7 +419,7 @@ public class garterexSelector : MonoBehaviour
 	}
 
 	// 对手是否以默认皮肤选取了该角色
-	private bool IsKamingSuSkinS(int index)
+	private bool IsPickedByRivalInDefaultSkin(int index)
 	{
 		Rival.GetResult(out List<SelectResult> list);
 
@@ -433,31 +433,31 @@ public class garterexSelector : MonoBehaviour
 	}
 
 	public void ProcessInputAllKeys1(
-		bool iup,
-		bool idown,
-		bool ileft,
-		bool iright,
-		bool iconfirm,
-		bool icancel,
-		bool sk1,
-		bool sk2,
-		bool sk3)
+		bool inputUp,
+		bool inputDown,
+		bool inputLeft,
+		bool inputRight,
+		bool inputConfirm,
+		bool inputCancel,
+		bool specialKey1,
+		bool specialKey2,
+		bool specialKey3)
 	{
-		m_bInputUp = iup;
-		m_bInputDown = idown;
-		m_bInputLeft = ileft;
-		m_bInputRight = iright;
-		m_bInputConfirm = iconfirm;
-		m_bInputCancel = icancel;
+		m_bInputUp = inputUp;
+		m_bInputDown = inputDown;
+		m_bInputLeft = inputLeft;
+		m_bInputRight = inputRight;
+		m_bInputConfirm = inputConfirm;
+		m_bInputCancel = inputCancel;
 
-		m_bInputSpecialKey1 = sk1;
-		m_bInputSpecialKey2 = sk2;
-		m_bInputSpecialKey3 = sk3;
+		m_bInputSpecialKey1 = specialKey1;
+		m_bInputSpecialKey2 = specialKey2;
+		m_bInputSpecialKey3 = specialKey3;
 	}
 
-	public void MoveCurrentTo(int old, bool isPlaySound)
+	public void MoveCurrentTo(int buttonIndex, bool isPlaySound)
 	{
-		m_currentButton = m_allButtonsOfSelectUi[old];
+		m_currentButton = m_allButtonsOfSelectUi[buttonIndex];
 
 		if (!NoInfoMode)
 			ownSelectButtonChanged();
@@ -466,9 +466,9 @@ public class garterexSelector : MonoBehaviour
 			garterexAudio.PlayOnCamera("Play_UI_Switch_Characters");
 	}
 
-	public void ProcessBan(int old)
+	public void ProcessBan(int buttonIndex)
 	{
-		m_currentButton = m_allButtonsOfSelectUi[old];
+		m_currentButton = m_allButtonsOfSelectUi[buttonIndex];
 
 		GameObject banMark = Instantiate(BanMarkPrefab);
 		banMark.transform.position = m_currentButton.transform.position;
@@ -476,18 +476,18 @@ public class garterexSelector : MonoBehaviour
 
 		// 本地增添ban结果的显示
 		m_banResultPack0 = new BanResultPack();
-		m_banResultPack0.PawnTypeId = old;
+		m_banResultPack0.PawnTypeId = buttonIndex;
 		m_banResultPack0.SelectButton = m_currentButton;
 		m_banResultPack0.BanMark = banMark;
 
 		garterexAudio.PlayOnCamera("Play_UI_Ban");
 	}
 
-	public void ProcessSwitchMain(int old, int readyIndex)
+	public void ProcessSwitchMain(int buttonIndex, int readyIndex)
 	{
-		int s = IsKamingSuSkinS(old) ? 1 : 0;
+		int s = IsPickedByRivalInDefaultSkin(buttonIndex) ? 1 : 0;
 
-		m_currentButton = m_allButtonsOfSelectUi[old];
+		m_currentButton = m_allButtonsOfSelectUi[buttonIndex];
 
 		PickResultPack p = new PickResultPack();
 
@@ -500,7 +500,7 @@ public class garterexSelector : MonoBehaviour
 		pm.transform.parent = transform;
 		p.PickMark = pm;
 
-		garterexPawn pa = garterexPawn.CreateByTypeId(old);
+		garterexPawn pa = garterexPawn.CreateByTypeId(buttonIndex);
 
 		pa.InitOffline(
 			m_bLeft,
@@ -526,7 +526,7 @@ public class garterexSelector : MonoBehaviour
 		garterexAudio.PlayOnCamera("Play_UI_Select_Characters");
 	}
 
-	public void ProcessSwitchBack(int old, int readyIndex)
+	public void ProcessSwitchBack(int buttonIndex, int readyIndex)
 	{
 		if (readyIndex == 0)
 		{
@@ -549,7 +549,7 @@ public class garterexSelector : MonoBehaviour
 			Debug.LogError("error readyIndex: " + readyIndex);
 		}
 
-		m_currentButton = m_allButtonsOfSelectUi[old];
+		m_currentButton = m_allButtonsOfSelectUi[buttonIndex];
 
 		if (!NoInfoMode)
 			ownSelectButtonChanged();
@@ -705,7 +705,7 @@ public class garterexSelector : MonoBehaviour
 
 	public void SetResult(int i, int readyIndex, int lv, Transform marktrans = null)
 	{
-		int s = IsKamingSuSkinS(i) ? 1 : 0;
+		int s = IsPickedByRivalInDefaultSkin(i) ? 1 : 0;
 
 		m_currentButton = m_allButtonsOfSelectUi[i];
 

@@ -23,10 +23,10 @@ public class garterexSelectorInputer_Ai : MonoBehaviour
 	{
 		m_selector = s;
 
-		StartCoroutine(LoopInput1());
+		StartCoroutine(PickTwoPawns());
 	}
 
-	private IEnumerator LoopInput1()
+	private IEnumerator PickTwoPawns()
 	{
 		yield return TimeScaleTree.WaitFor(0.5f, TimeScaleTree.ScaleType.General);
 
@@ -47,14 +47,14 @@ public class garterexSelectorInputer_Ai : MonoBehaviour
 
 		garterexPrefabManager.Instance.GetTwoIndexFromFreePack(out int firstTarget, out int secondTarget);
 
-		yield return StartCoroutine(LoopInput1(firstTarget));
+		yield return StartCoroutine(PickPawn(firstTarget));
 
 		yield return TimeScaleTree.WaitFor(0.25f, TimeScaleTree.ScaleType.General);
 
-		yield return StartCoroutine(LoopInput1(secondTarget));
+		yield return StartCoroutine(PickPawn(secondTarget));
 	}
 
-	private IEnumerator LoopInput1(int target)
+	private IEnumerator PickPawn(int target)
 	{
 		int targetRow = target / 6;
 

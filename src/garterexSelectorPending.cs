@@ -107,13 +107,13 @@ public class garterexSelectorPending : MonoBehaviour
         ReadyRenderer.TweenIntenstiy(TimeScaleTree.ScaleType.General, 1f, 0.08f, 0f, null);
     }
 
-    public void ShowPending(int playerIndex, int sockerIndex)
+    public void ShowPending(int pawnTypeId, int skinIndex)
     {
         Reset();
 
-        var data = garterexPrefabManager.Instance.GetWeaponPrefab(playerIndex);
+        var weaponPrefab = garterexPrefabManager.Instance.GetWeaponPrefab(pawnTypeId);
 
-        m_Weapon = Instantiate(data).GetComponent<garterexWeapon>();
+        m_Weapon = Instantiate(weaponPrefab).GetComponent<garterexWeapon>();
 
         m_Weapon.SetFace(!m_IsLeftPlayer);
         m_Weapon.SetSkin(m_IsLeftPlayer);
@@ -129,16 +129,16 @@ public class garterexSelectorPending : MonoBehaviour
             : m_Sockets.PendingNameBoardSocketVerticle;
         NameBoardRenderer.gameObject.SetActive(true);
         NameBoardRenderer.transform.position = nameBoardSock.position;
-        NameBoardRenderer.Renderer.sprite = garterexPrefabManager.Instance.GetTypeSelectorName(playerIndex);
+        NameBoardRenderer.Renderer.sprite = garterexPrefabManager.Instance.GetTypeSelectorName(pawnTypeId);
 
-        var visiblityData = garterexPrefabManager.Instance.SkillPanelVertiPrefab;
+        var skillPanelPrefab = garterexPrefabManager.Instance.SkillPanelVertiPrefab;
 
-        m_SkillText = Instantiate(visiblityData).GetComponent<garterexSkillText>();
+        m_SkillText = Instantiate(skillPanelPrefab).GetComponent<garterexSkillText>();
         if (garterexLocalizationCenter.Instance.ShowSkill)
         {
             m_SkillText.ResetSkillPerform(garterexLocalizationCenter.Instance.UseHorizontalNameBoard);
             m_SkillText.Flip(m_IsLeftPlayer);
-            m_SkillText.StartSkillStudy(playerIndex);
+            m_SkillText.StartSkillStudy(pawnTypeId);
             m_SkillText.transform.position = m_Sockets.PendingSkillSocket.transform.position;
         }
         else

@@ -287,10 +287,10 @@ public static class garterexWorldEventLogic
         switch (selectorEvent.Type)
         {
             case SelectorEventType.Move:
-                SelectorCallback.UpDown(selectorEvent.IsP1, selectorEvent.SelectType);
+                SelectorCallback.Move(selectorEvent.IsP1, selectorEvent.SelectType);
                 break;
             case SelectorEventType.SilentMove:
-                SelectorCallback.LeftRight(selectorEvent.IsP1, selectorEvent.SelectType);
+                SelectorCallback.SilentMove(selectorEvent.IsP1, selectorEvent.SelectType);
                 break;
             case SelectorEventType.Ban:
                 SelectorCallback.Ban(selectorEvent.IsP1, selectorEvent.SelectType);
