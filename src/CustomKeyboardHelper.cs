@@ -8,16 +8,16 @@ public static class CustomKeyboardHelper
     /// <summary>
     /// 配置自定义键盘按键
     /// </summary>
-    /// <param name="isFrontIndex">玩家一</param>
-    /// <param name="staticFlow">不受时间静止的影响</param>
+    /// <param name="isFirstPlayer">玩家一</param>
+    /// <param name="onBlockedKey">按下被屏蔽的按键时</param>
     /// <param name="newConfirm">新的确认</param>
     /// <param name="newCancel">新的取消</param>
     /// <returns></returns>
-    public static IEnumerator Begin(bool isFrontIndex, Action staticFlow, Action<KeyCode> newConfirm,
+    public static IEnumerator Begin(bool isFirstPlayer, Action onBlockedKey, Action<KeyCode> newConfirm,
         Action<KeyCode> newCancel)
     {
-        yield return Monitor(isFrontIndex, staticFlow, keyCode => { garterexInputDeviceManager.SetKey(isFrontIndex, "Confirm", keyCode); newConfirm(keyCode); },
-            keyCode => { garterexInputDeviceManager.SetKey(isFrontIndex, "Cancel", keyCode); newCancel(keyCode); });
+        yield return Monitor(isFirstPlayer, onBlockedKey, keyCode => { garterexInputDeviceManager.SetKey(isFirstPlayer, "Confirm", keyCode); newConfirm(keyCode); },
+            keyCode => { garterexInputDeviceManager.SetKey(isFirstPlayer, "Cancel", keyCode); newCancel(keyCode); });
 
         yield break;
     }
@@ -55,9 +55,9 @@ public static class CustomKeyboardHelper
     /// <summary>
     /// 等待按键按下自定义输入
     /// </summary>
-    /// <param name="staticFlow"></param>
-    /// <param name="acceptedKeys"></param>
-    static IEnumerator WalkForKeyDown(Action staticFlow, List<KeyCode> acceptedKeys,
+    /// <param name="onBlockedKey"></param>
+    /// <param name="blockedKeys"></param>
+    static IEnumerator WaitForKeyDown(Action onBlockedKey, List<KeyCode> blockedKeys,
         Action<KeyCode> success /* 成功返回新按键 */)
     {
         while (true)
@@ -66,9 +66,9 @@ public static class CustomKeyboardHelper
 
             if (result.success)
             {
-                if (acceptedKeys.Contains(result.keyboardKey))
+                if (blockedKeys.Contains(result.keyboardKey))
                 {
-                    staticFlow();
+                    onBlockedKey();
                 }
                 else
                 {
@@ -83,9 +83,9 @@ public static class CustomKeyboardHelper
 
 
     /// <summary>
-    /// 所有允许的按键.
+    /// 不可绑定的按键（系统与方向键）.
     /// </summary>
-    static readonly KeyCode[] AllowedKeyCodes =
+    static readonly KeyCode[] ReservedKeyCodes =
     {
         KeyCode.A,
         KeyCode.S,
@@ -116,34 +116,34 @@ public static class CustomKeyboardHelper
     /// <summary>
     /// 自定义键位按键
     /// </summary>
-    /// <param name="isFrontIndex"></param>
-    /// <param name="staticFlow"></param>
+    /// <param name="isFirstPlayer"></param>
+    /// <param name="onBlockedKey"></param>
     /// <param name="newConfirm"></param>
     /// <param name="newCancel"></param>
     /// <returns></returns>
-    static IEnumerator Monitor(bool isFrontIndex, Action staticFlow, Action<KeyCode> newConfirm,
+    static IEnumerator Monitor(bool isFirstPlayer, Action onBlockedKey, Action<KeyCode> newConfirm,
         Action<KeyCode> newCancel)
     {
         var keyCode = KeyCode.None;
         yield return null; // 让Unity处置UI渲染
 
-        var recognitionAsBlocking = new List<KeyCode>();
+        var blockedKeys = new List<KeyCode>();
 
         // 提前屏蔽当前被禁字符
-        recognitionAsBlocking.AddRange(AllowedKeyCodes);
-        recognitionAsBlocking.Add(garterexInputDeviceManager.GetKey(!isFrontIndex, "Confirm"));
-        recognitionAsBlocking.Add(garterexInputDeviceManager.GetKey(!isFrontIndex, "Cancel"));
+        blockedKeys.AddRange(ReservedKeyCodes);
+        blockedKeys.Add(garterexInputDeviceManager.GetKey(!isFirstPlayer, "Confirm"));
+        blockedKeys.Add(garterexInputDeviceManager.GetKey(!isFirstPlayer, "Cancel"));
 
-        yield return WalkForKeyDown(staticFlow, recognitionAsBlocking, code => keyCode = code);
+        yield return WaitForKeyDown(onBlockedKey, blockedKeys, code => keyCode = code);
         newConfirm(keyCode);
         yield return null; // 让Unity处置UI渲染
 
 
         // 取消键的电子绑定要排除新确认按键
 
-        recognitionAsBlocking.Add(keyCode);
+        blockedKeys.Add(keyCode);
 
-        yield return WalkForKeyDown(staticFlow, recognitionAsBlocking, code => keyCode = code);
+        yield return WaitForKeyDown(onBlockedKey, blockedKeys, code => keyCode = code);
         newCancel(keyCode);
     }
 }

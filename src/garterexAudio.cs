@@ -109,7 +109,7 @@ public static class garterexAudio
    public const string Resume_GBus = "Resume_GBus";
    public const string Resume_MBus = "Resume_MBus";
 
-   public static void ResetMenu()
+   public static void LoadBanks()
    {
       AkBankManager.LoadBnkTree("All", false, false);
       bInitialized = true;

@@ -27,7 +27,7 @@ public class garterexBigWord : MonoBehaviour
         TimeScaleDOTween.DOMove(TimeScaleTree.ScaleType.General, transform, toPosition, AnimationDeltaTime, false).SetEase(Ease.OutCubic);
     }
 
-    public void Play_Awake()
+    public void FadeAway()
     {
         foreach (var i in renderers)
         {

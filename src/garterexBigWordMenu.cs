@@ -160,11 +160,11 @@ public class garterexBigWordMenu : MonoBehaviour
         pool.Clear();
     }
 
-    public void StopAwake()
+    public void FadeOutAll()
     {
         foreach (var i in words)
         {
-            i.Play_Awake();
+            i.FadeAway();
         }
     }
 }

@@ -43,7 +43,7 @@ public class garterexBoot : MonoBehaviour
     // Use this for initialization
     IEnumerator Start()
     {
-        garterexAudio.ResetMenu();
+        garterexAudio.LoadBanks();
 
         //关闭所有根Canvas 编辑器运行时也关闭 防止没打开login窗口玩家点怪
         garterexFixResolutionCanvas.Instance.gameObject.SetActive(false);

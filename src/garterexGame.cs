@@ -66,7 +66,7 @@ public class garterexGame : MonoBehaviour
     {
         m_fsm.FixedUpdate();
 
-        if (!garterexHUDManager.Instance.GetPausePanel().Is())
+        if (!garterexHUDManager.Instance.GetPausePanel().IsShown())
         {
             if (garterexInputDeviceManager.Device0.OnCommand || garterexInputDeviceManager.Device1.OnCommand)
             {

@@ -28,7 +28,7 @@ public class garterexGameState_Menu : FSMHelper.BaseFSMState {
             garterexGame.Instance.StartCoroutine(ExitToLobby());
         }
         else {
-            ((Component) this.view).gameObject.SetActive(true);
+            this.view.gameObject.SetActive(true);
             switch (garterexMultiPlatformManager.CurrentPlatform) {
                 case garterexMultiPlatformManager.Platform.Steam:
                 case garterexMultiPlatformManager.Platform.WeGame:
@@ -85,8 +85,8 @@ public class garterexGameState_Menu : FSMHelper.BaseFSMState {
     }
 
     public override void OnExit() {
-        this.view.BigWordMovePrev();
-        ((Component) this.view).gameObject.SetActive(false);
+        this.view.DestroyBigWords();
+        this.view.gameObject.SetActive(false);
         garterexHUDManager.Instance.SetVersionVisible(false);
     }
 
@@ -213,12 +213,12 @@ public class garterexGameState_Menu : FSMHelper.BaseFSMState {
             }
             Debug.Log("menu index : " + garterexBoot.CurrentMenuIndex);
             this.state = Phase.Exit;
-            this.view.BigWordMoveNext();
+            this.view.FadeOutBigWords();
             garterexGame.Instance.StartCoroutine(ExitToLobby());
         }
         else if (device.OnCancel) {
             this.state = Phase.EmptyScene;
-            this.view.BigWordMoveNext();
+            this.view.FadeOutBigWords();
         }
     }
 

@@ -23,7 +23,7 @@ public class garterexGameState_Splash : BaseFSMState
         }
         else
         {
-            _view.Show(Action);
+            _view.Show(GoToMenu);
 
             garterexBoot.SplashComplete = true;
         }
@@ -38,7 +38,7 @@ public class garterexGameState_Splash : BaseFSMState
     public override void CollectTypesAndStructureType(ref FSMStateType state, ref List<Type> stateRefresh)
     {}
 
-    private void Action()
+    private void GoToMenu()
     {
         ChangeState(typeof(garterexGameState_Menu), null);
     }

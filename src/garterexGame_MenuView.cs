@@ -175,9 +175,9 @@ public class garterexGame_MenuView : MonoBehaviour
     }
     //==============================
 
-    public void HighlightBigWordItem(int index, bool Ready)
+    public void HighlightBigWordItem(int index, bool movedDown)
     {
-        comp.PointerOnAndOff( index, Ready ? 1 : -1 );
+        comp.PointerOnAndOff( index, movedDown ? 1 : -1 );
     }
 
     public void SetDefaultBigWordItem(int index)
@@ -187,12 +187,12 @@ public class garterexGame_MenuView : MonoBehaviour
 
 
 
-    public void BigWordMoveNext()
+    public void FadeOutBigWords()
     {
-        comp.StopAwake();
+        comp.FadeOutAll();
     }
 
-    public void BigWordMovePrev()
+    public void DestroyBigWords()
     {
         comp.DestroyAll();
     }

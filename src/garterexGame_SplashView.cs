@@ -14,7 +14,7 @@ public class garterexGame_SplashView : MonoBehaviour
 
     private void Awake()
     {
-        FastMode = Debug.isDebugBuild || Application.isEditor ? true : false;
+        FastMode = Debug.isDebugBuild || Application.isEditor;
     }
     
     public void Show(Action a)
@@ -55,7 +55,7 @@ public class garterexGame_SplashView : MonoBehaviour
         gameObject.SetActive(false);
     }
 
-    private IEnumerator StampIn(a3InkSpriterMkIIIRenderer aia3)
+    private IEnumerator StampIn(a3InkSpriterMkIIIRenderer stamp)
     {
         var growDuration = 0.2f;
         var shrinkDuration = 0.8f;
@@ -67,19 +67,19 @@ public class garterexGame_SplashView : MonoBehaviour
             fadeDuration /= 3f;
         }
 
-        var originalScale = aia3.transform.localScale;
-        aia3.transform.localScale = originalScale * 1.4f;
-        TimeScaleDOTween.DOScale(TimeScaleTree.ScaleType.General, aia3.transform, originalScale * 0.96f,
+        var originalScale = stamp.transform.localScale;
+        stamp.transform.localScale = originalScale * 1.4f;
+        TimeScaleDOTween.DOScale(TimeScaleTree.ScaleType.General, stamp.transform, originalScale * 0.96f,
                 growDuration).SetEase(Ease.Linear);
-        aia3.TweenIntenstiy(TimeScaleTree.ScaleType.General, 1f, growDuration);
+        stamp.TweenIntenstiy(TimeScaleTree.ScaleType.General, 1f, growDuration);
 
         yield return TimeScaleTree.WaitFor(growDuration, TimeScaleTree.ScaleType.General);
         garterexAudio.PlayOnCamera("Play_UI_Stamp");
-        TimeScaleDOTween.DOScale(TimeScaleTree.ScaleType.General, aia3.transform, originalScale, 0.1f)
+        TimeScaleDOTween.DOScale(TimeScaleTree.ScaleType.General, stamp.transform, originalScale, 0.1f)
             .SetEase(Ease.Linear);
 
         yield return TimeScaleTree.WaitFor(shrinkDuration, TimeScaleTree.ScaleType.General);
-        aia3.TweenIntenstiy(TimeScaleTree.ScaleType.General, 0f, fadeDuration);
+        stamp.TweenIntenstiy(TimeScaleTree.ScaleType.General, 0f, fadeDuration);
 
         yield return TimeScaleTree.WaitFor(fadeDuration, TimeScaleTree.ScaleType.General);
     }

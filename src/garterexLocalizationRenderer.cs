@@ -8,7 +8,7 @@ public class garterexLocalizationRenderer : MonoBehaviour
 		this.Refresh(garterexLocalizationCenter.Instance);
 	}
 
-	public void Refresh(garterexLocalizationCenter cen)
+	public void Refresh(garterexLocalizationCenter localizationCenter)
 	{
 		this.spriteRenderer = base.GetComponent<SpriteRenderer>();
 		this.image = base.GetComponent<Image>();
@@ -16,19 +16,19 @@ public class garterexLocalizationRenderer : MonoBehaviour
 		this.textMesh = base.GetComponent<TextMesh>();
 		if (this.spriteRenderer)
 		{
-			this.spriteRenderer.sprite = cen.GetSprite("LT_" + this.Key);
+			this.spriteRenderer.sprite = localizationCenter.GetSprite("LT_" + this.Key);
 		}
 		if (this.image)
 		{
-			this.image.sprite = cen.GetSprite("LT_" + this.Key);
+			this.image.sprite = localizationCenter.GetSprite("LT_" + this.Key);
 			this.image.SetNativeSize();
 		}
 		if (this.text)
 		{
-			this.text.text = cen.GetText("LT_" + this.Key);
+			this.text.text = localizationCenter.GetText("LT_" + this.Key);
 			if (!this.KeepFont)
 			{
-				this.text.font = cen.GetFont();
+				this.text.font = localizationCenter.GetFont();
 			}
 			if (this.KeepFontSize)
 			{
@@ -36,7 +36,7 @@ public class garterexLocalizationRenderer : MonoBehaviour
 			}
 			else
 			{
-				this.text.fontSize = (int)((float)this.OriginFontSizeInText * cen.GetFontSizeScale());
+				this.text.fontSize = (int)(this.OriginFontSizeInText * localizationCenter.GetFontSizeScale());
 			}
 			LetterSpacing letterSpacing = base.GetComponent<LetterSpacing>();
 			if (!letterSpacing)
@@ -45,15 +45,15 @@ public class garterexLocalizationRenderer : MonoBehaviour
 			}
 			if (!this.KeepLetterSpacing)
 			{
-				letterSpacing.spacing = cen.GetLetterSpacing();
+				letterSpacing.spacing = localizationCenter.GetLetterSpacing();
 			}
-			letterSpacing.spaceWidthModify = cen.GetSpaceWidthModify();
-			letterSpacing.startSpaceModify = cen.GetStartSpaceModify();
+			letterSpacing.spaceWidthModify = localizationCenter.GetSpaceWidthModify();
+			letterSpacing.startSpaceModify = localizationCenter.GetStartSpaceModify();
 		}
 		if (this.textMesh)
 		{
-			this.textMesh.text = cen.GetText("LT_" + this.Key);
-			this.textMesh.font = cen.GetFont();
+			this.textMesh.text = localizationCenter.GetText("LT_" + this.Key);
+			this.textMesh.font = localizationCenter.GetFont();
 		}
 	}
 

@@ -9,7 +9,7 @@ public class garterexLocalizationSwitcher : MonoBehaviour
 		this.Refresh(garterexLocalizationCenter.Instance);
 	}
 
-	public void Refresh(garterexLocalizationCenter cen)
+	public void Refresh(garterexLocalizationCenter localizationCenter)
 	{
 		if (this.CnsStuff != null)
 		{
@@ -27,7 +27,7 @@ public class garterexLocalizationSwitcher : MonoBehaviour
 		{
 			this.JpnStuff.SetActive(false);
 		}
-		switch (cen.CurrentType)
+		switch (localizationCenter.CurrentType)
 		{
 		case garterexLocalizationCenter.Type.Cns:
 			if (this.CnsStuff != null)

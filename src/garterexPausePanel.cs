@@ -357,7 +357,7 @@ public class garterexPausePanel : MonoBehaviour
         showButtons(JoystickPanel);
     }
 
-    public bool Is()
+    public bool IsShown()
     {
         return gameObject.activeSelf;
     }

@@ -36,7 +36,7 @@ public class PauseSettingsTests
         TestGame.StartVersusFree();
         var pawn = p2pNetEntityManager.GetPawnByCanonicalIndex(0);
         Pause(0);
-        Assert.True(Panel.Is());
+        Assert.True(Panel.IsShown());
         Assert.True(garterexGame.Instance.IsPause);
         var position = pawn.transform.position;
         Input.Hold(KeyCode.A); // P1 steers left
@@ -45,7 +45,7 @@ public class PauseSettingsTests
 
         TestGame.Press(60, KeyCode.F); // Resume
         Input.Release(KeyCode.A);
-        Assert.False(Panel.Is());
+        Assert.False(Panel.IsShown());
         Assert.False(garterexGame.Instance.IsPause);
         Assert.True(garterexGame.Instance.IsInBattle());
         Assert.NotEqual(position, pawn.transform.position);
@@ -61,7 +61,7 @@ public class PauseSettingsTests
 
         Pause(6, KeyCode.F); // Return to menu
         Engine.RunFrames(400);
-        Assert.False(Panel.Is());
+        Assert.False(Panel.IsShown());
         Assert.True(garterexGame.Instance.MenuView.gameObject.activeInHierarchy);
         Assert.False(garterexGame.Instance.IsInBattle());
         Assert.Null(p2pWorldServer.Instance);
@@ -78,9 +78,9 @@ public class PauseSettingsTests
         Pause(6, KeyCode.F);
         Engine.RunFrames(400);
         Pause(0, KeyCode.Escape);
-        Assert.False(Panel.Is());
+        Assert.False(Panel.IsShown());
         Pause(0, KeyCode.F);
-        Assert.False(Panel.Is());
+        Assert.False(Panel.IsShown());
         Assert.DoesNotContain("sprite BigWord_", Program.Screen()); // the mode carousel stays closed
         Assert.Equal(0, Engine.ExceptionCount);
     }
