@@ -72,10 +72,10 @@ public class a3FacePresentation : MonoBehaviour
             switch (FaceLayer0)
             {
                 case PawnFaceTypeLayer0.Fine:
-                    Hide(m_Faces, FaceFine);
+                    ShowOnly(m_Faces, FaceFine);
                     break;
                 case PawnFaceTypeLayer0.Angry:
-                    Hide(m_Faces, FaceAngry);
+                    ShowOnly(m_Faces, FaceAngry);
                     break;
                 default:
                     throw new System.ArgumentOutOfRangeException("type", FaceLayer0, null);
@@ -86,13 +86,13 @@ public class a3FacePresentation : MonoBehaviour
 
         if (FaceLayer1 == PawnFaceTypeLayer1.Sad)
         {
-            Hide(m_Faces, FaceSad);
+            ShowOnly(m_Faces, FaceSad);
             return;
         }
 
         if (FaceLayer1 == PawnFaceTypeLayer1.Bland)
         {
-            Hide(m_Faces, FaceBland);
+            ShowOnly(m_Faces, FaceBland);
             return;
         }
     }
@@ -105,14 +105,14 @@ public class a3FacePresentation : MonoBehaviour
         }
     }
 
-    public void UpdateShipLayer0(PawnFaceTypeLayer0 type, float duration = -1f)
+    public void SetFaceLayer0(PawnFaceTypeLayer0 type, float duration = -1f)
     {
         m_FaceLayer0Time = TimeScaleTree.GeneralTimeSinceLoad;
         m_FaceLayer0Duration = duration;
         FaceLayer0 = type;
     }
 
-    public void UpdateShipLayer1(PawnFaceTypeLayer1 type, float duration = -1f)
+    public void SetFaceLayer1(PawnFaceTypeLayer1 type, float duration = -1f)
     {
         m_FaceLayer1Time = TimeScaleTree.GeneralTimeSinceLoad;
         m_FaceLayer1Duration = duration;
@@ -124,17 +124,17 @@ public class a3FacePresentation : MonoBehaviour
         if (o.activeSelf != active) o.SetActive(active);
     }
 
-    private static void Hide(GameObject[] showOnly, GameObject p)
+    private static void ShowOnly(GameObject[] faces, GameObject shownFace)
     {
-        for (int i = 0; i < showOnly.Length; i++)
+        for (int i = 0; i < faces.Length; i++)
         {
-            if (showOnly[i] == p)
+            if (faces[i] == shownFace)
             {
-                SetActive(showOnly[i], true);
+                SetActive(faces[i], true);
             }
             else
             {
-                SetActive(showOnly[i], false);
+                SetActive(faces[i], false);
             }
         }
     }

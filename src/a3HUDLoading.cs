@@ -33,7 +33,7 @@ public class a3HUDLoading : MonoBehaviour
         float target = isFadeIn ? -0.08f : 1.3f;
         float fadeTime = isFadeIn ? ShowFadeTime : HideFadeTime;
         fadeTime *= duration;
-        var dutween = TimeScaleDOTween.VirtualFloat(
+        var dissolveTween = TimeScaleDOTween.VirtualFloat(
             TimeScaleTree.ScaleType.Moment, m_Dissolve.DissolveAmount, target, fadeTime,
             (x) =>
             {
@@ -41,7 +41,7 @@ public class a3HUDLoading : MonoBehaviour
                 m_Dissolve.SetDirty();
             });
 
-        m_FadeTween = dutween.SetDelay(delay).SetEase(Ease.Linear)
+        m_FadeTween = dissolveTween.SetDelay(delay).SetEase(Ease.Linear)
             .OnComplete(
                 () =>
                 {

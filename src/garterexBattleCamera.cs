@@ -124,7 +124,7 @@ public class garterexBattleCamera : MonoBehaviour
 
     Tweener zoomTweener;
 
-    public Tweener TweenZoomIn(TimeScaleTree.ScaleType scaleType, float lInto, float lKeep)
+    public Tweener TweenZoomIn(TimeScaleTree.ScaleType scaleType, float targetValue, float tweenDuration)
     {
         if (zoomTweener != null && zoomTweener.IsActive())
         {
@@ -132,7 +132,7 @@ public class garterexBattleCamera : MonoBehaviour
             zoomTweener = null;
         }
 
-        var result = TimeScaleDOTween.To(scaleType, GetZoomInFactor, SetZoomInFactor, lInto, lKeep);
+        var result = TimeScaleDOTween.To(scaleType, GetZoomInFactor, SetZoomInFactor, targetValue, tweenDuration);
         zoomTweener = result;
         return result;
     }
@@ -159,14 +159,14 @@ public class garterexBattleCamera : MonoBehaviour
 
     Tweener radialBlurTweener;
 
-    public Tweener TweenRadialBlur(TimeScaleTree.ScaleType scaleType, float lInto, float lKeep)
+    public Tweener TweenRadialBlur(TimeScaleTree.ScaleType scaleType, float targetValue, float tweenDuration)
     {
         if (radialBlurTweener != null && radialBlurTweener.IsActive())
         {
             radialBlurTweener.Kill();
             radialBlurTweener = null;
         }
-        var result = TimeScaleDOTween.To(scaleType, GetRadialBlurBlend, SetRadialBlurBlend, lInto, lKeep);
+        var result = TimeScaleDOTween.To(scaleType, GetRadialBlurBlend, SetRadialBlurBlend, targetValue, tweenDuration);
         radialBlurTweener = result;
         return result;
     }
@@ -183,14 +183,14 @@ public class garterexBattleCamera : MonoBehaviour
 
     Tweener shakeTweener;
 
-    public Tweener TweenShake(TimeScaleTree.ScaleType scaleType, float lInto, float lKeep)
+    public Tweener TweenShake(TimeScaleTree.ScaleType scaleType, float targetValue, float tweenDuration)
     {
         if (shakeTweener != null && shakeTweener.IsActive())
         {
             shakeTweener.Kill();
             shakeTweener = null;
         }
-        var result = TimeScaleDOTween.To(scaleType, GetShakeBlend, SetShakeBlend, lInto, lKeep);
+        var result = TimeScaleDOTween.To(scaleType, GetShakeBlend, SetShakeBlend, targetValue, tweenDuration);
         shakeTweener = result;
         return result;
     }
@@ -217,14 +217,14 @@ public class garterexBattleCamera : MonoBehaviour
 
     Tweener focusMaskTweener;
 
-    public Tweener TweenFocusMask(TimeScaleTree.ScaleType scaleType, float lInto, float lKeep)
+    public Tweener TweenFocusMask(TimeScaleTree.ScaleType scaleType, float targetValue, float tweenDuration)
     {
         if (focusMaskTweener != null && focusMaskTweener.IsActive())
         {
             focusMaskTweener.Kill();
             focusMaskTweener = null;
         }
-        var result = TimeScaleDOTween.To(scaleType, GetFocusMaskAlpha, SetFocusMaskAlpha, lInto, lKeep).SetEase(Ease.Linear);
+        var result = TimeScaleDOTween.To(scaleType, GetFocusMaskAlpha, SetFocusMaskAlpha, targetValue, tweenDuration).SetEase(Ease.Linear);
         focusMaskTweener = result;
         return result;
     }
@@ -278,7 +278,7 @@ public class garterexBattleCamera : MonoBehaviour
     {
         var tweenerSequence = TimeScaleDOTween.CreateSequence(TimeScaleTree.ScaleType.General);
         tweenerSequence.AppendCallback(EnableScreenOverlay);
-        var tweener = TimeScaleDOTween.To(TimeScaleTree.ScaleType.General, GetOverlayIntensityIn, SetOverlayIntensityIn, 0.7f, MaxFisheyeStrength).SetEase(Ease.Linear);
+        var tweener = TimeScaleDOTween.To(TimeScaleTree.ScaleType.General, GetOverlayIntensityIn, SetOverlayIntensityIn, 0.7f, 0.12f).SetEase(Ease.Linear);
         tweenerSequence.Append(tweener);
         var tweener2 = TimeScaleDOTween.To(TimeScaleTree.ScaleType.General, GetOverlayIntensityOut, SetOverlayIntensityOut, 0, 0.9f).SetEase(Ease.Linear);
         tweenerSequence.Append(tweener2);

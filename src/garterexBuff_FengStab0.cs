@@ -24,7 +24,7 @@ public class garterexBuff_FengStab0 : garterexBuff
             _parentPawn.transform);
 
         _parentPawn.Weapon.Animator.SetBool("Charge", true);
-        _parentPawn.Presentation.FacePresentation.UpdateShipLayer0(
+        _parentPawn.Presentation.FacePresentation.SetFaceLayer0(
             a3FacePresentation.PawnFaceTypeLayer0.Angry, -1f);
         garterexAudio.Play("Play_FengZhaoLaoDing_0", _parentPawn.gameObject);
     }

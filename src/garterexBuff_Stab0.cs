@@ -15,7 +15,7 @@ public class garterexBuff_Stab0 : garterexBuff
         garterexAudio.Play("Play_ZhaoLaoDing_2",_pawn.gameObject);
 
         _pawn.Weapon.Animator.SetBool("Charge",true);
-        _pawn.Presentation.FacePresentation.UpdateShipLayer0(a3FacePresentation.PawnFaceTypeLayer0.Angry);
+        _pawn.Presentation.FacePresentation.SetFaceLayer0(a3FacePresentation.PawnFaceTypeLayer0.Angry);
     }
 
     protected override void OnGetCustomData(ISnapshotCustomData snapshotCustomData)

@@ -226,8 +226,8 @@ public class garterexGameState_Battle : FSMHelper.BaseFSMState
             {
                 garterexArcadeMode.Instance.NeedNewSelect = false;
                 garterexArcadeMode.Instance.CurrentRivalIndex += 2;
-                var isBossBattle = garterexArcadeMode.Instance.IsAllRivalBeaten();   // 恭喜!
-                if (isBossBattle)
+                var allRivalsBeaten = garterexArcadeMode.Instance.IsAllRivalBeaten();   // 恭喜!
+                if (allRivalsBeaten)
                 {
                     m_view.FinishBattle();
                     while (true)

@@ -64,11 +64,11 @@ public class garterexHUDCursor : MonoBehaviour
         Vector3 viewportPoint = garterexBattleCamera.Instance.WorldToViewportPoint(aimPoint);
         Vector3 worldPoint = garterexHUDManager.Instance.ViewportToWorldPoint(viewportPoint);
         TrailTransform.position = worldPoint;
-        Vector3 vector3 = Quaternion.AngleAxis(90f, Vector3.forward) * aimDirection;
-        TrailTransform.rotation = Quaternion.LookRotation(Vector3.forward, vector3);
-        float num = Vector2.Angle(TrailTransform.right, pawn.Weapon.transform.right);
-        float num2 = Mathf.Lerp(1f, 2f, num / 180f);
-        TrailTransform.localScale = new Vector3(1.5f, num2, 1f);
+        Vector3 trailUp = Quaternion.AngleAxis(90f, Vector3.forward) * aimDirection;
+        TrailTransform.rotation = Quaternion.LookRotation(Vector3.forward, trailUp);
+        float angleToWeapon = Vector2.Angle(TrailTransform.right, pawn.Weapon.transform.right);
+        float trailScaleY = Mathf.Lerp(1f, 2f, angleToWeapon / 180f);
+        TrailTransform.localScale = new Vector3(1.5f, trailScaleY, 1f);
     }
 
     public void SetPawn(garterexPawn targetPawn)

@@ -109,9 +109,9 @@ public class garterexHudSpikeGroup : MonoBehaviour
             IGetChangeAndBuff getChangeAndBuff = collision.rigidbody.GetComponent<IGetChangeAndBuff>();
             if (getChangeAndBuff as garterexPawn && getChangeAndBuff.LastVelocityMagnitude >= 2)
             {
-                int value1 = (int)(garterexPawn.VelocityToDamage(getChangeAndBuff.LastVelocity.magnitude, out float value2)) * 2;
-                value1 = Mathf.Clamp(value1, 0, 500);
-                getChangeAndBuff.ApplyChange(ChangeType.SmallHurt, value1, collision.contacts[0].point, collision.contacts[0].normal);
+                int hurtDamage = garterexPawn.VelocityToDamage(getChangeAndBuff.LastVelocity.magnitude, out _) * 2;
+                hurtDamage = Mathf.Clamp(hurtDamage, 0, 500);
+                getChangeAndBuff.ApplyChange(ChangeType.SmallHurt, hurtDamage, collision.contacts[0].point, collision.contacts[0].normal);
             }
         }
     }

@@ -340,8 +340,8 @@ public class garterexMomentDirector : MonoBehaviour
 
 
 		pawn.Presentation.Animator.SetBool( "Ult", true );
-		pawn.Presentation.FacePresentation.UpdateShipLayer1( a3FacePresentation.PawnFaceTypeLayer1.None, -1f );
-		pawn.Presentation.FacePresentation.UpdateShipLayer0( a3FacePresentation.PawnFaceTypeLayer0.Angry, -1f );
+		pawn.Presentation.FacePresentation.SetFaceLayer1( a3FacePresentation.PawnFaceTypeLayer1.None, -1f );
+		pawn.Presentation.FacePresentation.SetFaceLayer0( a3FacePresentation.PawnFaceTypeLayer0.Angry, -1f );
 
 		ChargingEffect.transform.position = point;
 		ExplosionEffect.transform.position = point;

@@ -158,11 +158,11 @@ public class garterexPawnComponent_Present : MonoBehaviour
 			}
 			if (this.pawn.IsWorking)
 			{
-				this.pawn.Presentation.FacePresentation.UpdateShipLayer0(a3FacePresentation.PawnFaceTypeLayer0.Angry, -1f);
+				this.pawn.Presentation.FacePresentation.SetFaceLayer0(a3FacePresentation.PawnFaceTypeLayer0.Angry, -1f);
 			}
 			else
 			{
-				this.pawn.Presentation.FacePresentation.UpdateShipLayer0(a3FacePresentation.PawnFaceTypeLayer0.Fine, -1f);
+				this.pawn.Presentation.FacePresentation.SetFaceLayer0(a3FacePresentation.PawnFaceTypeLayer0.Fine, -1f);
 			}
 		}
 		if (this.pawn.IsBattleAlive)
@@ -183,12 +183,12 @@ public class garterexPawnComponent_Present : MonoBehaviour
 				this.pawn.Presentation.Animator.SetBool(Down, false);
 				this.pawn.Presentation.SetCharacterMat(0f, false, this.pawn.IsWorking);
 				this.pawn.Weapon.SetShiverRatio(false);
-				this.pawn.Presentation.FacePresentation.UpdateShipLayer1(a3FacePresentation.PawnFaceTypeLayer1.None, -1f);
+				this.pawn.Presentation.FacePresentation.SetFaceLayer1(a3FacePresentation.PawnFaceTypeLayer1.None, -1f);
 				return;
 			}
 			if (this.pawn.CurrentStState == garterexPawn.StState.Overworked)
 			{
-				this.pawn.Presentation.FacePresentation.UpdateShipLayer1(a3FacePresentation.PawnFaceTypeLayer1.Sad, -1f);
+				this.pawn.Presentation.FacePresentation.SetFaceLayer1(a3FacePresentation.PawnFaceTypeLayer1.Sad, -1f);
 				this.pawn.Presentation.Animator.SetBool(Down, false);
 				float hStOverworkedRatio = this.pawn.StOverworkedRatio;
 				this.pawn.Presentation.SetCharacterMat(hStOverworkedRatio, this.pawn.IsWorking, this.pawn.IsWorking);
@@ -197,7 +197,7 @@ public class garterexPawnComponent_Present : MonoBehaviour
 			}
 			if (this.pawn.CurrentStState == garterexPawn.StState.Down)
 			{
-				this.pawn.Presentation.FacePresentation.UpdateShipLayer1(a3FacePresentation.PawnFaceTypeLayer1.Bland, -1f);
+				this.pawn.Presentation.FacePresentation.SetFaceLayer1(a3FacePresentation.PawnFaceTypeLayer1.Bland, -1f);
 				this.pawn.Presentation.Animator.SetBool(Down, true);
 				this.pawn.Presentation.SetCharacterMat(0f, false, false);
 				this.Weapon.SetShiverRatio(false);
@@ -208,7 +208,7 @@ public class garterexPawnComponent_Present : MonoBehaviour
 		{
 			if (this.pawn.IsBattleDead)
 			{
-				this.pawn.Presentation.FacePresentation.UpdateShipLayer1(a3FacePresentation.PawnFaceTypeLayer1.Bland, -1f);
+				this.pawn.Presentation.FacePresentation.SetFaceLayer1(a3FacePresentation.PawnFaceTypeLayer1.Bland, -1f);
 				this.pawn.Presentation.Animator.SetBool(Down, false);
 				this.pawn.Presentation.SetCharacterMat(0f, false, false);
 				this.Weapon.SetShiverRatio(false);

@@ -151,7 +151,7 @@ public class garterexProp_DeadPart : garterexProp
         var cc = GetComponentInChildren<a3FacePresentation>();
         if (cc)
         {
-            cc.UpdateShipLayer1(a3FacePresentation.PawnFaceTypeLayer1.Bland);
+            cc.SetFaceLayer1(a3FacePresentation.PawnFaceTypeLayer1.Bland);
         }
 
         // 保存组件

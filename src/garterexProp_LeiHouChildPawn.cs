@@ -100,7 +100,7 @@ public class garterexProp_LeiHouChildPawn : garterexProp, IGetChangeAndBuff
         var setupData = (CreateDataStruct) CreateData;
         rigidbody2D.velocity = setupData.Velocity;
         presentation.ApplySkin(Owner.Data.UseFirstSkin ? 0 : 1);
-        presentation.FacePresentation.UpdateShipLayer0(a3FacePresentation.PawnFaceTypeLayer0.Angry);
+        presentation.FacePresentation.SetFaceLayer0(a3FacePresentation.PawnFaceTypeLayer0.Angry);
         hp = MaxHP;
         EffectObjectForHurt = a3EffectPool.Spawn("HurtEffectLoop", Vector3.zero, Quaternion.identity, transform);
         EffectObjectForHurt.AutoDestroy = false;

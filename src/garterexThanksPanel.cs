@@ -3,12 +3,12 @@ using UnityEngine.UI;
 
 public class garterexThanksPanel : MonoBehaviour
 {
-    private CanvasGroup m_LoadingGroup;
+    private CanvasGroup m_CanvasGroup;
     private float m_TargetAlpha;
 
     private void Awake()
     {
-        m_LoadingGroup = GetComponent<CanvasGroup>();
+        m_CanvasGroup = GetComponent<CanvasGroup>();
     }
 
     private void Start()
@@ -18,8 +18,8 @@ public class garterexThanksPanel : MonoBehaviour
 
     private void Update()
     {
-        m_LoadingGroup.alpha = Mathf.MoveTowards(
-            m_LoadingGroup.alpha,
+        m_CanvasGroup.alpha = Mathf.MoveTowards(
+            m_CanvasGroup.alpha,
             m_TargetAlpha,
             Time.deltaTime * 3f);
 
@@ -37,7 +37,7 @@ public class garterexThanksPanel : MonoBehaviour
         garterexInputDeviceManager.SetDevicesEnabled(false);
         gameObject.SetActive(true);
         m_TargetAlpha = 1f;
-        m_LoadingGroup.alpha = 0;
+        m_CanvasGroup.alpha = 0;
     }
 
     public void Close()
