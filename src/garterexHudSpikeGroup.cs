@@ -104,7 +104,7 @@ public class garterexHudSpikeGroup : MonoBehaviour
 
     private void OnCollisionEnter2D(Collision2D collision)
     {
-        if (collision.collider.gameObject.layer == (int)SRLayers.GetChangeAndBuff)
+        if (collision.collider.gameObject.layer == SRLayers.GetChangeAndBuff)
         {
             IGetChangeAndBuff getChangeAndBuff = collision.rigidbody.GetComponent<IGetChangeAndBuff>();
             if (getChangeAndBuff as garterexPawn && getChangeAndBuff.LastVelocityMagnitude >= 2)
@@ -118,7 +118,7 @@ public class garterexHudSpikeGroup : MonoBehaviour
 
     private void OnCollisionStay2D(Collision2D collision)
     {
-        if (collision.collider.gameObject.layer == (int)SRLayers.GetChangeAndBuff)
+        if (collision.collider.gameObject.layer == SRLayers.GetChangeAndBuff)
         {
             IGetChangeAndBuff getChangeAndBuff = collision.rigidbody.GetComponent<IGetChangeAndBuff>();
             if (getChangeAndBuff is garterexPawn)

@@ -153,9 +153,8 @@ public class garterexInputDevice
 			{
 				if (Input.GetMouseButton(0))
 				{
-					Vector2 vector = this.StickOrigin;
-					Vector2 vector2 = garterexBattleCamera.Instance.WorldToScreenPoint(vector);
-					return new Vector2(Input.mousePosition.x - vector2.x, Input.mousePosition.y - vector2.y);
+					Vector2 originOnScreen = garterexBattleCamera.Instance.WorldToScreenPoint(this.StickOrigin);
+					return new Vector2(Input.mousePosition.x - originOnScreen.x, Input.mousePosition.y - originOnScreen.y);
 				}
 				return Vector2.zero;
 			}

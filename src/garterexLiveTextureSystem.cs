@@ -83,19 +83,19 @@ public class garterexLiveTextureSystem : MonoBehaviour
 			}
 			this.Camera.transform.position = this.GetFollowPos();
 			this.Camera.transform.rotation = Quaternion.LookRotation(this.GetFollowForward() * ((!this.RenderFrontOrBack) ? -1 : 1));
-			Renderer[] array = this.GetTargetRenderers();
-			int[] array2 = new int[array.Length];
-			for (int i = 0; i < array.Length; i++)
+			Renderer[] renderers = this.GetTargetRenderers();
+			int[] originalLayers = new int[renderers.Length];
+			for (int i = 0; i < renderers.Length; i++)
 			{
-				Renderer renderer = array[i];
-				array2[i] = renderer.gameObject.layer;
-				renderer.gameObject.layer = (int)SRLayers.LiveTextureSystem;
+				Renderer renderer = renderers[i];
+				originalLayers[i] = renderer.gameObject.layer;
+				renderer.gameObject.layer = SRLayers.LiveTextureSystem;
 			}
 			this.Camera.Render();
-			for (int j = 0; j < array.Length; j++)
+			for (int j = 0; j < renderers.Length; j++)
 			{
-				Renderer renderer2 = array[j];
-				renderer2.gameObject.layer = array2[j];
+				Renderer renderer = renderers[j];
+				renderer.gameObject.layer = originalLayers[j];
 			}
 			return this.Rt;
 		}

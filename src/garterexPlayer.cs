@@ -130,17 +130,17 @@ public class garterexPlayer : MonoBehaviour
 
 	public bool IsSelectDone()
 	{
-		return Selector.ready1();
+		return Selector.HasPickedBoth();
 	}
 
 	public bool IsEveryCareerCard()
 	{
-		return Selector.ready2();
+		return Selector.HasPickedFirstOnly();
 	}
 
 	public bool IsEveryCareerCardExpectSelf()
 	{
-		return Selector.banOnce();
+		return Selector.HasBanned();
 	}
 
 	public void Event_BanPhaseEnd()
@@ -564,7 +564,7 @@ public class garterexPlayer : MonoBehaviour
 
 	public bool GetIsButtonInState_Wait(int index)
 	{
-		return Selector && Selector.CurrentState != garterexSelector.State.PickSelect && !Selector.ready1() && Selector.CurrentButton && Selector.CurrentButton.Index == index;
+		return Selector && Selector.CurrentState != garterexSelector.State.PickSelect && !Selector.HasPickedBoth() && Selector.CurrentButton && Selector.CurrentButton.Index == index;
 	}
 
 	private class _PawnPack

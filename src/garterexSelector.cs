@@ -106,17 +106,17 @@ public class garterexSelector : MonoBehaviour
 
 	public bool LeftOrRight => m_bLeft;
 
-	public bool ready1()
+	public bool HasPickedBoth()
 	{
 		return m_pickResultPack1 != null && m_pickResultPack0 != null;
 	}
 
-	public bool ready2()
+	public bool HasPickedFirstOnly()
 	{
 		return m_pickResultPack1 == null && m_pickResultPack0 != null;
 	}
 
-	public bool banOnce()
+	public bool HasBanned()
 	{
 		return m_banResultPack0 != null;
 	}
@@ -576,7 +576,7 @@ public class garterexSelector : MonoBehaviour
 			isConfirm = false;
 
 		// 不挑选时，选择按键码
-		if (!ready1())
+		if (!HasPickedBoth())
 		{
 			// 如果存在方向性输入
 			if (isUp || isDown || isLeft || isRight)
@@ -678,7 +678,7 @@ public class garterexSelector : MonoBehaviour
 		}
 
 		// 只选了一个角色时可以取消
-		if (ready2() && garterexGame.HasChooseRival())
+		if (HasPickedFirstOnly() && garterexGame.HasChooseRival())
 		{
 			// 取消键
 			if (isCancel)

@@ -16,13 +16,12 @@ public class garterexSimpleSkin : MonoBehaviour
 		{
 			return;
 		}
-		int num = id;
-		if (num == 0)
+		if (id == 0)
 		{
 			this.SetColor(this.Color0);
 			return;
 		}
-		if (num != 1)
+		if (id != 1)
 		{
 			return;
 		}
