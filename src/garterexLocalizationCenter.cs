@@ -44,27 +44,27 @@ public class garterexLocalizationCenter : MonoBehaviour
 	private void Awake()
 	{
 		garterexLocalizationCenter.instance = this;
-		foreach (garterexLocalizationItem garterexLocalizationItem in this.AllItems)
+		foreach (garterexLocalizationItem localizationItem in this.AllItems)
 		{
-			this.itemsByName.Add(garterexLocalizationItem.name, garterexLocalizationItem);
+			this.itemsByName.Add(localizationItem.name, localizationItem);
 		}
 	}
 
 	public Sprite GetSprite(string key)
 	{
-		garterexLocalizationItem garterexLocalizationItem;
-		if (this.itemsByName.TryGetValue(key, out garterexLocalizationItem))
+		garterexLocalizationItem localizationItem;
+		if (this.itemsByName.TryGetValue(key, out localizationItem))
 		{
 			switch (this.currentType)
 			{
 			case garterexLocalizationCenter.Type.Cns:
-				return garterexLocalizationItem.CnsSprite;
+				return localizationItem.CnsSprite;
 			case garterexLocalizationCenter.Type.Cnt:
-				return garterexLocalizationItem.CntSprite;
+				return localizationItem.CntSprite;
 			case garterexLocalizationCenter.Type.Eng:
-				return garterexLocalizationItem.EngSprite;
+				return localizationItem.EngSprite;
 			case garterexLocalizationCenter.Type.Jpn:
-				return garterexLocalizationItem.JpnSprite;
+				return localizationItem.JpnSprite;
 			default:
 				throw new ArgumentOutOfRangeException();
 			}
@@ -129,19 +129,19 @@ public class garterexLocalizationCenter : MonoBehaviour
 
 	public string GetText(string key)
 	{
-		garterexLocalizationItem garterexLocalizationItem;
-		if (this.itemsByName.TryGetValue(key, out garterexLocalizationItem))
+		garterexLocalizationItem localizationItem;
+		if (this.itemsByName.TryGetValue(key, out localizationItem))
 		{
 			switch (this.currentType)
 			{
 			case garterexLocalizationCenter.Type.Cns:
-				return garterexLocalizationItem.CnsText;
+				return localizationItem.CnsText;
 			case garterexLocalizationCenter.Type.Cnt:
-				return garterexLocalizationItem.CntText;
+				return localizationItem.CntText;
 			case garterexLocalizationCenter.Type.Eng:
-				return garterexLocalizationItem.EngText;
+				return localizationItem.EngText;
 			case garterexLocalizationCenter.Type.Jpn:
-				return garterexLocalizationItem.JpnText;
+				return localizationItem.JpnText;
 			default:
 				throw new ArgumentOutOfRangeException();
 			}
@@ -189,13 +189,13 @@ public class garterexLocalizationCenter : MonoBehaviour
 
 	public void RefreshAll()
 	{
-		foreach (garterexLocalizationRenderer garterexLocalizationRenderer in UnityEngine.Object.FindObjectsOfType<garterexLocalizationRenderer>())
+		foreach (garterexLocalizationRenderer localizationRenderer in UnityEngine.Object.FindObjectsOfType<garterexLocalizationRenderer>())
 		{
-			garterexLocalizationRenderer.Refresh(this);
+			localizationRenderer.Refresh(this);
 		}
-		foreach (garterexLocalizationSwitcher garterexLocalizationSwitcher in UnityEngine.Object.FindObjectsOfType<garterexLocalizationSwitcher>())
+		foreach (garterexLocalizationSwitcher localizationSwitcher in UnityEngine.Object.FindObjectsOfType<garterexLocalizationSwitcher>())
 		{
-			garterexLocalizationSwitcher.Refresh(this);
+			localizationSwitcher.Refresh(this);
 		}
 	}
 

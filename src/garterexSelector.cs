@@ -269,75 +269,75 @@ public class garterexSelector : MonoBehaviour
 	/// <summary>
 	/// 找到正确的按钮（光标切换不允许向ai对手选途中的按钮）
 	/// </summary>
-	/// <param name="a"></param>
-	/// <param name="b"></param>
+	/// <param name="start"></param>
+	/// <param name="direction"></param>
 	/// <param name="from">推移开始的按钮（跳过被阻挡的按钮时）</param>
 	/// <returns></returns>
-	private garterexSelectButton trueButton(garterexSelectButton a, Direction b, garterexSelectButton from = null)
+	private garterexSelectButton trueButton(garterexSelectButton start, Direction direction, garterexSelectButton from = null)
 	{
 		garterexSelectButton rt;
 
-		switch (b)
+		switch (direction)
 		{
 			case Direction.Up:
 
-				rt = a.Up;
+				rt = start.Up;
 
 				break;
 
 			case Direction.Down:
 
-				rt = a.Down;
+				rt = start.Down;
 
 				break;
 
 			case Direction.Left:
 
-				rt = a.Left;
+				rt = start.Left;
 
 				break;
 
 			case Direction.Right:
 
-				rt = a.Right;
+				rt = start.Right;
 
 				break;
 
 			default:
 
-				throw new ArgumentOutOfRangeException("direction", b, null);
+				throw new ArgumentOutOfRangeException("direction", direction, null);
 		}
 
 		// 可以多次推移
 
 		// 阻挡自己的pick成果
 		if (rt && m_pickResultPack0 != null && rt == m_pickResultPack0.SelectButton)
-			rt = trueButton(rt, b, from ?? a);
+			rt = trueButton(rt, direction, from ?? start);
 
 		// 阻挡自己的ban成果
 		if (rt && m_banResultPack0 != null && rt == m_banResultPack0.SelectButton)
-			rt = trueButton(rt, b, from ?? a);
+			rt = trueButton(rt, direction, from ?? start);
 
 		// 阻挡rival的ban成果
 		if (rt && Rival.m_banResultPack0 != null && rt == Rival.m_banResultPack0.SelectButton)
-			rt = trueButton(rt, b, from ?? a);
+			rt = trueButton(rt, direction, from ?? start);
 
 		// 不是crossover模式下
 		if (!garterexGame.CanGetOtherRival())
 		{
 			// 阻挡rival的pick成果
 			if (rt && Rival.m_pickResultPack0 != null && rt == Rival.m_pickResultPack0.SelectButton)
-				rt = trueButton(rt, b, from ?? a);
+				rt = trueButton(rt, direction, from ?? start);
 
 			// 阻挡rival的pick成果
 			if (rt && Rival.m_pickResultPack1 != null && rt == Rival.m_pickResultPack1.SelectButton)
-				rt = trueButton(rt, b, from ?? a);
+				rt = trueButton(rt, direction, from ?? start);
 		}
 
 		// 没有选择的对象（撞墙）
 		if (!rt)
 		{
-			rt = from ?? a; // 选择自己
+			rt = from ?? start; // 选择自己
 		}
 
 		return rt;
