@@ -44,20 +44,20 @@ public class a3InkSpriterMkIIIRenderer : MonoBehaviour
 	public Color Multiplier = Color.white;
 	public Vector4 ExtraMjultiplier = Vector4.one;
 
-	public void SetMultiplier(Color delta)
+	public void SetMultiplier(Color color)
 	{
-		Multiplier = delta;
+		Multiplier = color;
 		ReMultiple();
 	}
-	public void SetExtraMultiplier(Vector4 delta)
+	public void SetExtraMultiplier(Vector4 multiplier)
 	{
-		ExtraMjultiplier = delta;
+		ExtraMjultiplier = multiplier;
 		ReMultiple();
 	}
 
 	public void SetMultiplierAlpha(float a)
 	{
-		Multiplier.a = (a);
+		Multiplier.a = a;
 		SetMultiplier(Multiplier);
 	}
 

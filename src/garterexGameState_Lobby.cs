@@ -56,7 +56,7 @@ public class garterexGameState_Lobby : FSMHelper.BaseFSMState {
         }
     }
 
-    public override void CollectTypesAndStructureType(ref FSMHelper.FSMStateType a, ref System.Collections.Generic.List<Type> b) {
+    public override void CollectTypesAndStructureType(ref FSMHelper.FSMStateType a_eStructureType, ref System.Collections.Generic.List<Type> a_oFSMStateTypeList) {
     }
 
     private IEnumerator EnterRoutine() {

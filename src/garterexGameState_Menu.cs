@@ -222,7 +222,7 @@ public class garterexGameState_Menu : FSMHelper.BaseFSMState {
         }
     }
 
-    public override void CollectTypesAndStructureType(ref FSMHelper.FSMStateType a, ref System.Collections.Generic.List<Type> b) {
+    public override void CollectTypesAndStructureType(ref FSMHelper.FSMStateType a_eStructureType, ref System.Collections.Generic.List<Type> a_oFSMStateTypeList) {
     }
 
     private IEnumerator ExitToLobby() {

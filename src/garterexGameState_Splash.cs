@@ -35,7 +35,7 @@ public class garterexGameState_Splash : BaseFSMState
     public override void OnExit()
     {}
 
-    public override void CollectTypesAndStructureType(ref FSMStateType state, ref List<Type> stateRefresh)
+    public override void CollectTypesAndStructureType(ref FSMStateType a_eStructureType, ref List<Type> a_oFSMStateTypeList)
     {}
 
     private void GoToMenu()
