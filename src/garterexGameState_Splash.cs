@@ -23,7 +23,7 @@ public class garterexGameState_Splash : BaseFSMState
         }
         else
         {
-            _view.Show(Action);
+            _view.Show(GoToMenu);
 
             garterexBoot.SplashComplete = true;
         }
@@ -35,10 +35,10 @@ public class garterexGameState_Splash : BaseFSMState
     public override void OnExit()
     {}
 
-    public override void CollectTypesAndStructureType(ref FSMStateType state, ref List<Type> stateRefresh)
+    public override void CollectTypesAndStructureType(ref FSMStateType a_eStructureType, ref List<Type> a_oFSMStateTypeList)
     {}
 
-    private void Action()
+    private void GoToMenu()
     {
         ChangeState(typeof(garterexGameState_Menu), null);
     }
