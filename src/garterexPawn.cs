@@ -337,12 +337,12 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
         var collider = a.collider.gameObject;
         bool ifHit;
 
-        ifHit = collider.layer == (int) SRLayers.Ground;
-        ifHit = ifHit || collider.layer == (int) SRLayers.WeaponHeadCollider;
-        ifHit = ifHit || collider.layer == (int) SRLayers.WeaponGripCollider;
-        ifHit = ifHit || collider.layer == (int) SRLayers.GetChangeAndBuff;
-        ifHit = ifHit || collider.layer == (int) SRLayers.Prop0;
-        ifHit = ifHit || collider.layer == (int) SRLayers.Prop1;
+        ifHit = collider.layer == SRLayers.Ground;
+        ifHit = ifHit || collider.layer == SRLayers.WeaponHeadCollider;
+        ifHit = ifHit || collider.layer == SRLayers.WeaponGripCollider;
+        ifHit = ifHit || collider.layer == SRLayers.GetChangeAndBuff;
+        ifHit = ifHit || collider.layer == SRLayers.Prop0;
+        ifHit = ifHit || collider.layer == SRLayers.Prop1;
         if (!ifHit)
         {
             return;
@@ -368,7 +368,7 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
                 mRigidbody.velocity = v3;
             }
 
-            if (collider.layer == (int) SRLayers.GetChangeAndBuff)
+            if (collider.layer == SRLayers.GetChangeAndBuff)
             {
                 if (dot <= 89)
                 {
@@ -715,7 +715,7 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
     {
         var skill0Down = mPendingAction0Down;
         var skill0Stay = mPendingAction0Stay;
-        var skill1Stay = mPendingAction1Down;
+        var skill1Down = mPendingAction1Down;
 
         mUsingAction0Stay = skill0Stay;
 
@@ -734,7 +734,7 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
 
             if (Skill1)
             {
-                if (skill1Stay)
+                if (skill1Down)
                 {
                     if (Skill1.Check())
                     {
@@ -763,10 +763,8 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
             roleCfg.Apply(this);
         }
 
-        var pwp = mPresentation;
-
-        pwp.ApplySkin(Data.UseFirstSkin ? 0 : 1);
-        pwp.RotatePawn(!LeftOrRight, false);
+        mPresentation.ApplySkin(Data.UseFirstSkin ? 0 : 1);
+        mPresentation.RotatePawn(!LeftOrRight, false);
 
         CreateWeapon(LeftOrRight);
 
@@ -789,11 +787,9 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
             roleCfg.Apply(this);
         }
 
-        var pwp = mPresentation;
-
-        pwp.ApplySkin(useFirstSkin ? 0 : 1);
+        mPresentation.ApplySkin(useFirstSkin ? 0 : 1);
         transform.position = pos;
-        pwp.RotatePawn(!isLeft, false);
+        mPresentation.RotatePawn(!isLeft, false);
 
         mRigidbody.simulated = enablePawn;
         if (enableWeapon)
@@ -915,7 +911,7 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
     public void GetSmallHurt(int a, Vector2 b, Vector2 c)
     {
         int dmg = TakeDamage(a);
-        AddUlt((int) (dmg * 1.6666666f));
+        AddUlt((int) (dmg * garterexPawnComponent_Numerical.Hp2UltIncrease));
         mCompAnalytics.ReceiveDamage(RivalPawn, dmg);
         RivalPawn.AnalyticsComp.MakeDamage(this, dmg);
         Presentation.Animator.SetTrigger("QBounceHead");
@@ -928,7 +924,7 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
     public void GetSilentHurt(int a)
     {
         int temp = TakeDamage(a);
-        AddUlt((int) (temp * 1.6666666f));
+        AddUlt((int) (temp * garterexPawnComponent_Numerical.Hp2UltIncrease));
         mCompAnalytics.ReceiveDamage(RivalPawn, temp);
         RivalPawn.AnalyticsComp.MakeDamage(this, temp);
         Vector2 pos = mPresentation.BodyRenderer.bounds.center;
@@ -939,7 +935,7 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
     public void GetContinuousHurt(int a, Vector2 b, Vector2 c)
     {
         int temp = TakeDamage(a);
-        AddUlt((int) (temp * 1.6666666f));
+        AddUlt((int) (temp * garterexPawnComponent_Numerical.Hp2UltIncrease));
         mCompAnalytics.ReceiveDamage(RivalPawn, temp);
         RivalPawn.AnalyticsComp.MakeDamage(this, temp);
         mCompPresent.PlayHurtEffect(b, c);
@@ -964,8 +960,8 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
         AddTongQian(a);
         if (a > 0)
         {
-            var effecTrans = mWeapon.WeaponCollider.transform;
-            a3EffectPool.Spawn("AddTongQianEffect", effecTrans.position, Quaternion.identity, effecTrans);
+            var effectTransform = mWeapon.WeaponCollider.transform;
+            a3EffectPool.Spawn("AddTongQianEffect", effectTransform.position, Quaternion.identity, effectTransform);
 
             garterexAudio.Play("Play_BuHu_CoinGet", gameObject);
         }
@@ -974,7 +970,7 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
     public void GetBigHurt(int a, Vector2 b, Vector2 c, bool d)
     {
         int temp = TakeDamage(a);
-        AddUlt((int) (temp * 1.6666666f));
+        AddUlt((int) (temp * garterexPawnComponent_Numerical.Hp2UltIncrease));
         mCompAnalytics.ReceiveDamage(RivalPawn, temp);
         RivalPawn.AnalyticsComp.MakeDamage(this, temp);
         Presentation.Animator.SetTrigger("QBounceHead");
@@ -984,9 +980,9 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
 
         if (d)
         {
-            float fff = (a * 1f).ValueMapping(Velocity2DamagePara.z, Velocity2DamagePara.w, 0, 1);
-            fff = Mathf.Clamp01(fff);
-            garterexMomentDirector.Instance.PlayBigHurt(this, fff);
+            float bigHurtRatio01 = (a * 1f).ValueMapping(Velocity2DamagePara.z, Velocity2DamagePara.w, 0, 1);
+            bigHurtRatio01 = Mathf.Clamp01(bigHurtRatio01);
+            garterexMomentDirector.Instance.PlayBigHurt(this, bigHurtRatio01);
         }
 
         mCompNumerical.IncreaseByComboProtection(a);
