@@ -3,13 +3,13 @@ using UnityEngine.Rendering;
 
 public class a3PawnSortingGroup : MonoBehaviour
 {
-	private SortingGroup sG;
+	private SortingGroup sortingGroup;
 
 	private void Awake()
 	{
-		sG = GetComponent<SortingGroup>();
-		sG.sortingLayerID = (int) SRSortingLayers.Pawn; 
-		sG.sortingOrder = 0;
+		sortingGroup = GetComponent<SortingGroup>();
+		sortingGroup.sortingLayerID = SRSortingLayers.Pawn;
+		sortingGroup.sortingOrder = 0;
 	}
 	
 	void Update()

@@ -323,7 +323,7 @@ public class garterexPawnComponent_Physical : MonoBehaviour
             }
 
             var otherLayer = other.collider.gameObject.layer;
-            if (otherLayer != (int) SRLayers.WeaponGripCollider && otherLayer != (int) SRLayers.WeaponHeadCollider)
+            if (otherLayer != SRLayers.WeaponGripCollider && otherLayer != SRLayers.WeaponHeadCollider)
             {
                 continue;
             }

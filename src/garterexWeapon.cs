@@ -33,7 +33,7 @@ public class garterexWeapon : MonoBehaviour
     public Collider2D WeaponCollider => _weaponCollider;
     private SpriteRenderer _weaponRenderer;
 
-        public SpriteRenderer WeaponRenderer => _weaponRenderer;
+    public SpriteRenderer WeaponRenderer => _weaponRenderer;
 
     [SerializeField]
     private a3InkSpriterMkIIIRenderer _weaponInkRenderer;
@@ -42,15 +42,15 @@ public class garterexWeapon : MonoBehaviour
     private SpriteRenderer _gripRenderer;
     private Collider2D _gripCollider;
 
-        public Collider2D GripCollider => _gripCollider;
+    public Collider2D GripCollider => _gripCollider;
     private Collider2D[] _allCollider;
 
-        public Collider2D[] AllCollider => _allCollider;
+    public Collider2D[] AllCollider => _allCollider;
     private Animator _animator;
 
-        public Animator Animator => _animator;
+    public Animator Animator => _animator;
 
-        public Vector2 WeaponHeadPos
+    public Vector2 WeaponHeadPos
     {
         get
         {
@@ -116,7 +116,7 @@ public class garterexWeapon : MonoBehaviour
             }
 
             //添加武器在高速时的挥舞音效，要求武器在向正确的方向转，转速快而且开始挥舞特效才触发音效。
-            if (_lastAngle * _rigidbody2D.angularVelocity > 0.0f &&
+            if (_lastAngularVelocity * _rigidbody2D.angularVelocity > 0.0f &&
                 Mathf.Abs(_rigidbody2D.angularVelocity) > garterexPawnComponent_Physical.WeaponSpeed * 0.5f)
             {
                 _timer += TimeScaleTree.GeneralDeltaTime;
@@ -128,7 +128,7 @@ public class garterexWeapon : MonoBehaviour
                 }
             }
 
-            if (_lastAngle * _rigidbody2D.angularVelocity < 0.0f ||
+            if (_lastAngularVelocity * _rigidbody2D.angularVelocity < 0.0f ||
                 Mathf.Abs(_rigidbody2D.angularVelocity) <
                 garterexPawnComponent_Physical.WeaponSpeed * 0.2f)
             {
@@ -137,11 +137,11 @@ public class garterexWeapon : MonoBehaviour
                 _canPlaySwingSound = true;
             }
 
-            _lastAngle = _rigidbody2D.angularVelocity;
+            _lastAngularVelocity = _rigidbody2D.angularVelocity;
         }
     }
 
-    private float _lastAngle;
+    private float _lastAngularVelocity;
     private const float NextWhooshTimeThreshold = 0.05f;
     private float _timer;
     private bool _canPlaySwingSound;
@@ -160,7 +160,7 @@ public class garterexWeapon : MonoBehaviour
         var otherLayer = otherCollision.otherCollider.gameObject.layer;
         var myLayer = otherCollision.collider.gameObject.layer;
         
-        if (otherLayer == (int)SRLayers.WeaponHeadCollider && myLayer == (int)SRLayers.GetChangeAndBuff
+        if (otherLayer == SRLayers.WeaponHeadCollider && myLayer == SRLayers.GetChangeAndBuff
                                && !DisableBigHurt && !_isHackHandleColliderBug)
         {
             IGetChangeAndBuff otherPawn = otherCollision.rigidbody.GetComponent<IGetChangeAndBuff>();
@@ -206,7 +206,7 @@ public class garterexWeapon : MonoBehaviour
         var otherLayer = other.otherCollider.gameObject.layer;
         var myLayer = other.collider.gameObject.layer;
 
-        if (otherLayer == (int)SRLayers.WeaponHeadCollider && myLayer == (int)SRLayers.GetChangeAndBuff)
+        if (otherLayer == SRLayers.WeaponHeadCollider && myLayer == SRLayers.GetChangeAndBuff)
         {
             IGetChangeAndBuff otherPawn = other.rigidbody.GetComponent<IGetChangeAndBuff>();
             //如果对方没死并且是同阵营，那么免疫伤害
@@ -333,9 +333,9 @@ public class garterexWeapon : MonoBehaviour
 
     public static void PlayWeaponHitSound(int otherLayer, int myLayer, float hitSpeed, GameObject gameObject)
     {
-        if (otherLayer == (int)SRLayers.WeaponHeadCollider)
+        if (otherLayer == SRLayers.WeaponHeadCollider)
         {
-            if (myLayer == (int)SRLayers.Ground || myLayer == (int)SRLayers.Hud)
+            if (myLayer == SRLayers.Ground || myLayer == SRLayers.Hud)
             {
                 if (hitSpeed >= 4)
                 {
@@ -343,7 +343,7 @@ public class garterexWeapon : MonoBehaviour
                     garterexAudio.Play("Play_Hit_Ground", gameObject);
                 }
             }
-            else if (myLayer == (int)SRLayers.WeaponHeadCollider)
+            else if (myLayer == SRLayers.WeaponHeadCollider)
             {
                 if (hitSpeed >= 2)
                 {
@@ -351,7 +351,7 @@ public class garterexWeapon : MonoBehaviour
                     garterexAudio.Play("Play_Hit_Metal", gameObject);
                 }
             }
-            else if (myLayer == (int)SRLayers.WeaponGripCollider)
+            else if (myLayer == SRLayers.WeaponGripCollider)
             {
                 if (hitSpeed >= 2)
                 {
@@ -360,7 +360,7 @@ public class garterexWeapon : MonoBehaviour
                 }
             }
         }
-        else if (otherLayer == (int)SRLayers.WeaponGripCollider)
+        else if (otherLayer == SRLayers.WeaponGripCollider)
         {
             if (hitSpeed >= 3.5f)
             {
@@ -373,7 +373,7 @@ public class garterexWeapon : MonoBehaviour
     public static void ShowWeaponHitVFX(int otherLayer, int myLayer, float hitSpeed,
         Vector2 hitPoint, Vector2 hitNormal)
     {
-        if (otherLayer == (int)SRLayers.WeaponHeadCollider)
+        if (otherLayer == SRLayers.WeaponHeadCollider)
         {
             if (hitSpeed >= HitVelocityThreshold)
             {
@@ -384,7 +384,7 @@ public class garterexWeapon : MonoBehaviour
                 a3EffectPool.Spawn("GetGroundSmall", hitPoint, Quaternion.LookRotation(hitNormal));
             }
         }
-        else if (otherLayer == (int)SRLayers.WeaponGripCollider)
+        else if (otherLayer == SRLayers.WeaponGripCollider)
         {
             if (hitSpeed >= 1.0f)
             {
