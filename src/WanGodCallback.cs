@@ -7,7 +7,7 @@ public static class WanGodCallback
 
     public static void NightMode()
     {
-        p2pNetEntityManager.GetWanGod().NightToDay();
+        p2pNetEntityManager.GetWanGod().DayToNight();
     }
 
     public static void PubgDown()

@@ -50,7 +50,7 @@ public class BattleWorldBounds
 	private Vector2 _targetCenter;
 	
 	
-	private void GetX(Vector2 posL, Vector2 posR, float moveL, float moveR)
+	private void UpdateTarget(Vector2 posL, Vector2 posR, float moveL, float moveR)
 	{
 		float pos, slow;
 		if ( posL.x > posR.x )
@@ -129,7 +129,7 @@ public class BattleWorldBounds
 
 	public void Setup(Vector2 p1, Vector2 p2)
 	{
-		GetX(p1,p2,0,0);
+		UpdateTarget(p1,p2,0,0);
 		
 		_currentSize   = _targetSize;
 		_currentCenter = _targetCenter;
@@ -137,7 +137,7 @@ public class BattleWorldBounds
 
 	public void Update(Vector2 p1, Vector2 p2, float velPerFixDelta1, float velPerFixDelta2)
 	{
-		GetX(p1, p2, velPerFixDelta1, velPerFixDelta2);
+		UpdateTarget(p1, p2, velPerFixDelta1, velPerFixDelta2);
 		
 		float lerpSpeed = 2f;
 		_currentSize = Vector2.Lerp(_currentSize, _targetSize, lerpSpeed * TimeScaleTree.GeneralFixedDeltaTime);
@@ -203,7 +203,7 @@ public class garterexWanGod : MonoBehaviour
 		UpdateClock();
 	}
 	
-	public void DReset(WanGodSnapshot snapshot)
+	public void ApplySnapshot(WanGodSnapshot snapshot)
 	{
 		FrameTimer   = snapshot.CurrentFrameTimerCounter;
 		_currentState = snapshot.CurrentState;
@@ -486,7 +486,7 @@ public class garterexWanGod : MonoBehaviour
 		pack2Up.position = (Vector2)new Vector2(rightX, height) - HudHorizontalOffsetRatio * Bounds.CurrentSize.x * Vector2.right;
 	}
 
-	public void NightToDay()
+	public void DayToNight()
 	{
 		Attack.gameObject.SetActive(true);
 		TimeUpEffect.Play(true);

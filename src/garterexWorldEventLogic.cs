@@ -7,7 +7,7 @@ public static class garterexWorldEventLogic
 {
     #region Normal
 
-    public static void Excute(List<WanGodEvent> wanGodEvents, List<PawnEvent> pawnEvents)
+    public static void Execute(List<WanGodEvent> wanGodEvents, List<PawnEvent> pawnEvents)
     {
         ExecuteWanGodEvents(wanGodEvents);
 

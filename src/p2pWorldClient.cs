@@ -57,7 +57,7 @@ public class p2pWorldClient : MonoBehaviour
         garterexPawn.IgnorePropertyChange = true;
         var list1 = t.snapshot.WanGodEvents;
         var list0 = t.snapshot.PawnEvents;
-        garterexWorldEventLogic.Excute(list1, list0);
+        garterexWorldEventLogic.Execute(list1, list0);
         garterexPawn.IgnorePropertyChange = false;
     }
 
@@ -68,7 +68,7 @@ public class p2pWorldClient : MonoBehaviour
     
     private void HandleSnapshot(WanGodSnapshot wanGodSnapshot)
     {
-        p2pNetEntityManager.GetWanGod().DReset(wanGodSnapshot);
+        p2pNetEntityManager.GetWanGod().ApplySnapshot(wanGodSnapshot);
     }
     
     private void ReceiveEventManagerThenActivateSelectorSnapshot(EventManagerMessage t)

@@ -171,7 +171,7 @@ public class p2pWorldServer : MonoBehaviour
         ForceRunningDirectorForOneFrame();
 
 
-        garterexWorldEventLogic.Excute(
+        garterexWorldEventLogic.Execute(
             garterexEventManager.Instance.WanGodEventList,
             garterexEventManager.Instance.PawnEventList);
 
