@@ -13,7 +13,7 @@ public class garterexBattleFieldManager : MonoBehaviour
         _me = this;
     }
 
-    public void Swith(int idx)
+    public void Switch(int idx)
     {
         foreach (var item in AllBattleField)
         {

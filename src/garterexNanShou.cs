@@ -4,7 +4,7 @@ public class garterexNanShou : MonoBehaviour
 {
 	public a3InkSpriterMkIIIRenderer[] All;
 
-	private float fakeAlphaTimer;
+	private float alphaTarget;
 	private float alpha;
 	
 	public void UpdateAlphaAll(float a)
@@ -17,12 +17,12 @@ public class garterexNanShou : MonoBehaviour
 
 	public void SetAlphaTarget(float a)
 	{
-		fakeAlphaTimer = a;
+		alphaTarget = a;
 	}
 	
 	void Update()
 	{
-		alpha = Mathf.MoveTowards(alpha, fakeAlphaTimer, TimeScaleTree.GeneralDeltaTime * 4);
+		alpha = Mathf.MoveTowards(alpha, alphaTarget, TimeScaleTree.GeneralDeltaTime * 4);
 
 		UpdateAlphaAll(alpha);
 	}

@@ -90,7 +90,7 @@ public class garterexPawnComponent_Numerical : MonoBehaviour
     {
     }
 
-    public void TestRefreshIUESATier()
+    public void TestRefreshMpTier()
     {
         RefreshCurrentMpTier();
     }
