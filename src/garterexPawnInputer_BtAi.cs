@@ -292,8 +292,8 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
         }
 
         var offset = Pawn.GetCenter() - Pawn.RivalPawn.GetCenter();
-        var ele = offset.magnitude;
-        Task.current.Complete(ele > dist);
+        var rivalDistance = offset.magnitude;
+        Task.current.Complete(rivalDistance > dist);
     }
 
     [Panda.Task]
@@ -381,13 +381,13 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
         foreach (var kv in Pawn.PropComp.PropDic)
         {
             var prop = kv.Value;
-            if (prop.PropTypeId == 20)
+            if (prop.PropTypeId == (int)PropType.Ghost)
             {
-                var objecPos = prop.transform.position;
-                var direction2Rival = (Vector2)(Pawn.transform.position - objecPos);
-                var direction2Self = (Vector2)(Pawn.RivalPawn.transform.position - objecPos);
+                var objectPos = prop.transform.position;
+                var direction2Self = (Vector2)(Pawn.transform.position - objectPos);
+                var direction2Rival = (Vector2)(Pawn.RivalPawn.transform.position - objectPos);
 
-                if (Vector2.Angle(direction2Rival, direction2Self) > 90.0f)
+                if (Vector2.Angle(direction2Self, direction2Rival) > 90.0f)
                 {
                     ++rivalInObjectPathCount;
                 }
@@ -471,7 +471,7 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
         foreach (var kv in Pawn.PropComp.PropDic)
         {
             var prop = kv.Value;
-            if (prop.PropTypeId == 15)
+            if (prop.PropTypeId == (int)PropType.SmallJian)
             {
                 ++count;
             }
@@ -585,14 +585,14 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
         foreach (var kv in Pawn.PropComp.PropDic)
         {
             var prop = kv.Value;
-            if (prop.PropTypeId == 3)
+            if (prop.PropTypeId == (int)PropType.TongQian)
             {
                 //铜钱与自己的距离有多远，
                 var dir = (Vector2)prop.transform.position - (Vector2)Pawn.transform.position;
-                var aixsXLeft = dir.x < 0.0f;
+                var axisXLeft = dir.x < 0.0f;
                 if (dir.magnitude < 10.0f)
                 {
-                    if (selfPosXLeft == aixsXLeft)
+                    if (selfPosXLeft == axisXLeft)
                     {
                         ++countLeft;
                     }
