@@ -41,8 +41,8 @@ public class garterexGameState_Battle : FSMHelper.BaseFSMState
         pl.SetBattleViewPackInfo();
         pr.SetBattleViewPackInfo();
 
-        pl.AssignTextureTarget(pr);
-        pr.AssignTextureTarget(pl);
+        pl.AssignRivalPawn(pr);
+        pr.AssignRivalPawn(pl);
 
         if (garterexGame.IsGameModeLocal())
         {

@@ -277,25 +277,25 @@ public class garterexPlayer : MonoBehaviour
 		yield break;
 	}
 
-	public void SendEvent_FirstPawnFight(bool b0)
+	public void SendEvent_FirstPawnFight(bool isFirstPawn)
 	{
-		_currentBattlePawn = b0 ? BattlePawn0 : BattlePawn1;
-		_currentBattlePawn.SpawnToBattle(b0);
+		_currentBattlePawn = isFirstPawn ? BattlePawn0 : BattlePawn1;
+		_currentBattlePawn.SpawnToBattle(isFirstPawn);
 		SetLastFrameInfo();
-		garterexGame.Instance.BattleView.GetTeamPack(this.Team).Icon.Swap(b0 ? 0 : 1);
+		garterexGame.Instance.BattleView.GetTeamPack(this.Team).Icon.Swap(isFirstPawn ? 0 : 1);
 		FocusOnBattlePawn();
 		SetBattleViewPackInfo();
-		EnableInputerActionOffset(b0);
-		_currentState = (b0 ? State.FirstPawnFight : State.SecondPawnFight);
-		if (!b0)
+		AssignInputerPawn(isFirstPawn);
+		_currentState = (isFirstPawn ? State.FirstPawnFight : State.SecondPawnFight);
+		if (!isFirstPawn)
 		{
 			garterexAudio.PlayOnCamera("Play_UI_Select_Characters");
 		}
 	}
 
-	public IEnumerator CorSendEvent_FirstPawnFight(bool b0)
+	public IEnumerator CorSendEvent_FirstPawnFight(bool isFirstPawn)
 	{
-		p2pNetEntityManager.SendPlayerStateChangeMessage(this, b0 ? State.FirstPawnFight : State.SecondPawnFight);
+		p2pNetEntityManager.SendPlayerStateChangeMessage(this, isFirstPawn ? State.FirstPawnFight : State.SecondPawnFight);
 		if (garterexGame.IsOnlineMode())
 		{
 			yield return new WaitUntil(() => p2pNetEntityManager.Instance.GotPlayerStateChangeMessageAck);
@@ -325,11 +325,11 @@ public class garterexPlayer : MonoBehaviour
 	{
 	}
 
-	public void AssignTextureTarget(garterexPlayer other0)
+	public void AssignRivalPawn(garterexPlayer rivalPlayer)
 	{
-		if (CurrentBattlePawn && other0)
+		if (CurrentBattlePawn && rivalPlayer)
 		{
-			CurrentBattlePawn.RivalPawn = other0.CurrentBattlePawn;
+			CurrentBattlePawn.RivalPawn = rivalPlayer.CurrentBattlePawn;
 		}
 	}
 
@@ -351,9 +351,9 @@ public class garterexPlayer : MonoBehaviour
 		}
 	}
 
-	private void EnableInputerActionOffset(bool b0)
+	private void AssignInputerPawn(bool isFirstPawn)
 	{
-		var pawn = b0 ? BattlePawn0 : BattlePawn1;
+		var pawn = isFirstPawn ? BattlePawn0 : BattlePawn1;
 		switch (_inputerType)
 		{
 		case InputerType.Hands:
@@ -477,7 +477,7 @@ public class garterexPlayer : MonoBehaviour
 		mpBar.WidthArr = new float[_currentBattlePawn.NumericalComp.MpTiers.Length];
 		for (var j = 0; j < mpBar.WidthArr.Length; j++)
 		{
-			mpBar.WidthArr[j] = ((mpBar.CostType != 0) ? ((float)_currentBattlePawn.NumericalComp.MpTiers[j] * 0.00015f) : ((float)_currentBattlePawn.NumericalComp.MpTiers[j] * 0.0001f));
+			mpBar.WidthArr[j] = ((mpBar.CostType != 0) ? (_currentBattlePawn.NumericalComp.MpTiers[j] * 0.00015f) : (_currentBattlePawn.NumericalComp.MpTiers[j] * 0.0001f));
 		}
 		mpBar.Refresh(true);
 		var bounds = _currentBattlePawn.Presentation.BodyRenderer.bounds;
@@ -485,18 +485,18 @@ public class garterexPlayer : MonoBehaviour
 		battleViewPack.UltBuffStateBarFollow.gameObject.SetActive(false);
 		stBar.Size.x = 3f * (_currentBattlePawn.NumericalComp.MaxSt / 10000f);
 		stBar.UpdateSize();
-		var _PawnSpikeInfoUIControllerPack = garterexHudSpikeController.Instance.FindPack(stBar);
-		garterexHudSpikeController.Instance.RefreshPack(_PawnSpikeInfoUIControllerPack);
+		var spikePack = garterexHudSpikeController.Instance.FindPack(stBar);
+		garterexHudSpikeController.Instance.RefreshPack(spikePack);
 		tongQianBar.SetQian(0);
-		var num = Utility.MapFromLine(_currentBattlePawn.NumericalComp.MaxHp * 1f, 10000f, 15000f, 1f, 2f);
+		var verticalOverflow = Utility.MapFromLine(_currentBattlePawn.NumericalComp.MaxHp * 1f, 10000f, 15000f, 1f, 2f);
 		var hpBar = battleViewPack.HpBar;
 		hpBar.Value01 = 1f;
-		hpBar.ForegroundVerticalOverflow = num;
+		hpBar.ForegroundVerticalOverflow = verticalOverflow;
 		hpBar.UpdateSize();
 		hpBar.Reset01();
 		var shieldBar = battleViewPack.ShieldBar;
 		shieldBar.Value01 = 0f;
-		shieldBar.ForegroundVerticalOverflow = num;
+		shieldBar.ForegroundVerticalOverflow = verticalOverflow;
 		shieldBar.UpdateSize();
 		shieldBar.Reset01();
 	}
@@ -543,19 +543,19 @@ public class garterexPlayer : MonoBehaviour
 		{
 			_battlePawnPack1.Destroy();
 		}
-		if ((bool)PawnInputerHands)
+		if (PawnInputerHands)
 		{
 			PawnInputerHands.Destroy();
 		}
-		if ((bool)PawnInputerAi)
+		if (PawnInputerAi)
 		{
 			PawnInputerAi.Destroy();
 		}
-		if ((bool)BattlePawn0)
+		if (BattlePawn0)
 		{
 			BattlePawn0.Destroy();
 		}
-		if ((bool)BattlePawn1)
+		if (BattlePawn1)
 		{
 			BattlePawn1.Destroy();
 		}
