@@ -56,7 +56,7 @@ public static class PawnEventCallback
         p2pNetEntityManager.GetPawnByCanonicalIndex(pawnID).ReduceSt(data.Value);
     }
 
-    public static void TonqianChange(int pawnID, ISnapshotCustomData customData)
+    public static void TongQianChange(int pawnID, ISnapshotCustomData customData)
     {
         ValueChange data = (ValueChange)customData;
         p2pNetEntityManager.GetPawnByCanonicalIndex(pawnID).ChangeTongQian(data.Value);
@@ -78,10 +78,10 @@ public static class PawnEventCallback
     /// 内部包括重击的逻辑，外部需要设定的是重击的回调
     /// </summary>
     /// <param name="pawnID"></param>
-    /// <param name="customDatak"></param>
-    public static void BigHurtMoment(int pawnID, ISnapshotCustomData customDatak)
+    /// <param name="customData"></param>
+    public static void BigHurtMoment(int pawnID, ISnapshotCustomData customData)
     {
-        ValueChangeDirected data = (ValueChangeDirected)customDatak;
+        ValueChangeDirected data = (ValueChangeDirected)customData;
         p2pNetEntityManager.GetPawnByCanonicalIndex(pawnID)
             .GetBigHurt(data.Value, data.Position, data.Velocity, true);
     }

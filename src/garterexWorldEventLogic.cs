@@ -241,7 +241,7 @@ public static class garterexWorldEventLogic
                 PawnEventCallback.StReduction(pawnEvent.PawnID, pawnEvent.CustomData);
                 break;
             case PawnEventType.TongQianChange:
-                PawnEventCallback.TonqianChange(pawnEvent.PawnID, pawnEvent.CustomData);
+                PawnEventCallback.TongQianChange(pawnEvent.PawnID, pawnEvent.CustomData);
                 break;
             case PawnEventType.BigHurt:
                 PawnEventCallback.BigHurt(pawnEvent.PawnID, pawnEvent.CustomData);
