@@ -53,9 +53,9 @@ public class garterexPawnComponent_Random : MonoBehaviour
 
 	public int Range(int min, int max)
 	{
-		int num = NextRandom();
-		int num2 = max - min;
-		int num3 = num % num2;
-		return min + num3;
+		int next = NextRandom();
+		int range = max - min;
+		int offset = next % range;
+		return min + offset;
 	}
 }
