@@ -104,8 +104,8 @@ public class garterexPawnComponent_Present : MonoBehaviour
 		{
 			if (this.pawn.IsBattleAlive)
 			{
-				bool value = this.pawn.CurrentStState == garterexPawn.StState.Overworked && this.pawn.StOverworkedRatio > 0f && this.pawn.IsWorking;
-				this.sweatEffect.Switch(value, null);
+				bool showSweat = this.pawn.CurrentStState == garterexPawn.StState.Overworked && this.pawn.StOverworkedRatio > 0f && this.pawn.IsWorking;
+				this.sweatEffect.Switch(showSweat, null);
 			}
 			else
 			{
@@ -116,8 +116,8 @@ public class garterexPawnComponent_Present : MonoBehaviour
 		{
 			if (this.pawn.IsBattleAlive)
 			{
-				bool value2 = this.pawn.CurrentStState == garterexPawn.StState.Overworked && this.pawn.StOverworkedRatio > 0f && this.pawn.IsWorking;
-				this.nanShou.SetAlphaTarget(value2 ? 1f : 0f);
+				bool showNanShou = this.pawn.CurrentStState == garterexPawn.StState.Overworked && this.pawn.StOverworkedRatio > 0f && this.pawn.IsWorking;
+				this.nanShou.SetAlphaTarget(showNanShou ? 1f : 0f);
 			}
 			else
 			{
@@ -128,8 +128,8 @@ public class garterexPawnComponent_Present : MonoBehaviour
 		{
 			if (this.pawn.IsBattleAlive)
 			{
-				bool value3 = this.pawn.Skill1 && this.pawn.IsBattleAlive && this.pawn.CurrentUlt == this.pawn.NumericalComp.MaxUlt;
-				this.ultFireEffect.Switch(value3, null);
+				bool showUltFire = this.pawn.Skill1 && this.pawn.IsBattleAlive && this.pawn.CurrentUlt == this.pawn.NumericalComp.MaxUlt;
+				this.ultFireEffect.Switch(showUltFire, null);
 			}
 			else
 			{
@@ -146,11 +146,11 @@ public class garterexPawnComponent_Present : MonoBehaviour
 			this.pawn.Presentation.RotatePawn(vector.x < 0f, false);
 			if (this.ShowRunAnimation)
 			{
-				float num = vector.x * this.acceleration.x;
-				float b = Mathf.Abs(this.acceleration.x) / 3f;
-				float num2 = this.pawn.Presentation.Animator.GetFloat(RunSpeed);
-				num2 = Mathf.MoveTowards(num2, b * Mathf.Sign(num), 2.5f * TimeScaleTree.GeneralDeltaTime);
-				this.pawn.Presentation.Animator.SetFloat(RunSpeed, num2);
+				float runDirection = vector.x * this.acceleration.x;
+				float targetRunSpeed = Mathf.Abs(this.acceleration.x) / 3f;
+				float runSpeed = this.pawn.Presentation.Animator.GetFloat(RunSpeed);
+				runSpeed = Mathf.MoveTowards(runSpeed, targetRunSpeed * Mathf.Sign(runDirection), 2.5f * TimeScaleTree.GeneralDeltaTime);
+				this.pawn.Presentation.Animator.SetFloat(RunSpeed, runSpeed);
 			}
 			else
 			{
@@ -190,8 +190,8 @@ public class garterexPawnComponent_Present : MonoBehaviour
 			{
 				this.pawn.Presentation.FacePresentation.UpdateShipLayer1(a3FacePresentation.PawnFaceTypeLayer1.Sad, -1f);
 				this.pawn.Presentation.Animator.SetBool(Down, false);
-				float hStOverworkedRatio = this.pawn.StOverworkedRatio;
-				this.pawn.Presentation.SetCharacterMat(hStOverworkedRatio, this.pawn.IsWorking, this.pawn.IsWorking);
+				float overworkedRatio = this.pawn.StOverworkedRatio;
+				this.pawn.Presentation.SetCharacterMat(overworkedRatio, this.pawn.IsWorking, this.pawn.IsWorking);
 				this.pawn.Weapon.SetShiverRatio(this.pawn.IsWorking);
 				return;
 			}
