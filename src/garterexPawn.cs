@@ -357,8 +357,8 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
             }
 
             var c = a.contacts[0];
-            var dot = Vector2.Angle(Vector2.up, c.normal);
-            if (dot <= 60f)
+            var contactAngle = Vector2.Angle(Vector2.up, c.normal);
+            if (contactAngle <= 60f)
             {
                 var dir = Vector2.Lerp(MovementProperty.LastVelocity.normalized, -c.normal, BounceDampK01);
                 var v3 = Vector2.Reflect(dir, c.normal) * v;
@@ -370,7 +370,7 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
 
             if (collider.layer == SRLayers.GetChangeAndBuff)
             {
-                if (dot <= 89)
+                if (contactAngle <= 89)
                 {
                     IGetChangeAndBuff cb = a.rigidbody.GetComponent<IGetChangeAndBuff>();
 
@@ -618,10 +618,10 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
         {
             temp -= mCompNumerical.CurrentShield;
             mCompNumerical.ResetShield();
-            var c = mCompNumerical.CurrentHp;
+            var hpBefore = mCompNumerical.CurrentHp;
             mCompNumerical.ReceiveShieldAffected(temp);
-            var b = mCompNumerical.CurrentHp;
-            temp = c - b;
+            var hpAfter = mCompNumerical.CurrentHp;
+            temp = hpBefore - hpAfter;
         }
         else
         {
@@ -831,20 +831,20 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
         return (int) temp;
     }
 
-    public static garterexPawn Create(CreateData a)
+    public static garterexPawn Create(CreateData data)
     {
-        var l = CreateByTypeId(a.TypeId);
-        l.Data = a;
-        return l;
+        var pawn = CreateByTypeId(data.TypeId);
+        pawn.Data = data;
+        return pawn;
     }
 
-    public static garterexPawn CreateByTypeId(int a)
+    public static garterexPawn CreateByTypeId(int typeId)
     {
-        var b = garterexPrefabManager.Instance.PlayerPawnPackArr[a].Pawn;
-        var temp = Instantiate(b.gameObject);
-        var d = temp.GetComponent<garterexPawn>();
+        var prefab = garterexPrefabManager.Instance.PlayerPawnPackArr[typeId].Pawn;
+        var instance = Instantiate(prefab.gameObject);
+        var pawn = instance.GetComponent<garterexPawn>();
 
-        return d;
+        return pawn;
     }
 
 
