@@ -145,8 +145,8 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
             t.item = idleTimer;
         }
 
-        var idleTimer1 = (float)t.item;
-        if (TimeScaleTree.GeneralTimeSinceLoad - idleTimer1 >= Duration)
+        var idleStartTime = (float)t.item;
+        if (TimeScaleTree.GeneralTimeSinceLoad - idleStartTime >= Duration)
         {
             PendingWeaponJoystick = Vector2.zero;
             t.debugInfo = "";
@@ -155,7 +155,7 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
 
         if (Task.isInspected)
         {
-            var dt = TimeScaleTree.GeneralTimeSinceLoad - idleTimer1;
+            var dt = TimeScaleTree.GeneralTimeSinceLoad - idleStartTime;
             t.debugInfo = $"{dt:0.000}";
         }
 
@@ -177,8 +177,8 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
             t.item = timer;
         }
 
-        var timer1 = (float)t.item;
-        if (TimeScaleTree.GeneralTimeSinceLoad - timer1 >= Duration)
+        var taskStartTime = (float)t.item;
+        if (TimeScaleTree.GeneralTimeSinceLoad - taskStartTime >= Duration)
         {
             PendingWeaponJoystick = Vector2.zero;
             t.debugInfo = "";
@@ -193,7 +193,7 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
 
         if (Task.isInspected)
         {
-            var dt = TimeScaleTree.GeneralTimeSinceLoad - timer1;
+            var dt = TimeScaleTree.GeneralTimeSinceLoad - taskStartTime;
             t.debugInfo = $"{dt:0.000}";
         }
     }
@@ -209,8 +209,8 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
             t.item = timer;
         }
 
-        var timer1 = (float)t.item;
-        if (TimeScaleTree.GeneralTimeSinceLoad - timer1 >= Duration)
+        var taskStartTime = (float)t.item;
+        if (TimeScaleTree.GeneralTimeSinceLoad - taskStartTime >= Duration)
         {
             PendingWeaponJoystick = Vector2.zero;
             t.debugInfo = "";
@@ -225,7 +225,7 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
 
         if (Task.isInspected)
         {
-            var dt = TimeScaleTree.GeneralTimeSinceLoad - timer1;
+            var dt = TimeScaleTree.GeneralTimeSinceLoad - taskStartTime;
             t.debugInfo = $"{dt:0.000}";
         }
     }
@@ -255,8 +255,8 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
             t.item = timer;
         }
 
-        var timer1 = (float)t.item;
-        if (TimeScaleTree.GeneralTimeSinceLoad - timer1 >= Duration)
+        var taskStartTime = (float)t.item;
+        if (TimeScaleTree.GeneralTimeSinceLoad - taskStartTime >= Duration)
         {
             PendingWeaponJoystick = Vector2.zero;
             t.debugInfo = "";
@@ -266,18 +266,18 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
 
         if (leaveCurrentState == false)
         {
-            var direction2Head1 = Pawn.RivalPawn.GetCenter() + Vector2.up * 0.1f - Pawn.GetCenter();
-            var direction2Body1 = (Vector2)Pawn.RivalPawn.Weapon.WeaponCollider.bounds.center - Pawn.GetCenter();
-            direction2Head1.Normalize();
-            direction2Body1.Normalize();
+            var direction2Head = Pawn.RivalPawn.GetCenter() + Vector2.up * 0.1f - Pawn.GetCenter();
+            var direction2Body = (Vector2)Pawn.RivalPawn.Weapon.WeaponCollider.bounds.center - Pawn.GetCenter();
+            direction2Head.Normalize();
+            direction2Body.Normalize();
             PendingWeaponJoystick = aimHead
-                ? direction2Head1
-                : direction2Body1;
+                ? direction2Head
+                : direction2Body;
         }
 
         if (Task.isInspected)
         {
-            var dt = TimeScaleTree.GeneralTimeSinceLoad - timer1;
+            var dt = TimeScaleTree.GeneralTimeSinceLoad - taskStartTime;
             t.debugInfo = $"{dt:0.000}";
         }
     }
@@ -339,8 +339,8 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
         var rivalPos = Pawn.RivalPawn.transform.position;
         var selfPos = Pawn.transform.position;
 
-        var diff1 = Mathf.Abs(rivalPos.y - selfPos.y);
-        Task.current.Complete(diff1 > diff);
+        var heightDiff = Mathf.Abs(rivalPos.y - selfPos.y);
+        Task.current.Complete(heightDiff > diff);
     }
 
     [Panda.Task]
@@ -637,8 +637,8 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
         {
             PendingAction0Down = false;
 
-            var timer1 = (float)t.item;
-            if (TimeScaleTree.GeneralTimeSinceLoad - timer1 >= Duration)
+            var taskStartTime = (float)t.item;
+            if (TimeScaleTree.GeneralTimeSinceLoad - taskStartTime >= Duration)
             {
                 PendingAction0Stay = false;
                 t.debugInfo = "";
@@ -648,7 +648,7 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
 
             if (Task.isInspected)
             {
-                var dt = TimeScaleTree.GeneralTimeSinceLoad - timer1;
+                var dt = TimeScaleTree.GeneralTimeSinceLoad - taskStartTime;
                 t.debugInfo = $"{dt:0.000}";
             }
         }
@@ -697,8 +697,8 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
             t.item = timer;
         }
 
-        var timer1 = (float)t.item;
-        if (TimeScaleTree.GeneralTimeSinceLoad - timer1 >= Duration)
+        var taskStartTime = (float)t.item;
+        if (TimeScaleTree.GeneralTimeSinceLoad - taskStartTime >= Duration)
         {
             t.debugInfo = "";
             t.Succeed();
@@ -706,7 +706,7 @@ public class garterexPawnInputer_BtAi : MonoBehaviour
 
         if (Task.isInspected)
         {
-            var dt = TimeScaleTree.GeneralTimeSinceLoad - timer1;
+            var dt = TimeScaleTree.GeneralTimeSinceLoad - taskStartTime;
             t.debugInfo = $"{dt:0.000}";
         }
     }
