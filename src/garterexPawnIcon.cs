@@ -72,17 +72,17 @@ public class garterexPawnIcon : MonoBehaviour
 
 	private void ApplyColors()
 	{
-		Color current = this.IconColor.Current;
-		current.a *= this.alpha;
-		this.IconRenderer.material.SetColor("_TintColor", current);
-		Color current2 = this.BorderColor.Current;
-		current2.a *= this.alpha;
-		this.BorderRenderer.SetMultiplier(current2);
+		Color iconTint = this.IconColor.Current;
+		iconTint.a *= this.alpha;
+		this.IconRenderer.material.SetColor("_TintColor", iconTint);
+		Color borderTint = this.BorderColor.Current;
+		borderTint.a *= this.alpha;
+		this.BorderRenderer.SetMultiplier(borderTint);
 		if (this.MaskRenderer)
 		{
-			Color current3 = this.MaskColor.Current;
-			current3.a *= this.alpha;
-			this.MaskRenderer.color = current3;
+			Color maskTint = this.MaskColor.Current;
+			maskTint.a *= this.alpha;
+			this.MaskRenderer.color = maskTint;
 		}
 	}
 
