@@ -280,15 +280,15 @@ public class garterexWanGod : MonoBehaviour
 		var packRight = garterexGame.Instance.BattleView.GetPackByIsP1(false);
 		if ( a && b && a.UseFixPosForCamera == false && b.UseFixPosForCamera == false )
 		{
-			Vector2 po1 = ( Vector2 )a.transform.position;
-			Vector2 po2 = ( Vector2 )b.transform.position;
-			Bounds.Update(po1, po2, a.LastVelocity.x, b.LastVelocity.x);
+			Vector2 p1Pos = ( Vector2 )a.transform.position;
+			Vector2 p2Pos = ( Vector2 )b.transform.position;
+			Bounds.Update(p1Pos, p2Pos, a.LastVelocity.x, b.LastVelocity.x);
 		}
 		else
 		{
-			Vector2 po1 = packLeft.SpawnSocket.position;
-			Vector2 po2 = packRight.SpawnSocket.position;
-			Bounds.Update(po1, po2, 0, 0);
+			Vector2 p1Pos = packLeft.SpawnSocket.position;
+			Vector2 p2Pos = packRight.SpawnSocket.position;
+			Bounds.Update(p1Pos, p2Pos, 0, 0);
 		}
 	}
 	private void UpdateState()
@@ -343,22 +343,22 @@ public class garterexWanGod : MonoBehaviour
 				Vector3 center = new Vector3(0, PubgStartHeight - PubgDownSpeed * FrameTimer / 60f, 0) - Vector3.up * PubgRadius;
 				garterexPawn pawn = null;
 
-				Vector2 po      = ( Vector2 )center;
-				Vector2 po1 = ( Vector2 )P1Pawn.transform.position;
-				Vector2 po2  = ( Vector2 )P2Pawn.transform.position;
+				Vector2 pubgCenter      = ( Vector2 )center;
+				Vector2 p1Pos = ( Vector2 )P1Pawn.transform.position;
+				Vector2 p2Pos  = ( Vector2 )P2Pawn.transform.position;
 				
 				
-				Vector2 res1         = po1 - po;
-				Vector2 res2        = po2 - po;
+				Vector2 p1Offset         = p1Pos - pubgCenter;
+				Vector2 p2Offset        = p2Pos - pubgCenter;
 
-				float dis   = res1.magnitude;
-				float dis2 = res2.magnitude;
+				float p1Distance   = p1Offset.magnitude;
+				float p2Distance = p2Offset.magnitude;
 				
-				if ( dis2 > PubgRadius )
+				if ( p2Distance > PubgRadius )
 				{
 					pawn = P2Pawn;
 				}
-				else if ( dis > PubgRadius )
+				else if ( p1Distance > PubgRadius )
 				{
 					pawn = P1Pawn;
 				}
