@@ -27,9 +27,9 @@ public class garterexPawnInputer_Hands : MonoBehaviour
     public static garterexPawnInputer_Hands Create(garterexInputDevice inputDevice)
     {
         var pawnInputer = new GameObject($"PawnInputer device{inputDevice.Id}");
-        var playerControllerComp = pawnInputer.AddComponent<garterexPawnInputer_Hands>();
-        playerControllerComp._inputDevice = inputDevice;
-        return playerControllerComp;
+        var handsInputer = pawnInputer.AddComponent<garterexPawnInputer_Hands>();
+        handsInputer._inputDevice = inputDevice;
+        return handsInputer;
     }
 
     public void Destroy()
