@@ -97,12 +97,7 @@ public class garterexPawnComponent_Numerical : MonoBehaviour
 
     public void OnMomentForward()
     {
-        var rotateRequest = _pawn.WeaponRotateDir;
         var rotateJoystick = _pawn.PendingWeaponJoystick;
-        var action00Down = _pawn.PendingAction0Down;
-        var action00Stay = _pawn.PendingAction0Stay;
-        var action01Down = _pawn.PendingAction1Down;
-        var action01Stay = _pawn.PendingAction1Stay;
         var w = _pawn.Weapon;
         
         if (!_pawn.IsBattleAlive)
