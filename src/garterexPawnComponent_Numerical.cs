@@ -174,9 +174,9 @@ public class garterexPawnComponent_Numerical : MonoBehaviour
         }
         else if (CurrentStState == garterexPawn.StState.Down)
         {
-            value = (int)(StRecoverInSatPerFrameConstant * MaxSt);
+            value = (int)(StRecoverDownPerFrameConstant * MaxSt);
         }
-        else if (TimeScaleTree.GeneralTimeSinceLoad - _leaveTime > TimeUntilSatStructInSecond)
+        else if (TimeScaleTree.GeneralTimeSinceLoad - _leaveTime > TimeUntilStRecoverInSecond)
         {
             value = (int)(StRecoverNormalPerFrameConstant * MaxSt);
         }
@@ -358,8 +358,8 @@ public class garterexPawnComponent_Numerical : MonoBehaviour
     public const float StOverworkedThreshold = 0.2f;
     private const int WorkingStCostPerFrameConstant = 25;
     private const int WorkingStCostPerFrameProgressiveConstant = 30;
-    private const float StRecoverInSatPerFrameConstant = 1 / 120f;
-    private const float TimeUntilSatStructInSecond = 0.5f;
+    private const float StRecoverDownPerFrameConstant = 1 / 120f;
+    private const float TimeUntilStRecoverInSecond = 0.5f;
     private const float StRecoverNormalPerFrameConstant = 1 / 60f;
     private const float ComboProtectionDelta01 = 1 / 150f;
     private int MpRecoveryFrameCount = 16;
