@@ -271,10 +271,10 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
 
         var leftSelectOver = Utility.WaitUntilWith(() => left.IsSelectDone(), left.CorSendEvent_ReadySelect());
         var rightSelectOver = Utility.WaitUntilWith(() => right.IsSelectDone(), right.CorSendEvent_ReadySelect());
-        var leftBanOver = Utility.WaitUntilWith(() => left.IsEveryCareerCardExpectSelf(), left.CorSendEvent_WaitingSelect());
-        var rightBanOver = Utility.WaitUntilWith(() => right.IsEveryCareerCardExpectSelf(), right.CorSendEvent_WaitingSelect());
-        var leftPreSelectOver = Utility.WaitUntilWith(() => left.IsEveryCareerCard(), left.CorSendEvent_WaitingSelect());
-        var rightPreSelectOver = Utility.WaitUntilWith(() => right.IsEveryCareerCard(), right.CorSendEvent_WaitingSelect());
+        var leftBanOver = Utility.WaitUntilWith(() => left.IsBanDone(), left.CorSendEvent_WaitingSelect());
+        var rightBanOver = Utility.WaitUntilWith(() => right.IsBanDone(), right.CorSendEvent_WaitingSelect());
+        var leftPreSelectOver = Utility.WaitUntilWith(() => left.IsOnlyFirstPickDone(), left.CorSendEvent_WaitingSelect());
+        var rightPreSelectOver = Utility.WaitUntilWith(() => right.IsOnlyFirstPickDone(), right.CorSendEvent_WaitingSelect());
 
         switch (garterexBoot.CurrentGameModeType)
         {

@@ -133,12 +133,12 @@ public class garterexPlayer : MonoBehaviour
 		return Selector.ready1();
 	}
 
-	public bool IsEveryCareerCard()
+	public bool IsOnlyFirstPickDone()
 	{
 		return Selector.ready2();
 	}
 
-	public bool IsEveryCareerCardExpectSelf()
+	public bool IsBanDone()
 	{
 		return Selector.banOnce();
 	}
