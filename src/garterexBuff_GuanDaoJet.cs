@@ -41,7 +41,7 @@ public class garterexBuff_GuanDaoJet : garterexBuff
         var sync_data = (SyncDataStruct) a;
         FireStrength01 = sync_data.m_FireStrength01;
         m_RayInterval = sync_data.m_RayInterval;
-        m_Comp.SetLifeTimeRateToZero(FireStrength01);
+        m_Comp.ScaleJetLifeTimeAndRate(FireStrength01);
         garterexAudio.SetRTPC(garterexAudio.YanChouFireStrength, FireStrength01, m_Pawn.gameObject);
     }
 
@@ -50,7 +50,7 @@ public class garterexBuff_GuanDaoJet : garterexBuff
         var speed = Mathf.Abs(m_Pawn.Weapon.Rigidbody.angularVelocity);
         FireStrength01 = EvroVel.Tool.Utility.Mapping(speed, 0, 720, 0, 1);
         FireStrength01 = Mathf.Clamp01(FireStrength01);
-        m_Comp.SetLifeTimeRateToZero(FireStrength01);
+        m_Comp.ScaleJetLifeTimeAndRate(FireStrength01);
         garterexAudio.SetRTPC(garterexAudio.YanChouFireStrength, FireStrength01, m_Pawn.gameObject);
         m_RayInterval++;
         if (m_RayInterval == 2)
@@ -105,7 +105,7 @@ public class garterexBuff_GuanDaoJet : garterexBuff
     protected override void OnDestroyBuff()
     {
         m_Pawn.NumericalComp.PauseMpRecovery = false;
-        m_Comp.SetLifeTimeRateToZero(0);
+        m_Comp.ScaleJetLifeTimeAndRate(0);
         m_Comp.SetFireSmall(false, false);
     }
 

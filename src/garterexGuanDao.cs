@@ -57,7 +57,7 @@ public class garterexGuanDao : MonoBehaviour
     private void Start()
     {
         SetFireOff();
-        SetLifeTimeRateToZero(0);
+        ScaleJetLifeTimeAndRate(0);
     }
 
     private void SetFireOff()
@@ -128,7 +128,7 @@ public class garterexGuanDao : MonoBehaviour
         }
     }
 
-    public void SetLifeTimeRateToZero(float factor)
+    public void ScaleJetLifeTimeAndRate(float factor)
     {
         for (int i = 0; i < _jetPsGroups.Length; i++)
         {
