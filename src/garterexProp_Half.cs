@@ -5,29 +5,29 @@ using UnityEngine;
 
 public class garterexProp_Half : garterexProp {
     public struct CreateDataStruct : ISnapshotCustomData {
-        public Vector2 bni;
+        public Vector2 StartVelocity;
 
         public void ReadFrom(BytePacket packet) {
-            bni = packet.ReadVector2();
+            StartVelocity = packet.ReadVector2();
         }
 
         public void WriteTo(BytePacket packet) {
-            packet.WriteVector2(bni);
+            packet.WriteVector2(StartVelocity);
         }
     }
 
     public struct SyncDataStruct : ISnapshotCustomData {
-        public Vector2 xw;
-        public Vector2 bfr;
+        public Vector2 PropPosition;
+        public Vector2 BodyVelocity;
 
         public void ReadFrom(BytePacket packet) {
-            xw = packet.ReadVector2();
-            bfr = packet.ReadVector2();
+            PropPosition = packet.ReadVector2();
+            BodyVelocity = packet.ReadVector2();
         }
 
         public void WriteTo(BytePacket packet) {
-            packet.WriteVector2(xw);
-            packet.WriteVector2(bfr);
+            packet.WriteVector2(PropPosition);
+            packet.WriteVector2(BodyVelocity);
         }
     }
 
@@ -38,17 +38,17 @@ public class garterexProp_Half : garterexProp {
     }
 
     public struct ChangeDataStruct : ISnapshotCustomData {
-        public CustomChangeType bnj;
-        public int boi;
+        public CustomChangeType ChangeKind;
+        public int TargetInstanceId;
 
         public void ReadFrom(BytePacket packet) {
-            bnj = (CustomChangeType)packet.ReadInt(0, 2);
-            boi = packet.ReadInt();
+            ChangeKind = (CustomChangeType)packet.ReadInt(0, 2);
+            TargetInstanceId = packet.ReadInt();
         }
 
         public void WriteTo(BytePacket packet) {
-            packet.WriteInt((int)bnj, 0, 2);
-            packet.Write(boi);
+            packet.WriteInt((int)ChangeKind, 0, 2);
+            packet.Write(TargetInstanceId);
         }
     }
 
@@ -100,7 +100,7 @@ public class garterexProp_Half : garterexProp {
         animatedPart = transform.Find("AnimatedPart");
     }
 
-    public void gxk(int a) {
+    public void SetSortingOrder(int a) {
         spriteRenderer.sortingOrder = a;
     }
 
@@ -114,8 +114,8 @@ public class garterexProp_Half : garterexProp {
         if (attackCooldown <= 0 & inRange) {
             attackCooldown = HitIntervalFrames;
             ChangeDataStruct change;
-            change.bnj = CustomChangeType.Attack;
-            change.boi = rival.InstanceId;
+            change.ChangeKind = CustomChangeType.Attack;
+            change.TargetInstanceId = rival.InstanceId;
             TriggerChange(change);
             rival.GetChange(ChangeType.SilentHurt, Damage, rival.Presentation.BodyRenderer.transform.position, Vector2.up);
         }
@@ -134,8 +134,8 @@ public class garterexProp_Half : garterexProp {
         if (healCooldown <= 0 & inRange) {
             healCooldown = HitIntervalFrames;
             ChangeDataStruct change;
-            change.bnj = CustomChangeType.Heal;
-            change.boi = owner.InstanceId;
+            change.ChangeKind = CustomChangeType.Heal;
+            change.TargetInstanceId = owner.InstanceId;
             TriggerChange(change);
             owner.GetChange(ChangeType.Heal, Heal, Vector2.zero, Vector2.zero);
         }
@@ -167,7 +167,7 @@ public class garterexProp_Half : garterexProp {
 
     protected override void Setup() {
         var createData = (CreateDataStruct)CreateData;
-        body.velocity = createData.bni;
+        body.velocity = createData.StartVelocity;
         remainingFrames = LifeTimeFrame;
         if (UseAttack) {
             AttackOverEffect.Play();
@@ -197,22 +197,22 @@ public class garterexProp_Half : garterexProp {
 
     public override ISnapshotCustomData GetSyncData() {
         return new SyncDataStruct {
-            xw = transform.position,
-            bfr = body.velocity
+            PropPosition = transform.position,
+            BodyVelocity = body.velocity
         };
     }
 
     public override void Rewind(ISnapshotCustomData data) {
         var syncData = (SyncDataStruct)data;
-        transform.position = syncData.xw;
-        body.velocity = syncData.bfr;
+        transform.position = syncData.PropPosition;
+        body.velocity = syncData.BodyVelocity;
     }
 
     public override void GetChange(ISnapshotCustomData data) {
         var change = (ChangeDataStruct)data;
-        switch (change.bnj) {
+        switch (change.ChangeKind) {
             case CustomChangeType.Attack: {
-                var target = p2pNetEntityManager.GetPawnByCanonicalIndex(change.boi);
+                var target = p2pNetEntityManager.GetPawnByCanonicalIndex(change.TargetInstanceId);
                 AttackChain.Follow0 = transform;
                 AttackChain.Follow1 = target.Presentation.BodyRenderer.transform;
                 AttackChain.SetSress(0.6f);
@@ -220,7 +220,7 @@ public class garterexProp_Half : garterexProp {
                 break;
             }
             case CustomChangeType.Heal: {
-                var target = p2pNetEntityManager.GetPawnByCanonicalIndex(change.boi);
+                var target = p2pNetEntityManager.GetPawnByCanonicalIndex(change.TargetInstanceId);
                 HealChain.Follow0 = transform;
                 HealChain.Follow1 = target.Presentation.BodyRenderer.transform;
                 HealChain.SetSress(0.6f);

@@ -4,32 +4,32 @@ using UnityEngine;
 
 public class garterexProp_IceBlast : garterexProp {
     public struct CreateDataStruct : ISnapshotCustomData {
-        public Vector2 bni;
+        public Vector2 StartVelocity;
 
         public void ReadFrom(BytePacket packet) {
-            bni = packet.ReadVector2();
+            StartVelocity = packet.ReadVector2();
         }
 
         public void WriteTo(BytePacket packet) {
-            packet.WriteVector2(bni);
+            packet.WriteVector2(StartVelocity);
         }
     }
 
     public struct SyncDataStruct : ISnapshotCustomData {
-        public Vector2 xw;
-        public float xx;
-        public Vector2 bfr;
+        public Vector2 PropPosition;
+        public float AngleZ;
+        public Vector2 BodyVelocity;
 
         public void ReadFrom(BytePacket packet) {
-            xw = packet.ReadVector2();
-            xx = packet.ReadFloat();
-            bfr = packet.ReadVector2();
+            PropPosition = packet.ReadVector2();
+            AngleZ = packet.ReadFloat();
+            BodyVelocity = packet.ReadVector2();
         }
 
         public void WriteTo(BytePacket packet) {
-            packet.WriteVector2(xw);
-            packet.Write(xx);
-            packet.WriteVector2(bfr);
+            packet.WriteVector2(PropPosition);
+            packet.Write(AngleZ);
+            packet.WriteVector2(BodyVelocity);
         }
     }
 
@@ -66,7 +66,7 @@ public class garterexProp_IceBlast : garterexProp {
 
     protected override void Setup() {
         var createData = (CreateDataStruct)CreateData;
-        body.velocity = createData.bni;
+        body.velocity = createData.StartVelocity;
         startPosition = transform.position;
         a3EffectPool.Spawn("ExplosionIceSmall", startPosition, Quaternion.identity);
     }
@@ -86,17 +86,17 @@ public class garterexProp_IceBlast : garterexProp {
 
     public override ISnapshotCustomData GetSyncData() {
         return new SyncDataStruct {
-            xw = transform.position,
-            xx = transform.eulerAngles.z,
-            bfr = body.velocity
+            PropPosition = transform.position,
+            AngleZ = transform.eulerAngles.z,
+            BodyVelocity = body.velocity
         };
     }
 
     public override void Rewind(ISnapshotCustomData data) {
         var syncData = (SyncDataStruct)data;
-        transform.position = syncData.xw;
-        transform.eulerAngles = new Vector3(0f, 0f, syncData.xx);
-        body.velocity = syncData.bfr;
+        transform.position = syncData.PropPosition;
+        transform.eulerAngles = new Vector3(0f, 0f, syncData.AngleZ);
+        body.velocity = syncData.BodyVelocity;
     }
 
     public override bool GeneralAfterSimulate() {

@@ -4,32 +4,32 @@ using UnityEngine;
 
 public class garterexProp_Jian : garterexProp {
     public struct CreateDataStruct : ISnapshotCustomData {
-        public int boo;
+        public int SlotIndex;
 
         public void ReadFrom(BytePacket packet) {
-            boo = packet.ReadInt(0, 6);
+            SlotIndex = packet.ReadInt(0, 6);
         }
 
         public void WriteTo(BytePacket packet) {
-            packet.WriteInt(boo, 0, 6);
+            packet.WriteInt(SlotIndex, 0, 6);
         }
     }
 
     public struct SyncDataStruct : ISnapshotCustomData {
-        public Vector2 xw;
-        public float xx;
-        public Vector2 bfr;
+        public Vector2 PropPosition;
+        public float AngleZ;
+        public Vector2 BodyVelocity;
 
         public void ReadFrom(BytePacket packet) {
-            xw = packet.ReadVector2();
-            xx = packet.ReadFloat();
-            bfr = packet.ReadVector2();
+            PropPosition = packet.ReadVector2();
+            AngleZ = packet.ReadFloat();
+            BodyVelocity = packet.ReadVector2();
         }
 
         public void WriteTo(BytePacket packet) {
-            packet.WriteVector2(xw);
-            packet.Write(xx);
-            packet.WriteVector2(bfr);
+            packet.WriteVector2(PropPosition);
+            packet.Write(AngleZ);
+            packet.WriteVector2(BodyVelocity);
         }
     }
 
@@ -40,20 +40,20 @@ public class garterexProp_Jian : garterexProp {
     }
 
     public struct ChangeDataStruct : ISnapshotCustomData {
-        public CustomChangeType bnj;
-        public Vector2 xw;
-        public Vector2 bnk;
+        public CustomChangeType ChangeKind;
+        public Vector2 PropPosition;
+        public Vector2 PropRight;
 
         public void ReadFrom(BytePacket packet) {
-            bnj = (CustomChangeType)packet.ReadInt(0, 2);
-            xw = packet.ReadVector2();
-            bnk = packet.ReadVector2();
+            ChangeKind = (CustomChangeType)packet.ReadInt(0, 2);
+            PropPosition = packet.ReadVector2();
+            PropRight = packet.ReadVector2();
         }
 
         public void WriteTo(BytePacket packet) {
-            packet.WriteInt((int)bnj, 0, 2);
-            packet.WriteVector2(xw);
-            packet.WriteVector2(bnk);
+            packet.WriteInt((int)ChangeKind, 0, 2);
+            packet.WriteVector2(PropPosition);
+            packet.WriteVector2(PropRight);
         }
     }
 
@@ -89,7 +89,7 @@ public class garterexProp_Jian : garterexProp {
 
     protected override void Setup() {
         var createData = (CreateDataStruct)CreateData;
-        index = createData.boo;
+        index = createData.SlotIndex;
         cameOutTimer = CameOutDuration;
         phase = Phase.CameOut;
     }
@@ -134,8 +134,8 @@ public class garterexProp_Jian : garterexProp {
 
     public override void GetChange(ISnapshotCustomData data) {
         var change = (ChangeDataStruct)data;
-        Debug.Log($"GetChange {change.bnj}");
-        switch (change.bnj) {
+        Debug.Log($"GetChange {change.ChangeKind}");
+        switch (change.ChangeKind) {
             case CustomChangeType.OverExplode:
                 a3EffectPool.Spawn("ExplosionJian", transform.position, Quaternion.identity);
                 break;
@@ -158,18 +158,18 @@ public class garterexProp_Jian : garterexProp {
     public override ISnapshotCustomData GetSyncData() {
         var syncData = new SyncDataStruct();
         var transform = this.transform;
-        syncData.xw = transform.position;
-        syncData.xx = transform.eulerAngles.z;
-        syncData.bfr = body.velocity;
+        syncData.PropPosition = transform.position;
+        syncData.AngleZ = transform.eulerAngles.z;
+        syncData.BodyVelocity = body.velocity;
         return syncData;
     }
 
     public override void Rewind(ISnapshotCustomData data) {
         var syncData = (SyncDataStruct)data;
         var transform = this.transform;
-        transform.position = syncData.xw;
-        transform.eulerAngles = new Vector3(0f, 0f, syncData.xx);
-        body.velocity = syncData.bfr;
+        transform.position = syncData.PropPosition;
+        transform.eulerAngles = new Vector3(0f, 0f, syncData.AngleZ);
+        body.velocity = syncData.BodyVelocity;
     }
 
     public override bool GeneralAfterSimulate() {
@@ -224,9 +224,9 @@ public class garterexProp_Jian : garterexProp {
         }
 
         var change = default(ChangeDataStruct);
-        change.bnj = CustomChangeType.OverBroken;
-        change.xw = transform.position;
-        change.bnk = transform.right;
+        change.ChangeKind = CustomChangeType.OverBroken;
+        change.PropPosition = transform.position;
+        change.PropRight = transform.right;
         TriggerChange(change);
     }
 
@@ -236,9 +236,9 @@ public class garterexProp_Jian : garterexProp {
         }
 
         var change = default(ChangeDataStruct);
-        change.bnj = CustomChangeType.OverExplode;
-        change.xw = transform.position;
-        change.bnk = transform.right;
+        change.ChangeKind = CustomChangeType.OverExplode;
+        change.PropPosition = transform.position;
+        change.PropRight = transform.right;
         TriggerChange(change);
     }
 

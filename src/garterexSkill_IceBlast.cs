@@ -23,7 +23,7 @@ public class garterexSkill_IceBlast : garterexSkill
 		}
 		garterexProp_IceBlast.CreateDataStruct createData = new garterexProp_IceBlast.CreateDataStruct
 		{
-			bni = vector * 20f
+			StartVelocity = vector * 20f
 		};
 		this.Owner.CreateProp(PropType.IceBlast, position, 0f, createData);
 		this.Owner.Presentation.Animator.SetTrigger("QBounce");

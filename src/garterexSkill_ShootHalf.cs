@@ -16,7 +16,7 @@ public class garterexSkill_ShootHalf : garterexSkill
         
         // construct property
         var constructData = new garterexProp_Half.CreateDataStruct();
-        constructData.bni = weapon.transform.right * 5;
+        constructData.StartVelocity = weapon.transform.right * 5;
         if (IsUlt)
         {
             Owner.CreateProp(PropType.HalfAll, v, 0, constructData);

@@ -72,7 +72,7 @@ public class BattleRulesTests
         Assert.False(Right.HasBuff(BuffType.Swim));
         Assert.Same(Right.Presentation.AllRenderer, Right.GetUiRenderers());
 
-        InStep(() => Left.CreateProp(PropType.HalfWhite, Left.GetCenter(), 0f, new garterexProp_Half.CreateDataStruct { bni = Vector2.right }));
+        InStep(() => Left.CreateProp(PropType.HalfWhite, Left.GetCenter(), 0f, new garterexProp_Half.CreateDataStruct { StartVelocity = Vector2.right }));
         Engine.RunFrames(60);
         Assert.Single(Left.PropComp.PropDic);
         Engine.RunFrames(360);
