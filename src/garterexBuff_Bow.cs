@@ -121,10 +121,10 @@ public class garterexBuff_Bow : garterexBuff
             _Velocity = vec3
         };
 
-        int propId = isDoArrow ? 1 : 0;
+        var propType = isDoArrow ? PropType.ArrowSmall : PropType.Arrow;
 
         _parentPawn.CreateProp(
-            (PropType) propId,
+            propType,
             weapon.HeadSocket.position,
             rightQ.eulerAngles.z,
             data);

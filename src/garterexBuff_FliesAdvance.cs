@@ -49,7 +49,7 @@ public class garterexBuff_FliesAdvance : garterexBuff
 
     public override void OnPropCreated(garterexProp prop)
     {
-        if (prop.PropTypeId == 18)
+        if (prop.PropTypeId == (int)PropType.FliesBig)
         {
             m_Count--;
         }

@@ -14,7 +14,7 @@ public class garterexBuff_GhostBack : garterexBuff
         m_Pawn = (garterexPawn) Owner;
         foreach (var prop in m_Pawn.PropComp.PropDic.Values)
         {
-            if (prop.PropTypeId == 20)
+            if (prop.PropTypeId == (int)PropType.Ghost)
             {
                 ((garterexProp_Ghost) prop).OnCounterEvent();
                 CreateGhost(prop.transform.position);

@@ -109,28 +109,28 @@ public class garterexBuff_GhostPawn : garterexBuff
         var is_out = false;
         if (mid.x < -RightBound)
         {
-            out_bound = 3;
+            out_bound = (int) Fractionation.Left;
             mid.x = RightBound - 0.1f;
             is_out = true;
         }
 
         if (mid.x > RightBound)
         {
-            out_bound = 4;
+            out_bound = (int) Fractionation.Right;
             mid.x = -RightBound + 0.1f;
             is_out = true;
         }
 
         if (mid.y < BottomBound)
         {
-            out_bound = 2;
+            out_bound = (int) Fractionation.Down;
             mid.y = TopBound - 0.1f;
             is_out = true;
         }
 
         if (mid.y > TopBound)
         {
-            out_bound = 1;
+            out_bound = (int) Fractionation.Up;
             mid.y = BottomBound + 0.1f;
             is_out = true;
         }

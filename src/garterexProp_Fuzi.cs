@@ -76,7 +76,7 @@ public class garterexProp_Fuzi : garterexProp
         public Vector2 HurtNormal;
         public void ReadFrom(BytePacket bytePacket)
         {
-            CustomType = (CustomChangeType)bytePacket.ReadInt(0, 2);
+            CustomType = (CustomChangeType)bytePacket.ReadInt(0, (int)CustomChangeType._End);
             mHurtLm = bytePacket.ReadInt();
             HurtPoint = bytePacket.ReadVector2();
             HurtNormal = bytePacket.ReadVector2();
@@ -84,7 +84,7 @@ public class garterexProp_Fuzi : garterexProp
 
         public void WriteTo(BytePacket bytePacket)
         {
-            bytePacket.WriteInt((int)CustomType, 0, 2);
+            bytePacket.WriteInt((int)CustomType, 0, (int)CustomChangeType._End);
             bytePacket.Write(mHurtLm);
             bytePacket.WriteVector2(HurtPoint);
             bytePacket.WriteVector2(HurtNormal);

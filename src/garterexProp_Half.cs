@@ -42,12 +42,12 @@ public class garterexProp_Half : garterexProp {
         public int TargetInstanceId;
 
         public void ReadFrom(BytePacket packet) {
-            ChangeKind = (CustomChangeType)packet.ReadInt(0, 2);
+            ChangeKind = (CustomChangeType)packet.ReadInt(0, (int)CustomChangeType._End);
             TargetInstanceId = packet.ReadInt();
         }
 
         public void WriteTo(BytePacket packet) {
-            packet.WriteInt((int)ChangeKind, 0, 2);
+            packet.WriteInt((int)ChangeKind, 0, (int)CustomChangeType._End);
             packet.Write(TargetInstanceId);
         }
     }

@@ -7,11 +7,11 @@ public class garterexProp_Jian : garterexProp {
         public int SlotIndex;
 
         public void ReadFrom(BytePacket packet) {
-            SlotIndex = packet.ReadInt(0, 6);
+            SlotIndex = packet.ReadInt(0, garterexBuff_Jian.MAX_JIAN_SIZE);
         }
 
         public void WriteTo(BytePacket packet) {
-            packet.WriteInt(SlotIndex, 0, 6);
+            packet.WriteInt(SlotIndex, 0, garterexBuff_Jian.MAX_JIAN_SIZE);
         }
     }
 
@@ -45,13 +45,13 @@ public class garterexProp_Jian : garterexProp {
         public Vector2 PropRight;
 
         public void ReadFrom(BytePacket packet) {
-            ChangeKind = (CustomChangeType)packet.ReadInt(0, 2);
+            ChangeKind = (CustomChangeType)packet.ReadInt(0, (int)CustomChangeType._End);
             PropPosition = packet.ReadVector2();
             PropRight = packet.ReadVector2();
         }
 
         public void WriteTo(BytePacket packet) {
-            packet.WriteInt((int)ChangeKind, 0, 2);
+            packet.WriteInt((int)ChangeKind, 0, (int)CustomChangeType._End);
             packet.WriteVector2(PropPosition);
             packet.WriteVector2(PropRight);
         }

@@ -49,7 +49,7 @@ public class garterexSkill_Fuzi : garterexSkill
 
 	public override void OnPropCreated(garterexProp prop)
 	{
-		if (prop.PropTypeId == 4)
+		if (prop.PropTypeId == (int)PropType.Fuzi)
 		{
 			this._fuziCache = (garterexProp_Fuzi)prop;
 		}
