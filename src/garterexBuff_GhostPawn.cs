@@ -8,7 +8,7 @@ using UnityEngine;
 [ConflictSolution(ConflictSolution.ReplaceExist)]
 public class garterexBuff_GhostPawn : garterexBuff
 {
-    private const int DebuffDuration = 11;
+    private const int SelfHurt = 11;
     private readonly Dictionary<IGetChangeAndBuff, float> m_Dic = new Dictionary<IGetChangeAndBuff, float>();
     private readonly List<Vector2> m_List = new List<Vector2>();
     [NonSerialized] public float MaxSpeed = 15;
@@ -98,7 +98,7 @@ public class garterexBuff_GhostPawn : garterexBuff
         m_Pawn.PhysicalComp.WeaponSpeedDamp01 = EvroVel.Tool.Utility.Mapping(m_Factor01, 0, 1, SlowDampMin, SlowDampMax);
         if (TimeScaleTree.GeneralTimeSinceLoad - m_LastHurtTime > InternalHurtTime)
         {
-            Owner.ApplyChange(ChangeType.ContinuousHurt, DebuffDuration,
+            Owner.ApplyChange(ChangeType.ContinuousHurt, SelfHurt,
                 Owner.GetPosition(), m_Pawn.Presentation.FaceLeftOrRight ? Vector2.right : Vector2.left);
         }
 

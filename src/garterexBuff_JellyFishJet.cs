@@ -61,11 +61,11 @@ public class garterexBuff_JellyFishJet : garterexBuff {
         if (this.m_KeepBuffTimer == 3) {
             this.m_KeepBuffTimer = 0;
             foreach (var col in this.m_ParticleCollision.GetCollidersFromTree(256)) {
-                var icg = col.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
-                if (icg == this.Owner) { continue; }
+                var hitTarget = col.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
+                if (hitTarget == this.Owner) { continue; }
                 garterexBuff_Damage.CreateDataStruct damageData = new garterexBuff_Damage.CreateDataStruct { Damage = HurtPerSec };
-                icg.ApplyBuff(BuffType.Damage, ForwardDeltaTime, damageData);
-                icg.ApplyBuff(BuffType.PoisonGreen, ForwardDeltaTime, null);
+                hitTarget.ApplyBuff(BuffType.Damage, ForwardDeltaTime, damageData);
+                hitTarget.ApplyBuff(BuffType.PoisonGreen, ForwardDeltaTime, null);
             }
         }
 

@@ -121,8 +121,8 @@ public class garterexBuff_Jian : garterexBuff {
         // childBig
         Transform child = this.m_SurroundChildren[emptyIdx];
         // 发射方向与child对应
-        garterexProp_Jian.CreateDataStruct invend = new garterexProp_Jian.CreateDataStruct { SlotIndex = emptyIdx };
-        this.m_Pawn.CreateProp(PropType.SmallJian, this.m_SurroundHelper.position, child.eulerAngles.z, invend);
+        garterexProp_Jian.CreateDataStruct jianData = new garterexProp_Jian.CreateDataStruct { SlotIndex = emptyIdx };
+        this.m_Pawn.CreateProp(PropType.SmallJian, this.m_SurroundHelper.position, child.eulerAngles.z, jianData);
     }
 
     public override void OnPropCreated(garterexProp a) {
@@ -146,8 +146,8 @@ public class garterexBuff_Jian : garterexBuff {
     public void PostBigBall() {
         // 发射方向与child对应
         var childTransform = this.m_SurroundChildren[this.m_SurroundChildren.Length - 1];
-        garterexProp_Jian.CreateDataStruct invend = new garterexProp_Jian.CreateDataStruct { SlotIndex = this.m_SurroundChildren.Length - 1 };
-        this.m_Pawn.CreateProp(PropType.BigJian, this.m_SurroundHelper.position, childTransform.eulerAngles.z, invend);
+        garterexProp_Jian.CreateDataStruct jianData = new garterexProp_Jian.CreateDataStruct { SlotIndex = this.m_SurroundChildren.Length - 1 };
+        this.m_Pawn.CreateProp(PropType.BigJian, this.m_SurroundHelper.position, childTransform.eulerAngles.z, jianData);
         // 不同步 客户端执行
         this.m_Pawn.Presentation.Body.Find("BodyBackJian").gameObject.SetActive(false);
     }

@@ -29,7 +29,7 @@ public class garterexBuff_LeiHouChild : garterexBuff {
 
     protected override bool OnForwardOnce() {
         if (!this.m_NextStep && TimeScaleTree.GeneralTimeSinceLoad - this.m_StartTime > SelfKeepTimeInSecond) {
-            this.DropPostKaggle();
+            this.DropChild();
             this.m_NextStep = true;
         }
 
@@ -43,11 +43,11 @@ public class garterexBuff_LeiHouChild : garterexBuff {
     protected override void OnDestroyBuff() {
     }
 
-    private void DropPostKaggle() {
+    private void DropChild() {
         Vector2 weaponPos = garterexGame.Instance.BattleView.GetTeamPack(this.Owner.Team).AssistSocket.position;
         Vector2 euler = (this.m_Pawn.LeftOrRight ? Vector2.right : Vector2.left) * (1f + this.BalanceWeightMagnitude);
-        var pawnInvend = new garterexProp_LeiHouChildPawn.CreateDataStruct { Velocity = euler };
-        this.m_Pawn.CreateProp(PropType.LeiHouChildPawn, weaponPos, 0f, pawnInvend);
+        var childPawnData = new garterexProp_LeiHouChildPawn.CreateDataStruct { Velocity = euler };
+        this.m_Pawn.CreateProp(PropType.LeiHouChildPawn, weaponPos, 0f, childPawnData);
         this.m_Pawn.CreateProp(PropType.LeiHouChildWeapon, weaponPos, 0f, null);
     }
 

@@ -69,10 +69,10 @@ public class garterexBuff_PoLunSpin : garterexBuff {
         this.m_PoLun.Ratio02 = this.m_CurPercent;
 
         if (needEnd) { return true; }
-        int maxScnaC = (int)Mathf.Lerp(ScanCount, ScanCount2, this.m_CurPercent);
+        int scanInterval = (int)Mathf.Lerp(ScanCount, ScanCount2, this.m_CurPercent);
         // 检测伤害
         this.m_ScanTimer++;
-        if (this.m_ScanTimer >= maxScnaC) {
+        if (this.m_ScanTimer >= scanInterval) {
             this.m_ScanTimer = 0;
 
             ContactFilter2D filter = new ContactFilter2D();

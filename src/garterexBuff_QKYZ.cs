@@ -4,7 +4,7 @@ using UnityEngine;
 [ConflictSolution(garterexBuff.ConflictSolution.DiscardSelf)]
 public class garterexBuff_QKYZ : garterexBuff {
     [System.NonSerialized]
-    public int FirstDropDtg = 20;
+    public int DropIntervalFrames = 20;
     private int m_DropCounter;
 
     private garterexDiceHead m_DiceHead;
@@ -24,7 +24,7 @@ public class garterexBuff_QKYZ : garterexBuff {
         if (this.m_Pawn.CurrentTongQian > 0) {
             // 如果有铜钱
             if (this.m_DropCounter == 0) {
-                this.m_DropCounter = this.FirstDropDtg;
+                this.m_DropCounter = this.DropIntervalFrames;
 
                 // 扣除铜钱
                 this.m_Pawn.GetChange(ChangeType.TongQianChange, -1, Vector2.zero, Vector2.zero);
@@ -34,7 +34,7 @@ public class garterexBuff_QKYZ : garterexBuff {
             }
             this.m_DropCounter--;
         } else {
-            this.m_DropCounter = this.FirstDropDtg * 2;
+            this.m_DropCounter = this.DropIntervalFrames * 2;
         }
         return false;
     }

@@ -3,7 +3,7 @@ using UnityEngine;
 [ConflictSolution(garterexBuff.ConflictSolution.DiscardSelf)]
 public class garterexBuff_Rising : garterexBuff
 {
-    public int InvokeJumpForceFrq = 33;
+    public int MpCostPerFrame = 33;
     private a3EffectObject _effectObject;
     private garterexPawn _pawn;
 
@@ -48,7 +48,7 @@ public class garterexBuff_Rising : garterexBuff
         }
         velocity.x *= 0.95f;
         _pawn.Rigidbody.velocity = velocity;
-        _pawn.AddMp(-InvokeJumpForceFrq);
+        _pawn.AddMp(-MpCostPerFrame);
 
         if (_pawn.CurrentMp <= 0)
         {

@@ -3,10 +3,10 @@ using UnityEngine;
 [ConflictSolution(garterexBuff.ConflictSolution.DiscardSelf)]
 public class garterexBuff_Stab1 : garterexBuff
 {
-    private const int StabId = 4250;
+    private const int StabDamage = 4250;
     private const float StabRadius = 1.0f; //攻击范围半径
     private const float WeaponStabVelocity = 14; //武器速度
-    private const float HitStabBadVelocity = 15; //命中速度
+    private const float HitTargetVelocity = 15; //命中速度
 
     private a3EffectObject _effectObject;
     private garterexPawn _pawn;
@@ -73,8 +73,8 @@ public class garterexBuff_Stab1 : garterexBuff
             if (target == null)
                 continue;
 
-            target.Rigidbody.velocity = _pawn.Weapon.transform.right * HitStabBadVelocity;
-            target.ApplyChange(ChangeType.GeneralBigHurt, StabId, target.GetPosition(), _pawn.LastVelocity);
+            target.Rigidbody.velocity = _pawn.Weapon.transform.right * HitTargetVelocity;
+            target.ApplyChange(ChangeType.GeneralBigHurt, StabDamage, target.GetPosition(), _pawn.LastVelocity);
             garterexAudio.Stop("Play_ZhaoLaoDing_2",_pawn.gameObject);
 
             //避免同一个人被双段杀

@@ -43,15 +43,15 @@ public class garterexPawnComponent_Buff : MonoBehaviour
 
     public void AddBuff(int type, int lifeFrame, ISnapshotCustomData data)
     {
-        _buffDic.TryGetValue(type, out var type0);
-        if (type0 == null)
+        _buffDic.TryGetValue(type, out var existingBuff);
+        if (existingBuff == null)
         {
-            var buff0 = Activator.CreateInstance(StaticBuffData.GetBuffClassType((BuffType)type)) as garterexBuff;
-            buff0.BuffTypeId = type;
-            _buffDic.Add(type, buff0);
-            buff0.SetLifeFrame(lifeFrame);
-            buff0.AwakeBuff(_pawn);
-            buff0.SetCustomData(data);
+            var newBuff = Activator.CreateInstance(StaticBuffData.GetBuffClassType((BuffType)type)) as garterexBuff;
+            newBuff.BuffTypeId = type;
+            _buffDic.Add(type, newBuff);
+            newBuff.SetLifeFrame(lifeFrame);
+            newBuff.AwakeBuff(_pawn);
+            newBuff.SetCustomData(data);
         }
         else
         {
@@ -59,8 +59,8 @@ public class garterexPawnComponent_Buff : MonoBehaviour
             switch (solution)
             {
                 case garterexBuff.ConflictSolution.ReplaceExist:
-                    type0.SetLifeFrame(lifeFrame);
-                    type0.SetCustomData(data);
+                    existingBuff.SetLifeFrame(lifeFrame);
+                    existingBuff.SetCustomData(data);
                     break;
                 case garterexBuff.ConflictSolution.DiscardSelf:
                     break;

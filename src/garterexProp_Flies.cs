@@ -152,14 +152,14 @@ public class garterexProp_Flies : garterexProp
     {
         if (layer == (int)SRLayers.GetChangeAndBuff)
         {
-            var ishero = collision.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
-            var TmpHero = ishero as garterexPawn;
-            if (TmpHero != null)
+            var hitTarget = collision.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
+            var hitPawn = hitTarget as garterexPawn;
+            if (hitPawn != null)
             {
-                if (TmpHero.Id != Owner.Id)
+                if (hitPawn.Id != Owner.Id)
                 {
                     var damage = Damage;
-                    ishero.ApplyChange(ChangeType.ContinuousHurt, damage, ishero.GetPosition(), Vector2.up);
+                    hitTarget.ApplyChange(ChangeType.ContinuousHurt, damage, hitTarget.GetPosition(), Vector2.up);
                 }
             }
         }

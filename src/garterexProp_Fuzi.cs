@@ -71,13 +71,13 @@ public class garterexProp_Fuzi : garterexProp
     public struct ChangeDataStruct : ISnapshotCustomData
     {
         public CustomChangeType CustomType;
-        public int mHurtLm;
+        public int HurtLayer;
         public Vector2 HurtPoint;
         public Vector2 HurtNormal;
         public void ReadFrom(BytePacket bytePacket)
         {
             CustomType = (CustomChangeType)bytePacket.ReadInt(0, (int)CustomChangeType._End);
-            mHurtLm = bytePacket.ReadInt();
+            HurtLayer = bytePacket.ReadInt();
             HurtPoint = bytePacket.ReadVector2();
             HurtNormal = bytePacket.ReadVector2();
         }
@@ -85,7 +85,7 @@ public class garterexProp_Fuzi : garterexProp
         public void WriteTo(BytePacket bytePacket)
         {
             bytePacket.WriteInt((int)CustomType, 0, (int)CustomChangeType._End);
-            bytePacket.Write(mHurtLm);
+            bytePacket.Write(HurtLayer);
             bytePacket.WriteVector2(HurtPoint);
             bytePacket.WriteVector2(HurtNormal);
         }
@@ -188,8 +188,8 @@ public class garterexProp_Fuzi : garterexProp
         {
             if (layer == (int)SRLayers.GetChangeAndBuff)
             {
-                IGetChangeAndBuff ishero = collision.rigidbody.GetComponent<IGetChangeAndBuff>();
-                ishero.ApplyChange(ChangeType.SmallHurt, OutDamage, point, normal);
+                IGetChangeAndBuff hitTarget = collision.rigidbody.GetComponent<IGetChangeAndBuff>();
+                hitTarget.ApplyChange(ChangeType.SmallHurt, OutDamage, point, normal);
             }
             else
             {
@@ -209,13 +209,13 @@ public class garterexProp_Fuzi : garterexProp
         {
             if (layer == (int)SRLayers.GetChangeAndBuff)
             {
-                IGetChangeAndBuff ishero = collision.rigidbody.GetComponent<IGetChangeAndBuff>();
-                var change = garterexPawn.GetPerpendicularSpeed(mMovementProperty.LastVelocity, ishero.LastVelocity);
+                IGetChangeAndBuff hitTarget = collision.rigidbody.GetComponent<IGetChangeAndBuff>();
+                var change = garterexPawn.GetPerpendicularSpeed(mMovementProperty.LastVelocity, hitTarget.LastVelocity);
 
                 if (change > 10)
                 {
                     var damage = garterexPawn.VelocityToDamage(change, out float factor);
-                    ishero.ApplyChange(ChangeType.SmallHurt, (int)(damage), point, normal);
+                    hitTarget.ApplyChange(ChangeType.SmallHurt, (int)(damage), point, normal);
                 }
             }
         }
@@ -224,7 +224,7 @@ public class garterexProp_Fuzi : garterexProp
         ChangeDataStruct nowStruct = new ChangeDataStruct
         {
             CustomType = CustomChangeType.IdleStateHit,
-            mHurtLm = collision.collider.gameObject.layer,
+            HurtLayer = collision.collider.gameObject.layer,
             HurtPoint = point,
             HurtNormal = normal
         };
@@ -244,8 +244,8 @@ public class garterexProp_Fuzi : garterexProp
         {
             if (layer == (int)SRLayers.GetChangeAndBuff)
             {
-                IGetChangeAndBuff ishero = collision.rigidbody.GetComponent<IGetChangeAndBuff>();
-                ishero.ApplyChange(ChangeType.ContinuousHurt, 10, collision.contacts[0].point, collision.contacts[0].normal);
+                IGetChangeAndBuff hitTarget = collision.rigidbody.GetComponent<IGetChangeAndBuff>();
+                hitTarget.ApplyChange(ChangeType.ContinuousHurt, 10, collision.contacts[0].point, collision.contacts[0].normal);
             }
         }
     }
@@ -345,9 +345,9 @@ public class garterexProp_Fuzi : garterexProp
                 break;
             case CustomChangeType.IdleStateHit:
                 {
-                    garterexWeapon.PlayWeaponHitSound((int)SRLayers.WeaponHeadCollider, temp.mHurtLm,
+                    garterexWeapon.PlayWeaponHitSound((int)SRLayers.WeaponHeadCollider, temp.HurtLayer,
                         mMovementProperty.LastVelocityMagnitude, gameObject);
-                    garterexWeapon.ShowWeaponHitVFX((int)SRLayers.WeaponHeadCollider, temp.mHurtLm,
+                    garterexWeapon.ShowWeaponHitVFX((int)SRLayers.WeaponHeadCollider, temp.HurtLayer,
                         mMovementProperty.LastVelocityMagnitude, temp.HurtPoint, temp.HurtNormal);
 
 
@@ -396,10 +396,10 @@ public class garterexProp_Fuzi : garterexProp
             var layer = collision.gameObject.layer;
             if (layer == (int)SRLayers.GetChangeAndBuff)
             {
-                IGetChangeAndBuff ihero = collision.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
-                float factor = ihero.Team == Owner.Team ? 0.5f : 1;
+                IGetChangeAndBuff hitTarget = collision.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
+                float factor = hitTarget.Team == Owner.Team ? 0.5f : 1;
                 int damage = (int)(BackDamage * factor);
-                ihero.ApplyChange(ChangeType.SmallHurt, damage, ihero.GetPosition(), transform.position - ihero.Transform.position);
+                hitTarget.ApplyChange(ChangeType.SmallHurt, damage, hitTarget.GetPosition(), transform.position - hitTarget.Transform.position);
 
                 ChangeDataStruct nowStruct = new ChangeDataStruct
                 {

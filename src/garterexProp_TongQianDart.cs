@@ -94,10 +94,10 @@ public class garterexProp_TongQianDart : garterexProp
 	{
 		Collider2D collider = col;
 		int layer = collider.gameObject.layer;
-		this.OnCollisionAO(layer, collider);
+		this.HandleTriggerHit(layer, collider);
 	}
 
-	private void OnCollisionAO(int HitLayer, Collider2D Collider)
+	private void HandleTriggerHit(int HitLayer, Collider2D Collider)
 	{
 		if (HitLayer == (int)SRLayers.GetChangeAndBuff)
 		{
