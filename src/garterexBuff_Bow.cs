@@ -4,9 +4,9 @@ using UnityEngine;
 [ConflictSolutionAttribute(garterexBuff.ConflictSolution.DiscardSelf)]
 public class garterexBuff_Bow : garterexBuff
 {
-    private const float _maxAngleDegree = 30f;
+    private const float _maxFastness = 30f;
 
-    private const float _minAngleDegree = 10f;
+    private const float _minFastness = 10f;
 
     private const float _frameToSeconds = 1f / 60f;
 
@@ -79,7 +79,7 @@ public class garterexBuff_Bow : garterexBuff
 
     protected override void OnDestroyBuff()
     {
-        float angle = Mathf.Lerp(_minAngleDegree, _maxAngleDegree, _ftgBow.Ratio01);
+        float fastness = Mathf.Lerp(_minFastness, _maxFastness, _ftgBow.Ratio01);
 
         if (_parentPawn.HasBuff(BuffType.BowAdvance))
         {
@@ -94,15 +94,15 @@ public class garterexBuff_Bow : garterexBuff
 
         if (_parentPawn.HasBuff(BuffType.BowAdvance))
         {
-            SpawnArrow(-20f, angle, true, _ftgBow.Ratio01);
-            SpawnArrow(-10f, angle, true, _ftgBow.Ratio01);
-            SpawnArrow(0, angle, false, _ftgBow.Ratio01);
-            SpawnArrow(_minAngleDegree, angle, true, _ftgBow.Ratio01);
-            SpawnArrow(20f, angle, true, _ftgBow.Ratio01);
+            SpawnArrow(-20f, fastness, true, _ftgBow.Ratio01);
+            SpawnArrow(-10f, fastness, true, _ftgBow.Ratio01);
+            SpawnArrow(0, fastness, false, _ftgBow.Ratio01);
+            SpawnArrow(10f, fastness, true, _ftgBow.Ratio01);
+            SpawnArrow(20f, fastness, true, _ftgBow.Ratio01);
         }
         else
         {
-            SpawnArrow(0, angle, false, _ftgBow.Ratio01);
+            SpawnArrow(0, fastness, false, _ftgBow.Ratio01);
         }
 
         _ftgBow.Ratio01 = 0f;

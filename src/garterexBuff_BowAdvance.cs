@@ -3,7 +3,7 @@ using P2p;
 [ConflictSolutionAttribute(garterexBuff.ConflictSolution.ReplaceExist)]
 public class garterexBuff_BowAdvance : garterexBuff
 {
-    private const int _M = 5;
+    private const int _maxProjectile = 5;
 
     private int _leftProjectile;
 
@@ -17,12 +17,12 @@ public class garterexBuff_BowAdvance : garterexBuff
 
         public void ReadFrom(BytePacket bytePacket)
         {
-            LeftProjectile = bytePacket.ReadInt(0, _M);
+            LeftProjectile = bytePacket.ReadInt(0, _maxProjectile);
         }
 
         public void WriteTo(BytePacket bytePacket)
         {
-            bytePacket.WriteInt(LeftProjectile, 0, _M);
+            bytePacket.WriteInt(LeftProjectile, 0, _maxProjectile);
         }
     }
 
@@ -31,7 +31,7 @@ public class garterexBuff_BowAdvance : garterexBuff
         _parentPawn = (garterexPawn) Owner;
         _ftgBow = _parentPawn.Weapon.GetComponentInChildren<garterexBow>();
         _ftgBow.Advance(true);
-        _leftProjectile = _M;
+        _leftProjectile = _maxProjectile;
     }
 
     protected override void OnGetCustomData(ISnapshotCustomData data)

@@ -109,11 +109,11 @@ public class garterexProp_LeiHouChildPawn : garterexProp, IGetChangeAndBuff
     }
 
     private a3EffectObject EffectObjectForHurt;
-    private float EffectShowMore;
+    private float EffectShowUntil;
 
     private void Update()
     {
-        if (EffectObjectForHurt && TimeScaleTree.GeneralTimeSinceLoad > EffectShowMore)
+        if (EffectObjectForHurt && TimeScaleTree.GeneralTimeSinceLoad > EffectShowUntil)
         {
             EffectObjectForHurt.Switch(false);
         }
@@ -232,7 +232,7 @@ public class garterexProp_LeiHouChildPawn : garterexProp, IGetChangeAndBuff
     {
         EffectObjectForHurt.Follow_UsingLocalValue(position, Quaternion.LookRotation(normal), transform);
         EffectObjectForHurt.Switch(true);
-        EffectShowMore = TimeScaleTree.GeneralTimeSinceLoad + 0.2f;
+        EffectShowUntil = TimeScaleTree.GeneralTimeSinceLoad + 0.2f;
     }
 
     #region FactInterface

@@ -90,8 +90,8 @@ public class garterexProp_Lightning : garterexProp
         if (other.gameObject.layer == (int) SRLayers.GetChangeAndBuff)
         {
             var getChangeAndBuff = other.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
-            var visualShit = IsForChild ? 1f : 0.6f;
-            var damage = (int) (DamagePerFrame * visualShit);
+            var damageFactor = IsForChild ? 1f : 0.6f;
+            var damage = (int) (DamagePerFrame * damageFactor);
             if (Owner.Team == getChangeAndBuff.Team)
             {
                 damage /= 2;

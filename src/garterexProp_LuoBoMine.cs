@@ -84,8 +84,8 @@ public class garterexProp_LuoBoMine : garterexProp
 
     protected override void Setup()
     {
-        var tGS = LeavesExplodeEffect.GetComponent<garterexSimpleSkin>();
-        tGS.Set(Owner.Presentation.CurrentSkinIndex);
+        var leavesSkin = LeavesExplodeEffect.GetComponent<garterexSimpleSkin>();
+        leavesSkin.Set(Owner.Presentation.CurrentSkinIndex);
         LeavesRenderer.transform.Translate(0f, 0f, FinalIndex * 0.05f);
         FinalIndex++;
         LeavesRenderer.flipX = UnityEngine.Random.value > 0.5f;
