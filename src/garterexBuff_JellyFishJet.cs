@@ -3,7 +3,7 @@ using UnityEngine;
 // 喷气
 [ConflictSolution(garterexBuff.ConflictSolution.DiscardSelf)]
 public class garterexBuff_JellyFishJet : garterexBuff {
-    private const int SelfKeepLeftTime = 33;
+    private const int MpCostPerFrame = 33;
     private float MaxSpeed = 6;
     private float VelocityChangeRate = 0.1f;
     private const float ForwardDeltaTime = 2f;
@@ -50,7 +50,7 @@ public class garterexBuff_JellyFishJet : garterexBuff {
         this.m_VelocityMagnitude = Mathf.Clamp(this.m_VelocityMagnitude, -this.MaxSpeed, this.MaxSpeed);
 
         this.m_Pawn.Weapon.Rigidbody.velocity = -(Vector2)(this.m_Pawn.Weapon.transform.right) * this.m_VelocityMagnitude;
-        this.m_Pawn.AddMp(-SelfKeepLeftTime);
+        this.m_Pawn.AddMp(-MpCostPerFrame);
 
         // 蓝没了就结束了
         if (this.m_Pawn.CurrentMp <= 0) { return true; }

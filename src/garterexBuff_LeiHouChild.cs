@@ -45,8 +45,8 @@ public class garterexBuff_LeiHouChild : garterexBuff {
 
     private void DropChild() {
         Vector2 weaponPos = garterexGame.Instance.BattleView.GetTeamPack(this.Owner.Team).AssistSocket.position;
-        Vector2 euler = (this.m_Pawn.LeftOrRight ? Vector2.right : Vector2.left) * (1f + this.BalanceWeightMagnitude);
-        var childPawnData = new garterexProp_LeiHouChildPawn.CreateDataStruct { Velocity = euler };
+        Vector2 velocity = (this.m_Pawn.LeftOrRight ? Vector2.right : Vector2.left) * (1f + this.BalanceWeightMagnitude);
+        var childPawnData = new garterexProp_LeiHouChildPawn.CreateDataStruct { Velocity = velocity };
         this.m_Pawn.CreateProp(PropType.LeiHouChildPawn, weaponPos, 0f, childPawnData);
         this.m_Pawn.CreateProp(PropType.LeiHouChildWeapon, weaponPos, 0f, null);
     }

@@ -17,7 +17,7 @@ public class garterexBuff_PoLunSpin : garterexBuff {
         #endregion
     }
 
-    private const int SelfKeepLeftTime = 33;
+    private const int MpCostPerFrame = 33;
     private garterexPawn m_Pawn;
     private int m_ScanTimer;
 
@@ -53,7 +53,7 @@ public class garterexBuff_PoLunSpin : garterexBuff {
 
         bool needEnd = false;
         if (this.m_FlagAdd) {
-            this.m_Pawn.AddMp(-SelfKeepLeftTime);
+            this.m_Pawn.AddMp(-MpCostPerFrame);
             this.m_CurPercent += RatioAddPerSecond * Time.fixedDeltaTime;
             float maxR = this.m_Pawn.HasBuff(BuffType.PoLunAdvance) ? 2 : 1;
             if (this.m_CurPercent >= maxR) {

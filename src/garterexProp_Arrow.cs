@@ -178,10 +178,10 @@ public class garterexProp_Arrow : garterexProp
         }
         else if (layer == (int)SRLayers.WeaponGripCollider)
         {
-            var pawn = coll.attachedRigidbody.GetComponent<garterexWeapon>();
-            if (pawn)
+            var weapon = coll.attachedRigidbody.GetComponent<garterexWeapon>();
+            if (weapon)
             {
-                Complete_With(CustomChangeType.OverFollowWeaponGrip, pawn.ConnectPawn.InstanceId);
+                Complete_With(CustomChangeType.OverFollowWeaponGrip, weapon.ConnectPawn.InstanceId);
             }
             else
             {

@@ -192,11 +192,11 @@ public class garterexProp_Ghost : garterexProp
         if (transform.position.y >15 || transform.position.y < -15 || transform.position.x < -15 || transform.position.x > 15)
         {
             ClampPosInsideStage();
-            var buffer = Owner.GetBuff(BuffType.GhostCounter) as garterexBuff_GhostCounter;
+            var counter = Owner.GetBuff(BuffType.GhostCounter) as garterexBuff_GhostCounter;
             
-            if (buffer != null)
+            if (counter != null)
             {
-                buffer.GhostPosList.Add(transform.position);
+                counter.GhostPosList.Add(transform.position);
                 UnityEngine.Debug.Log($"buff.GhostPosList.Add(transform.position) {transform.position}");
             }
 
