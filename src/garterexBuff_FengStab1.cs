@@ -71,7 +71,6 @@ public class garterexBuff_FengStab1 : garterexBuff
     private bool TryDoCollision()
     {
         var weaponTrans = m_Pawn.Weapon.transform;
-        var srcUp = weaponTrans.up;
         var srcRight = weaponTrans.right;
         var speed = MaxSpeedLimit;
         m_Pawn.Rigidbody.velocity = srcRight * speed;
@@ -90,8 +89,8 @@ public class garterexBuff_FengStab1 : garterexBuff
                 continue;
             }
 
-            if ((Object) target == (Object) m_Pawn.Rigidbody ||
-                (Object) target == (Object) m_Pawn.Weapon.Rigidbody)
+            if (target == m_Pawn.Rigidbody ||
+                target == m_Pawn.Weapon.Rigidbody)
             {
                 continue;
             }

@@ -24,11 +24,7 @@ public abstract class garterexSkill : ScriptableObject
 
 	public bool Check()
 	{
-		bool flag;
-		bool flag2;
-		bool flag3;
-		bool flag4;
-		return this.Check(out flag, out flag2, out flag3, out flag4);
+		return this.Check(out _, out _, out _, out _);
 	}
 
 	private bool Check(out bool IsCdDone, out bool IsMpEnough, out bool IsAlive, out bool IsAbleByPawnCf)

@@ -36,8 +36,7 @@ public class garterexSkill_Fuzi : garterexSkill
 			Vector2 a = weapon.transform.right * this.StartSpeed;
 			garterexProp_Fuzi.CreateDataStruct createDataStruct = default(garterexProp_Fuzi.CreateDataStruct);
 			createDataStruct.Velocity = a;
-			garterexProp_Fuzi.CreateDataStruct createData = createDataStruct;
-			this.Owner.CreateProp(PropType.Fuzi, vector, rotation.eulerAngles.z, createData);
+			this.Owner.CreateProp(PropType.Fuzi, vector, rotation.eulerAngles.z, createDataStruct);
 			return;
 		}
 	}

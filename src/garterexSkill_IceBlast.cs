@@ -8,12 +8,12 @@ public class garterexSkill_IceBlast : garterexSkill
 		Vector2 lastVelocity = this.Owner.LastVelocity;
 		Vector2 vector;
 		Vector2 position;
-		garterexBuff_Swim garterexBuff_Swim = this.Owner.GetBuff(BuffType.Swim) as garterexBuff_Swim;
-		if (garterexBuff_Swim != null)
+		garterexBuff_Swim swim = this.Owner.GetBuff(BuffType.Swim) as garterexBuff_Swim;
+		if (swim != null)
 		{
 			vector = this.Owner.Weapon.transform.right;
 			position = (Vector2)this.Owner.GetCenter() + vector * 0.5f;
-			garterexBuff_Swim.Shot();
+			swim.Shot();
 		}
 		else
 		{
