@@ -206,19 +206,19 @@ public class garterexProp_Arrow : garterexProp
     /// <summary>
     /// 塞同步, 结束箭矢
     /// </summary>
-    /// <param name="ct"></param>
-    void Complete_With(CustomChangeType ct, int iid1 = -1, int iid2 = -1)
+    /// <param name="endKind"></param>
+    void Complete_With(CustomChangeType endKind, int hitPawnId = -1, int hitPropId = -1)
     {
         if (_finished) return;
-        ChangeDataStruct ccd = new ChangeDataStruct()
+        ChangeDataStruct endChange = new ChangeDataStruct()
         {
-            Type = ct,
-            PawnInstanceId = iid1,
-            PropInstanceId = iid2,
+            Type = endKind,
+            PawnInstanceId = hitPawnId,
+            PropInstanceId = hitPropId,
             Pos = transform.position,
             Right = transform.right
         };
-        TriggerChange(ccd);
+        TriggerChange(endChange);
 
         _finished = true;
         _col.enabled = false;

@@ -77,16 +77,16 @@ public class garterexProp_MinoBoom : garterexProp
 	
 	public override bool GeneralAfterSimulate()
 	{
-		bool flag = true;
+		bool allStopped = true;
 		foreach (ParticleSystem particleSystem in this.CollisionPsArr)
 		{
 			if (particleSystem.IsAlive())
 			{
-				flag = false;
+				allStopped = false;
 				break;
 			}
 		}
-		if (flag)
+		if (allStopped)
 		{
 			return true;
 		}

@@ -50,8 +50,8 @@ public abstract class garterexSkill : ScriptableObject
 		case garterexSkill.CostType.Ult:
 		{
 			IsMpEnough = true;
-			bool flag = this.Owner.CurrentUlt == this.Owner.NumericalComp.MaxUlt;
-			return IsAbleByPawnCf && flag && IsAlive;
+			bool isUltFull = this.Owner.CurrentUlt == this.Owner.NumericalComp.MaxUlt;
+			return IsAbleByPawnCf && isUltFull && IsAlive;
 		}
 		}
 		throw new ArgumentOutOfRangeException();

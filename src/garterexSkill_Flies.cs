@@ -5,8 +5,8 @@ public class garterexSkill_Flies : garterexSkill
 {
 	protected override void OnEnter()
 	{
-		bool flag = this.Owner.HasBuff(BuffType.FliesAdvance);
-		this.Owner.CreateProp((flag ? PropType.FliesBig : PropType.Flies) , (Vector2)this.Owner.Transform.position + Vector2.up * 0.5f, 0f, null);
+		bool isAdvanced = this.Owner.HasBuff(BuffType.FliesAdvance);
+		this.Owner.CreateProp((isAdvanced ? PropType.FliesBig : PropType.Flies) , (Vector2)this.Owner.Transform.position + Vector2.up * 0.5f, 0f, null);
 		garterexAudio.Play("Play_ChongBeiLou_1", this.Owner.gameObject);
 	}
 }

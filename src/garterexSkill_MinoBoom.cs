@@ -11,12 +11,12 @@ public class garterexSkill_MinoBoom : garterexSkill
 
     protected override void OnEnter()
     {
-        Vector2 pfV = -(Vector2)Owner.transform.up * StartSpeed;
-        Vector2 pfPos = Owner.transform.position;
+        Vector2 dropVelocity = -(Vector2)Owner.transform.up * StartSpeed;
+        Vector2 dropPos = Owner.transform.position;
         
         Owner.CreateProp(PropType.MinoBoom,
-            pfPos, 0f, null);
-        Owner.Rigidbody.velocity = -pfV.normalized*RecoilSpeed;
+            dropPos, 0f, null);
+        Owner.Rigidbody.velocity = -dropVelocity.normalized*RecoilSpeed;
         garterexAudio.Play("Play_DuZi_2", Owner.gameObject);
     }
 }
