@@ -114,11 +114,11 @@ public class garterexBuff_Bow : garterexBuff
         Vector3 axis = weapon.transform.forward;
         Vector3 down = Quaternion.AngleAxis(degree, axis) * weapon.transform.right;
         Quaternion rightQ = Quaternion.AngleAxis(degree, axis) * weapon.transform.rotation;
-        Vector3 vec3 = down * fastness;
+        Vector3 arrowVelocity = down * fastness;
         garterexProp_Arrow.CreateDataStruct data = new garterexProp_Arrow.CreateDataStruct
         {
             _Ratio01 = ratio01,
-            _Velocity = vec3
+            _Velocity = arrowVelocity
         };
 
         var propType = isDoArrow ? PropType.ArrowSmall : PropType.Arrow;

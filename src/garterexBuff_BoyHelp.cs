@@ -41,14 +41,14 @@ public class garterexBuff_BoyHelp : garterexBuff
     {
         garterexPawn rival = _parentPawn.RivalPawn;
         Vector2 socketSP = garterexGame.Instance.BattleView.GetTeamPack(Owner.Team).AssistSocket.position;
-        Vector2 headRotation = (Vector2) rival.Presentation.BodyRenderer.bounds.center - socketSP;
-        Vector3 direction = headRotation.normalized;
+        Vector2 aimDelta = (Vector2) rival.Presentation.BodyRenderer.bounds.center - socketSP;
+        Vector3 direction = aimDelta.normalized;
         Quaternion right = Utility.GetQuaternionFromUp(direction);
-        var vec3 = (Vector2) direction * _arrowFastness;
+        var arrowVelocity = (Vector2) direction * _arrowFastness;
         garterexProp_Arrow.CreateDataStruct data = new garterexProp_Arrow.CreateDataStruct
         {
             _Ratio01 = 0f,
-            _Velocity = vec3
+            _Velocity = arrowVelocity
         };
         _parentPawn.CreateProp(
             PropType.ArrowLightning, socketSP, right.eulerAngles.z, data);

@@ -104,7 +104,7 @@ public class garterexBuff_DiceGacha : garterexBuff
     [System.NonSerialized]
     public Vector2 NumberRange = new Vector2(0.9f, 1.2f);
 
-    private int _x = -1 - 10;
+    private int _lastX = -1 - 10;
 
     private void SpawnProp()
     {
@@ -113,18 +113,18 @@ public class garterexBuff_DiceGacha : garterexBuff
             .AssistSocket.position.y;
 
         int x = _parentPawn.RandomComp.Range(-10, 10);
-        while (_x == x)
+        while (_lastX == x)
         {
             x = _parentPawn.RandomComp.Range(-10, 10);
         }
 
-        _x = x;
+        _lastX = x;
 
-        Vector2 vec2 = new Vector2(x, y);
+        Vector2 coinPos = new Vector2(x, y);
 
         Vector2 direction = Vector2.up * UpSpeed;
 
         data.LaunchVelocity = direction;
-        _parentPawn.CreateProp(PropType.TongQian, vec2, 0f, data);
+        _parentPawn.CreateProp(PropType.TongQian, coinPos, 0f, data);
     }
 }

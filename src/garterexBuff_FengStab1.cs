@@ -103,8 +103,8 @@ public class garterexBuff_FengStab1 : garterexBuff
 
             float time = LifeTimeFrame;
             var hurt = EvroVel.Tool.Utility.LerpUnclamped(time, 1, DynamicChangeHurt, Damage, Combo);
-            var speed2 = EvroVel.Tool.Utility.LerpUnclamped(time, 1, DynamicChangeHurt, MinSpeed, MaxSpeed);
-            targetComp.Rigidbody.velocity = m_Pawn.Weapon.transform.right * speed2;
+            var targetSpeed = EvroVel.Tool.Utility.LerpUnclamped(time, 1, DynamicChangeHurt, MinSpeed, MaxSpeed);
+            targetComp.Rigidbody.velocity = m_Pawn.Weapon.transform.right * targetSpeed;
             targetComp.ApplyChange(ChangeType.GeneralBigHurt, (int) hurt, targetComp.GetPosition(), m_Pawn.LastVelocity);
             targetComp.ApplyBuff(BuffType.IgnoreWeaponBigHurt, 0.2f);
             m_Pawn.Weapon.TriggerVibration?.Invoke(1);

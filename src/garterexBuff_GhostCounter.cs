@@ -4,11 +4,11 @@ using UnityEngine;
 [ConflictSolution(ConflictSolution.DiscardSelf)]
 public class garterexBuff_GhostCounter : garterexBuff
 {
-    private readonly List<Vector2> m_List = new List<Vector2>();
+    private readonly List<Vector2> m_GhostPosList = new List<Vector2>();
 
     public List<Vector2> GhostPosList
     {
-        get { return m_List; }
+        get { return m_GhostPosList; }
     }
 
     protected override void OnAwakeBuff()

@@ -9,8 +9,8 @@ using UnityEngine;
 public class garterexBuff_GhostPawn : garterexBuff
 {
     private const int SelfHurt = 11;
-    private readonly Dictionary<IGetChangeAndBuff, float> m_Dic = new Dictionary<IGetChangeAndBuff, float>();
-    private readonly List<Vector2> m_List = new List<Vector2>();
+    private readonly Dictionary<IGetChangeAndBuff, float> m_LastHurtTimes = new Dictionary<IGetChangeAndBuff, float>();
+    private readonly List<Vector2> m_RayOrigins = new List<Vector2>();
     [NonSerialized] public float MaxSpeed = 15;
     [NonSerialized] public float MinSpeed = 3;
     [NonSerialized] public float Acceleration = 5;
@@ -179,19 +179,19 @@ public class garterexBuff_GhostPawn : garterexBuff
         var srcRight = weaponTrans.right;
         var center = weaponTrans.position + srcRight * 0.25f;
         var distance = 2f;
-        m_List.Clear();
+        m_RayOrigins.Clear();
         if (m_Pawn.HasBuff(BuffType.GhostPawnAdvance))
         {
-            m_List.Add(center + srcUp * 0.25f);
-            m_List.Add(center - srcUp * 0.25f);
+            m_RayOrigins.Add(center + srcUp * 0.25f);
+            m_RayOrigins.Add(center - srcUp * 0.25f);
         }
         else
         {
-            m_List.Add(center + srcUp * 0.125f);
-            m_List.Add(center - srcUp * 0.125f);
+            m_RayOrigins.Add(center + srcUp * 0.125f);
+            m_RayOrigins.Add(center - srcUp * 0.125f);
         }
 
-        var targets = EvroVel.Tool.Utility.GetRayCastHitRbs(m_List, srcRight, distance, 256, 0);
+        var targets = EvroVel.Tool.Utility.GetRayCastHitRbs(m_RayOrigins, srcRight, distance, 256, 0);
         foreach (var target in targets)
         {
             if (target.isKinematic)
@@ -213,7 +213,7 @@ public class garterexBuff_GhostPawn : garterexBuff
 
             bool can_add_hurt = true;
             float last_add_hurt_time;
-            if (m_Dic.TryGetValue(targetComp, out last_add_hurt_time))
+            if (m_LastHurtTimes.TryGetValue(targetComp, out last_add_hurt_time))
             {
                 if (TimeScaleTree.GeneralTimeSinceLoad - last_add_hurt_time < InternalHurtTime)
                 {
@@ -228,7 +228,7 @@ public class garterexBuff_GhostPawn : garterexBuff
                 targetComp.Rigidbody.velocity = m_Pawn.Weapon.transform.right * speed;
                 targetComp.ApplyChange(ChangeType.GeneralBigHurt, (int) hurt, targetComp.GetPosition(), m_Pawn.LastVelocity);
                 m_Pawn.Weapon.TriggerVibration?.Invoke(1);
-                m_Dic[targetComp] = TimeScaleTree.GeneralTimeSinceLoad;
+                m_LastHurtTimes[targetComp] = TimeScaleTree.GeneralTimeSinceLoad;
                 m_LastHurtTime = TimeScaleTree.GeneralTimeSinceLoad;
             }
 

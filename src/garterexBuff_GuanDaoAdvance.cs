@@ -57,8 +57,8 @@ public class garterexBuff_GuanDaoAdvance : garterexBuff
     private void IllustrateFuel(int a)
     {
         var mainMpCount = (a / 120) + 1;
-        var demonCurMp01 = 1f * (a % 120) / 120;
-        m_Pawn.NumericalComp.RefreshUltEffectTierAndMargin(true, mainMpCount, demonCurMp01);
+        var fuelMargin01 = 1f * (a % 120) / 120;
+        m_Pawn.NumericalComp.RefreshUltEffectTierAndMargin(true, mainMpCount, fuelMargin01);
     }
 
     private void OnTriggerStay(Collider2D other)

@@ -55,9 +55,9 @@ public class garterexBuff_PoLunSpin : garterexBuff {
         if (this.m_FlagAdd) {
             this.m_Pawn.AddMp(-MpCostPerFrame);
             this.m_CurPercent += RatioAddPerSecond * Time.fixedDeltaTime;
-            float maxR = this.m_Pawn.HasBuff(BuffType.PoLunAdvance) ? 2 : 1;
-            if (this.m_CurPercent >= maxR) {
-                this.m_CurPercent = maxR;
+            float maxPercent = this.m_Pawn.HasBuff(BuffType.PoLunAdvance) ? 2 : 1;
+            if (this.m_CurPercent >= maxPercent) {
+                this.m_CurPercent = maxPercent;
             }
         } else {
             this.m_CurPercent -= RatioAddPerSecond * Time.fixedDeltaTime;
@@ -94,13 +94,13 @@ public class garterexBuff_PoLunSpin : garterexBuff {
     }
 
     private void HurtDetectOther(Collider2D toCheck, int baseValue) {
-        var igcab = toCheck.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
-        if (igcab == (IGetChangeAndBuff)this.Owner) {
+        var hitTarget = toCheck.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
+        if (hitTarget == (IGetChangeAndBuff)this.Owner) {
             baseValue /= 2;
         }
 
-        Vector2 toDir = this.m_Pawn.Weapon.WeaponCollider.bounds.center - igcab.Transform.position;
-        igcab.ApplyChange(ChangeType.SmallHurt, baseValue, igcab.GetPosition() + toDir * 0.2f, toDir);
+        Vector2 toDir = this.m_Pawn.Weapon.WeaponCollider.bounds.center - hitTarget.Transform.position;
+        hitTarget.ApplyChange(ChangeType.SmallHurt, baseValue, hitTarget.GetPosition() + toDir * 0.2f, toDir);
     }
 
     public override ISnapshotCustomData GetSyncData() {

@@ -139,17 +139,17 @@ public class garterexProp_Arrow : garterexProp
         {
             // 获取变化
             var c = coll.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
-            int dam = Damage;
-            if (LowDamage) dam /= 3;
-            if (c.Team == Owner.Team) dam /= 2;
+            int arrowDamage = Damage;
+            if (LowDamage) arrowDamage /= 3;
+            if (c.Team == Owner.Team) arrowDamage /= 2;
 
             // 出现伤害
             var ratio = Utility.Get01With(Ratio01, 0f, 1f, 0.5f, 1f);
-            dam = (int) (dam * ratio);
+            arrowDamage = (int) (arrowDamage * ratio);
             var hurtPos = c.GetPosition();
             var normal = (Vector2)transform.position - hurtPos;
-            Debug.Log("arrow damage " + dam + " " + Ratio01 + " " + ratio);
-            c.ApplyChange(ChangeType.SmallHurt, dam, hurtPos + normal * 0.2f, normal);
+            Debug.Log("arrow damage " + arrowDamage + " " + Ratio01 + " " + ratio);
+            c.ApplyChange(ChangeType.SmallHurt, arrowDamage, hurtPos + normal * 0.2f, normal);
             if (LightningBuff)
             {
                 c.ApplyBuff(BuffType.Shock, 0.5f, null);
@@ -257,10 +257,10 @@ public class garterexProp_Arrow : garterexProp
     {
         if (DelayDestroyEffect)
         {
-            var pe = DelayDestroyEffect;
-            pe.transform.parent = null;
-            pe.Stop();
-            Destroy(pe.gameObject, 0.5f);
+            var delayEffect = DelayDestroyEffect;
+            delayEffect.transform.parent = null;
+            delayEffect.Stop();
+            Destroy(delayEffect.gameObject, 0.5f);
         }
 
         Destroy(this.gameObject);
@@ -323,9 +323,9 @@ public class garterexProp_Arrow : garterexProp
                 garterexWeapon.PlayWeaponHitSound((int)SRLayers.WeaponHeadCollider, (int)SRLayers.GetChangeAndBuff, _rigidbody2D.velocity.magnitude, this.gameObject);
                 break;
             case CustomChangeType.OverFollowWeaponGrip:
-                var pn = p2pNetEntityManager.GetPawnByCanonicalIndex(changeData.PawnInstanceId);
+                var gripPawn = p2pNetEntityManager.GetPawnByCanonicalIndex(changeData.PawnInstanceId);
 
-                a3EffectPool.Spawn(effectName1, changeData.Pos, Utility.GetRotation(changeData.Right), pn.Weapon.transform);
+                a3EffectPool.Spawn(effectName1, changeData.Pos, Utility.GetRotation(changeData.Right), gripPawn.Weapon.transform);
                 garterexWeapon.PlayWeaponHitSound((int)SRLayers.WeaponHeadCollider, (int)SRLayers.WeaponGripCollider, _rigidbody2D.velocity.magnitude, this.gameObject);
                 break;
             case CustomChangeType.OverBroken:

@@ -142,16 +142,16 @@ public class garterexProp_DeadPart : garterexProp
         col.enabled = true;
         _col = col;
 
-        var ir = GetComponentInChildren<a3InkSpriterMkIIIRenderer>();
-        if (ir)
+        var inkSpriter = GetComponentInChildren<a3InkSpriterMkIIIRenderer>();
+        if (inkSpriter)
         {
-            ir.InkShake = false;
-            ir.SetMultiplier(new Color(0.6f, 0.6f, 0.6f, 0.9f));
+            inkSpriter.InkShake = false;
+            inkSpriter.SetMultiplier(new Color(0.6f, 0.6f, 0.6f, 0.9f));
         }
-        var cc = GetComponentInChildren<a3FacePresentation>();
-        if (cc)
+        var facePresentation = GetComponentInChildren<a3FacePresentation>();
+        if (facePresentation)
         {
-            cc.UpdateShipLayer1(a3FacePresentation.PawnFaceTypeLayer1.Bland);
+            facePresentation.UpdateShipLayer1(a3FacePresentation.PawnFaceTypeLayer1.Bland);
         }
 
         // 保存组件
@@ -168,13 +168,13 @@ public class garterexProp_DeadPart : garterexProp
 
     void OnCollisionEnter2D(Collision2D coll)
     {
-        var cg = coll.collider.gameObject;
-        if (cg.layer != (int)SRLayers.Ground
-            && cg.layer != (int)SRLayers.WeaponHeadCollider 
-            && cg.layer != (int)SRLayers.WeaponGripCollider 
-            && cg.layer != (int)SRLayers.GetChangeAndBuff
-            && cg.layer != (int)SRLayers.Prop0
-            && cg.layer != (int)SRLayers.Prop1)
+        var hitObject = coll.collider.gameObject;
+        if (hitObject.layer != (int)SRLayers.Ground
+            && hitObject.layer != (int)SRLayers.WeaponHeadCollider 
+            && hitObject.layer != (int)SRLayers.WeaponGripCollider 
+            && hitObject.layer != (int)SRLayers.GetChangeAndBuff
+            && hitObject.layer != (int)SRLayers.Prop0
+            && hitObject.layer != (int)SRLayers.Prop1)
         {
             return;
         }

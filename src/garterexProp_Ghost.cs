@@ -94,19 +94,19 @@ public class garterexProp_Ghost : garterexProp
     {
         if (layer == (int)SRLayers.GetChangeAndBuff)
         {
-            var tar = collision.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
-            if((tar as garterexPawn) == Owner)
+            var hitTarget = collision.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
+            if((hitTarget as garterexPawn) == Owner)
             {
                 return;
             }
-            if (HurtedHeroList.Contains(tar))
+            if (HurtedHeroList.Contains(hitTarget))
             {
                 return;
             }
 
-            HurtedHeroList.Add(tar);
-            tar.ApplyChange(ChangeType.RealBigHurt, Damage, tar.GetPosition(), transform.position - tar.Transform.position);
-            tar.Rigidbody.velocity = transform.right * StabStrength;
+            HurtedHeroList.Add(hitTarget);
+            hitTarget.ApplyChange(ChangeType.RealBigHurt, Damage, hitTarget.GetPosition(), transform.position - hitTarget.Transform.position);
+            hitTarget.Rigidbody.velocity = transform.right * StabStrength;
         }
     }
     #endregion
@@ -140,8 +140,8 @@ public class garterexProp_Ghost : garterexProp
     public override void Destroy()
     {
         mRig.simulated = false;
-        var tps = GetComponentsInChildren<ParticleSystem>();
-        foreach (var p in tps)
+        var ghostParticles = GetComponentsInChildren<ParticleSystem>();
+        foreach (var p in ghostParticles)
         {
             p.Stop(true);
         }

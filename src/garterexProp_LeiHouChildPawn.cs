@@ -205,9 +205,9 @@ public class garterexProp_LeiHouChildPawn : garterexProp, IGetChangeAndBuff
             var angle = Vector2.Angle(Vector2.up, normal);
             if (angle <= 90f)
             {
-                var tV = (Vector3) (Vector2.Reflect(Vector2.Lerp(movement.LastVelocity.normalized, -normal, 0.33333f),
+                var bounceVelocity = (Vector3) (Vector2.Reflect(Vector2.Lerp(movement.LastVelocity.normalized, -normal, 0.33333f),
                     normal) * velocityMagnitude);
-                rigidbody2D.velocity = tV;
+                rigidbody2D.velocity = bounceVelocity;
             }
 
             if (oGameObject.layer == (int) SRLayers.GetChangeAndBuff && angle <= 89f)

@@ -11,16 +11,16 @@ public class garterexSkill_LuoBoSeed : garterexSkill
         Vector2 v = Owner.LastVelocity;
         if (UltVersion)
         {
-            Vector2 bv = new Vector2(0, 4);
-            bv.x = 0.5f * v.x + 1; AddBounce(bv);
-            bv.x = 0.5f * v.x - 1; AddBounce(bv);
-            bv.x = 0.5f * v.x + 3; AddBounce(bv);
-            bv.x = 0.5f * v.x - 3; AddBounce(bv);
+            Vector2 seedVelocity = new Vector2(0, 4);
+            seedVelocity.x = 0.5f * v.x + 1; AddBounce(seedVelocity);
+            seedVelocity.x = 0.5f * v.x - 1; AddBounce(seedVelocity);
+            seedVelocity.x = 0.5f * v.x + 3; AddBounce(seedVelocity);
+            seedVelocity.x = 0.5f * v.x - 3; AddBounce(seedVelocity);
         }
         else
         {
-            Vector2 bv = new Vector2(0.5f * v.x, 2);
-            AddBounce(bv);
+            Vector2 seedVelocity = new Vector2(0.5f * v.x, 2);
+            AddBounce(seedVelocity);
         }
         
         Owner.Presentation.Animator.SetTrigger("QBounce");
