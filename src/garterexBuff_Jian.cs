@@ -5,7 +5,7 @@ using UnityEngine;
 [ConflictSolution(garterexBuff.ConflictSolution.DiscardSelf)]
 public class garterexBuff_Jian : garterexBuff {
     private const int SelfKeepLeftTime = 33;
-    private const float InventInterval = 90;
+    private const float SpawnInterval = 90;
     public const int MAX_JIAN_SIZE = 6;
     private const float NormalScale = 1f;
     private const float BigScale = 3f;
@@ -15,9 +15,9 @@ public class garterexBuff_Jian : garterexBuff {
 
     #region Surround Methods
 
-    private float m_InventTimer;
+    private float m_SpawnTimer;
     private garterexPawn m_Pawn;
-    private garterexProp_Jian[] m_SurroundEffect;
+    private garterexProp_Jian[] m_SurroundJian;
     private Transform m_SurroundHelper;
     private Transform[] m_SurroundChildren;
     private bool m_Big;
@@ -48,7 +48,7 @@ public class garterexBuff_Jian : garterexBuff {
         // set SurroundHelper
         this.m_SurroundHelper = new GameObject("Surround Helper Root").transform;
 
-        this.m_SurroundEffect = new garterexProp_Jian[MAX_JIAN_SIZE - 1];
+        this.m_SurroundJian = new garterexProp_Jian[MAX_JIAN_SIZE - 1];
         this.m_SurroundChildren = new Transform[MAX_JIAN_SIZE];
         for (int i = 0; i < MAX_JIAN_SIZE; i++) {
             float x, y;
@@ -75,12 +75,12 @@ public class garterexBuff_Jian : garterexBuff {
 
     protected override bool OnForwardOnce() {
 
-        if (this.m_InventTimer < 0) {
-            this.m_InventTimer = InventInterval;
-            this.InventJian();
+        if (this.m_SpawnTimer < 0) {
+            this.m_SpawnTimer = SpawnInterval;
+            this.SpawnJian();
         }
 
-        this.m_InventTimer--;
+        this.m_SpawnTimer--;
 
         this.MoveBall();
 
@@ -107,10 +107,10 @@ public class garterexBuff_Jian : garterexBuff {
     }
 
     //投掷出去一个剑
-    private void InventJian() {
+    private void SpawnJian() {
         int emptyIdx = -1;
-        for (int i = 0; i < this.m_SurroundEffect.Length; i++) {
-            if (!m_SurroundEffect[i]) {
+        for (int i = 0; i < this.m_SurroundJian.Length; i++) {
+            if (!m_SurroundJian[i]) {
                 emptyIdx = i;
                 break;
             }
@@ -129,7 +129,7 @@ public class garterexBuff_Jian : garterexBuff {
         // 小剑
         if (a.PropTypeId == (int)PropType.SmallJian) {
             var obj = (garterexProp_Jian)a;
-            this.m_SurroundEffect[obj.Index] = obj;
+            this.m_SurroundJian[obj.Index] = obj;
         }
     }
 

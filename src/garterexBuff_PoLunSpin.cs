@@ -27,7 +27,7 @@ public class garterexBuff_PoLunSpin : garterexBuff {
     private const int ScanCount2 = 10;
     private const int HurtValue = 300;
     private garterexPoLun m_PoLun;
-    private bool m_FlagAdd;
+    private bool m_SpinningUp;
     private float m_CurPercent;
 
     #region garterexBuff Override Methods
@@ -46,13 +46,13 @@ public class garterexBuff_PoLunSpin : garterexBuff {
     }
 
     protected override bool OnForwardOnce() {
-        this.m_FlagAdd = true;
+        this.m_SpinningUp = true;
 
-        if (this.m_Pawn.CurrentMp <= 0) { this.m_FlagAdd = false; }
-        if (!this.m_Pawn.UsingAction0Stay || this.m_Pawn.CurrentStState == garterexPawn.StState.Down) { this.m_FlagAdd = false; }
+        if (this.m_Pawn.CurrentMp <= 0) { this.m_SpinningUp = false; }
+        if (!this.m_Pawn.UsingAction0Stay || this.m_Pawn.CurrentStState == garterexPawn.StState.Down) { this.m_SpinningUp = false; }
 
         bool needEnd = false;
-        if (this.m_FlagAdd) {
+        if (this.m_SpinningUp) {
             this.m_Pawn.AddMp(-MpCostPerFrame);
             this.m_CurPercent += RatioAddPerSecond * Time.fixedDeltaTime;
             float maxPercent = this.m_Pawn.HasBuff(BuffType.PoLunAdvance) ? 2 : 1;
@@ -95,7 +95,7 @@ public class garterexBuff_PoLunSpin : garterexBuff {
 
     private void HurtDetectOther(Collider2D toCheck, int baseValue) {
         var hitTarget = toCheck.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
-        if (hitTarget == (IGetChangeAndBuff)this.Owner) {
+        if (hitTarget == this.Owner) {
             baseValue /= 2;
         }
 

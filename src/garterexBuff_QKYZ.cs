@@ -30,7 +30,7 @@ public class garterexBuff_QKYZ : garterexBuff {
                 this.m_Pawn.GetChange(ChangeType.TongQianChange, -1, Vector2.zero, Vector2.zero);
 
                 // 生成投掷物
-                this.CreateWeapon();
+                this.ThrowDart();
             }
             this.m_DropCounter--;
         } else {
@@ -44,7 +44,7 @@ public class garterexBuff_QKYZ : garterexBuff {
         this.m_DiceHead.ShowFire = false;
     }
 
-    private void CreateWeapon() {
+    private void ThrowDart() {
         Vector3 shootPos = this.m_Pawn.Weapon.WeaponCollider.bounds.center;
         Quaternion shootRot = EvroVel.Tool.Utility.getQuatByVector2((Vector2)this.m_Pawn.Weapon.transform.right);
         this.m_Pawn.CreateProp(PropType.TongQianDart, shootPos, shootRot.eulerAngles.z, null);
