@@ -112,9 +112,9 @@ public class garterexBuff_Bow : garterexBuff
     {
         var weapon = _parentPawn.Weapon;
         Vector3 axis = weapon.transform.forward;
-        Vector3 down = Quaternion.AngleAxis(degree, axis) * weapon.transform.right;
+        Vector3 arrowDir = Quaternion.AngleAxis(degree, axis) * weapon.transform.right;
         Quaternion rightQ = Quaternion.AngleAxis(degree, axis) * weapon.transform.rotation;
-        Vector3 arrowVelocity = down * fastness;
+        Vector3 arrowVelocity = arrowDir * fastness;
         garterexProp_Arrow.CreateDataStruct data = new garterexProp_Arrow.CreateDataStruct
         {
             _Ratio01 = ratio01,

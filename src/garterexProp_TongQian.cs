@@ -48,8 +48,8 @@ public class garterexProp_TongQian : garterexProp
 			return;
 		}
 		ContactPoint2D contactPoint2D = col.contacts[0];
-		Vector3 a2 = Vector2.Lerp(this.mp.LastVelocity.normalized, -contactPoint2D.normal, this.BounceDirectionDampK01);
-		Vector3 velocity = this.mp.LastVelocityMagnitude * this.BounceStrengthDampK01 * Vector2.Reflect(a2, contactPoint2D.normal);
+		Vector3 bounceDir = Vector2.Lerp(this.mp.LastVelocity.normalized, -contactPoint2D.normal, this.BounceDirectionDampK01);
+		Vector3 velocity = this.mp.LastVelocityMagnitude * this.BounceStrengthDampK01 * Vector2.Reflect(bounceDir, contactPoint2D.normal);
 		this.r.velocity = velocity;
 	}
 

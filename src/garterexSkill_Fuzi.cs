@@ -31,12 +31,12 @@ public class garterexSkill_Fuzi : garterexSkill
 			this.Owner.Weapon.WeaponRenderer.gameObject.SetActive(false);
 			this.Owner.Weapon.WeaponCollider.gameObject.SetActive(false);
 			this.Owner.Weapon.EndOfVFX();
-			Vector2 vector = weapon.WeaponCollider.transform.position - weapon.transform.right * 0.2f;
+			Vector2 fuziPos = weapon.WeaponCollider.transform.position - weapon.transform.right * 0.2f;
 			Quaternion rotation = this.Owner.Weapon.transform.rotation;
-			Vector2 a = weapon.transform.right * this.StartSpeed;
+			Vector2 fuziVelocity = weapon.transform.right * this.StartSpeed;
 			garterexProp_Fuzi.CreateDataStruct createDataStruct = default(garterexProp_Fuzi.CreateDataStruct);
-			createDataStruct.Velocity = a;
-			this.Owner.CreateProp(PropType.Fuzi, vector, rotation.eulerAngles.z, createDataStruct);
+			createDataStruct.Velocity = fuziVelocity;
+			this.Owner.CreateProp(PropType.Fuzi, fuziPos, rotation.eulerAngles.z, createDataStruct);
 			return;
 		}
 	}

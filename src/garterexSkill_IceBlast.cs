@@ -6,24 +6,24 @@ public class garterexSkill_IceBlast : garterexSkill
 	protected override void OnEnter()
 	{
 		Vector2 lastVelocity = this.Owner.LastVelocity;
-		Vector2 vector;
+		Vector2 shotDir;
 		Vector2 position;
 		garterexBuff_Swim swim = this.Owner.GetBuff(BuffType.Swim) as garterexBuff_Swim;
 		if (swim != null)
 		{
-			vector = this.Owner.Weapon.transform.right;
-			position = (Vector2)this.Owner.GetCenter() + vector * 0.5f;
+			shotDir = this.Owner.Weapon.transform.right;
+			position = (Vector2)this.Owner.GetCenter() + shotDir * 0.5f;
 			swim.Shot();
 		}
 		else
 		{
-			vector = Vector2.up + 0.025f * lastVelocity.x * Vector2.right;
-			vector.Normalize();
+			shotDir = Vector2.up + 0.025f * lastVelocity.x * Vector2.right;
+			shotDir.Normalize();
 			position = this.Owner.Mouth.position;
 		}
 		garterexProp_IceBlast.CreateDataStruct createData = new garterexProp_IceBlast.CreateDataStruct
 		{
-			StartVelocity = vector * 20f
+			StartVelocity = shotDir * 20f
 		};
 		this.Owner.CreateProp(PropType.IceBlast, position, 0f, createData);
 		this.Owner.Presentation.Animator.SetTrigger("QBounce");

@@ -13,15 +13,15 @@ public class garterexSkill_Jump : garterexSkill
 	{
 		a3EffectPool.Spawn("GetGround", this.Owner.transform.position, Quaternion.LookRotation(Vector3.up));
 		garterexAudio.Play("Play_ZhaoLaoDing_1", this.Owner.gameObject);
-		float num;
+		float jumpSpeedY;
 		if (this.Owner.Rigidbody.velocity.y < 0f)
 		{
-			num = this.Strength;
+			jumpSpeedY = this.Strength;
 		}
 		else
 		{
-			num = this.Strength + this.Owner.Rigidbody.velocity.y * 0.1f;
+			jumpSpeedY = this.Strength + this.Owner.Rigidbody.velocity.y * 0.1f;
 		}
-		this.Owner.Rigidbody.velocity = new Vector2(this.Owner.Rigidbody.velocity.x * this.InheritVelocityX, num);
+		this.Owner.Rigidbody.velocity = new Vector2(this.Owner.Rigidbody.velocity.x * this.InheritVelocityX, jumpSpeedY);
 	}
 }
