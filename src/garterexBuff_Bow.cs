@@ -4,9 +4,9 @@ using UnityEngine;
 [ConflictSolutionAttribute(garterexBuff.ConflictSolution.DiscardSelf)]
 public class garterexBuff_Bow : garterexBuff
 {
-    private const float _maxAngleDegree = 30f;
+    private const float _maxFastness = 30f;
 
-    private const float _minAngleDegree = 10f;
+    private const float _minFastness = 10f;
 
     private const float _frameToSeconds = 1f / 60f;
 
@@ -79,7 +79,7 @@ public class garterexBuff_Bow : garterexBuff
 
     protected override void OnDestroyBuff()
     {
-        float angle = Mathf.Lerp(_minAngleDegree, _maxAngleDegree, _ftgBow.Ratio01);
+        float fastness = Mathf.Lerp(_minFastness, _maxFastness, _ftgBow.Ratio01);
 
         if (_parentPawn.HasBuff(BuffType.BowAdvance))
         {
@@ -94,15 +94,15 @@ public class garterexBuff_Bow : garterexBuff
 
         if (_parentPawn.HasBuff(BuffType.BowAdvance))
         {
-            SpawnArrow(-20f, angle, true, _ftgBow.Ratio01);
-            SpawnArrow(-10f, angle, true, _ftgBow.Ratio01);
-            SpawnArrow(0, angle, false, _ftgBow.Ratio01);
-            SpawnArrow(_minAngleDegree, angle, true, _ftgBow.Ratio01);
-            SpawnArrow(20f, angle, true, _ftgBow.Ratio01);
+            SpawnArrow(-20f, fastness, true, _ftgBow.Ratio01);
+            SpawnArrow(-10f, fastness, true, _ftgBow.Ratio01);
+            SpawnArrow(0, fastness, false, _ftgBow.Ratio01);
+            SpawnArrow(10f, fastness, true, _ftgBow.Ratio01);
+            SpawnArrow(20f, fastness, true, _ftgBow.Ratio01);
         }
         else
         {
-            SpawnArrow(0, angle, false, _ftgBow.Ratio01);
+            SpawnArrow(0, fastness, false, _ftgBow.Ratio01);
         }
 
         _ftgBow.Ratio01 = 0f;
@@ -112,19 +112,19 @@ public class garterexBuff_Bow : garterexBuff
     {
         var weapon = _parentPawn.Weapon;
         Vector3 axis = weapon.transform.forward;
-        Vector3 down = Quaternion.AngleAxis(degree, axis) * weapon.transform.right;
+        Vector3 arrowDir = Quaternion.AngleAxis(degree, axis) * weapon.transform.right;
         Quaternion rightQ = Quaternion.AngleAxis(degree, axis) * weapon.transform.rotation;
-        Vector3 vec3 = down * fastness;
+        Vector3 arrowVelocity = arrowDir * fastness;
         garterexProp_Arrow.CreateDataStruct data = new garterexProp_Arrow.CreateDataStruct
         {
             _Ratio01 = ratio01,
-            _Velocity = vec3
+            _Velocity = arrowVelocity
         };
 
-        int propId = isDoArrow ? 1 : 0;
+        var propType = isDoArrow ? PropType.ArrowSmall : PropType.Arrow;
 
         _parentPawn.CreateProp(
-            (PropType) propId,
+            propType,
             weapon.HeadSocket.position,
             rightQ.eulerAngles.z,
             data);

@@ -71,7 +71,6 @@ public class garterexBuff_FengStab1 : garterexBuff
     private bool TryDoCollision()
     {
         var weaponTrans = m_Pawn.Weapon.transform;
-        var srcUp = weaponTrans.up;
         var srcRight = weaponTrans.right;
         var speed = MaxSpeedLimit;
         m_Pawn.Rigidbody.velocity = srcRight * speed;
@@ -90,8 +89,8 @@ public class garterexBuff_FengStab1 : garterexBuff
                 continue;
             }
 
-            if ((Object) target == (Object) m_Pawn.Rigidbody ||
-                (Object) target == (Object) m_Pawn.Weapon.Rigidbody)
+            if (target == m_Pawn.Rigidbody ||
+                target == m_Pawn.Weapon.Rigidbody)
             {
                 continue;
             }
@@ -104,8 +103,8 @@ public class garterexBuff_FengStab1 : garterexBuff
 
             float time = LifeTimeFrame;
             var hurt = EvroVel.Tool.Utility.LerpUnclamped(time, 1, DynamicChangeHurt, Damage, Combo);
-            var speed2 = EvroVel.Tool.Utility.LerpUnclamped(time, 1, DynamicChangeHurt, MinSpeed, MaxSpeed);
-            targetComp.Rigidbody.velocity = m_Pawn.Weapon.transform.right * speed2;
+            var targetSpeed = EvroVel.Tool.Utility.LerpUnclamped(time, 1, DynamicChangeHurt, MinSpeed, MaxSpeed);
+            targetComp.Rigidbody.velocity = m_Pawn.Weapon.transform.right * targetSpeed;
             targetComp.ApplyChange(ChangeType.GeneralBigHurt, (int) hurt, targetComp.GetPosition(), m_Pawn.LastVelocity);
             targetComp.ApplyBuff(BuffType.IgnoreWeaponBigHurt, 0.2f);
             m_Pawn.Weapon.TriggerVibration?.Invoke(1);

@@ -17,7 +17,7 @@ public class garterexBuff_PoLunSpin : garterexBuff {
         #endregion
     }
 
-    private const int SelfKeepLeftTime = 33;
+    private const int MpCostPerFrame = 33;
     private garterexPawn m_Pawn;
     private int m_ScanTimer;
 
@@ -27,7 +27,7 @@ public class garterexBuff_PoLunSpin : garterexBuff {
     private const int ScanCount2 = 10;
     private const int HurtValue = 300;
     private garterexPoLun m_PoLun;
-    private bool m_FlagAdd;
+    private bool m_SpinningUp;
     private float m_CurPercent;
 
     #region garterexBuff Override Methods
@@ -46,18 +46,18 @@ public class garterexBuff_PoLunSpin : garterexBuff {
     }
 
     protected override bool OnForwardOnce() {
-        this.m_FlagAdd = true;
+        this.m_SpinningUp = true;
 
-        if (this.m_Pawn.CurrentMp <= 0) { this.m_FlagAdd = false; }
-        if (!this.m_Pawn.UsingAction0Stay || this.m_Pawn.CurrentStState == garterexPawn.StState.Down) { this.m_FlagAdd = false; }
+        if (this.m_Pawn.CurrentMp <= 0) { this.m_SpinningUp = false; }
+        if (!this.m_Pawn.UsingAction0Stay || this.m_Pawn.CurrentStState == garterexPawn.StState.Down) { this.m_SpinningUp = false; }
 
         bool needEnd = false;
-        if (this.m_FlagAdd) {
-            this.m_Pawn.AddMp(-SelfKeepLeftTime);
+        if (this.m_SpinningUp) {
+            this.m_Pawn.AddMp(-MpCostPerFrame);
             this.m_CurPercent += RatioAddPerSecond * Time.fixedDeltaTime;
-            float maxR = this.m_Pawn.HasBuff(BuffType.PoLunAdvance) ? 2 : 1;
-            if (this.m_CurPercent >= maxR) {
-                this.m_CurPercent = maxR;
+            float maxPercent = this.m_Pawn.HasBuff(BuffType.PoLunAdvance) ? 2 : 1;
+            if (this.m_CurPercent >= maxPercent) {
+                this.m_CurPercent = maxPercent;
             }
         } else {
             this.m_CurPercent -= RatioAddPerSecond * Time.fixedDeltaTime;
@@ -69,10 +69,10 @@ public class garterexBuff_PoLunSpin : garterexBuff {
         this.m_PoLun.Ratio02 = this.m_CurPercent;
 
         if (needEnd) { return true; }
-        int maxScnaC = (int)Mathf.Lerp(ScanCount, ScanCount2, this.m_CurPercent);
+        int scanInterval = (int)Mathf.Lerp(ScanCount, ScanCount2, this.m_CurPercent);
         // 检测伤害
         this.m_ScanTimer++;
-        if (this.m_ScanTimer >= maxScnaC) {
+        if (this.m_ScanTimer >= scanInterval) {
             this.m_ScanTimer = 0;
 
             ContactFilter2D filter = new ContactFilter2D();
@@ -94,13 +94,13 @@ public class garterexBuff_PoLunSpin : garterexBuff {
     }
 
     private void HurtDetectOther(Collider2D toCheck, int baseValue) {
-        var igcab = toCheck.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
-        if (igcab == (IGetChangeAndBuff)this.Owner) {
+        var hitTarget = toCheck.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
+        if (hitTarget == this.Owner) {
             baseValue /= 2;
         }
 
-        Vector2 toDir = this.m_Pawn.Weapon.WeaponCollider.bounds.center - igcab.Transform.position;
-        igcab.ApplyChange(ChangeType.SmallHurt, baseValue, igcab.GetPosition() + toDir * 0.2f, toDir);
+        Vector2 toDir = this.m_Pawn.Weapon.WeaponCollider.bounds.center - hitTarget.Transform.position;
+        hitTarget.ApplyChange(ChangeType.SmallHurt, baseValue, hitTarget.GetPosition() + toDir * 0.2f, toDir);
     }
 
     public override ISnapshotCustomData GetSyncData() {

@@ -4,7 +4,7 @@ using UnityEngine;
 [ConflictSolution(garterexBuff.ConflictSolution.DiscardSelf)]
 public class garterexBuff_QKYZ : garterexBuff {
     [System.NonSerialized]
-    public int FirstDropDtg = 20;
+    public int DropIntervalFrames = 20;
     private int m_DropCounter;
 
     private garterexDiceHead m_DiceHead;
@@ -24,17 +24,17 @@ public class garterexBuff_QKYZ : garterexBuff {
         if (this.m_Pawn.CurrentTongQian > 0) {
             // 如果有铜钱
             if (this.m_DropCounter == 0) {
-                this.m_DropCounter = this.FirstDropDtg;
+                this.m_DropCounter = this.DropIntervalFrames;
 
                 // 扣除铜钱
                 this.m_Pawn.GetChange(ChangeType.TongQianChange, -1, Vector2.zero, Vector2.zero);
 
                 // 生成投掷物
-                this.CreateWeapon();
+                this.ThrowDart();
             }
             this.m_DropCounter--;
         } else {
-            this.m_DropCounter = this.FirstDropDtg * 2;
+            this.m_DropCounter = this.DropIntervalFrames * 2;
         }
         return false;
     }
@@ -44,7 +44,7 @@ public class garterexBuff_QKYZ : garterexBuff {
         this.m_DiceHead.ShowFire = false;
     }
 
-    private void CreateWeapon() {
+    private void ThrowDart() {
         Vector3 shootPos = this.m_Pawn.Weapon.WeaponCollider.bounds.center;
         Quaternion shootRot = EvroVel.Tool.Utility.getQuatByVector2((Vector2)this.m_Pawn.Weapon.transform.right);
         this.m_Pawn.CreateProp(PropType.TongQianDart, shootPos, shootRot.eulerAngles.z, null);

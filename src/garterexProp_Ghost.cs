@@ -94,19 +94,19 @@ public class garterexProp_Ghost : garterexProp
     {
         if (layer == (int)SRLayers.GetChangeAndBuff)
         {
-            var tar = collision.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
-            if((tar as garterexPawn) == Owner)
+            var hitTarget = collision.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
+            if((hitTarget as garterexPawn) == Owner)
             {
                 return;
             }
-            if (HurtedHeroList.Contains(tar))
+            if (HurtedHeroList.Contains(hitTarget))
             {
                 return;
             }
 
-            HurtedHeroList.Add(tar);
-            tar.ApplyChange(ChangeType.RealBigHurt, Damage, tar.GetPosition(), transform.position - tar.Transform.position);
-            tar.Rigidbody.velocity = transform.right * StabStrength;
+            HurtedHeroList.Add(hitTarget);
+            hitTarget.ApplyChange(ChangeType.RealBigHurt, Damage, hitTarget.GetPosition(), transform.position - hitTarget.Transform.position);
+            hitTarget.Rigidbody.velocity = transform.right * StabStrength;
         }
     }
     #endregion
@@ -140,8 +140,8 @@ public class garterexProp_Ghost : garterexProp
     public override void Destroy()
     {
         mRig.simulated = false;
-        var tps = GetComponentsInChildren<ParticleSystem>();
-        foreach (var p in tps)
+        var ghostParticles = GetComponentsInChildren<ParticleSystem>();
+        foreach (var p in ghostParticles)
         {
             p.Stop(true);
         }
@@ -192,11 +192,11 @@ public class garterexProp_Ghost : garterexProp
         if (transform.position.y >15 || transform.position.y < -15 || transform.position.x < -15 || transform.position.x > 15)
         {
             ClampPosInsideStage();
-            var buffer = Owner.GetBuff(BuffType.GhostCounter) as garterexBuff_GhostCounter;
+            var counter = Owner.GetBuff(BuffType.GhostCounter) as garterexBuff_GhostCounter;
             
-            if (buffer != null)
+            if (counter != null)
             {
-                buffer.GhostPosList.Add(transform.position);
+                counter.GhostPosList.Add(transform.position);
                 UnityEngine.Debug.Log($"buff.GhostPosList.Add(transform.position) {transform.position}");
             }
 

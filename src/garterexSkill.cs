@@ -24,11 +24,7 @@ public abstract class garterexSkill : ScriptableObject
 
 	public bool Check()
 	{
-		bool flag;
-		bool flag2;
-		bool flag3;
-		bool flag4;
-		return this.Check(out flag, out flag2, out flag3, out flag4);
+		return this.Check(out _, out _, out _, out _);
 	}
 
 	private bool Check(out bool IsCdDone, out bool IsMpEnough, out bool IsAlive, out bool IsAbleByPawnCf)
@@ -54,8 +50,8 @@ public abstract class garterexSkill : ScriptableObject
 		case garterexSkill.CostType.Ult:
 		{
 			IsMpEnough = true;
-			bool flag = this.Owner.CurrentUlt == this.Owner.NumericalComp.MaxUlt;
-			return IsAbleByPawnCf && flag && IsAlive;
+			bool isUltFull = this.Owner.CurrentUlt == this.Owner.NumericalComp.MaxUlt;
+			return IsAbleByPawnCf && isUltFull && IsAlive;
 		}
 		}
 		throw new ArgumentOutOfRangeException();

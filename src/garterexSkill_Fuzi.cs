@@ -31,13 +31,12 @@ public class garterexSkill_Fuzi : garterexSkill
 			this.Owner.Weapon.WeaponRenderer.gameObject.SetActive(false);
 			this.Owner.Weapon.WeaponCollider.gameObject.SetActive(false);
 			this.Owner.Weapon.EndOfVFX();
-			Vector2 vector = weapon.WeaponCollider.transform.position - weapon.transform.right * 0.2f;
+			Vector2 fuziPos = weapon.WeaponCollider.transform.position - weapon.transform.right * 0.2f;
 			Quaternion rotation = this.Owner.Weapon.transform.rotation;
-			Vector2 a = weapon.transform.right * this.StartSpeed;
+			Vector2 fuziVelocity = weapon.transform.right * this.StartSpeed;
 			garterexProp_Fuzi.CreateDataStruct createDataStruct = default(garterexProp_Fuzi.CreateDataStruct);
-			createDataStruct.Velocity = a;
-			garterexProp_Fuzi.CreateDataStruct createData = createDataStruct;
-			this.Owner.CreateProp(PropType.Fuzi, vector, rotation.eulerAngles.z, createData);
+			createDataStruct.Velocity = fuziVelocity;
+			this.Owner.CreateProp(PropType.Fuzi, fuziPos, rotation.eulerAngles.z, createDataStruct);
 			return;
 		}
 	}
@@ -49,7 +48,7 @@ public class garterexSkill_Fuzi : garterexSkill
 
 	public override void OnPropCreated(garterexProp prop)
 	{
-		if (prop.PropTypeId == 4)
+		if (prop.PropTypeId == (int)PropType.Fuzi)
 		{
 			this._fuziCache = (garterexProp_Fuzi)prop;
 		}
