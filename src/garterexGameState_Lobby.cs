@@ -63,7 +63,7 @@ public class garterexGameState_Lobby : FSMHelper.BaseFSMState {
         this.state = Phase.Enter;
         this.view.HideAll();
         Debug.Log("garterexBoot.CurrentMenuIndex : " + garterexBoot.CurrentMenuIndex);
-        if (!garterexMultiPlatformManager.gpe()) {
+        if (!garterexMultiPlatformManager.HasP2pSession()) {
             switch (garterexBoot.CurrentMenuIndex) {
                 case MenuIndex.QuickMatch: {
                     yield return RunQuickMatch();
@@ -148,7 +148,7 @@ public class garterexGameState_Lobby : FSMHelper.BaseFSMState {
     }
 
     private IEnumerator StartLocalMatch() {
-        garterexMultiPlatformManager.gpc(true);
+        garterexMultiPlatformManager.CreateP2pSession(true);
         garterexMessageSender.Create(true);
         garterexMessageReceiver.Create(true);
         p2pNetEntityManager.Start();
@@ -158,50 +158,50 @@ public class garterexGameState_Lobby : FSMHelper.BaseFSMState {
     }
 
     private IEnumerator RunInviteFriend() {
-        yield return garterexMultiPlatformManager.gpw(this.view);
+        yield return garterexMultiPlatformManager.InviteFriendRoutine(this.view);
     }
 
     private IEnumerator RunAcceptInvitation() {
-        yield return garterexMultiPlatformManager.gpx(this.view);
+        yield return garterexMultiPlatformManager.AcceptInvitationRoutine(this.view);
     }
 
     private IEnumerator RunQuickMatch() {
-        yield return garterexMultiPlatformManager.gpy(this.view);
+        yield return garterexMultiPlatformManager.QuickMatchRoutine(this.view);
     }
 
     private IEnumerator StartOnlineServer() {
-        garterexMultiPlatformManager.gpc(false);
+        garterexMultiPlatformManager.CreateP2pSession(false);
         garterexMessageSender.Create(false);
         garterexMessageReceiver.Create(false);
         p2pNetEntityManager.Start();
         p2pWorldServer.Create();
-        garterexHUDManager.Instance.SetPlayerName(true, garterexMultiPlatformManager.gpo());
-        garterexHUDManager.Instance.SetPlayerName(false, garterexMultiPlatformManager.gpp());
-        garterexMultiPlatformManager.gpq();
+        garterexHUDManager.Instance.SetPlayerName(true, garterexMultiPlatformManager.GetSelfName());
+        garterexHUDManager.Instance.SetPlayerName(false, garterexMultiPlatformManager.GetRivalName());
+        garterexMultiPlatformManager.SendHelloMessage();
         this.view.SetState(garterexGame_LobbyView.State.Connecting);
-        while (!garterexMultiPlatformManager.gpr()) {
+        while (!garterexMultiPlatformManager.HasReceivedHello()) {
             yield return null;
         }
         this.view.HideAll();
         yield return null;
-        garterexMultiPlatformManager.gpf();
+        garterexMultiPlatformManager.LeaveCurrentLobby();
     }
 
     private IEnumerator StartOnlineClient() {
-        garterexMultiPlatformManager.gpc(false);
+        garterexMultiPlatformManager.CreateP2pSession(false);
         garterexMessageSender.Create(false);
         garterexMessageReceiver.Create(false);
         p2pNetEntityManager.Start();
         p2pWorldClient.Start();
-        garterexHUDManager.Instance.SetPlayerName(true, garterexMultiPlatformManager.gpp());
-        garterexHUDManager.Instance.SetPlayerName(false, garterexMultiPlatformManager.gpo());
-        garterexMultiPlatformManager.gpq();
+        garterexHUDManager.Instance.SetPlayerName(true, garterexMultiPlatformManager.GetRivalName());
+        garterexHUDManager.Instance.SetPlayerName(false, garterexMultiPlatformManager.GetSelfName());
+        garterexMultiPlatformManager.SendHelloMessage();
         this.view.SetState(garterexGame_LobbyView.State.Connecting);
-        while (!garterexMultiPlatformManager.gpr()) {
+        while (!garterexMultiPlatformManager.HasReceivedHello()) {
             yield return null;
         }
         this.view.HideAll();
         yield return null;
-        garterexMultiPlatformManager.gpf();
+        garterexMultiPlatformManager.LeaveCurrentLobby();
     }
 }

@@ -202,7 +202,7 @@ public class garterexInputDevice
 	{
 		this.isVibrating = true;
 		this.vibrationTimeLeft = Mathf.Lerp(0.09f, 0.27f, strength);
-		garterexMultiPlatformManager.gqe(this.player, true);
+		garterexMultiPlatformManager.SetControllerVibration(this.player, true);
 	}
 
 	public void Update()
@@ -213,7 +213,7 @@ public class garterexInputDevice
 			if (this.vibrationTimeLeft <= 0f)
 			{
 				this.isVibrating = false;
-				garterexMultiPlatformManager.gqe(this.player, false);
+				garterexMultiPlatformManager.SetControllerVibration(this.player, false);
 			}
 		}
 	}

@@ -39,7 +39,7 @@ public class garterexMessageReceiver : MonoBehaviour
 	{
 		if (!this.simpleMode)
 		{
-			garterexMultiPlatformManager.gpl(new Action<byte[], ulong>(this.HandleMessage));
+			garterexMultiPlatformManager.ReceiveData(new Action<byte[], ulong>(this.HandleMessage));
 		}
 	}
 
@@ -50,13 +50,13 @@ public class garterexMessageReceiver : MonoBehaviour
 		HelloMessage helloMessage;
 		if ((helloMessage = (message as HelloMessage)) != null)
 		{
-			garterexMultiPlatformManager.gpi(helloMessage);
+			garterexMultiPlatformManager.ReceiveHello(helloMessage);
 			return;
 		}
 		HelloBackMessage helloBackMessage;
 		if ((helloBackMessage = (message as HelloBackMessage)) != null)
 		{
-			garterexMultiPlatformManager.gpj(helloBackMessage);
+			garterexMultiPlatformManager.ReceiveHelloBack(helloBackMessage);
 			return;
 		}
 		SelectSetupMessage selectSetupMessage;

@@ -64,7 +64,7 @@ public class garterexMessageSender : MonoBehaviour
 			}
 			else
 			{
-				garterexMultiPlatformManager.gpk(pendingMessage.Target, pendingMessage.Source, pendingMessage.Data);
+				garterexMultiPlatformManager.SendToTarget(pendingMessage.Target, pendingMessage.Source, pendingMessage.Data);
 			}
 		}
 	}

@@ -70,7 +70,7 @@ public static class garterexMultiPlatformManager
         extraContentUnlocked = garterexSteamWrapper.IsAppInstalled(0);
     }
 
-    public static AppId_t gpa()
+    public static AppId_t GetAppId()
     {
         switch (garterexBoot.Config.RestartAppIfNecessary)
         {
@@ -100,7 +100,7 @@ public static class garterexMultiPlatformManager
         return false;
     }
 
-    public static void gpc(bool value)
+    public static void CreateP2pSession(bool value)
     {
         garterexSteamP2pSession.Create(value);
     }
@@ -110,12 +110,12 @@ public static class garterexMultiPlatformManager
         garterexSteamP2pSession.DestroyP2pSession();
     }
 
-    public static bool gpe()
+    public static bool HasP2pSession()
     {
         return garterexSteamP2pSession.Instance;
     }
 
-    public static void gpf()
+    public static void LeaveCurrentLobby()
     {
         garterexSteamWrapper.LeaveLobby();
     }
@@ -130,7 +130,7 @@ public static class garterexMultiPlatformManager
         garterexSteamP2pSession.Instance.ForEachOtherMemberId(callback);
     }
 
-    public static void gpi(HelloMessage message)
+    public static void ReceiveHello(HelloMessage message)
     {
         if (garterexSteamP2pSession.Instance)
         {
@@ -138,7 +138,7 @@ public static class garterexMultiPlatformManager
         }
     }
 
-    public static void gpj(HelloBackMessage message)
+    public static void ReceiveHelloBack(HelloBackMessage message)
     {
         if (garterexSteamP2pSession.Instance)
         {
@@ -146,7 +146,7 @@ public static class garterexMultiPlatformManager
         }
     }
 
-    public static void gpk(P2PSendTargetType targetType, ulong targetId, byte[] data)
+    public static void SendToTarget(P2PSendTargetType targetType, ulong targetId, byte[] data)
     {
         if (!garterexSteamP2pSession.Instance)
         {
@@ -175,7 +175,7 @@ public static class garterexMultiPlatformManager
         }
     }
 
-    public static void gpl(Action<byte[], ulong> callback)
+    public static void ReceiveData(Action<byte[], ulong> callback)
     {
         garterexSteamWrapper.ReceiveNet(callback);
     }
@@ -193,22 +193,22 @@ public static class garterexMultiPlatformManager
         return garterexSteamP2pSession.Instance.BattleCount;
     }
 
-    public static string gpo()
+    public static string GetSelfName()
     {
         return SteamFriends.GetPersonaName();
     }
 
-    public static string gpp()
+    public static string GetRivalName()
     {
         return SteamFriends.GetFriendPersonaName((CSteamID)garterexSteamP2pSession.Instance.RivalId);
     }
 
-    public static void gpq()
+    public static void SendHelloMessage()
     {
         garterexSteamP2pSession.Instance.SendHello();
     }
 
-    public static bool gpr()
+    public static bool HasReceivedHello()
     {
         return garterexSteamP2pSession.Instance.ReceivedHello;
     }
@@ -285,10 +285,10 @@ public static class garterexMultiPlatformManager
 
     public static void OpenSteamControllersPage()
     {
-        Application.OpenURL("steam://controllerconfig/" + gpa());
+        Application.OpenURL("steam://controllerconfig/" + GetAppId());
     }
 
-    public static IEnumerator gpw(garterexGame_LobbyView view)
+    public static IEnumerator InviteFriendRoutine(garterexGame_LobbyView view)
     {
         view.SetState(garterexGame_LobbyView.State.NetworkNotice);
         while (true)
@@ -330,7 +330,7 @@ public static class garterexMultiPlatformManager
         }
     }
 
-    public static IEnumerator gpx(garterexGame_LobbyView view)
+    public static IEnumerator AcceptInvitationRoutine(garterexGame_LobbyView view)
     {
         while (!garterexSteamWrapper.IsSteamAvailable())
         {
@@ -352,7 +352,7 @@ public static class garterexMultiPlatformManager
         yield return null;
     }
 
-    public static IEnumerator gpy(garterexGame_LobbyView view)
+    public static IEnumerator QuickMatchRoutine(garterexGame_LobbyView view)
     {
         view.SetState(garterexGame_LobbyView.State.NetworkNotice);
         while (true)
@@ -450,7 +450,7 @@ public static class garterexMultiPlatformManager
 
     public static void RegisterInputManager()
     {
-        gqd();
+        RefreshControllers();
         ReInput.ControllerDisconnectedEvent += OnControllerDisconnected;
     }
 
@@ -472,14 +472,14 @@ public static class garterexMultiPlatformManager
         }
 
         lastDisconnectFrame = Time.frameCount;
-        gqd();
+        RefreshControllers();
     }
 
-    public static void gqd()
+    public static void RefreshControllers()
     {
     }
 
-    public static void gqe(Player player, bool state)
+    public static void SetControllerVibration(Player player, bool state)
     {
     }
 }

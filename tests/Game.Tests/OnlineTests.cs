@@ -181,7 +181,7 @@ public class OnlineTests
             var game = garterexGame.Instance;
             Engine.RunFrames(120);
             Assert.Same(game, garterexGame.Instance);
-            Assert.False(garterexMultiPlatformManager.gpe());
+            Assert.False(garterexMultiPlatformManager.HasP2pSession());
             Assert.Equal(0, Engine.ExceptionCount);
         }
     }
