@@ -79,7 +79,7 @@ public class a3DebugPanel : MonoBehaviour
 
             if (!m_IsVisible)
                 return;
-            garterexMultiPlatformManager.ShowCurrentPlatformTrophy();
+            garterexMultiPlatformManager.ShowPlatformDebugInfo();
 
             GUILayout.BeginHorizontal();
             if (p2pNetEntityManager.Instance)

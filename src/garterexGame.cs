@@ -158,9 +158,9 @@ public class garterexGame : MonoBehaviour
         garterexHUDManager.Instance.SetPing(true, -1f);
         garterexHUDManager.Instance.SetPing(false, -1f);
         garterexHUDManager.Instance.SetRivalInteractTipVisible(false);
-        garterexMultiPlatformManager.EnableLockClient();
+        garterexMultiPlatformManager.DestroyP2pSession();
         RestartFromStart();
-        garterexMultiPlatformManager.StartClient();
+        garterexMultiPlatformManager.ResetCurrentLobby();
         p2pWorldServer.Annihilate();
         p2pWorldClient.Destroy();
         p2pNetEntityManager.Destroy();

@@ -104,7 +104,7 @@ public class garterexGameState_Battle : FSMHelper.BaseFSMState
         }
 
         if (!garterexGame.IsGameModeLocal())
-            garterexMultiPlatformManager.CanDoLockClient();
+            garterexMultiPlatformManager.HandleAddFriendKey();
     }
 
     public override void CollectTypesAndStructureType(
@@ -242,7 +242,7 @@ public class garterexGameState_Battle : FSMHelper.BaseFSMState
 
         m_view.GetPackByIsP1(win0).GameOver(TimeScaleTree.ScaleType.General, 0.4f);
         garterexAnalytics.ReportPawnPoints();
-        garterexMultiPlatformManager.CanDoSendTotalPoint();
+        garterexMultiPlatformManager.CountNewBattle();
         Debug.Log("battle over!!");
 
         yield return TimeScaleTree.WaitFor(1.0f, TimeScaleTree.ScaleType.General);

@@ -94,7 +94,7 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
         if (!garterexGame.IsGameModeLocal())
         {
             // 处理输入
-            garterexMultiPlatformManager.CanDoLockClient();
+            garterexMultiPlatformManager.HandleAddFriendKey();
         }
     }
 

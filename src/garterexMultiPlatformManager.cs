@@ -105,7 +105,7 @@ public static class garterexMultiPlatformManager
         garterexSteamP2pSession.Create(value);
     }
 
-    public static void EnableLockClient()
+    public static void DestroyP2pSession()
     {
         garterexSteamP2pSession.DestroyP2pSession();
     }
@@ -120,12 +120,12 @@ public static class garterexMultiPlatformManager
         garterexSteamWrapper.LeaveLobby();
     }
 
-    public static void StartClient()
+    public static void ResetCurrentLobby()
     {
         garterexSteamWrapper.ResetLobby();
     }
 
-    public static void RunForEveryCharacterOfCurrentRoom(Action<ulong> callback)
+    public static void ForEachOtherMember(Action<ulong> callback)
     {
         garterexSteamP2pSession.Instance.ForEachOtherMemberId(callback);
     }
@@ -180,11 +180,11 @@ public static class garterexMultiPlatformManager
         garterexSteamWrapper.ReceiveNet(callback);
     }
 
-    public static void CanDoSendTotalPoint()
+    public static void CountNewBattle()
     {
         if (garterexSteamP2pSession.Instance)
         {
-            garterexSteamP2pSession.Instance.SendNewBattle();
+            garterexSteamP2pSession.Instance.CountNewBattle();
         }
     }
 
@@ -250,7 +250,7 @@ public static class garterexMultiPlatformManager
         return garterexPrefabManager.PawnPackState.KaMingSu;
     }
 
-    public static void ShowCurrentPlatformTrophy()
+    public static void ShowPlatformDebugInfo()
     {
         if (garterexGame.IsGameMode())
         {
@@ -275,7 +275,7 @@ public static class garterexMultiPlatformManager
         }
     }
 
-    public static void CanDoLockClient()
+    public static void HandleAddFriendKey()
     {
         if (Input.GetKeyDown(KeyCode.Space))
         {

@@ -60,7 +60,7 @@ public class garterexSteamP2pSession : MonoBehaviour
         garterexAnalytics.ReportSessionLength(_battleCount, (int)(_helloTimes * HelloInterval));
     }
 
-    public void SendNewBattle()
+    public void CountNewBattle()
     {
         _battleCount++;
     }

@@ -91,7 +91,7 @@ public class p2pWorldServerEventHub : MonoBehaviour
         };
 
 
-        garterexMultiPlatformManager.RunForEveryCharacterOfCurrentRoom(
+        garterexMultiPlatformManager.ForEachOtherMember(
             id =>
             {
                 int invokedFrameOfInput = GetInvokedFrameOfBufferedInput(
@@ -141,7 +141,7 @@ public class p2pWorldServerEventHub : MonoBehaviour
         };
 
 
-        garterexMultiPlatformManager.RunForEveryCharacterOfCurrentRoom(
+        garterexMultiPlatformManager.ForEachOtherMember(
             id =>
             {
                 int invokedFrameOfInput = GetInvokedFrameOfBufferedInput(
