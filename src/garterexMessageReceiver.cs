@@ -46,7 +46,7 @@ public class garterexMessageReceiver : MonoBehaviour
 	private void HandleMessage(byte[] rawData, ulong source)
 	{
 		Type objectType;
-		Message message = Utility.hsw(rawData, source, out objectType);
+		Message message = Utility.FromBytes(rawData, source, out objectType);
 		HelloMessage helloMessage;
 		if ((helloMessage = (message as HelloMessage)) != null)
 		{

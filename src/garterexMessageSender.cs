@@ -42,7 +42,7 @@ public class garterexMessageSender : MonoBehaviour
 		{
 			return;
 		}
-		byte[] data = Utility.hsv<TMessageType>(message);
+		byte[] data = Utility.ToBytes<TMessageType>(message);
 		garterexMessageSender.PendingMessage item;
 		item.Data = data;
 		item.Target = target;

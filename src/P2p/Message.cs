@@ -30,7 +30,7 @@ namespace P2p
         /// <summary>
         /// 消息 → 字节: the type id, then the message's own data.
         /// </summary>
-        public static byte[] hsv<TMessageType>(Message message) where TMessageType : Message
+        public static byte[] ToBytes<TMessageType>(Message message) where TMessageType : Message
         {
             var packet = new BytePacket();
             packet.WriteInt(MessageTypes.IndexOf(typeof(TMessageType)), 0, MessageTypes.Count - 1);
@@ -41,7 +41,7 @@ namespace P2p
         /// <summary>
         /// 字节 → 消息, RaiseBy = source.
         /// </summary>
-        public static Message hsw(byte[] data, ulong source, out Type messageType)
+        public static Message FromBytes(byte[] data, ulong source, out Type messageType)
         {
             var packet = new BytePacket(data);
             messageType = MessageTypes[packet.ReadInt(0, MessageTypes.Count - 1)];

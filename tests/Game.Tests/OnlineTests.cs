@@ -244,7 +244,7 @@ public class OnlineTests
         p2pWorldClient.Start();
         left.transform.position += new Vector3(4f, 3f, 0f);
         right.transform.position += new Vector3(-4f, 3f, 0f);
-        garterexMessageReceiver.Instance.Receive(P2p.Utility.hsv<BattleWorldMessage>(world), 1UL);
+        garterexMessageReceiver.Instance.Receive(P2p.Utility.ToBytes<BattleWorldMessage>(world), 1UL);
         Engine.RunFrames(2);
 
         Assert.Equal((Vector3)world.pawn1.AliveSnapshot.Position, left.transform.position);

@@ -12,7 +12,7 @@ public class P2pRoundTripTests
     {
         Type type;
         message.RaiseBy = 7UL;
-        var back = Utility.hsw(Utility.hsv<T>(message), 7UL, out type);
+        var back = Utility.FromBytes(Utility.ToBytes<T>(message), 7UL, out type);
         Assert.Equal(typeof(T), type);
         Assert.Equal(7UL, back.RaiseBy);
         return (T)back;
