@@ -36,7 +36,7 @@ public class garterexMessageSender : MonoBehaviour
 		this.pendingMessages = new Queue<garterexMessageSender.PendingMessage>();
 	}
 
-	public static void Send<TMessageType>(Message message, P2PSendTargetType target, ulong source = 0UL) where TMessageType : Message
+	public static void Send<TMessageType>(Message message, P2PSendTargetType target, ulong targetId = 0UL) where TMessageType : Message
 	{
 		if (!garterexMessageSender.instance)
 		{
@@ -46,7 +46,7 @@ public class garterexMessageSender : MonoBehaviour
 		garterexMessageSender.PendingMessage item;
 		item.Data = data;
 		item.Target = target;
-		item.Source = source;
+		item.TargetId = targetId;
 		garterexMessageSender.instance.pendingMessages.Enqueue(item);
 	}
 
@@ -64,7 +64,7 @@ public class garterexMessageSender : MonoBehaviour
 			}
 			else
 			{
-				garterexMultiPlatformManager.SendToTarget(pendingMessage.Target, pendingMessage.Source, pendingMessage.Data);
+				garterexMultiPlatformManager.SendToTarget(pendingMessage.Target, pendingMessage.TargetId, pendingMessage.Data);
 			}
 		}
 	}
@@ -81,6 +81,6 @@ public class garterexMessageSender : MonoBehaviour
 
 		public P2PSendTargetType Target;
 
-		public ulong Source;
+		public ulong TargetId;
 	}
 }
