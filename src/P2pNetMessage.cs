@@ -4,29 +4,29 @@ using UnityEngine;
 
 public class HelloMessage : Message
 {
-    public int Seed;
+    public int SentFrame;
     public override void ReadFrom(BytePacket packet)
     {
-        this.Seed = packet.ReaduInt32int();
+        this.SentFrame = packet.ReaduInt32int();
     }
 
     public override void WriteTo(BytePacket packet)
     {
-        packet.WriteuInt32int(Seed);
+        packet.WriteuInt32int(SentFrame);
     }
 }
 
 public class HelloBackMessage : Message
 {
-    public int Seed;
+    public int SentFrame;
     public override void ReadFrom(BytePacket packet)
     {
-        this.Seed = packet.ReaduInt32int();
+        this.SentFrame = packet.ReaduInt32int();
     }
 
     public override void WriteTo(BytePacket packet)
     {
-        packet.WriteuInt32int(this.Seed);
+        packet.WriteuInt32int(this.SentFrame);
     }
 }
 

@@ -134,7 +134,7 @@ public static class garterexMultiPlatformManager
     {
         if (garterexSteamP2pSession.Instance)
         {
-            garterexSteamP2pSession.Instance.OnReceiveHash(message);
+            garterexSteamP2pSession.Instance.OnMessageHello(message);
         }
     }
 

@@ -74,45 +74,45 @@ public class garterexSteamP2pSession : MonoBehaviour
     public void SendHello()
     {
         HelloMessage helloMessageData = new HelloMessage();
-        helloMessageData.Seed = garterexGame.GetCurrentFrame();
+        helloMessageData.SentFrame = garterexGame.GetCurrentFrame();
         
         garterexMessageSender.Send<HelloMessage>(helloMessageData, P2PSendTargetType.OtherReliable);
     }
 
-    public void OnReceiveHash(HelloMessage hellomessage)
+    public void OnMessageHello(HelloMessage hellomessage)
     {
         ReceivedHello = true;
-        _helloBackTime = Time.time;
+        _lastHelloTime = Time.time;
         
-        SendHelloBack(hellomessage.Seed, hellomessage.RaiseBy);
+        SendHelloBack(hellomessage.SentFrame, hellomessage.RaiseBy);
     }
 
     public void SendHelloBack(int ack, ulong receiver)
     {
         HelloBackMessage helloMessageData = new HelloBackMessage();
-        helloMessageData.Seed = ack;
+        helloMessageData.SentFrame = ack;
         garterexMessageSender.Send<HelloBackMessage>(helloMessageData, P2PSendTargetType.TargetReliable, receiver);
     }
 
     public void OnMessageHelloBack(HelloBackMessage message)
     {
-        int deltaFrameCount = (garterexGame.GetCurrentFrame() - message.Seed);
+        int deltaFrameCount = (garterexGame.GetCurrentFrame() - message.SentFrame);
 
         // Calculated averaged sync time
         float second = deltaFrameCount * 1.0f / 60;
-        _sessionHelloBackSent = Mathf.Lerp(_sessionHelloBackSent, second, 0.9f);
+        _smoothedPing = Mathf.Lerp(_smoothedPing, second, 0.9f);
 
-        garterexHUDManager.Instance.SetPing(!garterexGame.IsOnLineServer(), _sessionHelloBackSent);
+        garterexHUDManager.Instance.SetPing(!garterexGame.IsOnLineServer(), _smoothedPing);
     }
     
 
     
-    private float _ukHelloTime;
+    private float _helloTimer;
     private const float HelloInterval = 1f;
-    private float _helloBackTime;
-    private float _sessionHelloBackSent;
+    private float _lastHelloTime;
+    private float _smoothedPing;
 
-    private const float _basicHelloBackNote = 2f;
+    private const float _timeoutWarningTime = 2f;
     private const float _maximumHelloBackTime = 8;
     private int _helloTimes;
 
@@ -123,19 +123,19 @@ public class garterexSteamP2pSession : MonoBehaviour
             return;
         }
 
-        if (_ukHelloTime < 0)
+        if (_helloTimer < 0)
         {
-            _ukHelloTime = HelloInterval;
+            _helloTimer = HelloInterval;
             SendHello();
             _helloTimes++;
         }
 
-        _ukHelloTime -= Time.fixedDeltaTime;
+        _helloTimer -= Time.fixedDeltaTime;
 
         if (ReceivedHello)
         {
-            float deltaTime = Time.time - _helloBackTime;
-            if (deltaTime > _basicHelloBackNote)
+            float deltaTime = Time.time - _lastHelloTime;
+            if (deltaTime > _timeoutWarningTime)
             {
                 float percentage = (int) (100f * deltaTime / _maximumHelloBackTime);
                 garterexHUDManager.Instance.SetTimeout(!garterexGame.IsOnLineServer(), percentage);
