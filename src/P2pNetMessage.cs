@@ -105,20 +105,20 @@ public class PawnInputMessage : Message
     public int Index;
     public int PawnID;
     public Vector2 Joystick;
-    public bool IsHolding;
-    public bool IsPressingWeaponKey;
-    public bool IsPressingPrimaryKey;
-    public bool IsPressingSecondaryKey;
+    public bool Action0Down;
+    public bool Action0Stay;
+    public bool Action1Down;
+    public bool Action1Stay;
 
     public override void ReadFrom(BytePacket packet)
     {
         Index = packet.ReaduInt32int();
         PawnID = packet.ReadInt32();
         Joystick = packet.ReadVector2();
-        IsHolding = packet.ReadBool();
-        IsPressingWeaponKey = packet.ReadBool();
-        IsPressingPrimaryKey = packet.ReadBool();
-        IsPressingSecondaryKey = packet.ReadBool();
+        Action0Down = packet.ReadBool();
+        Action0Stay = packet.ReadBool();
+        Action1Down = packet.ReadBool();
+        Action1Stay = packet.ReadBool();
     }
 
     public override void WriteTo(BytePacket packet)
@@ -126,9 +126,9 @@ public class PawnInputMessage : Message
         packet.WriteuInt32int(Index);
         packet.WriteInt32(PawnID);
         packet.WriteVector2(Joystick);
-        packet.WriteBool(IsHolding);
-        packet.WriteBool(IsPressingWeaponKey);
-        packet.WriteBool(IsPressingPrimaryKey);
-        packet.WriteBool(IsPressingSecondaryKey);
+        packet.WriteBool(Action0Down);
+        packet.WriteBool(Action0Stay);
+        packet.WriteBool(Action1Down);
+        packet.WriteBool(Action1Stay);
     }
 }

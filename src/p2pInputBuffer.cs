@@ -57,10 +57,10 @@ public class p2pInputBufferPack<T> where T : BufferedInput<T>, new()
 public class PawnBufferedInput : BufferedInput<PawnBufferedInput>
 {
     public UnityEngine.Vector2 Direction;
-    public bool JumpDown;
-    public bool JumpUp;
-    public bool Attack1Down;
-    public bool Attack2Down;
+    public bool Action0Down;
+    public bool Action0Stay;
+    public bool Action1Down;
+    public bool Action1Stay;
 
     public static PawnBufferedInput FromMessage(PawnInputMessage message)
     {
@@ -71,10 +71,10 @@ public class PawnBufferedInput : BufferedInput<PawnBufferedInput>
             IsFake = false,
             InstanceId = message.PawnID,
             Direction = message.Joystick,
-            JumpDown = message.IsHolding,
-            JumpUp = message.IsPressingWeaponKey,
-            Attack1Down = message.IsPressingPrimaryKey,
-            Attack2Down = message.IsPressingSecondaryKey,
+            Action0Down = message.Action0Down,
+            Action0Stay = message.Action0Stay,
+            Action1Down = message.Action1Down,
+            Action1Stay = message.Action1Stay,
         };
     }
 
@@ -86,16 +86,16 @@ public class PawnBufferedInput : BufferedInput<PawnBufferedInput>
         }
 
         Direction = other.Direction;
-        JumpDown |= other.JumpDown;
-        JumpUp |= other.JumpUp;
-        Attack1Down |= other.Attack1Down;
-        Attack2Down |= other.Attack2Down;
+        Action0Down |= other.Action0Down;
+        Action0Stay |= other.Action0Stay;
+        Action1Down |= other.Action1Down;
+        Action1Stay |= other.Action1Stay;
     }
 
     public override void FakeIt(PawnBufferedInput other)
     {
         Direction = other.Direction;
-        JumpUp = other.JumpUp;
+        Action0Stay = other.Action0Stay;
     }
 }
 
@@ -435,7 +435,7 @@ public static class p2pInputEventSender
 
     public static void SendPawnInput(
         garterexPawn pawn, 
-        UnityEngine.Vector2 Direction, bool JumpDown, bool JumpUp, bool Attack1Down, bool Attack2Down)
+        UnityEngine.Vector2 Direction, bool Action0Down, bool Action0Stay, bool Action1Down, bool Action1Stay)
     {
         var message = new PawnInputMessage();
         message.Index = garterexGame.GetCurrentFrame();
@@ -448,10 +448,10 @@ public static class p2pInputEventSender
         }
 
         message.Joystick = Direction;
-        message.IsHolding = JumpDown;
-        message.IsPressingWeaponKey = JumpUp;
-        message.IsPressingPrimaryKey = Attack1Down;
-        message.IsPressingSecondaryKey = Attack2Down;
+        message.Action0Down = Action0Down;
+        message.Action0Stay = Action0Stay;
+        message.Action1Down = Action1Down;
+        message.Action1Stay = Action1Stay;
 
         garterexMessageSender.Send<PawnInputMessage>(message, P2PSendTargetType.OnlyServerUnreliable);
     }

@@ -251,10 +251,10 @@ public class p2pWorldServer : MonoBehaviour
         var pawn = p2pNetEntityManager.GetPawnByCanonicalIndex(bufferedInput.InstanceId);
         pawn.SetInput(
             bufferedInput.Direction,
-            bufferedInput.JumpDown,
-            bufferedInput.JumpUp,
-            bufferedInput.Attack1Down,
-            bufferedInput.Attack2Down);
+            bufferedInput.Action0Down,
+            bufferedInput.Action0Stay,
+            bufferedInput.Action1Down,
+            bufferedInput.Action1Stay);
     }
 
 
