@@ -12,7 +12,7 @@ public class EventManagerMessage : P2p.Message
 
     public override void WriteTo(P2p.BytePacket w)
     {
-        snapshot.WriteInto(w);
+        snapshot.WriteTo(w);
     }
 
     public static EventManagerMessage New()

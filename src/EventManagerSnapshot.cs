@@ -47,7 +47,7 @@ public struct EventManagerSnapshot
     /// 把数据写进流.
     /// </summary>
     /// <param name="destinationStream"></param>
-    public void WriteInto(BytePacket destinationStream)
+    public void WriteTo(BytePacket destinationStream)
     {
         destinationStream.WriteLength(SelectorEvents.Count);
         for (int i = 0; i < SelectorEvents.Count; i++)

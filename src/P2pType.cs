@@ -11,7 +11,7 @@ public struct PawnEvent
     {
         PawnID = packet.ReadInt32();
         Type = (PawnEventType)packet.ReadInt(0, 20);
-        CustomData = StaticPawnData.GetGetSyncData(Type);
+        CustomData = StaticPawnData.GetSyncData(Type);
         if (CustomData != null)
             CustomData.ReadFrom(packet);
     }

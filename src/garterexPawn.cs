@@ -599,12 +599,12 @@ public class garterexPawn : MonoBehaviour, IGetChangeAndBuff
             mCompPhysical.RewindWeaponPosRotXY(a.Weapon);
         }
 
-        if (a.IsBattleNotDead)
+        if (a.HasPropList)
         {
             mCompProp.Rewind(a.PropList);
         }
 
-        if (a.IsBattleLogicFrameTimerNotZero)
+        if (a.HasRandomIndex)
         {
             mCompRandom.SetIndex(a.RandomIndex);
         }

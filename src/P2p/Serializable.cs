@@ -14,9 +14,9 @@ namespace P2p
 		public PawnBuffListSnapshot BuffList;
 		public bool IsBattleAliveOrDead;
 		public PawnWeaponSnapshot Weapon;
-		public bool IsBattleNotDead;
+		public bool HasPropList;
 		public PawnPropListSnapshot PropList;
-		public bool IsBattleLogicFrameTimerNotZero;
+		public bool HasRandomIndex;
 		public int RandomIndex;
 
 		public static PawnSnapshot Capture(garterexPawn pawn)
@@ -69,8 +69,8 @@ namespace P2p
 				snapshot.Weapon.MoveVelocity = pawn.WeaponMovementProperty.LastVelocity; // 速度
 			}
 
-			snapshot.IsBattleNotDead = pawn.IsBattleAlive || pawn.IsBattleDead;
-			if (snapshot.IsBattleNotDead)
+			snapshot.HasPropList = pawn.IsBattleAlive || pawn.IsBattleDead;
+			if (snapshot.HasPropList)
 			{
 				snapshot.PropList.PropList = new List<PropSnapshot>();
 				foreach (var kvp in pawn.PropComp.PropDic)
@@ -83,8 +83,8 @@ namespace P2p
 				}
 			}
 
-			snapshot.IsBattleLogicFrameTimerNotZero = pawn.IsBattleAlive || pawn.IsBattleDead;
-			if (snapshot.IsBattleLogicFrameTimerNotZero)
+			snapshot.HasRandomIndex = pawn.IsBattleAlive || pawn.IsBattleDead;
+			if (snapshot.HasRandomIndex)
 			{
 				snapshot.RandomIndex = pawn.RandomComp.Index;
 			}
@@ -109,14 +109,14 @@ namespace P2p
 				Weapon.ReadSerialized(packet);
 			}
 
-			IsBattleNotDead = packet.ReadBool();
-			if (IsBattleNotDead)
+			HasPropList = packet.ReadBool();
+			if (HasPropList)
 			{
 				PropList.ReadSerialized(packet);
 			}
 			
-			IsBattleLogicFrameTimerNotZero = packet.ReadBool();
-			if (IsBattleLogicFrameTimerNotZero)
+			HasRandomIndex = packet.ReadBool();
+			if (HasRandomIndex)
 			{
 				RandomIndex = P2p.ExtensionMkII.GetIntOneByte(packet);
 			}
@@ -139,14 +139,14 @@ namespace P2p
 				Weapon.WriteSerialized(packet);
 			}
 
-			packet.Write(IsBattleNotDead);
-			if (IsBattleNotDead)
+			packet.Write(HasPropList);
+			if (HasPropList)
 			{
 				PropList.WriteSerialized(packet);
 			}
 			
-			packet.Write(IsBattleLogicFrameTimerNotZero);
-			if (IsBattleLogicFrameTimerNotZero)
+			packet.Write(HasRandomIndex);
+			if (HasRandomIndex)
 			{
 				P2p.ExtensionMkII.AddIntOneByte(packet, RandomIndex);
 			}
@@ -271,7 +271,7 @@ namespace P2p
 		public void ReadSerialized(BytePacket packet)
 		{
 			Type = P2p.ExtensionMkII.GetIntTwoByte(packet);
-			Data = StaticBuffData.GetGetSyncData((BuffType)Type);
+			Data = StaticBuffData.GetSyncData((BuffType)Type);
 			if (Data != null)
 			{
 				Data.ReadFrom(packet);
@@ -453,7 +453,7 @@ namespace P2p
 			return ret;
 		}
 
-		public static ISnapshotCustomData GetGetSyncData(BuffType type)
+		public static ISnapshotCustomData GetSyncData(BuffType type)
 		{
 			ISnapshotCustomData ret = null;
 			switch (type)
@@ -557,7 +557,7 @@ namespace P2p
 	
 	public static class StaticPawnData
 	{
-		public static ISnapshotCustomData GetGetSyncData(PawnEventType eventType)
+		public static ISnapshotCustomData GetSyncData(PawnEventType eventType)
 		{
 			ISnapshotCustomData ret = null;
 			switch (eventType)

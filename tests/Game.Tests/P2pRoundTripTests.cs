@@ -80,7 +80,7 @@ public class P2pRoundTripTests
     [Fact]
     public void WorldSetupAndEventMessagesReadBackEqual()
     {
-        var alive = new PawnSnapshot { LeftOrRight = true, InstanceId = 2, IsBattleAlive = true, IsBattleAliveOrDead = true, IsBattleNotDead = true, IsBattleLogicFrameTimerNotZero = true, RandomIndex = 17 };
+        var alive = new PawnSnapshot { LeftOrRight = true, InstanceId = 2, IsBattleAlive = true, IsBattleAliveOrDead = true, HasPropList = true, HasRandomIndex = true, RandomIndex = 17 };
         alive.AliveSnapshot = (PawnAliveSnapshot)Fill(new PawnAliveSnapshot(), 0);
         alive.AliveSnapshot.HP = -250;
         alive.Weapon = (PawnWeaponSnapshot)Fill(new PawnWeaponSnapshot(), 0);
