@@ -84,10 +84,10 @@ public class a3DebugPanel : MonoBehaviour
             GUILayout.BeginHorizontal();
             if (p2pNetEntityManager.Instance)
             {
-                var p = p2pNetEntityManager.GetPawnPlayer2L();
-                var p2 = p2pNetEntityManager.GetPawnPlayer2R();
-                var p3 = p2pNetEntityManager.GetPawnPlayer3L();
-                var p4 = p2pNetEntityManager.GetPawnPlayer3R();
+                var p = p2pNetEntityManager.GetLeftFirstPawn();
+                var p2 = p2pNetEntityManager.GetLeftSecondPawn();
+                var p3 = p2pNetEntityManager.GetRightFirstPawn();
+                var p4 = p2pNetEntityManager.GetRightSecondPawn();
                 if (p)
                 {
                     GUILayout.Box(p.CurrentGameState.ToString());

@@ -23,10 +23,10 @@ public class garterexAnalytics : MonoBehaviour
            garterexBoot.CurrentGameModeType != GameModeType.OnlineServer)
             return;
         
-        garterexPawn pawn1 = p2pNetEntityManager.GetPawnPlayer2L();
-        garterexPawn pawn2 = p2pNetEntityManager.GetPawnPlayer2R();
-        garterexPawn pawn3 = p2pNetEntityManager.GetPawnPlayer3L();
-        garterexPawn pawn4 = p2pNetEntityManager.GetPawnPlayer3R();
+        garterexPawn pawn1 = p2pNetEntityManager.GetLeftFirstPawn();
+        garterexPawn pawn2 = p2pNetEntityManager.GetLeftSecondPawn();
+        garterexPawn pawn3 = p2pNetEntityManager.GetRightFirstPawn();
+        garterexPawn pawn4 = p2pNetEntityManager.GetRightSecondPawn();
         ReportPawn(pawn1);
         ReportPawn(pawn2);
         ReportPawn(pawn3);

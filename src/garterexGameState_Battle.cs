@@ -26,7 +26,7 @@ public class garterexGameState_Battle : FSMHelper.BaseFSMState
     {
         m_view.gameObject.SetActive(false);
         garterexBattleCamera.Instance.ResetEffects();
-        p2pNetEntityManager.Instance.SendDestory();
+        p2pNetEntityManager.Instance.DestroyWanGod();
         garterexBoot.SkipMenu = true;
         garterexGame.Instance.RestartFromStart();
     }

@@ -487,8 +487,8 @@ public class garterexGameState_Select : FSMHelper.BaseFSMState
             default:
                 throw new ArgumentOutOfRangeException();
         }
-        left.SendEvent_Battle(p2pNetEntityManager.GetPawnPlayer2L(), p2pNetEntityManager.GetPawnPlayer2R());
-        right.SendEvent_Battle(p2pNetEntityManager.GetPawnPlayer3L(), p2pNetEntityManager.GetPawnPlayer3R());
+        left.SendEvent_Battle(p2pNetEntityManager.GetLeftFirstPawn(), p2pNetEntityManager.GetLeftSecondPawn());
+        right.SendEvent_Battle(p2pNetEntityManager.GetRightFirstPawn(), p2pNetEntityManager.GetRightSecondPawn());
         UnityEngine.Debug.Log("start select to battle..");
 
         fsmStatus = Status.Exit;

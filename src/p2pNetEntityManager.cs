@@ -43,7 +43,7 @@ public class p2pNetEntityManager : MonoBehaviour
         set { _gotPlayerStateChangeMessageAck = value ? _gotPlayerStateChangeMessageAck + 1 : Math.Max(0, _gotPlayerStateChangeMessageAck - 1); }
     }
 
-    public void SendDestory()
+    public void DestroyWanGod()
     {
         UnityEngine.GameObject.Destroy(_wanGod.gameObject);
     }
@@ -132,7 +132,7 @@ public class p2pNetEntityManager : MonoBehaviour
     {
         var message = new PlayerStateChangeMessage()
         {
-            playerOrOpponent = player.Team == garterexPlayer.TeamType.Left,
+            LeftOrRight = player.Team == garterexPlayer.TeamType.Left,
             newState = nextState
         };
         
@@ -148,28 +148,28 @@ public class p2pNetEntityManager : MonoBehaviour
             case garterexPlayer.State.Battle:
                 break;
             case garterexPlayer.State.BanSelect:
-                garterexGame.Instance.GetPlayer(message.playerOrOpponent).SendEvent_BanSelect();
+                garterexGame.Instance.GetPlayer(message.LeftOrRight).SendEvent_BanSelect();
                 break;
             case garterexPlayer.State.PickSelect:
-                garterexGame.Instance.GetPlayer(message.playerOrOpponent).SendEvent_PickSelect();
+                garterexGame.Instance.GetPlayer(message.LeftOrRight).SendEvent_PickSelect();
                 break;
             case garterexPlayer.State.WaitingSelect:
-                garterexGame.Instance.GetPlayer(message.playerOrOpponent).SendEvent_WaitingSelect();
+                garterexGame.Instance.GetPlayer(message.LeftOrRight).SendEvent_WaitingSelect();
                 break;
             case garterexPlayer.State.ReadySelect:
-                garterexGame.Instance.GetPlayer(message.playerOrOpponent).SendEvent_ReadySelect();
+                garterexGame.Instance.GetPlayer(message.LeftOrRight).SendEvent_ReadySelect();
                 break;
             case garterexPlayer.State.AllOnBench:
-                garterexGame.Instance.GetPlayer(message.playerOrOpponent).SendEvent_AllOnBench();
+                garterexGame.Instance.GetPlayer(message.LeftOrRight).SendEvent_AllOnBench();
                 break;
             case garterexPlayer.State.FirstPawnFight:
-                garterexGame.Instance.GetPlayer(message.playerOrOpponent).SendEvent_FirstPawnFight(true);
+                garterexGame.Instance.GetPlayer(message.LeftOrRight).SendEvent_FirstPawnFight(true);
                 break;
             case garterexPlayer.State.SecondPawnComing:
-                garterexGame.Instance.GetPlayer(message.playerOrOpponent).SendEvent_SecondPawnComing();
+                garterexGame.Instance.GetPlayer(message.LeftOrRight).SendEvent_SecondPawnComing();
                 break;
             case garterexPlayer.State.SecondPawnFight:
-                garterexGame.Instance.GetPlayer(message.playerOrOpponent).SendEvent_FirstPawnFight(false);
+                garterexGame.Instance.GetPlayer(message.LeftOrRight).SendEvent_FirstPawnFight(false);
                 break;
             default:
                 throw new ArgumentOutOfRangeException();
@@ -177,16 +177,16 @@ public class p2pNetEntityManager : MonoBehaviour
 
         if (garterexGame.IsGameMode())
         {
-            SendPlayerStateChangeMessageAck(message.RaiseBy, message.playerOrOpponent, message.newState);
+            SendPlayerStateChangeMessageAck(message.RaiseBy, message.LeftOrRight, message.newState);
         }
     }
 
-    private void SendPlayerStateChangeMessageAck(ulong targetId, bool selector, garterexPlayer.State battle)
+    private void SendPlayerStateChangeMessageAck(ulong targetId, bool leftOrRight, garterexPlayer.State nextState)
     {
         garterexMessageSender.Send<PlayerStateChangeMessageAck>(new PlayerStateChangeMessageAck()
         {
-            playerOrOpponent = selector,
-            newState = battle
+            LeftOrRight = leftOrRight,
+            newState = nextState
         }, P2PSendTargetType.TargetReliable, targetId);
     }
     
@@ -217,7 +217,7 @@ public class p2pNetEntityManager : MonoBehaviour
     
     public static bool IsBattlePawnAllNotNull()
     {
-        return GetPawnPlayer2L() && GetPawnPlayer2R() && GetPawnPlayer3L() && GetPawnPlayer3R();
+        return GetLeftFirstPawn() && GetLeftSecondPawn() && GetRightFirstPawn() && GetRightSecondPawn();
     }
 
     public static garterexPawn GetPawnByCanonicalIndex(int pawnIndex)
@@ -290,22 +290,22 @@ public class p2pNetEntityManager : MonoBehaviour
         }
     }
 
-    public static garterexPawn GetPawnPlayer2L()
+    public static garterexPawn GetLeftFirstPawn()
     {
         return _instance._pawn0;
     }
 
-    public static garterexPawn GetPawnPlayer2R()
+    public static garterexPawn GetLeftSecondPawn()
     {
         return _instance._pawn1;
     }
 
-    public static garterexPawn GetPawnPlayer3L()
+    public static garterexPawn GetRightFirstPawn()
     {
         return _instance._pawn2;
     }
     
-    public static garterexPawn GetPawnPlayer3R()
+    public static garterexPawn GetRightSecondPawn()
     {
         return _instance._pawn3;
     }

@@ -273,10 +273,10 @@ public class p2pWorldServer : MonoBehaviour
     /// </summary>
     void MimicIdleStateOfPendingPawns()
     {
-        p2pNetEntityManager.GetPawnPlayer2L().Simulate();
-        p2pNetEntityManager.GetPawnPlayer2R().Simulate();
-        p2pNetEntityManager.GetPawnPlayer3L().Simulate();
-        p2pNetEntityManager.GetPawnPlayer3R().Simulate();
+        p2pNetEntityManager.GetLeftFirstPawn().Simulate();
+        p2pNetEntityManager.GetLeftSecondPawn().Simulate();
+        p2pNetEntityManager.GetRightFirstPawn().Simulate();
+        p2pNetEntityManager.GetRightSecondPawn().Simulate();
     }
 
     /// <summary>
@@ -284,10 +284,10 @@ public class p2pWorldServer : MonoBehaviour
     /// </summary>
     void MimicPushStateOfPendingPawns()
     {
-        p2pNetEntityManager.GetPawnPlayer2L().PreSimulate();
-        p2pNetEntityManager.GetPawnPlayer2R().PreSimulate();
-        p2pNetEntityManager.GetPawnPlayer3L().PreSimulate();
-        p2pNetEntityManager.GetPawnPlayer3R().PreSimulate();
+        p2pNetEntityManager.GetLeftFirstPawn().PreSimulate();
+        p2pNetEntityManager.GetLeftSecondPawn().PreSimulate();
+        p2pNetEntityManager.GetRightFirstPawn().PreSimulate();
+        p2pNetEntityManager.GetRightSecondPawn().PreSimulate();
     }
     
     /// <summary>
@@ -295,10 +295,10 @@ public class p2pWorldServer : MonoBehaviour
     /// </summary>
     void MimicMoveToPendingPawns()
     {
-        p2pNetEntityManager.GetPawnPlayer2L().PostSimulate();
-        p2pNetEntityManager.GetPawnPlayer2R().PostSimulate();
-        p2pNetEntityManager.GetPawnPlayer3L().PostSimulate();
-        p2pNetEntityManager.GetPawnPlayer3R().PostSimulate();
+        p2pNetEntityManager.GetLeftFirstPawn().PostSimulate();
+        p2pNetEntityManager.GetLeftSecondPawn().PostSimulate();
+        p2pNetEntityManager.GetRightFirstPawn().PostSimulate();
+        p2pNetEntityManager.GetRightSecondPawn().PostSimulate();
     }
 
     /// <summary>

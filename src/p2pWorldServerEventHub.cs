@@ -120,14 +120,14 @@ public class p2pWorldServerEventHub : MonoBehaviour
     {
         var simulation = new BattleWorldMessage
         {
-            pawn1 = PawnSnapshot.Capture(p2pNetEntityManager.GetPawnPlayer2L()),
-            pawn2 = PawnSnapshot.Capture(p2pNetEntityManager.GetPawnPlayer2R()),
+            pawn1 = PawnSnapshot.Capture(p2pNetEntityManager.GetLeftFirstPawn()),
+            pawn2 = PawnSnapshot.Capture(p2pNetEntityManager.GetLeftSecondPawn()),
 
             pawn3 = PawnSnapshot.Capture(
-                p2pNetEntityManager.GetPawnPlayer3L()),
+                p2pNetEntityManager.GetRightFirstPawn()),
 
             pawn4 = PawnSnapshot.Capture(
-                p2pNetEntityManager.GetPawnPlayer3R()),
+                p2pNetEntityManager.GetRightSecondPawn()),
 
 
             wanGod = WanGodSnapshot.FromWanGod(p2pNetEntityManager.GetWanGod())

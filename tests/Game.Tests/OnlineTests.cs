@@ -232,10 +232,10 @@ public class OnlineTests
         Assert.True(left.IsBattleAlive && right.IsBattleAlive);
         var world = new BattleWorldMessage
         {
-            pawn1 = P2p.PawnSnapshot.Capture(p2pNetEntityManager.GetPawnPlayer2L()),
-            pawn2 = P2p.PawnSnapshot.Capture(p2pNetEntityManager.GetPawnPlayer2R()),
-            pawn3 = P2p.PawnSnapshot.Capture(p2pNetEntityManager.GetPawnPlayer3L()),
-            pawn4 = P2p.PawnSnapshot.Capture(p2pNetEntityManager.GetPawnPlayer3R()),
+            pawn1 = P2p.PawnSnapshot.Capture(p2pNetEntityManager.GetLeftFirstPawn()),
+            pawn2 = P2p.PawnSnapshot.Capture(p2pNetEntityManager.GetLeftSecondPawn()),
+            pawn3 = P2p.PawnSnapshot.Capture(p2pNetEntityManager.GetRightFirstPawn()),
+            pawn4 = P2p.PawnSnapshot.Capture(p2pNetEntityManager.GetRightSecondPawn()),
             wanGod = WanGodSnapshot.FromWanGod(p2pNetEntityManager.GetWanGod()),
         };
 
