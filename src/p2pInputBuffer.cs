@@ -12,11 +12,11 @@ public class p2pInputBufferPack<T> where T : BufferedInput<T>, new()
         _inputBuffer[false] = new InputBuffer<T>(_bufferSize);
     }
 
-    public void PutIn(bool shallowSelector, T t)
+    public void PutIn(bool leftSide, T t)
     {
-        InputBuffer<PawnBufferedInput>.ShowLog = !shallowSelector;
-        InputBuffer<SelectorBufferedInput>.ShowLog = !shallowSelector;
-        _inputBuffer[shallowSelector].PutIn(t);
+        InputBuffer<PawnBufferedInput>.ShowLog = !leftSide;
+        InputBuffer<SelectorBufferedInput>.ShowLog = !leftSide;
+        _inputBuffer[leftSide].PutIn(t);
     }
 
     public void PrepareAll()
@@ -30,14 +30,14 @@ public class p2pInputBufferPack<T> where T : BufferedInput<T>, new()
         _state = 1;
     }
 
-    public void TakeOut(out T modeLeft, out T modeRight)
+    public void TakeOut(out T leftInput, out T rightInput)
     {
         InputBuffer<SelectorBufferedInput>.ShowLog = false;
         InputBuffer<PawnBufferedInput>.ShowLog = false;
-        modeLeft = _inputBuffer[true].TakeOut();
+        leftInput = _inputBuffer[true].TakeOut();
         InputBuffer<SelectorBufferedInput>.ShowLog = true;
         InputBuffer<PawnBufferedInput>.ShowLog = true;
-        modeRight = _inputBuffer[false].TakeOut();
+        rightInput = _inputBuffer[false].TakeOut();
         _state = 0;
         if (InputBuffer<SelectorBufferedInput>.Log != "")
         {

@@ -41,16 +41,16 @@ public class p2pWorldClientEventHub : MonoBehaviour
         _eventManagerMessageQueue.Enqueue(message);
     }
 
-    public bool TryPopEvent(out EventManagerMessage battleWorldMessage)
+    public bool TryPopEvent(out EventManagerMessage eventMessage)
     {
-        battleWorldMessage = null;
+        eventMessage = null;
 
         if (_eventManagerMessageQueue.Count == 0)
             return false;
 				
         while (_eventManagerMessageQueue.Count > 0)
         {
-            battleWorldMessage = _eventManagerMessageQueue.Dequeue();
+            eventMessage = _eventManagerMessageQueue.Dequeue();
 
             if (_eventManagerMessageQueue.Count == 0)
             {
@@ -58,7 +58,7 @@ public class p2pWorldClientEventHub : MonoBehaviour
             }
             else
             {
-                CombineBtoA(battleWorldMessage, _eventManagerMessageQueue.Peek());
+                CombineBtoA(eventMessage, _eventManagerMessageQueue.Peek());
             }
         }
         return true;

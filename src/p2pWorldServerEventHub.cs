@@ -177,13 +177,13 @@ public class p2pWorldServerEventHub : MonoBehaviour
     /// 获取指定客户端上次输入存档帧.
     /// </summary>
     /// <param name="bufferedInputList"></param>
-    /// <param name="lsgId"></param>
+    /// <param name="clientId"></param>
     /// <returns></returns>
-    static int GetInvokedFrameOfBufferedInput<T>(Queue<T> bufferedInputList, ulong lsgId)
+    static int GetInvokedFrameOfBufferedInput<T>(Queue<T> bufferedInputList, ulong clientId)
         where T : BufferedInput<T>
     {
         var input = (bufferedInputList.Count > 0)
-            ? bufferedInputList.FirstOrDefault(bufferedInput => lsgId == bufferedInput.RaiseBy)
+            ? bufferedInputList.FirstOrDefault(bufferedInput => clientId == bufferedInput.RaiseBy)
             : null;
 
         return input?.LocalFrame ?? 0;
