@@ -162,8 +162,8 @@ public class garterexGame : MonoBehaviour
         RestartFromStart();
         garterexMultiPlatformManager.ResetCurrentLobby();
         p2pWorldServer.Annihilate();
-        p2pWorldClient.Destroy();
-        p2pNetEntityManager.Destroy();
+        p2pWorldClient.Shutdown();
+        p2pNetEntityManager.Shutdown();
         garterexMessageSender.Shutdown();
         garterexMessageReceiver.Shutdown();
         garterexArcadeMode.DestroyInstance();

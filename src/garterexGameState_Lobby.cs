@@ -151,7 +151,7 @@ public class garterexGameState_Lobby : FSMHelper.BaseFSMState {
         garterexMultiPlatformManager.CreateP2pSession(true);
         garterexMessageSender.Create(true);
         garterexMessageReceiver.Create(true);
-        p2pNetEntityManager.Start();
+        p2pNetEntityManager.Create();
         p2pWorldServer.Create();
         garterexArcadeMode.Create();
         yield break;
@@ -173,7 +173,7 @@ public class garterexGameState_Lobby : FSMHelper.BaseFSMState {
         garterexMultiPlatformManager.CreateP2pSession(false);
         garterexMessageSender.Create(false);
         garterexMessageReceiver.Create(false);
-        p2pNetEntityManager.Start();
+        p2pNetEntityManager.Create();
         p2pWorldServer.Create();
         garterexHUDManager.Instance.SetPlayerName(true, garterexMultiPlatformManager.GetSelfName());
         garterexHUDManager.Instance.SetPlayerName(false, garterexMultiPlatformManager.GetRivalName());
@@ -191,8 +191,8 @@ public class garterexGameState_Lobby : FSMHelper.BaseFSMState {
         garterexMultiPlatformManager.CreateP2pSession(false);
         garterexMessageSender.Create(false);
         garterexMessageReceiver.Create(false);
-        p2pNetEntityManager.Start();
-        p2pWorldClient.Start();
+        p2pNetEntityManager.Create();
+        p2pWorldClient.Create();
         garterexHUDManager.Instance.SetPlayerName(true, garterexMultiPlatformManager.GetRivalName());
         garterexHUDManager.Instance.SetPlayerName(false, garterexMultiPlatformManager.GetSelfName());
         garterexMultiPlatformManager.SendHelloMessage();

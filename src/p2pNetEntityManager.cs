@@ -9,14 +9,14 @@ public class p2pNetEntityManager : MonoBehaviour
         get { return _instance; }
     }
 
-    public static void Start()
+    public static void Create()
     {
         var s = new GameObject("NetEntityManager");
         _instance = s.AddComponent<p2pNetEntityManager>();
         GameObject.DontDestroyOnLoad(s);
     }
 
-    public static void Destroy()
+    public static void Shutdown()
     {
         if (_instance)
         {

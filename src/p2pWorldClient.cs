@@ -8,7 +8,7 @@ public class p2pWorldClient : MonoBehaviour
         get { return _worldClient; }
     }
 
-    public static void Start()
+    public static void Create()
     {
         var l = new GameObject("WorldClient");
         var t = l.AddComponent<p2pWorldClient>();
@@ -18,7 +18,7 @@ public class p2pWorldClient : MonoBehaviour
         DontDestroyOnLoad(l);
     }
     
-    public static void Destroy()
+    public static void Shutdown()
     {
         if (_worldClient)
         {

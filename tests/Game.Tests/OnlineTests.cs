@@ -241,7 +241,7 @@ public class OnlineTests
 
         // This game turns client (it no longer simulates); its fighters are elsewhere when the host's message comes in.
         garterexBoot.CurrentGameModeType = GameModeType.OnlineClient;
-        p2pWorldClient.Start();
+        p2pWorldClient.Create();
         left.transform.position += new Vector3(4f, 3f, 0f);
         right.transform.position += new Vector3(-4f, 3f, 0f);
         garterexMessageReceiver.Instance.Receive(P2p.Utility.ToBytes<BattleWorldMessage>(world), 1UL);
