@@ -57,7 +57,7 @@ public class SelectSetupMessageAck : Message
 
 public class SelectorInputMessage : Message
 {
-    public int Index;
+    public int LocalFrame;
     public bool IsP1;
     public bool Up;
     public bool Down;
@@ -71,7 +71,7 @@ public class SelectorInputMessage : Message
 
     public override void ReadFrom(BytePacket packet)
     {
-        Index = packet.ReaduInt32int();
+        LocalFrame = packet.ReaduInt32int();
         IsP1 = packet.ReadBool();
         Up = packet.ReadBool();
         Down = packet.ReadBool();
@@ -86,7 +86,7 @@ public class SelectorInputMessage : Message
 
     public override void WriteTo(BytePacket packet)
     {
-        packet.WriteuInt32int(Index);
+        packet.WriteuInt32int(LocalFrame);
         packet.WriteBool(IsP1);
         packet.WriteBool(Up);
         packet.WriteBool(Down);
@@ -102,7 +102,7 @@ public class SelectorInputMessage : Message
 
 public class PawnInputMessage : Message
 {
-    public int Index;
+    public int LocalFrame;
     public int PawnID;
     public Vector2 Joystick;
     public bool Action0Down;
@@ -112,7 +112,7 @@ public class PawnInputMessage : Message
 
     public override void ReadFrom(BytePacket packet)
     {
-        Index = packet.ReaduInt32int();
+        LocalFrame = packet.ReaduInt32int();
         PawnID = packet.ReadInt32();
         Joystick = packet.ReadVector2();
         Action0Down = packet.ReadBool();
@@ -123,7 +123,7 @@ public class PawnInputMessage : Message
 
     public override void WriteTo(BytePacket packet)
     {
-        packet.WriteuInt32int(Index);
+        packet.WriteuInt32int(LocalFrame);
         packet.WriteInt32(PawnID);
         packet.WriteVector2(Joystick);
         packet.WriteBool(Action0Down);

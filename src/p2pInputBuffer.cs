@@ -67,7 +67,7 @@ public class PawnBufferedInput : BufferedInput<PawnBufferedInput>
         return new PawnBufferedInput()
         {
             RaiseBy = message.RaiseBy,
-            LocalFrame = message.Index,
+            LocalFrame = message.LocalFrame,
             IsFake = false,
             InstanceId = message.PawnID,
             Direction = message.Joystick,
@@ -116,7 +116,7 @@ public class SelectorBufferedInput : BufferedInput<SelectorBufferedInput>
         return new SelectorBufferedInput()
         {
             RaiseBy = message.RaiseBy,
-            LocalFrame = message.Index,
+            LocalFrame = message.LocalFrame,
             IsFake = false,
             InstanceId = message.IsP1 ? 0 : 1,
             Up = message.Up,
@@ -411,7 +411,7 @@ public static class p2pInputEventSender
         bool confirm, bool cancel, bool reset, bool switchPawn, bool startBattle)
     {
         var message = new SelectorInputMessage();
-        message.Index = garterexGame.GetCurrentFrame();
+        message.LocalFrame = garterexGame.GetCurrentFrame();
         message.IsP1 = selector.LeftOrRight;
 
         if (garterexGame.Instance.IsPause)
@@ -438,7 +438,7 @@ public static class p2pInputEventSender
         UnityEngine.Vector2 Direction, bool Action0Down, bool Action0Stay, bool Action1Down, bool Action1Stay)
     {
         var message = new PawnInputMessage();
-        message.Index = garterexGame.GetCurrentFrame();
+        message.LocalFrame = garterexGame.GetCurrentFrame();
         message.PawnID = pawn.InstanceId;
 
         if (garterexGame.Instance.IsPause)
