@@ -100,9 +100,9 @@ public static class garterexMultiPlatformManager
         return false;
     }
 
-    public static void CreateP2pSession(bool value)
+    public static void CreateP2pSession(bool isTwoClientSimulationMode)
     {
-        garterexSteamP2pSession.Create(value);
+        garterexSteamP2pSession.Create(isTwoClientSimulationMode);
     }
 
     public static void DestroyP2pSession()
