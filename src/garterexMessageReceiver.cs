@@ -39,7 +39,7 @@ public class garterexMessageReceiver : MonoBehaviour
 	{
 		if (!this.simpleMode)
 		{
-			garterexMultiPlatformManager.ReceiveData(new Action<byte[], ulong>(this.HandleMessage));
+			garterexMultiPlatformManager.ReceiveData(this.HandleMessage);
 		}
 	}
 
