@@ -55,9 +55,7 @@ public class p2pWorldClient : MonoBehaviour
     private void ReceiveEventManagerBroadCast(EventManagerMessage t)
     {
         garterexPawn.IgnorePropertyChange = true;
-        var list1 = t.snapshot.WanGodEvents;
-        var list0 = t.snapshot.PawnEvents;
-        garterexWorldEventLogic.Excute(list1, list0);
+        garterexWorldEventLogic.Excute(t.snapshot.WanGodEvents, t.snapshot.PawnEvents);
         garterexPawn.IgnorePropertyChange = false;
     }
 
