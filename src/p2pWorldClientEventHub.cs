@@ -139,20 +139,14 @@ public class p2pWorldClientEventHub : MonoBehaviour
     
     private static void CombineBtoA(EventManagerMessage a, EventManagerMessage b)
     {
-        var c = b.snapshot.PawnEvents;
-        var v = a.snapshot.PawnEvents;
-        v.AddRange(c);
-        b.snapshot.PawnEvents = v;
+        a.snapshot.PawnEvents.AddRange(b.snapshot.PawnEvents);
+        b.snapshot.PawnEvents = a.snapshot.PawnEvents;
         
-        var c1 = b.snapshot.WanGodEvents;
-        var v1 = a.snapshot.WanGodEvents;
-        v1.AddRange(c1);
-        b.snapshot.WanGodEvents = v1;
+        a.snapshot.WanGodEvents.AddRange(b.snapshot.WanGodEvents);
+        b.snapshot.WanGodEvents = a.snapshot.WanGodEvents;
         
-        var c2 = b.snapshot.SelectorEvents;
-        var v2 = a.snapshot.SelectorEvents;
-        v2.AddRange(c2);
-        b.snapshot.SelectorEvents = v2;
+        a.snapshot.SelectorEvents.AddRange(b.snapshot.SelectorEvents);
+        b.snapshot.SelectorEvents = a.snapshot.SelectorEvents;
     }
 
     public void CleanBeforeNextBattle()
