@@ -4,29 +4,29 @@ using UnityEngine;
 
 public class HelloMessage : Message
 {
-    public int Seed;
+    public int SentFrame;
     public override void ReadFrom(BytePacket packet)
     {
-        this.Seed = packet.ReaduInt32int();
+        this.SentFrame = packet.ReaduInt32int();
     }
 
     public override void WriteTo(BytePacket packet)
     {
-        packet.WriteuInt32int(Seed);
+        packet.WriteuInt32int(SentFrame);
     }
 }
 
 public class HelloBackMessage : Message
 {
-    public int Seed;
+    public int SentFrame;
     public override void ReadFrom(BytePacket packet)
     {
-        this.Seed = packet.ReaduInt32int();
+        this.SentFrame = packet.ReaduInt32int();
     }
 
     public override void WriteTo(BytePacket packet)
     {
-        packet.WriteuInt32int(this.Seed);
+        packet.WriteuInt32int(this.SentFrame);
     }
 }
 
@@ -57,7 +57,7 @@ public class SelectSetupMessageAck : Message
 
 public class SelectorInputMessage : Message
 {
-    public int Index;
+    public int LocalFrame;
     public bool IsP1;
     public bool Up;
     public bool Down;
@@ -71,7 +71,7 @@ public class SelectorInputMessage : Message
 
     public override void ReadFrom(BytePacket packet)
     {
-        Index = packet.ReaduInt32int();
+        LocalFrame = packet.ReaduInt32int();
         IsP1 = packet.ReadBool();
         Up = packet.ReadBool();
         Down = packet.ReadBool();
@@ -86,7 +86,7 @@ public class SelectorInputMessage : Message
 
     public override void WriteTo(BytePacket packet)
     {
-        packet.WriteuInt32int(Index);
+        packet.WriteuInt32int(LocalFrame);
         packet.WriteBool(IsP1);
         packet.WriteBool(Up);
         packet.WriteBool(Down);
@@ -102,33 +102,33 @@ public class SelectorInputMessage : Message
 
 public class PawnInputMessage : Message
 {
-    public int Index;
+    public int LocalFrame;
     public int PawnID;
     public Vector2 Joystick;
-    public bool IsHolding;
-    public bool IsPressingWeaponKey;
-    public bool IsPressingPrimaryKey;
-    public bool IsPressingSecondaryKey;
+    public bool Action0Down;
+    public bool Action0Stay;
+    public bool Action1Down;
+    public bool Action1Stay;
 
     public override void ReadFrom(BytePacket packet)
     {
-        Index = packet.ReaduInt32int();
+        LocalFrame = packet.ReaduInt32int();
         PawnID = packet.ReadInt32();
         Joystick = packet.ReadVector2();
-        IsHolding = packet.ReadBool();
-        IsPressingWeaponKey = packet.ReadBool();
-        IsPressingPrimaryKey = packet.ReadBool();
-        IsPressingSecondaryKey = packet.ReadBool();
+        Action0Down = packet.ReadBool();
+        Action0Stay = packet.ReadBool();
+        Action1Down = packet.ReadBool();
+        Action1Stay = packet.ReadBool();
     }
 
     public override void WriteTo(BytePacket packet)
     {
-        packet.WriteuInt32int(Index);
+        packet.WriteuInt32int(LocalFrame);
         packet.WriteInt32(PawnID);
         packet.WriteVector2(Joystick);
-        packet.WriteBool(IsHolding);
-        packet.WriteBool(IsPressingWeaponKey);
-        packet.WriteBool(IsPressingPrimaryKey);
-        packet.WriteBool(IsPressingSecondaryKey);
+        packet.WriteBool(Action0Down);
+        packet.WriteBool(Action0Stay);
+        packet.WriteBool(Action1Down);
+        packet.WriteBool(Action1Stay);
     }
 }

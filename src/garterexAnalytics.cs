@@ -23,10 +23,10 @@ public class garterexAnalytics : MonoBehaviour
            garterexBoot.CurrentGameModeType != GameModeType.OnlineServer)
             return;
         
-        ReportPawn(p2pNetEntityManager.GetPawnPlayer2L());
-        ReportPawn(p2pNetEntityManager.GetPawnPlayer2R());
-        ReportPawn(p2pNetEntityManager.GetPawnPlayer3L());
-        ReportPawn(p2pNetEntityManager.GetPawnPlayer3R());
+        ReportPawn(p2pNetEntityManager.GetLeftFirstPawn());
+        ReportPawn(p2pNetEntityManager.GetLeftSecondPawn());
+        ReportPawn(p2pNetEntityManager.GetRightFirstPawn());
+        ReportPawn(p2pNetEntityManager.GetRightSecondPawn());
     }
 
     private static void ReportPawn(garterexPawn pawn)

@@ -39,24 +39,24 @@ public class garterexMessageReceiver : MonoBehaviour
 	{
 		if (!this.simpleMode)
 		{
-			garterexMultiPlatformManager.gpl(new Action<byte[], ulong>(this.HandleMessage));
+			garterexMultiPlatformManager.ReceiveData(this.HandleMessage);
 		}
 	}
 
 	private void HandleMessage(byte[] rawData, ulong source)
 	{
 		Type objectType;
-		Message message = Utility.hsw(rawData, source, out objectType);
+		Message message = Utility.FromBytes(rawData, source, out objectType);
 		HelloMessage helloMessage;
 		if ((helloMessage = (message as HelloMessage)) != null)
 		{
-			garterexMultiPlatformManager.gpi(helloMessage);
+			garterexMultiPlatformManager.ReceiveHello(helloMessage);
 			return;
 		}
 		HelloBackMessage helloBackMessage;
 		if ((helloBackMessage = (message as HelloBackMessage)) != null)
 		{
-			garterexMultiPlatformManager.gpj(helloBackMessage);
+			garterexMultiPlatformManager.ReceiveHelloBack(helloBackMessage);
 			return;
 		}
 		SelectSetupMessage selectSetupMessage;

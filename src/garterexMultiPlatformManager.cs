@@ -70,7 +70,7 @@ public static class garterexMultiPlatformManager
         extraContentUnlocked = garterexSteamWrapper.IsAppInstalled(0);
     }
 
-    public static AppId_t gpa()
+    public static AppId_t GetAppId()
     {
         switch (garterexBoot.Config.RestartAppIfNecessary)
         {
@@ -100,45 +100,45 @@ public static class garterexMultiPlatformManager
         return false;
     }
 
-    public static void gpc(bool value)
+    public static void CreateP2pSession(bool isTwoClientSimulationMode)
     {
-        garterexSteamP2pSession.Create(value);
+        garterexSteamP2pSession.Create(isTwoClientSimulationMode);
     }
 
-    public static void EnableLockClient()
+    public static void DestroyP2pSession()
     {
         garterexSteamP2pSession.DestroyP2pSession();
     }
 
-    public static bool gpe()
+    public static bool HasP2pSession()
     {
         return garterexSteamP2pSession.Instance;
     }
 
-    public static void gpf()
+    public static void LeaveCurrentLobby()
     {
         garterexSteamWrapper.LeaveLobby();
     }
 
-    public static void StartClient()
+    public static void ResetCurrentLobby()
     {
         garterexSteamWrapper.ResetLobby();
     }
 
-    public static void RunForEveryCharacterOfCurrentRoom(Action<ulong> callback)
+    public static void ForEachOtherMember(Action<ulong> callback)
     {
         garterexSteamP2pSession.Instance.ForEachOtherMemberId(callback);
     }
 
-    public static void gpi(HelloMessage message)
+    public static void ReceiveHello(HelloMessage message)
     {
         if (garterexSteamP2pSession.Instance)
         {
-            garterexSteamP2pSession.Instance.OnReceiveHash(message);
+            garterexSteamP2pSession.Instance.OnMessageHello(message);
         }
     }
 
-    public static void gpj(HelloBackMessage message)
+    public static void ReceiveHelloBack(HelloBackMessage message)
     {
         if (garterexSteamP2pSession.Instance)
         {
@@ -146,7 +146,7 @@ public static class garterexMultiPlatformManager
         }
     }
 
-    public static void gpk(P2PSendTargetType targetType, ulong targetId, byte[] data)
+    public static void SendToTarget(P2PSendTargetType targetType, ulong targetId, byte[] data)
     {
         if (!garterexSteamP2pSession.Instance)
         {
@@ -175,16 +175,16 @@ public static class garterexMultiPlatformManager
         }
     }
 
-    public static void gpl(Action<byte[], ulong> callback)
+    public static void ReceiveData(Action<byte[], ulong> callback)
     {
         garterexSteamWrapper.ReceiveNet(callback);
     }
 
-    public static void CanDoSendTotalPoint()
+    public static void CountNewBattle()
     {
         if (garterexSteamP2pSession.Instance)
         {
-            garterexSteamP2pSession.Instance.SendNewBattle();
+            garterexSteamP2pSession.Instance.CountNewBattle();
         }
     }
 
@@ -193,22 +193,22 @@ public static class garterexMultiPlatformManager
         return garterexSteamP2pSession.Instance.BattleCount;
     }
 
-    public static string gpo()
+    public static string GetSelfName()
     {
         return SteamFriends.GetPersonaName();
     }
 
-    public static string gpp()
+    public static string GetRivalName()
     {
         return SteamFriends.GetFriendPersonaName((CSteamID)garterexSteamP2pSession.Instance.RivalId);
     }
 
-    public static void gpq()
+    public static void SendHelloMessage()
     {
         garterexSteamP2pSession.Instance.SendHello();
     }
 
-    public static bool gpr()
+    public static bool HasReceivedHello()
     {
         return garterexSteamP2pSession.Instance.ReceivedHello;
     }
@@ -250,7 +250,7 @@ public static class garterexMultiPlatformManager
         return garterexPrefabManager.PawnPackState.KaMingSu;
     }
 
-    public static void ShowCurrentPlatformTrophy()
+    public static void ShowPlatformDebugInfo()
     {
         if (garterexGame.IsGameMode())
         {
@@ -275,7 +275,7 @@ public static class garterexMultiPlatformManager
         }
     }
 
-    public static void CanDoLockClient()
+    public static void HandleAddFriendKey()
     {
         if (Input.GetKeyDown(KeyCode.Space))
         {
@@ -285,10 +285,10 @@ public static class garterexMultiPlatformManager
 
     public static void OpenSteamControllersPage()
     {
-        Application.OpenURL("steam://controllerconfig/" + gpa());
+        Application.OpenURL("steam://controllerconfig/" + GetAppId());
     }
 
-    public static IEnumerator gpw(garterexGame_LobbyView view)
+    public static IEnumerator InviteFriendRoutine(garterexGame_LobbyView view)
     {
         view.SetState(garterexGame_LobbyView.State.NetworkNotice);
         while (true)
@@ -330,7 +330,7 @@ public static class garterexMultiPlatformManager
         }
     }
 
-    public static IEnumerator gpx(garterexGame_LobbyView view)
+    public static IEnumerator AcceptInvitationRoutine(garterexGame_LobbyView view)
     {
         while (!garterexSteamWrapper.IsSteamAvailable())
         {
@@ -352,7 +352,7 @@ public static class garterexMultiPlatformManager
         yield return null;
     }
 
-    public static IEnumerator gpy(garterexGame_LobbyView view)
+    public static IEnumerator QuickMatchRoutine(garterexGame_LobbyView view)
     {
         view.SetState(garterexGame_LobbyView.State.NetworkNotice);
         while (true)
@@ -450,7 +450,7 @@ public static class garterexMultiPlatformManager
 
     public static void RegisterInputManager()
     {
-        gqd();
+        RefreshControllers();
         ReInput.ControllerDisconnectedEvent += OnControllerDisconnected;
     }
 
@@ -472,14 +472,14 @@ public static class garterexMultiPlatformManager
         }
 
         lastDisconnectFrame = Time.frameCount;
-        gqd();
+        RefreshControllers();
     }
 
-    public static void gqd()
+    public static void RefreshControllers()
     {
     }
 
-    public static void gqe(Player player, bool state)
+    public static void SetControllerVibration(Player player, bool state)
     {
     }
 }

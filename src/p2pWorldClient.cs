@@ -8,7 +8,7 @@ public class p2pWorldClient : MonoBehaviour
         get { return _worldClient; }
     }
 
-    public static void Start()
+    public static void Create()
     {
         var l = new GameObject("WorldClient");
         var t = l.AddComponent<p2pWorldClient>();
@@ -18,7 +18,7 @@ public class p2pWorldClient : MonoBehaviour
         DontDestroyOnLoad(l);
     }
     
-    public static void Destroy()
+    public static void Shutdown()
     {
         if (_worldClient)
         {
@@ -55,9 +55,7 @@ public class p2pWorldClient : MonoBehaviour
     private void ReceiveEventManagerBroadCast(EventManagerMessage t)
     {
         garterexPawn.IgnorePropertyChange = true;
-        var list1 = t.snapshot.WanGodEvents;
-        var list0 = t.snapshot.PawnEvents;
-        garterexWorldEventLogic.Execute(list1, list0);
+        garterexWorldEventLogic.Execute(t.snapshot.WanGodEvents, t.snapshot.PawnEvents);
         garterexPawn.IgnorePropertyChange = false;
     }
 

@@ -91,7 +91,7 @@ public class p2pWorldServerEventHub : MonoBehaviour
         };
 
 
-        garterexMultiPlatformManager.RunForEveryCharacterOfCurrentRoom(
+        garterexMultiPlatformManager.ForEachOtherMember(
             id =>
             {
                 int invokedFrameOfInput = GetInvokedFrameOfBufferedInput(
@@ -120,14 +120,14 @@ public class p2pWorldServerEventHub : MonoBehaviour
     {
         var simulation = new BattleWorldMessage
         {
-            pawn1 = PawnSnapshot.Capture(p2pNetEntityManager.GetPawnPlayer2L()),
-            pawn2 = PawnSnapshot.Capture(p2pNetEntityManager.GetPawnPlayer2R()),
+            pawn1 = PawnSnapshot.Capture(p2pNetEntityManager.GetLeftFirstPawn()),
+            pawn2 = PawnSnapshot.Capture(p2pNetEntityManager.GetLeftSecondPawn()),
 
             pawn3 = PawnSnapshot.Capture(
-                p2pNetEntityManager.GetPawnPlayer3L()),
+                p2pNetEntityManager.GetRightFirstPawn()),
 
             pawn4 = PawnSnapshot.Capture(
-                p2pNetEntityManager.GetPawnPlayer3R()),
+                p2pNetEntityManager.GetRightSecondPawn()),
 
 
             wanGod = WanGodSnapshot.FromWanGod(p2pNetEntityManager.GetWanGod())
@@ -141,7 +141,7 @@ public class p2pWorldServerEventHub : MonoBehaviour
         };
 
 
-        garterexMultiPlatformManager.RunForEveryCharacterOfCurrentRoom(
+        garterexMultiPlatformManager.ForEachOtherMember(
             id =>
             {
                 int invokedFrameOfInput = GetInvokedFrameOfBufferedInput(
@@ -177,13 +177,13 @@ public class p2pWorldServerEventHub : MonoBehaviour
     /// 获取指定客户端上次输入存档帧.
     /// </summary>
     /// <param name="bufferedInputList"></param>
-    /// <param name="lsgId"></param>
+    /// <param name="clientId"></param>
     /// <returns></returns>
-    static int GetInvokedFrameOfBufferedInput<T>(Queue<T> bufferedInputList, ulong lsgId)
+    static int GetInvokedFrameOfBufferedInput<T>(Queue<T> bufferedInputList, ulong clientId)
         where T : BufferedInput<T>
     {
         var input = (bufferedInputList.Count > 0)
-            ? bufferedInputList.FirstOrDefault(bufferedInput => lsgId == bufferedInput.RaiseBy)
+            ? bufferedInputList.FirstOrDefault(bufferedInput => clientId == bufferedInput.RaiseBy)
             : null;
 
         return input?.LocalFrame ?? 0;

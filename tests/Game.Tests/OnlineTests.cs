@@ -181,7 +181,7 @@ public class OnlineTests
             var game = garterexGame.Instance;
             Engine.RunFrames(120);
             Assert.Same(game, garterexGame.Instance);
-            Assert.False(garterexMultiPlatformManager.gpe());
+            Assert.False(garterexMultiPlatformManager.HasP2pSession());
             Assert.Equal(0, Engine.ExceptionCount);
         }
     }
@@ -232,19 +232,19 @@ public class OnlineTests
         Assert.True(left.IsBattleAlive && right.IsBattleAlive);
         var world = new BattleWorldMessage
         {
-            pawn1 = P2p.PawnSnapshot.Capture(p2pNetEntityManager.GetPawnPlayer2L()),
-            pawn2 = P2p.PawnSnapshot.Capture(p2pNetEntityManager.GetPawnPlayer2R()),
-            pawn3 = P2p.PawnSnapshot.Capture(p2pNetEntityManager.GetPawnPlayer3L()),
-            pawn4 = P2p.PawnSnapshot.Capture(p2pNetEntityManager.GetPawnPlayer3R()),
+            pawn1 = P2p.PawnSnapshot.Capture(p2pNetEntityManager.GetLeftFirstPawn()),
+            pawn2 = P2p.PawnSnapshot.Capture(p2pNetEntityManager.GetLeftSecondPawn()),
+            pawn3 = P2p.PawnSnapshot.Capture(p2pNetEntityManager.GetRightFirstPawn()),
+            pawn4 = P2p.PawnSnapshot.Capture(p2pNetEntityManager.GetRightSecondPawn()),
             wanGod = WanGodSnapshot.FromWanGod(p2pNetEntityManager.GetWanGod()),
         };
 
         // This game turns client (it no longer simulates); its fighters are elsewhere when the host's message comes in.
         garterexBoot.CurrentGameModeType = GameModeType.OnlineClient;
-        p2pWorldClient.Start();
+        p2pWorldClient.Create();
         left.transform.position += new Vector3(4f, 3f, 0f);
         right.transform.position += new Vector3(-4f, 3f, 0f);
-        garterexMessageReceiver.Instance.Receive(P2p.Utility.hsv<BattleWorldMessage>(world), 1UL);
+        garterexMessageReceiver.Instance.Receive(P2p.Utility.ToBytes<BattleWorldMessage>(world), 1UL);
         Engine.RunFrames(2);
 
         Assert.Equal((Vector3)world.pawn1.AliveSnapshot.Position, left.transform.position);
