@@ -7,7 +7,7 @@ public class garterexBuff_Hitback : garterexBuff {
     public struct CreateDataStruct : ISnapshotCustomData {
         public Vector2 Velocity;
 
-        #region IPacketSerializable Methods
+        #region ISnapshotCustomData Methods
         public void ReadFrom(BytePacket p) {
             this.Velocity = p.ReadVector2();
         }

@@ -9,7 +9,7 @@ public class garterexBuff_JellyFishAura : garterexBuff {
     public struct SyncDataStruct : ISnapshotCustomData {
         public int LeftKeepTime;
 
-        #region IPacketSerializable Methods
+        #region ISnapshotCustomData Methods
         public void ReadFrom(BytePacket p) {
             this.LeftKeepTime = p.ReadInt(0, SelfKeepLeftTime);
         }

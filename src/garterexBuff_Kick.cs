@@ -8,7 +8,7 @@ public class garterexBuff_Kick : garterexBuff {
     public struct SyncDataStruct : ISnapshotCustomData {
         public int Target; //被击中目标
 
-        #region IPacketSerializable Methods
+        #region ISnapshotCustomData Methods
         public void ReadFrom(BytePacket p) {
             this.Target = p.ReadInt();
         }

@@ -6,7 +6,7 @@ public class garterexBuff_PoLunAdvance : garterexBuff {
     public struct SyncDataStruct : ISnapshotCustomData {
         public int LeftKeepTime;
 
-        #region IPacketSerializable Methods
+        #region ISnapshotCustomData Methods
         public void ReadFrom(BytePacket p) {
             this.LeftKeepTime = p.ReadInt(0, OwnerLeftKeepTimeMax);
         }

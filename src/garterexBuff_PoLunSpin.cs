@@ -6,7 +6,7 @@ public class garterexBuff_PoLunSpin : garterexBuff {
     public struct SyncDataStruct : ISnapshotCustomData {
         public float Ratio;
 
-        #region IPacketSerializable Methods
+        #region ISnapshotCustomData Methods
         public void ReadFrom(BytePacket p) {
             this.Ratio = p.ReadFloat();
         }

@@ -135,7 +135,7 @@ public class garterexProp_Arrow : garterexProp
     void OnLayerDoAction(int layer, Collider2D coll)
     {
         // 依次判定
-        if (layer == (int)SRLayers.GetChangeAndBuff)
+        if (layer == SRLayers.GetChangeAndBuff)
         {
             // 获取变化
             var c = coll.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
@@ -171,12 +171,12 @@ public class garterexProp_Arrow : garterexProp
                 Debug.LogError("impossible!");
             }
         }
-        else if (layer == (int)SRLayers.Prop0)
+        else if (layer == SRLayers.Prop0)
         {
             var prop0 = coll.attachedRigidbody.GetComponent<garterexProp>();
             Complete_With(CustomChangeType.OverFollowBody, prop0.GetOwner().InstanceId, prop0.PropInstanceId);
         }
-        else if (layer == (int)SRLayers.WeaponGripCollider)
+        else if (layer == SRLayers.WeaponGripCollider)
         {
             var weapon = coll.attachedRigidbody.GetComponent<garterexWeapon>();
             if (weapon)
@@ -188,11 +188,11 @@ public class garterexProp_Arrow : garterexProp
                 Complete_With(CustomChangeType.OverBroken);
             }
         }
-        else if (layer == (int)SRLayers.WeaponHeadCollider)
+        else if (layer == SRLayers.WeaponHeadCollider)
         {
             Complete_With(CustomChangeType.OverBroken);
         }
-        else if (layer == (int)SRLayers.Hud)
+        else if (layer == SRLayers.Hud)
         {
             Complete_With(CustomChangeType.OverBroken);
         }
@@ -298,12 +298,12 @@ public class garterexProp_Arrow : garterexProp
         {
             case CustomChangeType.OverStay:
                 a3EffectPool.Spawn(effectName1, changeData.Pos, Utility.GetRotation(changeData.Right));
-                garterexWeapon.PlayWeaponHitSound((int)SRLayers.WeaponHeadCollider, (int)SRLayers.Ground, _rigidbody2D.velocity.magnitude, this.gameObject);
+                garterexWeapon.PlayWeaponHitSound(SRLayers.WeaponHeadCollider, SRLayers.Ground, _rigidbody2D.velocity.magnitude, this.gameObject);
                 break;
             case CustomChangeType.OverFollowHead:
                 var pawn = p2pNetEntityManager.GetPawnByCanonicalIndex(changeData.PawnInstanceId);
                 a3EffectPool.Spawn(effectName1, changeData.Pos, Utility.GetRotation(changeData.Right), pawn.Head);
-                garterexWeapon.PlayWeaponHitSound((int)SRLayers.WeaponHeadCollider, (int)SRLayers.GetChangeAndBuff, _rigidbody2D.velocity.magnitude, this.gameObject);
+                garterexWeapon.PlayWeaponHitSound(SRLayers.WeaponHeadCollider, SRLayers.GetChangeAndBuff, _rigidbody2D.velocity.magnitude, this.gameObject);
                 break;
             case CustomChangeType.OverFollowBody:
                 var pawn2 = p2pNetEntityManager.GetPawnByCanonicalIndex(changeData.PawnInstanceId);
@@ -320,17 +320,17 @@ public class garterexProp_Arrow : garterexProp
                         a3EffectPool.Spawn(effectName1, changeData.Pos, Utility.GetRotation(changeData.Right), prop.transform);
                     }
                 }
-                garterexWeapon.PlayWeaponHitSound((int)SRLayers.WeaponHeadCollider, (int)SRLayers.GetChangeAndBuff, _rigidbody2D.velocity.magnitude, this.gameObject);
+                garterexWeapon.PlayWeaponHitSound(SRLayers.WeaponHeadCollider, SRLayers.GetChangeAndBuff, _rigidbody2D.velocity.magnitude, this.gameObject);
                 break;
             case CustomChangeType.OverFollowWeaponGrip:
                 var gripPawn = p2pNetEntityManager.GetPawnByCanonicalIndex(changeData.PawnInstanceId);
 
                 a3EffectPool.Spawn(effectName1, changeData.Pos, Utility.GetRotation(changeData.Right), gripPawn.Weapon.transform);
-                garterexWeapon.PlayWeaponHitSound((int)SRLayers.WeaponHeadCollider, (int)SRLayers.WeaponGripCollider, _rigidbody2D.velocity.magnitude, this.gameObject);
+                garterexWeapon.PlayWeaponHitSound(SRLayers.WeaponHeadCollider, SRLayers.WeaponGripCollider, _rigidbody2D.velocity.magnitude, this.gameObject);
                 break;
             case CustomChangeType.OverBroken:
                 a3EffectPool.Spawn(effectName2, changeData.Pos, Utility.GetRotation(changeData.Right));
-                garterexWeapon.PlayWeaponHitSound((int)SRLayers.WeaponHeadCollider, (int)SRLayers.WeaponHeadCollider, _rigidbody2D.velocity.magnitude, this.gameObject);
+                garterexWeapon.PlayWeaponHitSound(SRLayers.WeaponHeadCollider, SRLayers.WeaponHeadCollider, _rigidbody2D.velocity.magnitude, this.gameObject);
                 break;
             case CustomChangeType._End:
                 break;

@@ -169,12 +169,12 @@ public class garterexProp_DeadPart : garterexProp
     void OnCollisionEnter2D(Collision2D coll)
     {
         var hitObject = coll.collider.gameObject;
-        if (hitObject.layer != (int)SRLayers.Ground
-            && hitObject.layer != (int)SRLayers.WeaponHeadCollider 
-            && hitObject.layer != (int)SRLayers.WeaponGripCollider 
-            && hitObject.layer != (int)SRLayers.GetChangeAndBuff
-            && hitObject.layer != (int)SRLayers.Prop0
-            && hitObject.layer != (int)SRLayers.Prop1)
+        if (hitObject.layer != SRLayers.Ground
+            && hitObject.layer != SRLayers.WeaponHeadCollider 
+            && hitObject.layer != SRLayers.WeaponGripCollider 
+            && hitObject.layer != SRLayers.GetChangeAndBuff
+            && hitObject.layer != SRLayers.Prop0
+            && hitObject.layer != SRLayers.Prop1)
         {
             return;
         }

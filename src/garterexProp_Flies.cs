@@ -150,7 +150,7 @@ public class garterexProp_Flies : garterexProp
 
     private void OnTriggerStayed2D(int layer, Collider2D collision)
     {
-        if (layer == (int)SRLayers.GetChangeAndBuff)
+        if (layer == SRLayers.GetChangeAndBuff)
         {
             var hitTarget = collision.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
             var hitPawn = hitTarget as garterexPawn;

@@ -186,7 +186,7 @@ public class garterexProp_Fuzi : garterexProp
         var layer = collision.collider.gameObject.layer;
         if (mState == State.Go)
         {
-            if (layer == (int)SRLayers.GetChangeAndBuff)
+            if (layer == SRLayers.GetChangeAndBuff)
             {
                 IGetChangeAndBuff hitTarget = collision.rigidbody.GetComponent<IGetChangeAndBuff>();
                 hitTarget.ApplyChange(ChangeType.SmallHurt, OutDamage, point, normal);
@@ -207,7 +207,7 @@ public class garterexProp_Fuzi : garterexProp
         }
         else if (mState == State.Idle)
         {
-            if (layer == (int)SRLayers.GetChangeAndBuff)
+            if (layer == SRLayers.GetChangeAndBuff)
             {
                 IGetChangeAndBuff hitTarget = collision.rigidbody.GetComponent<IGetChangeAndBuff>();
                 var change = garterexPawn.GetPerpendicularSpeed(mMovementProperty.LastVelocity, hitTarget.LastVelocity);
@@ -242,7 +242,7 @@ public class garterexProp_Fuzi : garterexProp
         var layer = collision.collider.gameObject.layer;
         if (mState == State.Idle)
         {
-            if (layer == (int)SRLayers.GetChangeAndBuff)
+            if (layer == SRLayers.GetChangeAndBuff)
             {
                 IGetChangeAndBuff hitTarget = collision.rigidbody.GetComponent<IGetChangeAndBuff>();
                 hitTarget.ApplyChange(ChangeType.ContinuousHurt, 10, collision.contacts[0].point, collision.contacts[0].normal);
@@ -345,9 +345,9 @@ public class garterexProp_Fuzi : garterexProp
                 break;
             case CustomChangeType.IdleStateHit:
                 {
-                    garterexWeapon.PlayWeaponHitSound((int)SRLayers.WeaponHeadCollider, temp.HurtLayer,
+                    garterexWeapon.PlayWeaponHitSound(SRLayers.WeaponHeadCollider, temp.HurtLayer,
                         mMovementProperty.LastVelocityMagnitude, gameObject);
-                    garterexWeapon.ShowWeaponHitVFX((int)SRLayers.WeaponHeadCollider, temp.HurtLayer,
+                    garterexWeapon.ShowWeaponHitVFX(SRLayers.WeaponHeadCollider, temp.HurtLayer,
                         mMovementProperty.LastVelocityMagnitude, temp.HurtPoint, temp.HurtNormal);
 
 
@@ -394,7 +394,7 @@ public class garterexProp_Fuzi : garterexProp
         if (mState == State.Return)
         {
             var layer = collision.gameObject.layer;
-            if (layer == (int)SRLayers.GetChangeAndBuff)
+            if (layer == SRLayers.GetChangeAndBuff)
             {
                 IGetChangeAndBuff hitTarget = collision.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
                 float factor = hitTarget.Team == Owner.Team ? 0.5f : 1;

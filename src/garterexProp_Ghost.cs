@@ -92,7 +92,7 @@ public class garterexProp_Ghost : garterexProp
 
     private void OnTriggerEntered2D(int layer, Collider2D collision)
     {
-        if (layer == (int)SRLayers.GetChangeAndBuff)
+        if (layer == SRLayers.GetChangeAndBuff)
         {
             var hitTarget = collision.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
             if((hitTarget as garterexPawn) == Owner)

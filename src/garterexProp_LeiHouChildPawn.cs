@@ -183,11 +183,11 @@ public class garterexProp_LeiHouChildPawn : garterexProp, IGetChangeAndBuff
     private void OnCollisionEnter2D(Collision2D collision)
     {
         var oGameObject = collision.collider.gameObject;
-        if (!(oGameObject.layer == (int) SRLayers.Ground ||
-              oGameObject.layer == (int) SRLayers.WeaponHeadCollider ||
-              oGameObject.layer == (int) SRLayers.WeaponGripCollider ||
-              oGameObject.layer == (int) SRLayers.GetChangeAndBuff ||
-              oGameObject.layer == (int) SRLayers.Prop0)) return;
+        if (!(oGameObject.layer == SRLayers.Ground ||
+              oGameObject.layer == SRLayers.WeaponHeadCollider ||
+              oGameObject.layer == SRLayers.WeaponGripCollider ||
+              oGameObject.layer == SRLayers.GetChangeAndBuff ||
+              oGameObject.layer == SRLayers.Prop0)) return;
         Vector2 position, normal;
         if (collision.GetContacts(contactPoint2Ds) > 0)
         {
@@ -210,7 +210,7 @@ public class garterexProp_LeiHouChildPawn : garterexProp, IGetChangeAndBuff
                 rigidbody2D.velocity = bounceVelocity;
             }
 
-            if (oGameObject.layer == (int) SRLayers.GetChangeAndBuff && angle <= 89f)
+            if (oGameObject.layer == SRLayers.GetChangeAndBuff && angle <= 89f)
             {
                 IGetChangeAndBuff g = collision.rigidbody.GetComponent<IGetChangeAndBuff>();
                 if (Owner.Team == g.Team) return;

@@ -99,7 +99,7 @@ public class garterexProp_LeiHouChildWeapon : garterexProp
         var oLayer = oGameObject.layer;
         var tLayer = tGameObject.layer;
         
-        if (oLayer == (int)SRLayers.WeaponHeadCollider && tLayer == (int)SRLayers.GetChangeAndBuff)
+        if (oLayer == SRLayers.WeaponHeadCollider && tLayer == SRLayers.GetChangeAndBuff)
         {
             var g = collision.rigidbody.GetComponent<IGetChangeAndBuff>();
             if (Owner.Team == g.Team) return;

@@ -87,7 +87,7 @@ public class garterexProp_Lightning : garterexProp
 
     private void OnTriggerStay2D(Collider2D other)
     {
-        if (other.gameObject.layer == (int) SRLayers.GetChangeAndBuff)
+        if (other.gameObject.layer == SRLayers.GetChangeAndBuff)
         {
             var getChangeAndBuff = other.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
             var damageFactor = IsForChild ? 1f : 0.6f;

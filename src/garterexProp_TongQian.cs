@@ -25,7 +25,7 @@ public class garterexProp_TongQian : garterexProp
 	private void OnCollisionEnter2D(Collision2D col)
 	{
 		Collider2D collider = col.collider;
-		if (col.collider.gameObject.layer == (int)SRLayers.WeaponHeadCollider)
+		if (col.collider.gameObject.layer == SRLayers.WeaponHeadCollider)
 		{
 			this.HitCollider = collider;
 			if (this.AddTongQian > 0)

@@ -99,7 +99,7 @@ public class garterexProp_TongQianDart : garterexProp
 
 	private void HandleTriggerHit(int HitLayer, Collider2D Collider)
 	{
-		if (HitLayer == (int)SRLayers.GetChangeAndBuff)
+		if (HitLayer == SRLayers.GetChangeAndBuff)
 		{
 			IGetChangeAndBuff component = Collider.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
 			if (this.Damage > 0)
