@@ -15,9 +15,9 @@ public class garterexMessageReceiver : MonoBehaviour
 	public static void Create(bool simpleMode)
 	{
 		GameObject gameObject = new GameObject("SteamReceiver");
-		garterexMessageReceiver garterexMessageReceiver = gameObject.AddComponent<garterexMessageReceiver>();
-		garterexMessageReceiver.simpleMode = simpleMode;
-		garterexMessageReceiver.instance = garterexMessageReceiver;
+		garterexMessageReceiver receiver = gameObject.AddComponent<garterexMessageReceiver>();
+		receiver.simpleMode = simpleMode;
+		garterexMessageReceiver.instance = receiver;
 		UnityEngine.Object.DontDestroyOnLoad(gameObject);
 	}
 

@@ -16,9 +16,9 @@ public class garterexMessageSender : MonoBehaviour
 	public static void Create(bool simpleMode)
 	{
 		GameObject gameObject = new GameObject("SteamSender");
-		garterexMessageSender garterexMessageSender = gameObject.AddComponent<garterexMessageSender>();
-		garterexMessageSender.simpleMode = simpleMode;
-		garterexMessageSender.instance = garterexMessageSender;
+		garterexMessageSender sender = gameObject.AddComponent<garterexMessageSender>();
+		sender.simpleMode = simpleMode;
+		garterexMessageSender.instance = sender;
 		UnityEngine.Object.DontDestroyOnLoad(gameObject);
 	}
 

@@ -103,10 +103,10 @@ public class garterexPawnComponent_Prop : MonoBehaviour
 
 	public void DestroyProp(int instanceId)
 	{
-		garterexProp garterexProp;
-		if (this.propDic.TryGetValue(instanceId, out garterexProp))
+		garterexProp prop;
+		if (this.propDic.TryGetValue(instanceId, out prop))
 		{
-			garterexProp.Destroy();
+			prop.Destroy();
 			this.propDic.Remove(instanceId);
 			return;
 		}
@@ -124,10 +124,10 @@ public class garterexPawnComponent_Prop : MonoBehaviour
 
 	public void ChangeProp(int instanceId, ISnapshotCustomData customData)
 	{
-		garterexProp garterexProp;
-		if (this.propDic.TryGetValue(instanceId, out garterexProp))
+		garterexProp prop;
+		if (this.propDic.TryGetValue(instanceId, out prop))
 		{
-			garterexProp.GetChange(customData);
+			prop.GetChange(customData);
 			return;
 		}
 		Debug.LogError("要 change 一个 prop， 但是找不到 : " + instanceId);
@@ -137,10 +137,10 @@ public class garterexPawnComponent_Prop : MonoBehaviour
 	{
 		foreach (PropSnapshot current in snapshot.PropList)
 		{
-			garterexProp garterexProp;
-			if (this.propDic.TryGetValue(current.ID, out garterexProp))
+			garterexProp prop;
+			if (this.propDic.TryGetValue(current.ID, out prop))
 			{
-				garterexProp.Rewind(current.Data);
+				prop.Rewind(current.Data);
 			}
 			else
 			{

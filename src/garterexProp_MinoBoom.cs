@@ -38,9 +38,9 @@ public class garterexProp_MinoBoom : garterexProp
 			return;
 		}
 		this.QueryingFrameInterval = 0;
-		foreach (garterexParticleCollision garterexParticleCollision in this.collisionPsCompArr)
+		foreach (garterexParticleCollision particleCollision in this.collisionPsCompArr)
 		{
-			foreach (Collider2D col in garterexParticleCollision.GetCollidersFromTree(256))
+			foreach (Collider2D col in particleCollision.GetCollidersFromTree(256))
 			{
 				this.TryBoom(col);
 			}
@@ -58,10 +58,10 @@ public class garterexProp_MinoBoom : garterexProp
 			return;
 		}
 		IGetChangeAndBuff component = col.attachedRigidbody.GetComponent<IGetChangeAndBuff>();
-		garterexPawn garterexPawn = component as garterexPawn;
-		if (garterexPawn && garterexPawn != this.Owner)
+		garterexPawn pawn = component as garterexPawn;
+		if (pawn && pawn != this.Owner)
 		{
-			garterexPawn.GetChange(ChangeType.SmallHurt, this.Damage, garterexPawn.GetCenter(), Vector2.up);
+			pawn.GetChange(ChangeType.SmallHurt, this.Damage, pawn.GetCenter(), Vector2.up);
 			component.ApplyBuff(BuffType.PoisonRed, this.Duration, null);
 			component.ApplyChange(ChangeType.StReduction, 25600, Vector2.zero, Vector2.zero);
 			this.isBoom = false;
